@@ -19,9 +19,9 @@ namespace CALDATIX.System.BusinessLogic {
                 int menuId = self.Get("system_menu_id").ToInt32();
                 // Menu 2001002 is the deposit entry, which uses the separate advance payment list.
                 if (menuId == 2001002) {
-                    list = da.getSkfsByAdvance(db);
+                    list = da.getSkfsByAdvance(db, self.SystemParams.GetBoolean("P1137"), self.Depot_Id);
                     } else {
-                    list = da.getSkfs(db);
+                    list = da.getSkfs(db, self.SystemParams.GetBoolean("P1137"), self.Depot_Id);
                     }
                 entity.Data = JsonHelper.ModelToJson(list);
                 }

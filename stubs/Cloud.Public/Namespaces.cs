@@ -1,0 +1,6 @@
+// Stand-in for the maker's platform: namespaces the project's files name in a using directive
+// but take no type from.
+namespace Cloud.Public.Enum
+{
+    internal static class NamespaceMarker { }
+}

@@ -1,0 +1,334 @@
+// Stand-in for SQL Server (Cloud.Public): brings common T-SQL within SQLite's reach before a statement runs.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
+using Microsoft.Data.Sqlite;
+
+namespace Cloud.Public
+{
+    /// <summary>
+    /// Rewrites T-SQL into SQLite SQL and registers the SQL Server functions the project's SQL
+    /// calls. Comments are dropped and string literals set aside first, so no rewrite reaches
+    /// inside a literal; what the rewrite does not know is passed on for SQLite to judge.
+    /// </summary>
+    internal static class TSqlRewriter
+    {
+        private const char Open = '\uE000', Close = '\uE001';
+        private const RegexOptions I = RegexOptions.IgnoreCase | RegexOptions.CultureInvariant;
+        private const string Name = @"""[^""]+""|\[[^\]]+\]|\w+(?:\.\w+)?";
+        private const string Operand = @"(\s*[\w.@""\[\]]+\s*)";
+        private static readonly Regex CastStart = new Regex(@"\b(CONVERT|CAST)\s*\(", I);
+        private static readonly Regex Top = new Regex(
+            @"\bSELECT(\s+DISTINCT)?\s+TOP(?:\s*\(\s*([^()]+?)\s*\)|\s+(\d+|@\w+))(?!\s+PERCENT)", I);
+        private static readonly Regex Comma = new Regex(",");
+        private static readonly Regex As = new Regex(@"\bAS\b", I);
+        private static readonly Regex Into = new Regex(@"\bINTO\b", I);
+
+        /// <summary>Rewrites one batch of T-SQL into SQLite SQL.</summary>
+        public static string Rewrite(string sql)
+        {
+            if (string.IsNullOrWhiteSpace(sql)) return sql;
+            var lits = new List<string>();
+            string s = Mask(sql, lits);
+            s = Regex.Replace(s, @"\s*\bWITH\s*\(\s*NOLOCK\s*\)|\s*\(\s*NOLOCK\s*\)", " ", I);
+            s = Regex.Replace(s, @"\[dbo\]\.|\bdbo\.", "", I);
+            s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
+            s = Regex.Replace(s, @"(?<![\w""#\[])(##?[A-Za-z_]\w*)", "\"$1\"");
+            s = Regex.Replace(s, @"\bCREATE\s+TABLE\s+(?=""#)", "CREATE TEMP TABLE ", I);
+            s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(" + Name + @")\s+(?:AS\s+)?\1(?=\s+WHERE\b|\s*;|\s*$)",
+                "DELETE FROM $2 AS $1", I);
+            s = Regex.Replace(s, @"\bDELETE\s+(?!FROM\b)(" + Name + @")(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $1", I);
+            // The date part of DATEDIFF/DATEPART/DATEADD is a bare word in T-SQL: pass it as text.
+            s = Regex.Replace(s, @"\b(DATEDIFF|DATEPART|DATEADD)\s*\(\s*([A-Za-z]+)\s*,",
+                m => m.Groups[1].Value + "(" + Lit(lits, "'" + m.Groups[2].Value.ToLowerInvariant() + "'") + ",", I);
+            // GETDATE() - n counts days in T-SQL; SQLite would subtract from the text.
+            s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)\s*([-+])\s*(\d+)(?![\w.])", m => "strftime("
+                + Lit(lits, "'%Y-%m-%d %H:%M:%f'") + ", GETDATE(), "
+                + Lit(lits, "'" + m.Groups[1].Value + m.Groups[2].Value + " days'") + ")", I);
+            // A '+' beside a string literal joins text.
+            s = Regex.Replace(s, Close + @"\s*\+(?!=)", Close + " ||");
+            s = Regex.Replace(s, @"\+\s*" + Open, "|| " + Open);
+            s = Casts(s, lits);
+            // A '+' between plain operands in a chain already joined with '||' joins text too.
+            string prev;
+            do
+            {
+                prev = s;
+                s = Regex.Replace(s, @"\+(?!=)" + Operand + @"\|\|", "||$1||");
+                s = Regex.Replace(s, @"\|\|" + Operand + @"\+(?!=)", "||$1||");
+            } while (s != prev);
+            Match t;
+            while ((t = Top.Match(s)).Success)
+            {
+                string n = t.Groups[2].Success ? t.Groups[2].Value : t.Groups[3].Value;
+                int from = t.Index + t.Length, end = GroupEnd(s, from);
+                while (end > from && char.IsWhiteSpace(s[end - 1])) end--;
+                s = s.Substring(0, t.Index) + s.Substring(t.Index, 6) + t.Groups[1].Value + s.Substring(from, end - from)
+                    + " LIMIT " + n + s.Substring(end);
+            }
+            string[] statements = s.Split(';');
+            for (int k = 0; k < statements.Length; k++) statements[k] = SelectInto(statements[k]);
+            s = string.Join(";", statements);
+            // MERGE and "UPDATE a SET ... FROM t a JOIN ..." (one target, one source) would be
+            // rewritten here into UPDATE ... FROM plus INSERT ... WHERE NOT EXISTS, once a job needs it.
+            return Regex.Replace(s, Open + @"(\d+)" + Close, m => lits[int.Parse(m.Groups[1].Value)]);
+        }
+
+        /// <summary>Registers on the connection the SQL Server functions the project's SQL calls.</summary>
+        public static void RegisterFunctions(SqliteConnection conn)
+        {
+            conn.CreateFunction("GETDATE", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
+            conn.CreateFunction("GETUTCDATE", () => DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
+            conn.CreateFunction("NEWID", () => Guid.NewGuid().ToString("D").ToUpperInvariant());
+            conn.CreateFunction("func_newid", () => Guid.NewGuid().ToString("N"));
+            conn.CreateFunction("func_id", () => Guid.NewGuid().ToString("N"));
+            conn.CreateFunction("LEN", (object x) => Str(x) == null ? (object)null : (long)Str(x).TrimEnd(' ').Length);
+            conn.CreateFunction("CHARINDEX", (object a, object b) => CharIndex(a, b, null));
+            conn.CreateFunction("CHARINDEX", (object a, object b, object start) => CharIndex(a, b, start));
+            conn.CreateFunction("SPACE", (object n) => Int(n) == null ? null : new string(' ', (int)Math.Max(0, Int(n).Value)));
+            conn.CreateFunction("LEFT", (object x, object n) => Part(x, 1, n));
+            conn.CreateFunction("RIGHT", (object x, object n) => Str(x) == null || Int(n) == null ? null
+                : Part(x, Math.Max(1, Str(x).Length - Int(n).Value + 1), n));
+            conn.CreateFunction("SUBSTRING", (object x, object start, object n) => Int(start) == null ? null
+                : Part(x, Int(start).Value, Int(n) == null ? null : (object)(Int(n).Value + Math.Min(0, Int(start).Value - 1))));
+            conn.CreateFunction("YEAR", (object d) => DatePart("year", d));
+            conn.CreateFunction("MONTH", (object d) => DatePart("month", d));
+            conn.CreateFunction("DAY", (object d) => DatePart("day", d));
+            conn.CreateFunction("DATEPART", (object p, object d) => DatePart(Str(p), d));
+            conn.CreateFunction("DATEDIFF", (object p, object a, object b) => DateDiff(Str(p), a, b));
+        }
+
+        /// <summary>Drops comments and sets each string literal aside as a numbered placeholder.</summary>
+        private static string Mask(string sql, List<string> lits)
+        {
+            var sb = new StringBuilder(sql.Length);
+            for (int i = 0; i < sql.Length; i++)
+            {
+                char c = sql[i], next = i + 1 < sql.Length ? sql[i + 1] : '\0';
+                if ((c == '-' && next == '-') || (c == '/' && next == '*'))
+                {
+                    int e = c == '-' ? sql.IndexOf('\n', i) : sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
+                    i = e < 0 ? sql.Length : c == '-' ? e - 1 : e + 1;
+                    sb.Append(' ');
+                }
+                else if (c == '\'')
+                {
+                    int j = i + 1;
+                    while (j < sql.Length && (sql[j] != '\'' || (j + 1 < sql.Length && sql[j + 1] == '\'')))
+                        j += sql[j] == '\'' ? 2 : 1;
+                    int n = sb.Length;
+                    if (n > 0 && (sb[n - 1] == 'N' || sb[n - 1] == 'n') && (n == 1 || !IsWord(sb[n - 2]))) sb.Length--;
+                    sb.Append(Lit(lits, sql.Substring(i, Math.Min(j, sql.Length - 1) - i + 1)));
+                    i = j;
+                }
+                else if (c == '"' || c == '[')
+                {
+                    int e = sql.IndexOf(c == '"' ? '"' : ']', i + 1);
+                    e = e < 0 ? sql.Length - 1 : e;
+                    sb.Append(sql, i, e - i + 1);
+                    i = e;
+                }
+                else sb.Append(c);
+            }
+            return sb.ToString();
+        }
+
+        private static bool IsWord(char c) { return char.IsLetterOrDigit(c) || c == '_' || c == '@' || c == '#'; }
+
+        private static string Lit(List<string> lits, string literal)
+        {
+            lits.Add(literal);
+            return Open + (lits.Count - 1).ToString(CultureInfo.InvariantCulture) + Close;
+        }
+
+        /// <summary>Index of the ')' closing the group that holds <paramref name="from"/>, or of the statement's ';' or end.</summary>
+        private static int GroupEnd(string s, int from)
+        {
+            int depth = 0;
+            for (int i = from; i < s.Length; i++)
+            {
+                if (s[i] == '(') depth++;
+                else if (s[i] == ')' && depth-- == 0) return i;
+                else if (s[i] == ';' && depth == 0) return i;
+            }
+            return s.Length;
+        }
+
+        /// <summary>Positions of the matches of <paramref name="r"/> outside any parentheses.</summary>
+        private static List<int> TopLevel(string s, Regex r)
+        {
+            var found = new List<int>();
+            int depth = 0, i = 0;
+            foreach (Match m in r.Matches(s))
+            {
+                for (; i < m.Index; i++) depth += s[i] == '(' ? 1 : s[i] == ')' ? -1 : 0;
+                if (depth == 0) found.Add(m.Index);
+            }
+            return found;
+        }
+
+        /// <summary>Rewrites CONVERT(type, x[, style]) and CAST(x AS type), inner ones first.</summary>
+        private static string Casts(string s, List<string> lits)
+        {
+            var sb = new StringBuilder();
+            int pos = 0;
+            Match m;
+            while ((m = CastStart.Match(s, pos)).Success)
+            {
+                int from = m.Index + m.Length, close = GroupEnd(s, from);
+                string inner = close < s.Length && s[close] == ')' ? s.Substring(from, close - from) : null;
+                string expr = null, type = null, style = null;
+                if (inner != null && m.Groups[1].Value.Equals("CAST", StringComparison.OrdinalIgnoreCase))
+                {
+                    List<int> at = TopLevel(inner, As);
+                    if (at.Count > 0) { expr = inner.Substring(0, at[at.Count - 1]); type = inner.Substring(at[at.Count - 1] + 2); }
+                }
+                else if (inner != null)
+                {
+                    List<int> commas = TopLevel(inner, Comma);
+                    commas.Add(inner.Length);
+                    if (commas.Count >= 2)
+                    {
+                        type = inner.Substring(0, commas[0]);
+                        expr = inner.Substring(commas[0] + 1, commas[1] - commas[0] - 1);
+                        if (commas.Count > 2) style = inner.Substring(commas[1] + 1, commas[2] - commas[1] - 1).Trim();
+                    }
+                }
+                sb.Append(s, pos, m.Index - pos);
+                if (expr == null)
+                {
+                    sb.Append(m.Value);
+                    pos = from;
+                    continue;
+                }
+                bool text;
+                string cast = Cast(Casts(expr.Trim(), lits), type.Trim(), style, lits, out text);
+                pos = close + 1;
+                if (text)
+                {
+                    string done = sb.ToString().TrimEnd();
+                    if (done.EndsWith("+", StringComparison.Ordinal)) { sb.Clear().Append(done, 0, done.Length - 1).Append("|| "); }
+                    Match plus = new Regex(@"\G\s*\+(?!=)").Match(s, pos);
+                    if (plus.Success) { cast += " ||"; pos += plus.Length; }
+                }
+                sb.Append(cast);
+            }
+            return sb.Append(s, pos, s.Length - pos).ToString();
+        }
+
+        /// <summary>The SQLite form of a cast of <paramref name="x"/> to a T-SQL type; text tells a string result.</summary>
+        private static string Cast(string x, string type, string style, List<string> lits, out bool text)
+        {
+            text = false;
+            Match t = Regex.Match(type, @"^(\w+)\s*(?:\(\s*(\w+)\s*(?:,\s*(\d+)\s*)?\))?$");
+            switch (t.Success ? t.Groups[1].Value.ToLowerInvariant() : "")
+            {
+                case "varchar": case "nvarchar": case "char": case "nchar": case "text": case "ntext":
+                    text = true;
+                    string v = "CAST(" + x + " AS TEXT)";
+                    if (style == "112" || style == "111")
+                        v = "replace(substr(" + v + ",1,10)," + Lit(lits, "'-'") + "," + Lit(lits, style == "112" ? "''" : "'/'") + ")";
+                    else if (style == "108") v = "substr(" + v + ",12,8)";
+                    else if (style == "23") v = "substr(" + v + ",1,10)";
+                    else if (style == "20" || style == "120") v = "substr(" + v + ",1,19)";
+                    int n;
+                    return int.TryParse(t.Groups[2].Value, out n) ? "substr(" + v + ",1," + n + ")" : v;
+                case "date": return "date(" + x + ")";
+                case "datetime": case "datetime2": case "smalldatetime": return "(" + x + ")";
+                case "decimal": case "numeric":
+                    return t.Groups[3].Success ? "round(" + x + "," + t.Groups[3].Value + ")" : "CAST(" + x + " AS NUMERIC)";
+                case "int": case "bigint": case "smallint": case "tinyint": case "bit": return "CAST(" + x + " AS INTEGER)";
+                case "float": case "real": case "money": return "CAST(" + x + " AS REAL)";
+                default: return "CAST(" + x + " AS " + type + ")";
+            }
+        }
+
+        /// <summary>Turns SELECT cols INTO t FROM ... into CREATE [TEMP] TABLE t AS SELECT cols FROM ....</summary>
+        private static string SelectInto(string st)
+        {
+            Match head = Regex.Match(st, @"^(\s*)SELECT\b", I);
+            List<int> into = head.Success ? TopLevel(st, Into) : null;
+            if (into == null || into.Count == 0) return st;
+            Match m = new Regex(@"\GINTO\s+(" + Name + @")\s*", I).Match(st, into[0]);
+            if (!m.Success) return st;
+            string table = m.Groups[1].Value;
+            return head.Groups[1].Value + (table.Contains("#") ? "CREATE TEMP TABLE " : "CREATE TABLE ") + table
+                + " AS SELECT" + st.Substring(head.Length, into[0] - head.Length) + " " + st.Substring(m.Index + m.Length);
+        }
+
+        private static string Str(object o) { return o == null || o is DBNull ? null : Convert.ToString(o, CultureInfo.InvariantCulture); }
+
+        private static long? Int(object o) { return o == null || o is DBNull ? (long?)null : Convert.ToInt64(o, CultureInfo.InvariantCulture); }
+
+        /// <summary>The characters of x from the 1-based start, n of them (all when n is missing).</summary>
+        private static object Part(object x, long start, object n)
+        {
+            string s = Str(x);
+            if (s == null || (n != null && Int(n) == null)) return null;
+            long from = Math.Max(1, start), count = n == null ? s.Length : Math.Max(0, Int(n).Value);
+            return from > s.Length ? "" : s.Substring((int)from - 1, (int)Math.Min(count, s.Length - from + 1));
+        }
+
+        private static object CharIndex(object a, object b, object start)
+        {
+            string find = Str(a), within = Str(b);
+            if (find == null || within == null) return null;
+            int from = (int)Math.Max(0, (Int(start) ?? 1) - 1);
+            return from > within.Length ? 0L : (long)within.IndexOf(find, from, StringComparison.OrdinalIgnoreCase) + 1;
+        }
+
+        private static DateTime? Date(object o)
+        {
+            DateTime d;
+            string s = Str(o);
+            return s != null && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d : (DateTime?)null;
+        }
+
+        private static readonly Dictionary<string, string> Units = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "yy", "year" }, { "yyyy", "year" }, { "mm", "month" }, { "m", "month" }, { "dd", "day" }, { "d", "day" },
+            { "dw", "weekday" }, { "hh", "hour" }, { "mi", "minute" }, { "n", "minute" }, { "ss", "second" }, { "s", "second" }
+        };
+
+        /// <summary>The full name of a T-SQL date part given by name or abbreviation.</summary>
+        private static string Unit(string part) { string u; return Units.TryGetValue(part, out u) ? u : part.ToLowerInvariant(); }
+
+        private static object DatePart(string part, object o)
+        {
+            DateTime? d = Date(o);
+            if (d == null || part == null) return null;
+            DateTime v = d.Value;
+            switch (Unit(part))
+            {
+                case "year": return (long)v.Year;
+                case "month": return (long)v.Month;
+                case "day": return (long)v.Day;
+                case "weekday": return (long)v.DayOfWeek + 1;
+                case "hour": return (long)v.Hour;
+                case "minute": return (long)v.Minute;
+                case "second": return (long)v.Second;
+                default: throw new ArgumentException("DATEPART: unknown part " + part);
+            }
+        }
+
+        /// <summary>Counts the part's boundaries crossed from a to b, as SQL Server does.</summary>
+        private static object DateDiff(string part, object a, object b)
+        {
+            DateTime? x = Date(a), y = Date(b);
+            if (x == null || y == null || part == null) return null;
+            DateTime p = x.Value, q = y.Value;
+            switch (Unit(part))
+            {
+                case "year": return (long)(q.Year - p.Year);
+                case "month": return (long)((q.Year - p.Year) * 12 + q.Month - p.Month);
+                case "day": return (long)(q.Date - p.Date).TotalDays;
+                case "hour": return q.Ticks / TimeSpan.TicksPerHour - p.Ticks / TimeSpan.TicksPerHour;
+                case "minute": return q.Ticks / TimeSpan.TicksPerMinute - p.Ticks / TimeSpan.TicksPerMinute;
+                case "second": return q.Ticks / TimeSpan.TicksPerSecond - p.Ticks / TimeSpan.TicksPerSecond;
+                default: throw new ArgumentException("DATEDIFF: unknown part " + part);
+            }
+        }
+    }
+}
