@@ -18,13 +18,14 @@ namespace Cloud.Public
         private const char Open = '\uE000', Close = '\uE001';
         private const RegexOptions I = RegexOptions.IgnoreCase | RegexOptions.CultureInvariant;
         private const string Name = @"""[^""]+""|\[[^\]]+\]|\w+(?:\.\w+)?";
-        private const string Operand = @"(\s*[\w.@""\[\]]+\s*)";
+        private const string Operand = @"\s*[\w.@""\[\]]+\s*";
         private static readonly Regex CastStart = new Regex(@"\b(CONVERT|CAST)\s*\(", I);
-        private static readonly Regex Top = new Regex(
-            @"\bSELECT(\s+DISTINCT)?\s+TOP(?:\s*\(\s*([^()]+?)\s*\)|\s+(\d+|@\w+))(?!\s+PERCENT)", I);
+        private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP(?:\s*\(\s*([^()]+?)\s*\)|\s+(\d+|@\w+))(?!\s+PERCENT)", I);
         private static readonly Regex Comma = new Regex(",");
         private static readonly Regex As = new Regex(@"\bAS\b", I);
         private static readonly Regex Into = new Regex(@"\bINTO\b", I);
+        private static readonly Regex ChainPlus = new Regex(@"\+(?!=)(?=" + Operand + @"\|\|)|(?<=\|\|" + Operand + @")\+(?!=)");
+        private static readonly Regex PlusAt = new Regex(@"\G\s*\+(?!=)");
 
         /// <summary>Rewrites one batch of T-SQL into SQLite SQL.</summary>
         public static string Rewrite(string sql)
@@ -37,28 +38,20 @@ namespace Cloud.Public
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
             s = Regex.Replace(s, @"(?<![\w""#\[])(##?[A-Za-z_]\w*)", "\"$1\"");
             s = Regex.Replace(s, @"\bCREATE\s+TABLE\s+(?=""#)", "CREATE TEMP TABLE ", I);
-            s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(" + Name + @")\s+(?:AS\s+)?\1(?=\s+WHERE\b|\s*;|\s*$)",
-                "DELETE FROM $2 AS $1", I);
+            s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(" + Name + @")\s+(?:AS\s+)?\1(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $2 AS $1", I);
             s = Regex.Replace(s, @"\bDELETE\s+(?!FROM\b)(" + Name + @")(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $1", I);
             // The date part of DATEDIFF/DATEPART/DATEADD is a bare word in T-SQL: pass it as text.
             s = Regex.Replace(s, @"\b(DATEDIFF|DATEPART|DATEADD)\s*\(\s*([A-Za-z]+)\s*,",
                 m => m.Groups[1].Value + "(" + Lit(lits, "'" + m.Groups[2].Value.ToLowerInvariant() + "'") + ",", I);
             // GETDATE() - n counts days in T-SQL; SQLite would subtract from the text.
-            s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)\s*([-+])\s*(\d+)(?![\w.])", m => "strftime("
-                + Lit(lits, "'%Y-%m-%d %H:%M:%f'") + ", GETDATE(), "
-                + Lit(lits, "'" + m.Groups[1].Value + m.Groups[2].Value + " days'") + ")", I);
+            s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)\s*([-+])\s*(\d+)(?![\w.])", m => "strftime(" + Lit(lits, "'%Y-%m-%d %H:%M:%f'")
+                + ", GETDATE(), " + Lit(lits, "'" + m.Groups[1].Value + m.Groups[2].Value + " days'") + ")", I);
             // A '+' beside a string literal joins text.
             s = Regex.Replace(s, Close + @"\s*\+(?!=)", Close + " ||");
             s = Regex.Replace(s, @"\+\s*" + Open, "|| " + Open);
             s = Casts(s, lits);
             // A '+' between plain operands in a chain already joined with '||' joins text too.
-            string prev;
-            do
-            {
-                prev = s;
-                s = Regex.Replace(s, @"\+(?!=)" + Operand + @"\|\|", "||$1||");
-                s = Regex.Replace(s, @"\|\|" + Operand + @"\+(?!=)", "||$1||");
-            } while (s != prev);
+            for (string prev = null; prev != s;) s = ChainPlus.Replace(prev = s, "||");
             Match t;
             while ((t = Top.Match(s)).Success)
             {
@@ -68,9 +61,7 @@ namespace Cloud.Public
                 s = s.Substring(0, t.Index) + s.Substring(t.Index, 6) + t.Groups[1].Value + s.Substring(from, end - from)
                     + " LIMIT " + n + s.Substring(end);
             }
-            string[] statements = s.Split(';');
-            for (int k = 0; k < statements.Length; k++) statements[k] = SelectInto(statements[k]);
-            s = string.Join(";", statements);
+            s = string.Join(";", Array.ConvertAll(s.Split(';'), SelectInto));
             // MERGE and "UPDATE a SET ... FROM t a JOIN ..." (one target, one source) would be
             // rewritten here into UPDATE ... FROM plus INSERT ... WHERE NOT EXISTS, once a job needs it.
             return Regex.Replace(s, Open + @"(\d+)" + Close, m => lits[int.Parse(m.Groups[1].Value)]);
@@ -118,25 +109,24 @@ namespace Cloud.Public
                     int j = i + 1;
                     while (j < sql.Length && (sql[j] != '\'' || (j + 1 < sql.Length && sql[j + 1] == '\'')))
                         j += sql[j] == '\'' ? 2 : 1;
-                    int n = sb.Length;
-                    if (n > 0 && (sb[n - 1] == 'N' || sb[n - 1] == 'n') && (n == 1 || !IsWord(sb[n - 2]))) sb.Length--;
+                    int n = sb.Length; // N'text' is 'text'
+                    if (n > 0 && char.ToUpperInvariant(sb[n - 1]) == 'N'
+                        && (n == 1 || !(char.IsLetterOrDigit(sb[n - 2]) || sb[n - 2] == '_'))) sb.Length--;
                     sb.Append(Lit(lits, sql.Substring(i, Math.Min(j, sql.Length - 1) - i + 1)));
                     i = j;
                 }
                 else if (c == '"' || c == '[')
                 {
                     int e = sql.IndexOf(c == '"' ? '"' : ']', i + 1);
-                    e = e < 0 ? sql.Length - 1 : e;
-                    sb.Append(sql, i, e - i + 1);
-                    i = e;
+                    sb.Append(sql, i, (e < 0 ? sql.Length - 1 : e) - i + 1);
+                    i = e < 0 ? sql.Length : e;
                 }
                 else sb.Append(c);
             }
             return sb.ToString();
         }
 
-        private static bool IsWord(char c) { return char.IsLetterOrDigit(c) || c == '_' || c == '@' || c == '#'; }
-
+        /// <summary>Sets a literal aside and gives the placeholder that stands for it.</summary>
         private static string Lit(List<string> lits, string literal)
         {
             lits.Add(literal);
@@ -150,8 +140,7 @@ namespace Cloud.Public
             for (int i = from; i < s.Length; i++)
             {
                 if (s[i] == '(') depth++;
-                else if (s[i] == ')' && depth-- == 0) return i;
-                else if (s[i] == ';' && depth == 0) return i;
+                else if ((s[i] == ')' && depth-- == 0) || (s[i] == ';' && depth == 0)) return i;
             }
             return s.Length;
         }
@@ -169,7 +158,7 @@ namespace Cloud.Public
             return found;
         }
 
-        /// <summary>Rewrites CONVERT(type, x[, style]) and CAST(x AS type), inner ones first.</summary>
+        /// <summary>Rewrites CONVERT(type, x[, style]) and CAST(x AS type), inner ones first; a '+' beside a cast to text joins text.</summary>
         private static string Casts(string s, List<string> lits)
         {
             var sb = new StringBuilder();
@@ -178,41 +167,21 @@ namespace Cloud.Public
             while ((m = CastStart.Match(s, pos)).Success)
             {
                 int from = m.Index + m.Length, close = GroupEnd(s, from);
-                string inner = close < s.Length && s[close] == ')' ? s.Substring(from, close - from) : null;
-                string expr = null, type = null, style = null;
-                if (inner != null && m.Groups[1].Value.Equals("CAST", StringComparison.OrdinalIgnoreCase))
-                {
-                    List<int> at = TopLevel(inner, As);
-                    if (at.Count > 0) { expr = inner.Substring(0, at[at.Count - 1]); type = inner.Substring(at[at.Count - 1] + 2); }
-                }
-                else if (inner != null)
-                {
-                    List<int> commas = TopLevel(inner, Comma);
-                    commas.Add(inner.Length);
-                    if (commas.Count >= 2)
-                    {
-                        type = inner.Substring(0, commas[0]);
-                        expr = inner.Substring(commas[0] + 1, commas[1] - commas[0] - 1);
-                        if (commas.Count > 2) style = inner.Substring(commas[1] + 1, commas[2] - commas[1] - 1).Trim();
-                    }
-                }
+                string inner = close < s.Length && s[close] == ')' ? s.Substring(from, close - from) : "";
+                bool isCast = m.Groups[1].Value.Equals("CAST", StringComparison.OrdinalIgnoreCase);
+                List<int> cuts = TopLevel(inner, isCast ? As : Comma);
                 sb.Append(s, pos, m.Index - pos);
-                if (expr == null)
-                {
-                    sb.Append(m.Value);
-                    pos = from;
-                    continue;
-                }
-                bool text;
-                string cast = Cast(Casts(expr.Trim(), lits), type.Trim(), style, lits, out text);
+                if (cuts.Count == 0) { sb.Append(m.Value); pos = from; continue; }
+                int c = isCast ? cuts[cuts.Count - 1] : cuts[0], c2 = !isCast && cuts.Count > 1 ? cuts[1] : inner.Length;
+                string type = isCast ? inner.Substring(c + 2) : inner.Substring(0, c);
+                string expr = isCast ? inner.Substring(0, c) : inner.Substring(c + 1, c2 - c - 1);
+                string style = c2 < inner.Length ? inner.Substring(c2 + 1).Trim() : null;
+                string cast = Cast(Casts(expr.Trim(), lits), type.Trim(), style, lits, out bool text);
                 pos = close + 1;
-                if (text)
-                {
-                    string done = sb.ToString().TrimEnd();
-                    if (done.EndsWith("+", StringComparison.Ordinal)) { sb.Clear().Append(done, 0, done.Length - 1).Append("|| "); }
-                    Match plus = new Regex(@"\G\s*\+(?!=)").Match(s, pos);
-                    if (plus.Success) { cast += " ||"; pos += plus.Length; }
-                }
+                string done = sb.ToString().TrimEnd();
+                if (text && done.EndsWith("+", StringComparison.Ordinal)) sb.Clear().Append(done, 0, done.Length - 1).Append("|| ");
+                Match plus = PlusAt.Match(s, pos);
+                if (text && plus.Success) { cast += " ||"; pos += plus.Length; }
                 sb.Append(cast);
             }
             return sb.Append(s, pos, s.Length - pos).ToString();
@@ -233,8 +202,7 @@ namespace Cloud.Public
                     else if (style == "108") v = "substr(" + v + ",12,8)";
                     else if (style == "23") v = "substr(" + v + ",1,10)";
                     else if (style == "20" || style == "120") v = "substr(" + v + ",1,19)";
-                    int n;
-                    return int.TryParse(t.Groups[2].Value, out n) ? "substr(" + v + ",1," + n + ")" : v;
+                    return int.TryParse(t.Groups[2].Value, out int n) ? "substr(" + v + ",1," + n + ")" : v;
                 case "date": return "date(" + x + ")";
                 case "datetime": case "datetime2": case "smalldatetime": return "(" + x + ")";
                 case "decimal": case "numeric":
@@ -259,7 +227,6 @@ namespace Cloud.Public
         }
 
         private static string Str(object o) { return o == null || o is DBNull ? null : Convert.ToString(o, CultureInfo.InvariantCulture); }
-
         private static long? Int(object o) { return o == null || o is DBNull ? (long?)null : Convert.ToInt64(o, CultureInfo.InvariantCulture); }
 
         /// <summary>The characters of x from the 1-based start, n of them (all when n is missing).</summary>
@@ -281,9 +248,8 @@ namespace Cloud.Public
 
         private static DateTime? Date(object o)
         {
-            DateTime d;
             string s = Str(o);
-            return s != null && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d) ? d : (DateTime?)null;
+            return s != null && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) ? d : (DateTime?)null;
         }
 
         private static readonly Dictionary<string, string> Units = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
@@ -291,7 +257,6 @@ namespace Cloud.Public
             { "yy", "year" }, { "yyyy", "year" }, { "mm", "month" }, { "m", "month" }, { "dd", "day" }, { "d", "day" },
             { "dw", "weekday" }, { "hh", "hour" }, { "mi", "minute" }, { "n", "minute" }, { "ss", "second" }, { "s", "second" }
         };
-
         /// <summary>The full name of a T-SQL date part given by name or abbreviation.</summary>
         private static string Unit(string part) { string u; return Units.TryGetValue(part, out u) ? u : part.ToLowerInvariant(); }
 
@@ -299,16 +264,15 @@ namespace Cloud.Public
         {
             DateTime? d = Date(o);
             if (d == null || part == null) return null;
-            DateTime v = d.Value;
             switch (Unit(part))
             {
-                case "year": return (long)v.Year;
-                case "month": return (long)v.Month;
-                case "day": return (long)v.Day;
-                case "weekday": return (long)v.DayOfWeek + 1;
-                case "hour": return (long)v.Hour;
-                case "minute": return (long)v.Minute;
-                case "second": return (long)v.Second;
+                case "year": return (long)d.Value.Year;
+                case "month": return (long)d.Value.Month;
+                case "day": return (long)d.Value.Day;
+                case "weekday": return (long)d.Value.DayOfWeek + 1;
+                case "hour": return (long)d.Value.Hour;
+                case "minute": return (long)d.Value.Minute;
+                case "second": return (long)d.Value.Second;
                 default: throw new ArgumentException("DATEPART: unknown part " + part);
             }
         }
