@@ -1190,9 +1190,9 @@ ORDER BY c.styleid, d.colorid, MAX(e.showorder), " + (filter_size_name ? "e.size
             // Returns the text "true" or "false", not a bool. The result is "true" when the count
             // has d_type from 3 to 5 inclusive, or when its cyref is 1. An id with no u_inventory
             // row returns "false".
-            if (!db.ExistsSql(@"SELECT top 1 1 FROM u_inventory WHERE id=@id AND d_type between 3 and 5;", new h<string>(id)))
+            if (!db.ExistsSql(@"SELECT top 1 1 FROM u_inventory WHERE id=@id AND d_type between 3 and 5;", new { id = id }))
             {
-                if (!db.ExistsSql(@"SELECT top 1 1 FROM u_inventory WHERE id=@id AND cyref=1", new h<string>(id)))
+                if (!db.ExistsSql(@"SELECT top 1 1 FROM u_inventory WHERE id=@id AND cyref=1", new { id = id }))
                 {
                     return "false";
                 }
@@ -1267,7 +1267,7 @@ INNER JOIN dbo.b_looksub AS f ON c.brand_id = f.id
 WHERE (ISNULL(a.nums, 0) != 0 OR ISNULL(a.stock_nums, 0) != 0 OR ISNULL(a.cy_nums, 0) != 0)
 ORDER BY c.styleid, d.colorid, e.showorder, " + (filter_size_name ? "e.sizename" : "e.sizeid") + @";");
             // Binds @id as the single scalar value that the CTE compares with a.code.
-            sbuilder.Execute(new h<string>(id));
+            sbuilder.Execute(new { id = id });
             return sbuilder.TableName;
         }
 
@@ -1307,7 +1307,7 @@ GROUP BY a.clothing_id, b.clothingid, c.styleid,c.helpid, c.s_name, image_url, d
 ORDER BY c.styleid, d.colorid, MAX(e.showorder), " + (filter_size_name ? "e.sizename" : "e.sizeid") + ";");
             // The scalar @id binding means only one count is read, whatever filter_view_selform
             // is.
-            tsqlbuilder.Execute(new h<string>(id));
+            tsqlbuilder.Execute(new { id = id });
             return tsqlbuilder.TableName;
         }
 
@@ -1345,7 +1345,7 @@ GROUP BY a.clothing_id, b.clothingid, c.styleid,c.helpid, c.s_name, image_url, d
 		 c.[st_price], c.[unit], c.[comment]
 ORDER BY c.styleid, d.colorid, MAX(e.showorder), " + (filter_size_name ? "e.sizename" : "e.sizeid") + ";");
             // Binds @id as one code, so id_table is ignored.
-            tsqlbuilder.Execute(new h<string>(id));
+            tsqlbuilder.Execute(new { id = id });
             return tsqlbuilder.TableName;
         }
 

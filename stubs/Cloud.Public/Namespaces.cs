@@ -4,3 +4,23 @@ namespace Cloud.Public.Enum
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Cloud.Public.Utility
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Interface
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Domain.business
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Extension
+{
+    internal static class NamespaceMarker { }
+}

@@ -4,7 +4,7 @@ using Cloud.Public.Domain;
 
 namespace CALDATIX.System.DataAccess.query
 {
-    public class DACopyformQuery
+    public partial class DACopyformQuery
     {
         /// <summary>
         /// 箱唛记录查询调拨单形式

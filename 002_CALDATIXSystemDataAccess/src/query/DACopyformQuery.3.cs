@@ -101,7 +101,7 @@ VALUES(dbo.func_newid(),@id,bb.style_code,bb.clothing_id,-1 * bb.nums,bb.j_cost,
         /// <param name="id"></param>
         public void clear1020110style(DbBase db, string id) {
             string sql = "delete u_outdepotplanstyle where code=@id";
-            db.Execute(sql, new eone<string>(id));
+            db.Execute(sql, new { id = id });
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ INNER JOIN dbo.b_clothing b ON b.id=a.clothing_id
 INNER JOIN dbo.b_style c ON b.style_id=c.id
 WHERE a.clothing_id=b.id AND a.code=@id
 GROUP BY b.style_id,c.styleid";
-            return db.Query(sql, new eone<string>(id));
+            return db.Query(sql, new { id = id });
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ GROUP BY b.style_id,c.styleid";
             // Negative quantities from the refnums mode reduce the totals.
             return db.Single(@"select sum(nums) as znums,sum(nums*s_price) as spsums,sum(nums*j_cost) as jcsums,
 sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outdepotplansub where code=@id
-             ", new eone<string>(id));
+             ", new { id = id });
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outdepotplansub w
         public void updatesummany1020110(DbBase db, object data, string code) {
             // Writes the totals gathered by getsummany1020110 back to the document header, keyed
             // by code.
-            db.Update("u_outdepotplan", data, new eone<string>(code));
+            db.Update("u_outdepotplan", data, new { id = code });
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ INNER JOIN(
     FROM dbo.u_outdepotplanstyle AS k1
     WHERE k1.code = @id
 ) AS b ON a.style_code = b.id
-WHERE a.code = @id", new eone<string>(id));
+WHERE a.code = @id", new { id = id });
         }
         #endregion
 
@@ -266,7 +266,7 @@ AND EXISTS (
             sql_o.AppendLine("order by a.cr_date desc;");
 
             // The two values bind in order to @filter_begdate and @filter_enddate.
-            return db.Query(sql_o.ToSql(), new dbone<string, string>(p.Get("filter_begdate").Value, p.Get("filter_enddate").Value));
+            return db.Query(sql_o.ToSql(), new { filter_begdate = p.Get("filter_begdate").Value, filter_enddate = p.Get("filter_enddate").Value });
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ INNER JOIN b_style c on b.style_id = c.id");
             // Maps each style of the document to its style row id, which is then used as
             // style_code on the item lines.
             string sql = "select style_id,id AS style_code,x_price,discount,s_price FROM dbo.u_outdepotstyle WHERE code=@id";
-            return db.Query(sql, new eone<string>(id));
+            return db.Query(sql, new { id = id });
         }
 
         /// <summary>
@@ -411,7 +411,7 @@ VALUES(dbo.func_newid(),@id,bb.style_code,bb.clothing_id,-1 * bb.nums,bb.j_cost,
         {
             // Clears the style rows so get1020111style can rebuild them from the merged lines.
             string sql = "delete u_outdepotstyle where code=@id";
-            db.Execute(sql, new eone<string>(id));
+            db.Execute(sql, new { id = id });
         }
 
         /// <summary>
@@ -433,7 +433,7 @@ INNER JOIN dbo.b_clothing b ON b.id=a.clothing_id
 INNER JOIN dbo.b_style c ON b.style_id=c.id
 WHERE a.clothing_id=b.id AND a.code=@id
 GROUP BY b.style_id,c.styleid";
-            return db.Query(sql, new eone<string>(id));
+            return db.Query(sql, new { id = id });
         }
 
         /// <summary>
@@ -458,7 +458,7 @@ GROUP BY b.style_id,c.styleid";
             // document has no lines.
             return db.Single(@"select sum(nums) as znums,sum(nums*s_price) as spsums,sum(nums*j_cost) as jcsums,
 sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outdepotsub where code=@id
-             ", new eone<string>(id));
+             ", new { id = id });
         }
 
         /// <summary>
@@ -469,7 +469,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outdepotsub where
         /// <param name="code"></param>
         public void updatesummany1020111(DbBase db, object data, string code)
         {
-            db.Update("u_outdepot", data, new eone<string>(code));
+            db.Update("u_outdepot", data, new { id = code });
         }
 
         /// <summary>
@@ -490,7 +490,7 @@ INNER JOIN(
     FROM dbo.u_outdepotstyle AS k1
     WHERE k1.code = @id
 ) AS b ON a.style_code = b.id
-WHERE a.code = @id", new eone<string>(id));
+WHERE a.code = @id", new { id = id });
         }
 
         #endregion
@@ -571,7 +571,7 @@ AND EXISTS (
 
             sql_o.AppendLine("ORDER BY a.cr_date desc;");
 
-            return db.Query(sql_o.ToSql(), new dbone<string, string>(p.Get("filter_begdate").Value, p.Get("filter_enddate").Value));
+            return db.Query(sql_o.ToSql(), new { filter_begdate = p.Get("filter_begdate").Value, filter_enddate = p.Get("filter_enddate").Value });
         }
 
         /// <summary>
@@ -659,7 +659,7 @@ AND EXISTS (
             sql_o.AppendLine("order by a.cr_date desc;");
 
             // Three values are bound here, with p.Depot_Id first, then the two dates.
-            return db.Query(sql_o.ToSql(), new trione<string, string, string>(p.Depot_Id, p.Get("filter_begdate").Value, p.Get("filter_enddate").Value));
+            return db.Query(sql_o.ToSql(), new { depot_id = p.Depot_Id, filter_begdate = p.Get("filter_begdate").Value, filter_enddate = p.Get("filter_enddate").Value });
         }
 
         /// <summary>
@@ -737,7 +737,7 @@ AND EXISTS (
 
             sql_o.AppendLine("order by a.cr_date desc;");
 
-            return db.Query(sql_o.ToSql(), new dbone<string, string>(p.Get("filter_begdate").Value, p.Get("filter_enddate").Value));
+            return db.Query(sql_o.ToSql(), new { filter_begdate = p.Get("filter_begdate").Value, filter_enddate = p.Get("filter_enddate").Value });
         }
 
         /// <summary>
@@ -812,7 +812,7 @@ AND EXISTS (
 
             sql_o.AppendLine("order by a.cr_date desc;");
 
-            return db.Query(sql_o.ToSql(), new dbone<string, string>(p.Get("filter_begdate").Value, p.Get("filter_enddate").Value));
+            return db.Query(sql_o.ToSql(), new { filter_begdate = p.Get("filter_begdate").Value, filter_enddate = p.Get("filter_enddate").Value });
         }
 
         /// <summary>
@@ -890,7 +890,7 @@ AND EXISTS (
 
             sql_o.AppendLine("order by a.cr_date desc;");
 
-            return db.Query(sql_o.ToSql(), new dbone<string, string>(p.Get("filter_begdate").Value, p.Get("filter_enddate").Value));
+            return db.Query(sql_o.ToSql(), new { filter_begdate = p.Get("filter_begdate").Value, filter_enddate = p.Get("filter_enddate").Value });
         }
        #endregion
     }

@@ -8,7 +8,7 @@ using Cloud.Public.Entity;
 
 namespace CALDATIX.System.DataAccess.query
 {
-    public class DACopyformQuery
+    public partial class DACopyformQuery
     {
         /// <summary>
         /// Lists transfer plans of d_type 0 inside the user's sending and receiving depot rights,

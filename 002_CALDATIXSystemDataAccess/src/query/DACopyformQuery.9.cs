@@ -9,7 +9,7 @@ using Cloud.Public.Entity;
 
 namespace CALDATIX.System.DataAccess.query
 {
-    public class DACopyformQuery
+    public partial class DACopyformQuery
     {
         /// <summary>
         /// 复制配货单表身
