@@ -28,6 +28,12 @@ namespace CALDATIX.Host
                 Console.Error.WriteLine(e.Message);
                 return 1;
             }
+            catch (Exception e)
+            {
+                // What the stand-in or the database refused: the gateway reports it as a failed call.
+                Console.Error.WriteLine(e.GetType().Name + ": " + e.Message);
+                return 1;
+            }
         }
     }
 }
