@@ -40,7 +40,7 @@ namespace Cloud.Public
                 bool isNew = !File.Exists(path);
                 conn = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, DefaultTimeout = 30 }.ToString());
                 conn.Open();
-                TSqlRewriter.RegisterFunctions(conn);
+                TSqlFunctions.Register(conn);
                 if (isNew) RunScript(File.ReadAllText(SchemaPath()));
             }
         }

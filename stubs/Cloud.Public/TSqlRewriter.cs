@@ -61,34 +61,8 @@ namespace Cloud.Public
                 s = s.Substring(0, t.Index) + s.Substring(t.Index, 6) + t.Groups[1].Value + s.Substring(from, end - from)
                     + " LIMIT " + n + s.Substring(end);
             }
-            s = string.Join(";", Array.ConvertAll(s.Split(';'), SelectInto));
-            // MERGE and "UPDATE a SET ... FROM t a JOIN ..." (one target, one source) would be
-            // rewritten here into UPDATE ... FROM plus INSERT ... WHERE NOT EXISTS, once a job needs it.
+            s = string.Join(";", Array.ConvertAll(s.Split(';'), st => UpdateFrom(Merge(SelectInto(st)))));
             return Regex.Replace(s, Open + @"(\d+)" + Close, m => lits[int.Parse(m.Groups[1].Value)]);
-        }
-
-        /// <summary>Registers on the connection the SQL Server functions the project's SQL calls.</summary>
-        public static void RegisterFunctions(SqliteConnection conn)
-        {
-            conn.CreateFunction("GETDATE", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
-            conn.CreateFunction("GETUTCDATE", () => DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
-            conn.CreateFunction("NEWID", () => Guid.NewGuid().ToString("D").ToUpperInvariant());
-            conn.CreateFunction("func_newid", () => Guid.NewGuid().ToString("N"));
-            conn.CreateFunction("func_id", () => Guid.NewGuid().ToString("N"));
-            conn.CreateFunction("LEN", (object x) => Str(x) == null ? (object)null : (long)Str(x).TrimEnd(' ').Length);
-            conn.CreateFunction("CHARINDEX", (object a, object b) => CharIndex(a, b, null));
-            conn.CreateFunction("CHARINDEX", (object a, object b, object start) => CharIndex(a, b, start));
-            conn.CreateFunction("SPACE", (object n) => Int(n) == null ? null : new string(' ', (int)Math.Max(0, Int(n).Value)));
-            conn.CreateFunction("LEFT", (object x, object n) => Part(x, 1, n));
-            conn.CreateFunction("RIGHT", (object x, object n) => Str(x) == null || Int(n) == null ? null
-                : Part(x, Math.Max(1, Str(x).Length - Int(n).Value + 1), n));
-            conn.CreateFunction("SUBSTRING", (object x, object start, object n) => Int(start) == null ? null
-                : Part(x, Int(start).Value, Int(n) == null ? null : (object)(Int(n).Value + Math.Min(0, Int(start).Value - 1))));
-            conn.CreateFunction("YEAR", (object d) => DatePart("year", d));
-            conn.CreateFunction("MONTH", (object d) => DatePart("month", d));
-            conn.CreateFunction("DAY", (object d) => DatePart("day", d));
-            conn.CreateFunction("DATEPART", (object p, object d) => DatePart(Str(p), d));
-            conn.CreateFunction("DATEDIFF", (object p, object a, object b) => DateDiff(Str(p), a, b));
         }
 
         /// <summary>Drops comments and sets each string literal aside as a numbered placeholder.</summary>
@@ -213,6 +187,89 @@ namespace Cloud.Public
             }
         }
 
+        private static readonly Regex MergeHead = new Regex(@"^\s*MERGE\s+(?:INTO\s+)?(" + Name + @")\s+(?:AS\s+)?(\w+)\s+USING\s+", I);
+        private static readonly Regex Alias = new Regex(@"\G\s*(?:AS\s+)?(\w+)\s+ON\s+", I);
+        private static readonly Regex When = new Regex(@"\bWHEN\b", I);
+        private static readonly Regex Clause = new Regex(@"^WHEN\s+(NOT\s+)?MATCHED(?:\s+BY\s+TARGET)?(?:\s+AND\s+(.*?))?\s+THEN\s+(UPDATE\s+SET\s+(.*)|INSERT\s*(\(.*?\))\s*VALUES\s*\((.*)\)|DELETE)\s*$", I | RegexOptions.Singleline);
+        private static readonly Regex UpdateHead = new Regex(@"^\s*UPDATE\s+(\w+)\s+SET\s+", I);
+        private static readonly Regex From = new Regex(@"\bFROM\b", I);
+        private static readonly Regex JoinOrWhere = new Regex(@"\b(?:(?:INNER|LEFT|CROSS)\s+(?:OUTER\s+)?)?JOIN\b|\bWHERE\b", I);
+
+        /// <summary>
+        /// Turns a MERGE of one target and one source into an UPDATE ... FROM for the matched rows,
+        /// then an INSERT ... WHERE NOT EXISTS for the others (both see the target as it was).
+        /// </summary>
+        private static string Merge(string st)
+        {
+            Match h = MergeHead.Match(st);
+            if (!h.Success) return st;
+            int at = h.Index + h.Length, srcEnd = st[at] == '(' ? GroupEnd(st, at + 1) + 1 : Regex.Match(st.Substring(at), @"^\S+").Length + at;
+            string t = h.Groups[1].Value, ta = h.Groups[2].Value, src = st.Substring(at, srcEnd - at);
+            Match a = Alias.Match(st, srcEnd);
+            if (!a.Success) return st;
+            List<int> whens = TopLevel(st, When);
+            whens.RemoveAll(w => w < a.Index);
+            if (whens.Count == 0) return st;
+            string on = st.Substring(a.Index + a.Length, whens[0] - a.Index - a.Length).Trim(), sa = a.Groups[1].Value;
+            var outs = new List<string>();
+            for (int i = 0; i < whens.Count; i++)
+            {
+                string text = st.Substring(whens[i], (i + 1 < whens.Count ? whens[i + 1] : st.Length) - whens[i]).Trim();
+                Match c = Clause.Match(text);
+                if (!c.Success) return st;
+                string cond = "(" + on + ")" + (c.Groups[2].Success ? " AND (" + c.Groups[2].Value + ")" : "");
+                string source = " FROM " + src + " AS " + sa;
+                if (c.Groups[1].Success)
+                    outs.Add("INSERT INTO " + t + c.Groups[5].Value + " SELECT " + c.Groups[6].Value + source
+                        + " WHERE NOT EXISTS (SELECT 1 FROM " + t + " AS " + ta + " WHERE " + cond + ")");
+                else if (c.Groups[4].Success)
+                    outs.Insert(0, "UPDATE " + t + " AS " + ta + " SET " + Sets(c.Groups[4].Value) + source + " WHERE " + cond);
+                else outs.Insert(0, "DELETE FROM " + t + " AS " + ta + " WHERE EXISTS (SELECT 1" + source + " WHERE " + cond + ")");
+            }
+            return "\n" + string.Join(";\n", outs);
+        }
+
+        /// <summary>
+        /// Turns UPDATE a SET ... FROM t a JOIN s b ON c [WHERE w] (or FROM t a, s b) into SQLite's
+        /// UPDATE t AS a SET ... FROM s b WHERE c AND w.
+        /// </summary>
+        private static string UpdateFrom(string st)
+        {
+            Match h = UpdateHead.Match(st);
+            List<int> from = h.Success ? TopLevel(st, From) : null;
+            if (from == null || from.Count == 0) return st;
+            string sets = st.Substring(h.Index + h.Length, from[0] - h.Index - h.Length), alias = h.Groups[1].Value;
+            Match t = new Regex(@"\GFROM\s+(" + Name + @")(?:\s+(?:AS\s+)?(?!(?:INNER|LEFT|CROSS|JOIN|WHERE)\b)(\w+))?\s*(,|(?:INNER\s+)?JOIN\b)?", I).Match(st, from[0]);
+            string name = t.Groups[2].Success ? t.Groups[2].Value : t.Groups[1].Value;
+            if (!t.Success || !name.Equals(alias, StringComparison.OrdinalIgnoreCase) || !t.Groups[3].Success) return st;
+            string rest = st.Substring(t.Index + t.Length).TrimStart(), cond = null;
+            if (t.Groups[3].Value != ",")
+            {
+                Match on = new Regex(@"\bON\b", I).Match(rest, rest.StartsWith("(") ? GroupEnd(rest, 1) : 0);
+                List<int> next = TopLevel(rest, JoinOrWhere);
+                next.RemoveAll(n => n < on.Index);
+                int stop = next.Count > 0 ? next[0] : rest.Length;
+                cond = rest.Substring(on.Index + 2, stop - on.Index - 2).Trim();
+                rest = rest.Substring(0, on.Index) + " " + rest.Substring(stop);
+            }
+            List<int> where = TopLevel(rest, new Regex(@"\bWHERE\b", I));
+            if (cond != null)
+                rest = where.Count > 0 ? rest.Substring(0, where[0]) + "WHERE (" + cond + ") AND (" + rest.Substring(where[0] + 5).TrimEnd() + ")"
+                    : rest.TrimEnd() + " WHERE " + cond;
+            return st.Substring(0, h.Groups[1].Index) + t.Groups[1].Value + " AS " + alias
+                + " SET " + Sets(sets) + " FROM " + rest;
+        }
+
+        /// <summary>SET assignments without the target's alias on their left side, as SQLite wants them.</summary>
+        private static string Sets(string sets)
+        {
+            var parts = new List<string>();
+            int last = 0;
+            foreach (int c in TopLevel(sets, Comma)) { parts.Add(sets.Substring(last, c - last)); last = c + 1; }
+            parts.Add(sets.Substring(last));
+            return string.Join(",", parts.ConvertAll(x => Regex.Replace(x, @"^\s*\w+\.(?=[\w""\[]+\s*=)", " ")));
+        }
+
         /// <summary>Turns SELECT cols INTO t FROM ... into CREATE [TEMP] TABLE t AS SELECT cols FROM ....</summary>
         private static string SelectInto(string st)
         {
@@ -224,75 +281,6 @@ namespace Cloud.Public
             string table = m.Groups[1].Value;
             return head.Groups[1].Value + (table.Contains("#") ? "CREATE TEMP TABLE " : "CREATE TABLE ") + table
                 + " AS SELECT" + st.Substring(head.Length, into[0] - head.Length) + " " + st.Substring(m.Index + m.Length);
-        }
-
-        private static string Str(object o) { return o == null || o is DBNull ? null : Convert.ToString(o, CultureInfo.InvariantCulture); }
-        private static long? Int(object o) { return o == null || o is DBNull ? (long?)null : Convert.ToInt64(o, CultureInfo.InvariantCulture); }
-
-        /// <summary>The characters of x from the 1-based start, n of them (all when n is missing).</summary>
-        private static object Part(object x, long start, object n)
-        {
-            string s = Str(x);
-            if (s == null || (n != null && Int(n) == null)) return null;
-            long from = Math.Max(1, start), count = n == null ? s.Length : Math.Max(0, Int(n).Value);
-            return from > s.Length ? "" : s.Substring((int)from - 1, (int)Math.Min(count, s.Length - from + 1));
-        }
-
-        private static object CharIndex(object a, object b, object start)
-        {
-            string find = Str(a), within = Str(b);
-            if (find == null || within == null) return null;
-            int from = (int)Math.Max(0, (Int(start) ?? 1) - 1);
-            return from > within.Length ? 0L : (long)within.IndexOf(find, from, StringComparison.OrdinalIgnoreCase) + 1;
-        }
-
-        private static DateTime? Date(object o)
-        {
-            string s = Str(o);
-            return s != null && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) ? d : (DateTime?)null;
-        }
-
-        private static readonly Dictionary<string, string> Units = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
-        {
-            { "yy", "year" }, { "yyyy", "year" }, { "mm", "month" }, { "m", "month" }, { "dd", "day" }, { "d", "day" },
-            { "dw", "weekday" }, { "hh", "hour" }, { "mi", "minute" }, { "n", "minute" }, { "ss", "second" }, { "s", "second" }
-        };
-        /// <summary>The full name of a T-SQL date part given by name or abbreviation.</summary>
-        private static string Unit(string part) { string u; return Units.TryGetValue(part, out u) ? u : part.ToLowerInvariant(); }
-
-        private static object DatePart(string part, object o)
-        {
-            DateTime? d = Date(o);
-            if (d == null || part == null) return null;
-            switch (Unit(part))
-            {
-                case "year": return (long)d.Value.Year;
-                case "month": return (long)d.Value.Month;
-                case "day": return (long)d.Value.Day;
-                case "weekday": return (long)d.Value.DayOfWeek + 1;
-                case "hour": return (long)d.Value.Hour;
-                case "minute": return (long)d.Value.Minute;
-                case "second": return (long)d.Value.Second;
-                default: throw new ArgumentException("DATEPART: unknown part " + part);
-            }
-        }
-
-        /// <summary>Counts the part's boundaries crossed from a to b, as SQL Server does.</summary>
-        private static object DateDiff(string part, object a, object b)
-        {
-            DateTime? x = Date(a), y = Date(b);
-            if (x == null || y == null || part == null) return null;
-            DateTime p = x.Value, q = y.Value;
-            switch (Unit(part))
-            {
-                case "year": return (long)(q.Year - p.Year);
-                case "month": return (long)((q.Year - p.Year) * 12 + q.Month - p.Month);
-                case "day": return (long)(q.Date - p.Date).TotalDays;
-                case "hour": return q.Ticks / TimeSpan.TicksPerHour - p.Ticks / TimeSpan.TicksPerHour;
-                case "minute": return q.Ticks / TimeSpan.TicksPerMinute - p.Ticks / TimeSpan.TicksPerMinute;
-                case "second": return q.Ticks / TimeSpan.TicksPerSecond - p.Ticks / TimeSpan.TicksPerSecond;
-                default: throw new ArgumentException("DATEDIFF: unknown part " + part);
-            }
         }
     }
 }
