@@ -28,11 +28,35 @@ namespace Cloud.Public.Entity
     /// </summary>
     public partial class CloudFieldEntity
     {
-        public string FieldId { get; set; }
+        public int FieldId { get; set; }
         public string FieldName { get; set; }
         public string FieldLabel { get; set; }
         public int FieldWidth { get; set; }
-        public int SumType { get; set; }
+        /// <summary>The band the column stands under.</summary>
+        public string FieldGroup { get; set; }
+        /// <summary>What the total row shows: SUM, AVG, MIN, MAX, COUNT, or a label.</summary>
+        public string SumType { get; set; }
+        public bool Visible { get; set; }
+        public bool ReadOnly { get; set; }
+        public int Decimals { get; set; }
+
+        public CloudFieldEntity() { }
+
+        public CloudFieldEntity(int fieldId, string fieldName, string fieldLabel, int fieldWidth, string sumType, bool visible, bool readOnly, int decimals)
+            : this(fieldId, fieldName, fieldLabel, fieldWidth, "", sumType, visible, readOnly, decimals) { }
+
+        public CloudFieldEntity(int fieldId, string fieldName, string fieldLabel, int fieldWidth, string fieldGroup, string sumType, bool visible, bool readOnly, int decimals)
+        {
+            FieldId = fieldId;
+            FieldName = fieldName;
+            FieldLabel = fieldLabel;
+            FieldWidth = fieldWidth;
+            FieldGroup = fieldGroup;
+            SumType = sumType;
+            Visible = visible;
+            ReadOnly = readOnly;
+            Decimals = decimals;
+        }
     }
 }
 
