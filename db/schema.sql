@@ -63,3 +63,57 @@ CREATE TABLE b_depotskfs (
     skfs_id INT NOT NULL,
     selection BIT NULL
 );
+
+-- Data rights (SqlBuilderEntity): a user's data-rights profiles (plat_userdata) and their grants
+-- (s_datahtysub: d_type 1 brand, 2 merchant, 3 sending depot, 4 receiving depot, 5 supplier,
+-- 6 depot, 7 out depot; by1 = 1 granted), the brands selected for a user, and the rows they name.
+CREATE TABLE plat_userdata (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    user_id VARCHAR(50) NULL,
+    datahty_id VARCHAR(50) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+CREATE TABLE s_datahtysub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    data_id VARCHAR(50) NULL,
+    d_type INT NULL,
+    by1 BIT NULL,
+    by2 BIT NULL,
+    by3 BIT NULL,
+    by4 BIT NULL,
+    by5 BIT NULL,
+    by6 BIT NULL,
+    by7 BIT NULL,
+    by8 BIT NULL,
+    by9 BIT NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+CREATE TABLE plat_user_brand (
+    user_id VARCHAR(50) NOT NULL,
+    brand_id VARCHAR(50) NOT NULL,
+    selection BIT NULL
+);
+
+CREATE TABLE b_depot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    merchant_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_merchant (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    parentid VARCHAR(50) NULL
+);
+
+CREATE TABLE b_supplier (
+    id VARCHAR(50) NOT NULL PRIMARY KEY
+);
+
+CREATE TABLE b_style (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    brand_id VARCHAR(50) NULL
+);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Cloud.Public;
+using Cloud.Public.Entity;
 
 namespace CALDATIX.Host
 {

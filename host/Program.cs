@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Cloud.Public;
+using Cloud.Public.Entity;
 
 namespace CALDATIX.Host
 {

@@ -23,7 +23,10 @@ namespace Cloud.Public
             Title = title;
         }
     }
+}
 
+namespace Cloud.Public.Entity
+{
     /// <summary>
     /// A message meant for the caller: raised by ShowRaiseMessage and the checks, reported by the
     /// gateway as a failed call with this message.

@@ -137,22 +137,45 @@ namespace Cloud.Public
 namespace Cloud.Public.Entity
 {
     /// <summary>
-    /// The kind of the calling user (request user.type).
+    /// The kind of the calling user (request user.type). The code names each kind by several
+    /// aliases; an alias shares the number of the kind the code treats it as:
+    /// 1 headquarters (sees all data), 2 distributor / agent (经销), 3 franchisee / merchant
+    /// (加盟, a customer of the headquarters), 4 a depot or store user (its own depot),
+    /// 5 a supplier.
     /// </summary>
     public enum EnumUserType
     {
-        User = 0,
         HQ = 1,
         Headquarters = 1,
-        Zhongduan = 1,
-        Company = 1,
+        总部 = 1,
+        Boss = 1,
         FX = 2,
         Agent = 2,
+        分公司 = 2,
+        Company = 2,
+        Area = 2,
+        AGENTMERCHANT = 2,
+        PROXY = 2,
+        DEALER = 2,
+        SUPPLIER = 2,
         JM = 3,
         Merchant = 3,
+        客户 = 3,
+        CUSTOMER = 3,
+        MERCHANT = 3,
+        AGENTJOINT = 3,
+        User_Merchant = 3,
+        Org = 3,
+        Shop = 3,
+        CLOUD = 3,
         Depot = 4,
-        Shop = 4,
         Store = 4,
+        STORE = 4,
+        SHOP = 4,
+        专卖店 = 4,
+        Zhongduan = 4,
+        Department = 4,
+        EMPLOYEES = 4,
         Supplier = 5,
     }
 }

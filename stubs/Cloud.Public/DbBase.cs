@@ -243,6 +243,12 @@ namespace Cloud.Public
                 return values;
             }
             if (param is Newtonsoft.Json.Linq.JObject jo) return JsonHelper.JsonToDbObject(jo.ToString());
+            if (param is object[] several)
+            {
+                // Several parameter objects: their values together.
+                foreach (var one in several) foreach (var kv in ToValues(one)) values[kv.Key] = kv.Value;
+                return values;
+            }
             foreach (var prop in param.GetType().GetProperties())
             {
                 if (prop.GetIndexParameters().Length == 0) values[prop.Name] = prop.GetValue(param);

@@ -15,11 +15,6 @@ namespace Cloud.Public.Interface
     internal static class NamespaceMarker { }
 }
 
-namespace Cloud.Public.Domain.business
-{
-    internal static class NamespaceMarker { }
-}
-
 namespace Cloud.Public.Extension
 {
     internal static class NamespaceMarker { }

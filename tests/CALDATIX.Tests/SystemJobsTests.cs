@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Cloud.Public;
+using Cloud.Public.Entity;
 using Xunit;
 
 namespace CALDATIX.Tests
