@@ -290,7 +290,13 @@ namespace Cloud.Public
         private void FillTable(string name, DataTable dt)
         {
             var cols = dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName)).ToList();
-            Execute("DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"(" + string.Join(",", cols) + ")");
+            using (var create = conn.CreateCommand())
+            {
+                // Straight to SQLite: through Command the kept key lists would fill themselves again.
+                create.Transaction = tran;
+                create.CommandText = "DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"(" + string.Join(",", cols) + ")";
+                create.ExecuteNonQuery();
+            }
             foreach (DataRow r in dt.Rows)
             {
                 var row = new DbObject();
