@@ -81,7 +81,7 @@ namespace Cloud.Public
         /// <summary>The posted values of a queued message.</summary>
         public List<DbValue> Items { get { return Params.Items.Select(x => new DbValue(x)).ToList(); } }
 
-        public DbBase GetDbBase() { return new DbFactory(); }
+        public DbFactory GetDbBase() { return new DbFactory(); }
         public DbLog GetDbLog() { return new DbLog(); }
         public DbReport GetDbReport() { return new DbReport(); }
         public DbStock GetDbStock() { return new DbStock(); }
