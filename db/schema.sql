@@ -63,3 +63,345 @@ CREATE TABLE b_depotskfs (
     skfs_id INT NOT NULL,
     selection BIT NULL
 );
+
+-- Data sync (V+ / Next)
+-- Log database: one row per call and per batch posted to V+ or Next (status 1 sent, 0 nothing
+-- to send, -1 refused or failed).
+CREATE TABLE API_LogMsg (
+    Typename VARCHAR(100) NULL,
+    Status INT NULL,
+    ApiId VARCHAR(50) NULL,
+    ApiCode VARCHAR(50) NULL,
+    ApiParam VARCHAR(8000) NULL,
+    ApiResult VARCHAR(8000) NULL
+);
+
+-- The platform's style attributes: the b_style column (filed) holding each, and the b_looksub
+-- code of its values.
+CREATE TABLE sys_style_attribute (
+    name VARCHAR(50) NOT NULL PRIMARY KEY,
+    filed VARCHAR(50) NULL,
+    code VARCHAR(20) NULL
+);
+
+-- The platform's bill numbering: the last number given a day, per table or bill type.
+CREATE TABLE sys_billno (
+    form VARCHAR(50) NOT NULL,
+    no_date VARCHAR(8) NOT NULL,
+    last_no INT NULL
+);
+
+CREATE TABLE b_style (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    styleid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    st_dl VARCHAR(50) NULL,
+    st_xl VARCHAR(50) NULL,
+    st_cloth VARCHAR(50) NULL,
+    st_year VARCHAR(20) NULL,
+    st_month VARCHAR(20) NULL,
+    brand_id VARCHAR(50) NULL,
+    rptsizegrp_id VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    image_url VARCHAR(200) NULL,
+    states INT NULL,
+    st_ec2 INT NULL,
+    st_wl INT NULL,
+    by_notbi_sync INT NULL,
+    ec_next_set INT NULL
+);
+
+CREATE TABLE b_looksub (
+    id VARCHAR(50) NULL,
+    code VARCHAR(20) NULL,
+    lookid VARCHAR(50) NULL,
+    name VARCHAR(50) NULL,
+    value_int INT NULL
+);
+
+CREATE TABLE b_color (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    colorid VARCHAR(50) NULL,
+    colorname VARCHAR(50) NULL,
+    states INT NULL
+);
+
+CREATE TABLE b_size (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sizeid VARCHAR(50) NULL,
+    sizename VARCHAR(50) NULL,
+    showorder INT NULL,
+    states INT NULL
+);
+
+CREATE TABLE b_sizegroup (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    name VARCHAR(50) NULL,
+    states INT NULL
+);
+
+CREATE TABLE b_sizegroups (
+    code VARCHAR(50) NULL,
+    size_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_clothing (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    clothingid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    color_id VARCHAR(50) NULL,
+    size_id VARCHAR(50) NULL,
+    styleid VARCHAR(50) NULL,
+    colorid VARCHAR(50) NULL,
+    sizeid VARCHAR(50) NULL
+);
+
+CREATE TABLE b_clothingsub (
+    code VARCHAR(50) NULL,
+    tmid VARCHAR(50) NULL
+);
+
+CREATE TABLE b_merchant (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    merchantid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL
+);
+
+CREATE TABLE view_dptype (
+    d_type INT NOT NULL PRIMARY KEY,
+    typename VARCHAR(50) NULL
+);
+
+CREATE TABLE b_depot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depotid VARCHAR(50) NULL,
+    helpid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    merchant_id VARCHAR(50) NULL,
+    d_type INT NULL,
+    st_take VARCHAR(50) NULL,
+    st_level VARCHAR(50) NULL,
+    st_area VARCHAR(50) NULL,
+    st_province VARCHAR(50) NULL,
+    st_city VARCHAR(50) NULL,
+    st_district VARCHAR(50) NULL,
+    st_add VARCHAR(200) NULL,
+    st_lx_name VARCHAR(50) NULL,
+    st_phone VARCHAR(50) NULL,
+    st_tel VARCHAR(50) NULL,
+    st_longitude VARCHAR(50) NULL,
+    st_latitude VARCHAR(50) NULL,
+    st_sup_area VARCHAR(50) NULL,
+    states INT NULL,
+    ec_vs_set INT NULL,
+    ec_next_set INT NULL,
+    ec_next_stock INT NULL,
+    no_retail_next INT NULL
+);
+
+CREATE TABLE b_depot_params (
+    depot_id VARCHAR(50) NOT NULL PRIMARY KEY
+);
+
+CREATE TABLE b_employe (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    name VARCHAR(50) NULL,
+    st_phone VARCHAR(50) NULL,
+    st_dut VARCHAR(50) NULL,
+    sex INT NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    ec_vs_set INT NULL,
+    ec_next_set INT NULL
+);
+
+CREATE TABLE b_stock (
+    depot_id VARCHAR(50) NOT NULL,
+    clothing_id VARCHAR(50) NOT NULL,
+    k_num DECIMAL(18,2) NULL,
+    p_num DECIMAL(18,2) NULL,
+    zt_num DECIMAL(18,2) NULL
+);
+
+CREATE TABLE b_stock_share (
+    clothing_id VARCHAR(50) NOT NULL,
+    p_num DECIMAL(18,2) NULL
+);
+
+CREATE TABLE vip_type (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    name VARCHAR(50) NULL,
+    states INT NULL
+);
+
+CREATE TABLE vip_user (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    mobtel VARCHAR(50) NULL
+);
+
+CREATE TABLE vip_ticktype (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    name VARCHAR(50) NULL,
+    dtype INT NULL
+);
+
+CREATE TABLE vip_ticket (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE vip_ticketsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    ticktype_id VARCHAR(50) NULL,
+    ticket_code VARCHAR(50) NULL,
+    value DECIMAL(18,2) NULL,
+    sure INT NULL,
+    use_date DATETIME NULL,
+    use_depot_id VARCHAR(50) NULL,
+    use_retail_id VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    begdate DATETIME NULL,
+    enddate DATETIME NULL,
+    ec_next INT NULL
+);
+
+CREATE TABLE u_retail (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    d_type INT NULL,
+    sure INT NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE c_next_uploadretail_history (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    bdate VARCHAR(20) NULL,
+    edate VARCHAR(20) NULL,
+    cr_date DATETIME NULL,
+    cr_name VARCHAR(50) NULL
+);
+
+CREATE TABLE u_sell (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    bill VARCHAR(50) NULL,
+    d_type INT NULL,
+    setdepot_id VARCHAR(50) NULL,
+    sure_name VARCHAR(50) NULL,
+    getstates INT NULL
+);
+
+CREATE TABLE u_sellsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_logistics (
+    code VARCHAR(50) NULL,
+    exp_name VARCHAR(50) NULL,
+    exp_number VARCHAR(50) NULL,
+    get_id VARCHAR(50) NULL,
+    get_name VARCHAR(50) NULL,
+    get_mobile VARCHAR(50) NULL,
+    get_address VARCHAR(200) NULL
+);
+
+CREATE TABLE u_order (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    vipuser_id VARCHAR(50) NULL,
+    cr_name VARCHAR(50) NULL
+);
+
+CREATE TABLE u_ordersub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    s_price DECIMAL(18,2) NULL,
+    fcalcsums DECIMAL(18,2) NULL,
+    by_stock_out INT NULL
+);
+
+CREATE TABLE u_orderoutstock (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    order_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    dt_ttsell_date DATETIME NULL,
+    cr_name VARCHAR(50) NULL
+);
+
+CREATE TABLE u_orderoutstocksub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    s_price DECIMAL(18,2) NULL,
+    fcalcsums DECIMAL(18,2) NULL,
+    cr_date DATETIME NULL
+);
+
+CREATE TABLE u_inventory (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    ttype INT NULL,
+    order_id VARCHAR(50) NULL,
+    memo VARCHAR(200) NULL,
+    bill_type INT NULL,
+    audit_state INT NULL,
+    audit_flag INT NULL,
+    depot_id VARCHAR(50) NULL,
+    merchant_id VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    cr_name VARCHAR(50) NULL,
+    sell_date DATETIME NULL,
+    chksure_flag INT NULL,
+    chksure_date DATETIME NULL,
+    sure INT NULL,
+    sure_date DATETIME NULL,
+    sure_name VARCHAR(50) NULL,
+    znums DECIMAL(18,2) NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_inventorystyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums DECIMAL(18,2) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_inventorysub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums DECIMAL(18,2) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    s_price DECIMAL(18,2) NULL
+);

@@ -4,3 +4,8 @@ namespace Cloud.Public.Enum
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Cloud.Domain.BusinessLogic
+{
+    internal static class NamespaceMarker { }
+}

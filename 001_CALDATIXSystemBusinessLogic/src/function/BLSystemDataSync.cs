@@ -47,7 +47,7 @@ namespace CALDATIX.System.BusinessLogic.function
                 using (DbBase dbBase = self.GetDbBase())
                 {
                     DASystemDataSync da = new DASystemDataSync();
-                    DbObject styinfo = da.getNotBIStyInfo(dbBase, new { datambflag = 1 });
+                    DbObject styinfo = da.getNotBIStyInfo((DbFactory)dbBase, new { by_notbi_sync = 1 });
                     if (styinfo != null)
                     {
                         en_bi_style _style = new en_bi_style();
@@ -1057,7 +1057,7 @@ namespace CALDATIX.System.BusinessLogic.function
 
                 DbObject data = self.GetDbObject;
                 using (var dbbase = self.GetDbBase()) {
-                    DbArray list = dao.GetNextStyleList(dbbase, data.GetString("styleid"), gdtype, sgdtype, styletype);
+                    DbArray list = dao.GetNextStyleList(dbbase, data.GetString("styleid"), gdtype, sgdtype, styletype, styletype);
 
                     if (list != null && list.Count > 0)
                     {
@@ -1182,7 +1182,7 @@ namespace CALDATIX.System.BusinessLogic.function
                 baseurl += "/UploadFiles/styleimage/";
                 using (var dbbase = self.GetDbBase())
                 {
-                    DbArray list = da.GetNextStyleList(dbbase, "", gdtype, sgdtype, styletype);
+                    DbArray list = da.GetNextStyleList(dbbase, "", gdtype, sgdtype, styletype, styletype);
 
                     if (list != null && list.Count > 0)
                     {
@@ -2157,7 +2157,7 @@ namespace CALDATIX.System.BusinessLogic.function
                 string ids = self.Get("ids").Value;
                 if (!string.IsNullOrEmpty(ids))
                 {
-                    list = da.GetNextStyleListByIds(dbbase, gdtype, sgdtype, styletype, "(" + ids + ")");
+                    list = da.GetNextStyleListByIds(dbbase, gdtype, sgdtype, styletype, styletype, "(" + ids + ")");
                 }
                 if (list != null && list.Count > 0)
                 {
@@ -3621,7 +3621,7 @@ namespace CALDATIX.System.BusinessLogic.function
             using (DbBase dbBase = self.GetDbBase()) 
             {
                 string order_id = self.Get("order_id").Value;
-                self.CheckStringParams("订单编号", order_id);
+                self.CheckStringParams("订单编号", order_id, true, 301);
 
                 DbObject model = dbBase.QueryItem(@"select b.mobtel from u_order a inner join vip_user b on a.vipuser_id=b.id where a.id=@id",new { id=order_id});
 
@@ -3697,13 +3697,13 @@ namespace CALDATIX.System.BusinessLogic.function
                         pagetable.PageIndex = 1;
                         pagetable.PageSize = 1000;
 
-                        DbPageTable list = da.query(dbbase, pagetable, this.self.Get("begdate").Value, this.self.Get("enddate").Value);
+                        DbPageTable list = da.query(dbbase, pagetable, this.self.Params, this.self.Get("begdate").Value, this.self.Get("enddate").Value);
                         ProducterHelper.SendRabbitMQ(JsonHelper.JsonToModel<CloudParamEntity>(JsonHelper.ModelToJson<CloudParamEntity>(this.self.Params)), EnumProducterType.RETAILHISTORY, "", list.Data, "id");
 
                         while(!(list.Data.Count< pagetable.PageSize))
                         {
                             pagetable.PageIndex = pagetable.PageIndex + 1;
-                            list = da.query(dbbase, pagetable, this.self.Get("begdate").Value, this.self.Get("enddate").Value);
+                            list = da.query(dbbase, pagetable, this.self.Params, this.self.Get("begdate").Value, this.self.Get("enddate").Value);
                             ProducterHelper.SendRabbitMQ(JsonHelper.JsonToModel<CloudParamEntity>(JsonHelper.ModelToJson<CloudParamEntity>(this.self.Params)), EnumProducterType.RETAILHISTORY, "", list.Data, "id");
                         }
                     }
