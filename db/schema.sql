@@ -64,6 +64,101 @@ CREATE TABLE b_depotskfs (
     selection BIT NULL
 );
 
+-- Data rights (SqlBuilderEntity): a user's data-rights profiles (plat_userdata) and their grants
+-- (s_datahtysub: d_type 1 brand, 2 merchant, 3 sending depot, 4 receiving depot, 5 supplier,
+-- 6 depot, 7 out depot; by1 = 1 granted), the brands selected for a user, and the rows they name.
+CREATE TABLE plat_userdata (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    user_id VARCHAR(50) NULL,
+    datahty_id VARCHAR(50) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+CREATE TABLE s_datahtysub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    data_id VARCHAR(50) NULL,
+    d_type INT NULL,
+    by1 BIT NULL,
+    by2 BIT NULL,
+    by3 BIT NULL,
+    by4 BIT NULL,
+    by5 BIT NULL,
+    by6 BIT NULL,
+    by7 BIT NULL,
+    by8 BIT NULL,
+    by9 BIT NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+CREATE TABLE plat_user_brand (
+    user_id VARCHAR(50) NOT NULL,
+    brand_id VARCHAR(50) NOT NULL,
+    selection BIT NULL
+);
+
+CREATE TABLE b_depot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    merchant_id VARCHAR(50) NULL,
+    depotid VARCHAR(50) NULL,
+    helpid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    d_type INT NULL,
+    st_take VARCHAR(50) NULL,
+    st_level VARCHAR(50) NULL,
+    st_area VARCHAR(50) NULL,
+    st_province VARCHAR(50) NULL,
+    st_city VARCHAR(50) NULL,
+    st_district VARCHAR(50) NULL,
+    st_add VARCHAR(200) NULL,
+    st_lx_name VARCHAR(50) NULL,
+    st_phone VARCHAR(50) NULL,
+    st_tel VARCHAR(50) NULL,
+    st_longitude VARCHAR(50) NULL,
+    st_latitude VARCHAR(50) NULL,
+    st_sup_area VARCHAR(50) NULL,
+    states INT NULL,
+    ec_vs_set INT NULL,
+    ec_next_set INT NULL,
+    ec_next_stock INT NULL,
+    no_retail_next INT NULL
+);
+
+CREATE TABLE b_merchant (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    parentid VARCHAR(50) NULL,
+    merchantid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL
+);
+
+CREATE TABLE b_supplier (
+    id VARCHAR(50) NOT NULL PRIMARY KEY
+);
+
+CREATE TABLE b_style (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    brand_id VARCHAR(50) NULL,
+    styleid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    st_dl VARCHAR(50) NULL,
+    st_xl VARCHAR(50) NULL,
+    st_cloth VARCHAR(50) NULL,
+    st_year VARCHAR(20) NULL,
+    st_month VARCHAR(20) NULL,
+    rptsizegrp_id VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    image_url VARCHAR(200) NULL,
+    states INT NULL,
+    st_ec2 INT NULL,
+    st_wl INT NULL,
+    by_notbi_sync INT NULL,
+    ec_next_set INT NULL
+);
+
 -- Data sync (V+ / Next)
 -- Log database: one row per call and per batch posted to V+ or Next (status 1 sent, 0 nothing
 -- to send, -1 refused or failed).
@@ -89,28 +184,6 @@ CREATE TABLE sys_billno (
     form VARCHAR(50) NOT NULL,
     no_date VARCHAR(8) NOT NULL,
     last_no INT NULL
-);
-
-CREATE TABLE b_style (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    styleid VARCHAR(50) NULL,
-    s_name VARCHAR(100) NULL,
-    st_dl VARCHAR(50) NULL,
-    st_xl VARCHAR(50) NULL,
-    st_cloth VARCHAR(50) NULL,
-    st_year VARCHAR(20) NULL,
-    st_month VARCHAR(20) NULL,
-    brand_id VARCHAR(50) NULL,
-    rptsizegrp_id VARCHAR(50) NULL,
-    j_cost DECIMAL(18,2) NULL,
-    j_price DECIMAL(18,2) NULL,
-    x_price DECIMAL(18,2) NULL,
-    image_url VARCHAR(200) NULL,
-    states INT NULL,
-    st_ec2 INT NULL,
-    st_wl INT NULL,
-    by_notbi_sync INT NULL,
-    ec_next_set INT NULL
 );
 
 CREATE TABLE b_looksub (
@@ -164,42 +237,9 @@ CREATE TABLE b_clothingsub (
     tmid VARCHAR(50) NULL
 );
 
-CREATE TABLE b_merchant (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    merchantid VARCHAR(50) NULL,
-    s_name VARCHAR(100) NULL
-);
-
 CREATE TABLE view_dptype (
     d_type INT NOT NULL PRIMARY KEY,
     typename VARCHAR(50) NULL
-);
-
-CREATE TABLE b_depot (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    depotid VARCHAR(50) NULL,
-    helpid VARCHAR(50) NULL,
-    s_name VARCHAR(100) NULL,
-    merchant_id VARCHAR(50) NULL,
-    d_type INT NULL,
-    st_take VARCHAR(50) NULL,
-    st_level VARCHAR(50) NULL,
-    st_area VARCHAR(50) NULL,
-    st_province VARCHAR(50) NULL,
-    st_city VARCHAR(50) NULL,
-    st_district VARCHAR(50) NULL,
-    st_add VARCHAR(200) NULL,
-    st_lx_name VARCHAR(50) NULL,
-    st_phone VARCHAR(50) NULL,
-    st_tel VARCHAR(50) NULL,
-    st_longitude VARCHAR(50) NULL,
-    st_latitude VARCHAR(50) NULL,
-    st_sup_area VARCHAR(50) NULL,
-    states INT NULL,
-    ec_vs_set INT NULL,
-    ec_next_set INT NULL,
-    ec_next_stock INT NULL,
-    no_retail_next INT NULL
 );
 
 CREATE TABLE b_depot_params (

@@ -243,6 +243,12 @@ namespace Cloud.Public
                 return values;
             }
             if (param is Newtonsoft.Json.Linq.JObject jo) return JsonHelper.JsonToDbObject(jo.ToString());
+            if (param is object[] several)
+            {
+                // Several parameter objects: their values together.
+                foreach (var one in several) foreach (var kv in ToValues(one)) values[kv.Key] = kv.Value;
+                return values;
+            }
             foreach (var prop in param.GetType().GetProperties())
             {
                 if (prop.GetIndexParameters().Length == 0) values[prop.Name] = prop.GetValue(param);
@@ -284,7 +290,13 @@ namespace Cloud.Public
         private void FillTable(string name, DataTable dt)
         {
             var cols = dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName)).ToList();
-            Execute("DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"(" + string.Join(",", cols) + ")");
+            using (var create = conn.CreateCommand())
+            {
+                // Straight to SQLite: through Command the kept key lists would fill themselves again.
+                create.Transaction = tran;
+                create.CommandText = "DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"(" + string.Join(",", cols) + ")";
+                create.ExecuteNonQuery();
+            }
             foreach (DataRow r in dt.Rows)
             {
                 var row = new DbObject();

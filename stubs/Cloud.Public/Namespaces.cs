@@ -9,3 +9,18 @@ namespace Cloud.Domain.BusinessLogic
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Cloud.Public.Utility
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Interface
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Extension
+{
+    internal static class NamespaceMarker { }
+}
