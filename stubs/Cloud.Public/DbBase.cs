@@ -47,10 +47,13 @@ namespace Cloud.Public
 
         private void RunScript(string script)
         {
+            using (var t = conn.BeginTransaction())
             using (var cmd = conn.CreateCommand())
             {
+                cmd.Transaction = t;
                 cmd.CommandText = script;
                 cmd.ExecuteNonQuery();
+                t.Commit();
             }
         }
 
