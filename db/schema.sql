@@ -115,5 +115,201 @@ CREATE TABLE b_supplier (
 
 CREATE TABLE b_style (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    brand_id VARCHAR(50) NULL
+    brand_id VARCHAR(50) NULL,
+    styleid VARCHAR(50) NULL,
+    helpid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    image_url VARCHAR(200) NULL,
+    states INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    st_wl BIT NULL,
+    st_year VARCHAR(50) NULL,
+    st_month VARCHAR(50) NULL,
+    st_dl VARCHAR(50) NULL,
+    st_xl VARCHAR(50) NULL,
+    st_cloth VARCHAR(50) NULL,
+    st_xz VARCHAR(50) NULL,
+    st_type VARCHAR(50) NULL,
+    st_sex VARCHAR(50) NULL,
+    st_pitch VARCHAR(50) NULL,
+    st_patern VARCHAR(50) NULL,
+    st_bd VARCHAR(50) NULL,
+    st_selltype VARCHAR(50) NULL,
+    st_form VARCHAR(50) NULL,
+    st_stylist VARCHAR(50) NULL,
+    rptsizegrp_id VARCHAR(50) NULL,
+    st_price VARCHAR(50) NULL,
+    unit VARCHAR(20) NULL,
+    comment VARCHAR(500) NULL
+);
+
+-- lines (issue 8): bill lines by barcode, serial barcodes, viewing lines, adding and deleting by
+-- style. A user's rights on a menu (GetMenuPower); the label database's serial barcode records;
+-- products (b_clothing: a style in a colour and size) and their lookups; the indent, inventory and
+-- outdepot bill families (head, style rows u_<bill>style, size lines u_<bill>sub; the barcode
+-- input writes the lines' pid/subid/sub1_id as it names them); scans taken against a bill.
+CREATE TABLE plat_menupower (
+    user_id VARCHAR(50) NOT NULL,
+    menu_id INT NOT NULL,
+    by_viewprice BIT NULL,
+    by_viewcost BIT NULL
+);
+
+CREATE TABLE tm_formlist (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    menuid INT NULL,
+    code VARCHAR(50) NULL,
+    tmid VARCHAR(100) NULL,
+    clothingid VARCHAR(100) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    dtype INT NULL,
+    box_id VARCHAR(50) NULL,
+    select_priceset INT NULL,
+    user_name VARCHAR(50) NULL,
+    create_date DATETIME NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+CREATE TABLE b_clothing (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    clothingid VARCHAR(100) NULL,
+    style_id VARCHAR(50) NULL,
+    color_id VARCHAR(50) NULL,
+    size_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_color (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    colorid VARCHAR(50) NULL,
+    colorname VARCHAR(50) NULL
+);
+
+CREATE TABLE b_size (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sizeid VARCHAR(50) NULL,
+    sizename VARCHAR(50) NULL,
+    showorder INT NULL
+);
+
+CREATE TABLE b_looksub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    name VARCHAR(100) NULL
+);
+
+CREATE TABLE s_preselldpt (
+    depot_id VARCHAR(50) NULL,
+    s_style_type INT NULL,
+    cz_id VARCHAR(50) NULL
+);
+
+CREATE TABLE u_presellsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL
+);
+
+CREATE TABLE u_indent (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_indentstyle (
+    id VARCHAR(50) NULL,
+    code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    s_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_indentsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    s_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_inventory (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    d_type INT NULL,
+    cyref INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_inventorystyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    s_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_inventorysub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    sub1_id VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    k_nums INT NULL,
+    k_num INT NULL,
+    dnums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    s_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_outdepotsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    x_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_tmtake (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    d_nums INT NULL
 );

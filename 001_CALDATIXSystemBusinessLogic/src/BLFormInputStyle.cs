@@ -30,7 +30,7 @@ namespace CALDATIX.System.BusinessLogic {
                 // Only the page index is set here; everything else in the query comes from the
                 // request parameters.
                 pb.PageIndex = self.Params.PageIndex;
-                pb = da.queryStyleInfo(db ,pb ,self.Params);
+                pb = da.queryStyleInfo(db ,pb ,self.Params ,self.Get("filter_inputstyle_type").ToInt32());
                 entity.Data = pb.ToJson();
                 entity.RecordCount = pb.RecordCount;
                 }

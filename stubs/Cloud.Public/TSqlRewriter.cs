@@ -270,17 +270,17 @@ namespace Cloud.Public
             return string.Join(",", parts.ConvertAll(x => Regex.Replace(x, @"^\s*\w+\.(?=[\w""\[]+\s*=)", " ")));
         }
 
-        /// <summary>Turns SELECT cols INTO t FROM ... into CREATE [TEMP] TABLE t AS SELECT cols FROM ....</summary>
+        /// <summary>Turns [WITH ...] SELECT cols INTO t FROM ... into CREATE [TEMP] TABLE t AS [WITH ...] SELECT cols FROM ....</summary>
         private static string SelectInto(string st)
         {
-            Match head = Regex.Match(st, @"^(\s*)SELECT\b", I);
+            Match head = Regex.Match(st, @"^(\s*)(?=SELECT\b|WITH\b)", I);
             List<int> into = head.Success ? TopLevel(st, Into) : null;
             if (into == null || into.Count == 0) return st;
             Match m = new Regex(@"\GINTO\s+(" + Name + @")\s*", I).Match(st, into[0]);
             if (!m.Success) return st;
             string table = m.Groups[1].Value;
             return head.Groups[1].Value + (table.Contains("#") ? "CREATE TEMP TABLE " : "CREATE TABLE ") + table
-                + " AS SELECT" + st.Substring(head.Length, into[0] - head.Length) + " " + st.Substring(m.Index + m.Length);
+                + " AS " + st.Substring(head.Length, into[0] - head.Length) + " " + st.Substring(m.Index + m.Length);
         }
     }
 }

@@ -35,7 +35,8 @@ namespace CALDATIX.System.BusinessLogic.tminput
                     nums = self.Get("nums").AsInt32,
                     user_name = self.UserName,
                     create_date = self.GetDate,
-                    select_priceset = 0
+                    select_priceset = 0,
+                    dtype = 0
                 };
                     // A positive nums is a scan in and must not match an existing record. Zero or
                     // a negative nums is a scan out and must match one.
@@ -109,7 +110,8 @@ namespace CALDATIX.System.BusinessLogic.tminput
                     user_name = self.UserName,
                     create_date = self.GetDate,
                     box_id = self.Get("box_id").Value,
-                    select_priceset = select_priceset
+                    select_priceset = select_priceset,
+                    dtype = 0
                 };
                 int isgetnums = 0;
                 // When filter_getnums_cycc is present, the in and out checks still run but nothing
