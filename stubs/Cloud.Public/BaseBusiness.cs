@@ -14,8 +14,8 @@ namespace Cloud.Public
     /// </summary>
     public abstract partial class BaseBusiness
     {
-        /// <summary>The call's context.</summary>
-        public BusinessContext self { get; set; }
+        /// <summary>The call's context (a class created inside a call takes the call's own).</summary>
+        public BusinessContext self { get { return ownContext ?? BusinessContext.Current; } set { ownContext = value; BusinessContext.Current = value; } }
 
         /// <summary>The call's context.</summary>
         public BusinessContext Self { get { return self; } }
