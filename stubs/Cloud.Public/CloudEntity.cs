@@ -15,7 +15,8 @@ namespace Cloud.Public.Entity
         /// <summary>The result, as JSON text.</summary>
         public string Data { get; set; }
         public int RecordCount { get; set; }
-        public object Tag { get; set; }
+        /// <summary>The check or state code the screen acts on (0: none).</summary>
+        public int Tag { get; set; }
         public object Value { get; set; }
         public bool Success { get; set; } = true;
         public string MessageInfo { get; set; }

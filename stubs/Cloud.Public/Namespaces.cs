@@ -19,3 +19,28 @@ namespace Cloud.Public.Extension
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Cloud.Domain.BusinessLogic
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Domain.BusinessLogic.business
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Domain.BusinessLogic.wholesale
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Entity.domain
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.BusinessLogic.sms
+{
+    internal static class NamespaceMarker { }
+}

@@ -58,7 +58,7 @@ with sub as
 select convert(int,sub.znums*@point+sub.znums)-@num number from sub 
 
 ";
-            return db.QueryTable(sqlCmd, new Ap<string, double>(bill_id,  point));
+            return db.QueryTable(sqlCmd, new { id = bill_id, point = point });
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ with sub as
 select convert(int,sub.znums*@point+sub.znums)-@num number from sub 
 
 ";
-            return db.QueryTable(sqlCmd, new Ap<string, double>(bill_id, point));
+            return db.QueryTable(sqlCmd, new { id = bill_id, point = point });
         }
     }
 }
