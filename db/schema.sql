@@ -214,6 +214,7 @@ CREATE TABLE u_presellsub (
 
 CREATE TABLE u_indent (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sure INT NULL,
     znums INT NULL,
     spsums DECIMAL(18,2) NULL,
     jcsums DECIMAL(18,2) NULL,
