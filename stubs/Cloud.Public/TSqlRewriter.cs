@@ -38,6 +38,8 @@ namespace Cloud.Public
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
             s = Regex.Replace(s, @"(?<![\w""#\[])(##?[A-Za-z_]\w*)", "\"$1\"");
             s = Regex.Replace(s, @"\bCREATE\s+TABLE\s+(?=""#)", "CREATE TEMP TABLE ", I);
+            // A line that begins DELETE FROM begins a statement: T-SQL needs no ';' before it, SQLite does.
+            s = Regex.Replace(s, @"([^;\s(])(\s*\n\s*)(?=DELETE\s+FROM\b)", "$1;$2", I);
             s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(" + Name + @")\s+(?:AS\s+)?\1(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $2 AS $1", I);
             s = Regex.Replace(s, @"\bDELETE\s+(?!FROM\b)(" + Name + @")(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $1", I);
             // The date part of DATEDIFF/DATEPART/DATEADD is a bare word in T-SQL: pass it as text.
