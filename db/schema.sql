@@ -156,7 +156,20 @@ CREATE TABLE b_style (
     st_ec2 INT NULL,
     st_wl INT NULL,
     by_notbi_sync INT NULL,
-    ec_next_set INT NULL
+    ec_next_set INT NULL,
+    helpid VARCHAR(50) NULL,
+    st_xz VARCHAR(50) NULL,
+    st_type VARCHAR(50) NULL,
+    st_sex VARCHAR(50) NULL,
+    st_pitch VARCHAR(50) NULL,
+    st_patern VARCHAR(50) NULL,
+    st_bd VARCHAR(50) NULL,
+    st_selltype VARCHAR(50) NULL,
+    st_form VARCHAR(50) NULL,
+    st_stylist VARCHAR(50) NULL,
+    st_price VARCHAR(50) NULL,
+    unit VARCHAR(20) NULL,
+    comment VARCHAR(500) NULL
 );
 
 -- Data sync (V+ / Next)
@@ -417,7 +430,9 @@ CREATE TABLE u_inventory (
     spsums DECIMAL(18,2) NULL,
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
-    jpsums DECIMAL(18,2) NULL
+    jpsums DECIMAL(18,2) NULL,
+    d_type INT NULL,
+    cyref INT NULL
 );
 
 CREATE TABLE u_inventorystyle (
@@ -430,7 +445,9 @@ CREATE TABLE u_inventorystyle (
     j_price DECIMAL(18,2) NULL,
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,4) NULL,
-    s_price DECIMAL(18,2) NULL
+    s_price DECIMAL(18,2) NULL,
+    pid VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE u_inventorysub (
@@ -443,5 +460,109 @@ CREATE TABLE u_inventorysub (
     j_price DECIMAL(18,2) NULL,
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,4) NULL,
-    s_price DECIMAL(18,2) NULL
+    s_price DECIMAL(18,2) NULL,
+    pid VARCHAR(50) NULL,
+    sub1_id VARCHAR(50) NULL,
+    k_nums INT NULL,
+    k_num INT NULL,
+    dnums INT NULL,
+    comment VARCHAR(500) NULL
+);
+
+-- lines (issue 8): bill lines by barcode, serial barcodes, viewing lines, adding and deleting by
+-- style. A user's rights on a menu (GetMenuPower); the label database's serial barcode records;
+-- the presell range of a depot; the indent bill (head, style rows, size lines; the barcode input
+-- writes the lines' pid/subid as it names them); a return bill's lines and the scans taken
+-- against a bill. (Columns these jobs read are also added above to b_style and u_inventory*.)
+CREATE TABLE plat_menupower (
+    user_id VARCHAR(50) NOT NULL,
+    menu_id INT NOT NULL,
+    by_viewprice BIT NULL,
+    by_viewcost BIT NULL
+);
+
+CREATE TABLE tm_formlist (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    menuid INT NULL,
+    code VARCHAR(50) NULL,
+    tmid VARCHAR(100) NULL,
+    clothingid VARCHAR(100) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    dtype INT NULL,
+    box_id VARCHAR(50) NULL,
+    select_priceset INT NULL,
+    user_name VARCHAR(50) NULL,
+    create_date DATETIME NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+CREATE TABLE s_preselldpt (
+    depot_id VARCHAR(50) NULL,
+    s_style_type INT NULL,
+    cz_id VARCHAR(50) NULL
+);
+
+CREATE TABLE u_presellsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL
+);
+
+CREATE TABLE u_indent (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_indentstyle (
+    id VARCHAR(50) NULL,
+    code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    s_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_indentsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    s_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,4) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_outdepotsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    x_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_tmtake (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    d_nums INT NULL
 );

@@ -24,3 +24,23 @@ namespace Cloud.Public.Extension
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Cloud.Domain.BusinessLogic.business
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Domain.BusinessLogic.wholesale
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Entity.domain
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.BusinessLogic.sms
+{
+    internal static class NamespaceMarker { }
+}
