@@ -19,6 +19,9 @@ namespace Cloud.Public
 
         /// <summary>The call's context.</summary>
         public BusinessContext Self { get { return self; } }
+
+        /// <summary>The menu (screen) the call comes from.</summary>
+        public int MenuId { get { return self.MenuId; } }
     }
 
     /// <summary>

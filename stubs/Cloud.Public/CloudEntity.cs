@@ -19,8 +19,8 @@ namespace Cloud.Public.Entity
         public object Value { get; set; }
         public bool Success { get; set; } = true;
         public string MessageInfo { get; set; }
-        /// <summary>The columns a screen shows for Data.</summary>
-        public List<CloudFieldEntity> Fields { get; set; }
+        /// <summary>The in-memory table's columns a screen builds for Data.</summary>
+        public List<MemTableFieldEntity> Fields { get; set; } = new List<MemTableFieldEntity>();
     }
 
     /// <summary>

@@ -8,6 +8,8 @@ namespace Cloud.Public.DataAccess.system
     public enum EnumFormType
     {
         /// <summary>A sales bill.</summary>
-        销售开单 = 1
+        销售开单 = 1,
+        /// <summary>A box (u_tmbox).</summary>
+        TmBox = 2
     }
 }

@@ -118,7 +118,7 @@ namespace CALDATIX.System.BusinessLogic.query
             // share a query, and some ids use a query with a different number.
             CloudDataEntity backData = new CloudDataEntity();//返回数据格式化实体
             int menuid = self.Get("menuid").ToInt32();
-            using (DbBase dbBase = self.GetDbBase())
+            using (DbFactory dbBase = self.GetDbBase())
             {
                 DACopyformQuery daCopyformQuery = new DACopyformQuery();
                 //1020106	商品计划单 拷贝为商品计划单
@@ -918,7 +918,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     {
                         // The box id is padded to five digits with a leading L: boxid "12" becomes
                         // "L00012". PadLeft never truncates, so "123456" becomes "L123456".
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020106style(dbBase, ds);
                     }
                     //更新汇总数据
@@ -1018,7 +1018,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020115style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020115style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020115(dbBase, id);
@@ -1113,7 +1113,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020107style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020107style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020107(dbBase, id);
@@ -1210,7 +1210,7 @@ namespace CALDATIX.System.BusinessLogic.query
 
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020108style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020108(dbBase, id);
@@ -1304,7 +1304,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020109style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020109style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020109(dbBase, id);
@@ -1397,7 +1397,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020110style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020110style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020110(dbBase, id);
@@ -1491,7 +1491,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020111style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020111style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020111(dbBase, id);
@@ -1598,7 +1598,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020101style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020101style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020101(dbBase, id);
@@ -1692,7 +1692,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1021001style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1021001style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1021001(dbBase, id);
@@ -1787,7 +1787,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1021002style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1021002style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1021002(dbBase, id);
@@ -2139,7 +2139,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1022003style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1022003style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1022003(dbBase, id);
@@ -2370,7 +2370,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1023001style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1023001style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1023001(dbBase, id);
@@ -2465,7 +2465,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1023003style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1023003style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1023003(dbBase, id);
@@ -2562,7 +2562,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1023004style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1023004style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1023004(dbBase, id);
@@ -2655,7 +2655,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1023005style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1023005style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1023005(dbBase, id);
@@ -2750,7 +2750,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1021008style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1021008style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1021008(dbBase, id);
@@ -2847,7 +2847,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020113style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020113style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020113(dbBase, id);
@@ -2949,7 +2949,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020114style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020114style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020114(dbBase, id);
