@@ -101,7 +101,9 @@ CREATE TABLE plat_user_brand (
 
 CREATE TABLE b_depot (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    merchant_id VARCHAR(50) NULL
+    merchant_id VARCHAR(50) NULL,
+    depotid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL
 );
 
 CREATE TABLE b_merchant (
@@ -110,10 +112,153 @@ CREATE TABLE b_merchant (
 );
 
 CREATE TABLE b_supplier (
-    id VARCHAR(50) NOT NULL PRIMARY KEY
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    supplierid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL
 );
 
 CREATE TABLE b_style (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    brand_id VARCHAR(50) NULL
+    brand_id VARCHAR(50) NULL,
+    styleid VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL
+);
+
+-- copybill
+-- Goods (sizes and colours of a style).
+CREATE TABLE b_clothing (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    style_id VARCHAR(50) NULL
+);
+
+-- The table types the copy's table-valued parameters name: plain tables of that name, whose
+-- columns type the parameter's rows (the source lines merged, then the target's priced lines).
+CREATE TABLE type_data_copybillsub_nums (
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    x_price DECIMAL(18,2) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE type_data_copybillsub (
+    id VARCHAR(50) NULL,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+-- Inbound bill (menu 1020109): head, style rows, size lines.
+CREATE TABLE u_indepot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE u_indepotstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_indepotsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+-- Label database: the labels (tmid) scanned into a bill.
+CREATE TABLE tm_formlist (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    menuid INT NULL,
+    code VARCHAR(50) NULL,
+    tmid VARCHAR(50) NULL,
+    clothingid VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+-- Boxes of a bill (cz_id), their lines, and the bill's pick summary.
+CREATE TABLE u_tmbox (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sure INT NULL,
+    code VARCHAR(50) NULL,
+    bill VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sellbox INT NULL,
+    boxtype INT NULL,
+    depot_id VARCHAR(50) NULL,
+    znums INT NULL,
+    zcounts INT NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+CREATE TABLE u_tmboxsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_sellpick (
+    code VARCHAR(50) NOT NULL PRIMARY KEY,
+    states INT NULL,
+    prn_count INT NULL,
+    box_nums INT NULL,
+    box_count INT NULL,
+    tz_name VARCHAR(50) NULL,
+    tz_date DATETIME NULL
+);
+
+-- Bill numbering (DASystemFormBill): the last number given a day, per table or bill type.
+CREATE TABLE sys_billno (
+    form VARCHAR(50) NOT NULL,
+    no_date VARCHAR(8) NOT NULL,
+    last_no INT NULL
 );

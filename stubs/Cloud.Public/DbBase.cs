@@ -272,7 +272,7 @@ namespace Cloud.Public
                 {
                     // A table-valued parameter becomes a temp table of its rows, named in its place.
                     string tname = "tvp_" + name + "_" + (++tableCount);
-                    FillTable(tname, dt);
+                    FillTable(tname, dt, sp.TypeName);
                     sql = Regex.Replace(sql, "@" + Regex.Escape(name) + @"\b", "\"" + tname + "\"", RegexOptions.IgnoreCase);
                 }
                 else named[name] = sp.Value;
@@ -287,10 +287,12 @@ namespace Cloud.Public
             return cmd;
         }
 
-        private void FillTable(string name, DataTable dt)
+        private void FillTable(string name, DataTable dt, string typeName)
         {
             var cols = dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName)).ToList();
-            Execute("DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"(" + string.Join(",", cols) + ")");
+            var types = TableTypeColumns(typeName);
+            Execute("DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"("
+                + string.Join(",", dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName) + (types.ContainsKey(c.ColumnName) ? " " + types[c.ColumnName] : ""))) + ")");
             foreach (DataRow r in dt.Rows)
             {
                 var row = new DbObject();

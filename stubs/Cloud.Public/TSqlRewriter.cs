@@ -61,7 +61,7 @@ namespace Cloud.Public
                 s = s.Substring(0, t.Index) + s.Substring(t.Index, 6) + t.Groups[1].Value + s.Substring(from, end - from)
                     + " LIMIT " + n + s.Substring(end);
             }
-            s = string.Join(";", Array.ConvertAll(s.Split(';'), st => UpdateFrom(Merge(SelectInto(st)))));
+            s = string.Join(";", Array.ConvertAll(Declares(s).Split(';'), st => UpdateFrom(Merge(SelectInto(st)))));
             return Regex.Replace(s, Open + @"(\d+)" + Close, m => lits[int.Parse(m.Groups[1].Value)]);
         }
 
@@ -268,6 +268,17 @@ namespace Cloud.Public
             foreach (int c in TopLevel(sets, Comma)) { parts.Add(sets.Substring(last, c - last)); last = c + 1; }
             parts.Add(sets.Substring(last));
             return string.Join(",", parts.ConvertAll(x => Regex.Replace(x, @"^\s*\w+\.(?=[\w""\[]+\s*=)", " ")));
+        }
+
+        /// <summary>DECLARE @a ..; SELECT @a = x, .. FROM ..; then statements reading @a: each @a there becomes (SELECT x FROM ..).</summary>
+        private static string Declares(string s)
+        {
+            Match m = Regex.Match(s, @"\bDECLARE\s+@\w+\s+\w+(?:\s*\([^)]*\))?(?:\s*,\s*@\w+\s+\w+(?:\s*\([^)]*\))?)*\s*;?\s*SELECT\s+(@\w+\s*=.*?)\s+(FROM\b.*?)\s*;?\s*(?=\b(?:INSERT|UPDATE|DELETE)\b)", I | RegexOptions.Singleline);
+            if (!m.Success) return s;
+            string rest = s.Substring(m.Index + m.Length);
+            foreach (Match a in Regex.Matches(m.Groups[1].Value + ",", @"(@\w+)\s*=(.*?),(?=\s*@\w+\s*=|$)", RegexOptions.Singleline))
+                rest = Regex.Replace(rest, a.Groups[1].Value + @"\b", "(SELECT " + a.Groups[2].Value + " " + m.Groups[2].Value + ")");
+            return s.Substring(0, m.Index) + Declares(rest);
         }
 
         /// <summary>Turns SELECT cols INTO t FROM ... into CREATE [TEMP] TABLE t AS SELECT cols FROM ....</summary>

@@ -745,12 +745,13 @@ namespace CALDATIX.System.BusinessLogic.query
                 DbArray data = new DbArray();
                 foreach (DbObject t1 in unionall)
                 {
-                    // Only clothing_id, nums, s_price, get_s_price and comment go into the merge.
+                    // Only clothing_id, nums, x_price, s_price, get_s_price and comment go into the merge.
                     // Every other price the new details need comes from the target type's own
                     // query.
                     DbObject dataObj = new DbObject();
                     dataObj.Add("clothing_id", t1.GetString("clothing_id"));
                     dataObj.Add("nums", t1.GetInt32("nums"));
+                    dataObj.Add("x_price", t1.GetDecimal("x_price"));
                     dataObj.Add("s_price", t1.GetDecimal("s_price"));
                     dataObj.Add("get_s_price", t1.GetDecimal("get_s_price"));
                     // An empty or missing comment becomes a single space, so every merged row
@@ -778,6 +779,7 @@ namespace CALDATIX.System.BusinessLogic.query
                                                                            // are never kept apart.
                                                                            g.Key.clothing_id,
                                                                            nums = g.Sum(j => j.GetInt32("nums")),
+                                                                           x_price = g.Max(j => j.GetDecimal("x_price")),
                                                                            s_price = g.Max(j => j.GetDecimal("s_price")),
                                                                            get_s_price = g.Max(j => j.GetDecimal("get_s_price")),
                                                                            comment = g.Max(j => j.GetString("comment"))
@@ -1885,8 +1887,8 @@ namespace CALDATIX.System.BusinessLogic.query
                         // get_s_price and get_discount, so the add1022001style call receives them.
                         var ds = new
                         {
-                            id1 = g2.GetString("id"),
-                            parent = id,
+                            id = g2.GetString("id"),
+                            code = id,
                             boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'),
                             style_id = g2.GetValue("style_id"),
                             nums = g2.GetValue("nums"),
@@ -2026,8 +2028,8 @@ namespace CALDATIX.System.BusinessLogic.query
                     {
                         var ds = new
                         {
-                            id1 = g2.GetString("id"),
-                            parent = id,
+                            id = g2.GetString("id"),
+                            code = id,
                             boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'),
                             style_id = g2.GetValue("style_id"),
                             nums = g2.GetValue("nums"),
@@ -2253,8 +2255,8 @@ namespace CALDATIX.System.BusinessLogic.query
                         // fields filled in the pricing loop.
                         var ds = new
                         {
-                            id1 = g2.GetString("id"),
-                            parent = id,
+                            id = g2.GetString("id"),
+                            code = id,
                             boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'),
                             style_id = g2.GetValue("style_id"),
                             nums = g2.GetValue("nums"),
@@ -3047,8 +3049,8 @@ namespace CALDATIX.System.BusinessLogic.query
                                 sure = 0,
                                 code = formBill.GetID(dbBase, EnumFormType.TmBox, self.UserId, boxId),
                                 bill = billInfo.GetString("code"),
-                                parent = id,
-                                boxno = sellboxNo,
+                                cz_id = id,
+                                sellbox = sellboxNo,
                                 boxtype = boxType,
                                 depot_id = billInfo.GetValue("depot_id"),
                                 znums = 0,
