@@ -122,7 +122,8 @@ CREATE TABLE b_style (
     brand_id VARCHAR(50) NULL,
     styleid VARCHAR(50) NULL,
     j_cost DECIMAL(18,2) NULL,
-    j_price DECIMAL(18,2) NULL
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL
 );
 
 -- copybill

@@ -15,7 +15,8 @@ namespace Cloud.Public.BusinessLogic.system
         /// <summary>The bill tables of each menu: head, style rows, size lines.</summary>
         private static readonly Dictionary<int, string[]> tables = new Dictionary<int, string[]>
         {
-            { 1020114, new[] { "u_inventory", "u_inventorystyle", "u_inventorysub" } }
+            { 1020114, new[] { "u_inventory", "u_inventorystyle", "u_inventorysub" } },
+            { 1020109, new[] { "u_indepot", "u_indepotstyle", "u_indepotsub" } }
         };
 
         private readonly CloudParamEntity param;

@@ -191,7 +191,7 @@ namespace Cloud.Public
         private static readonly Regex Alias = new Regex(@"\G\s*(?:AS\s+)?(\w+)\s+ON\s+", I);
         private static readonly Regex When = new Regex(@"\bWHEN\b", I);
         private static readonly Regex Clause = new Regex(@"^WHEN\s+(NOT\s+)?MATCHED(?:\s+BY\s+TARGET)?(?:\s+AND\s+(.*?))?\s+THEN\s+(UPDATE\s+SET\s+(.*)|INSERT\s*(\(.*?\))\s*VALUES\s*\((.*)\)|DELETE)\s*$", I | RegexOptions.Singleline);
-        private static readonly Regex UpdateHead = new Regex(@"^\s*UPDATE\s+(\w+)\s+SET\s+", I);
+        private static readonly Regex UpdateHead = new Regex(@"^\s*(?:WITH\s+\w+\s+AS\s*\(.*?\)\s*)?UPDATE\s+(\w+)\s+SET\s+", I | RegexOptions.Singleline);
         private static readonly Regex From = new Regex(@"\bFROM\b", I);
         private static readonly Regex JoinOrWhere = new Regex(@"\b(?:(?:INNER|LEFT|CROSS)\s+(?:OUTER\s+)?)?JOIN\b|\bWHERE\b", I);
 
@@ -230,7 +230,7 @@ namespace Cloud.Public
         }
 
         /// <summary>
-        /// Turns UPDATE a SET ... FROM t a JOIN s b ON c [WHERE w] (or FROM t a, s b) into SQLite's
+        /// Turns [WITH x AS (..)] UPDATE a SET ... FROM t a JOIN s b ON c [WHERE w] (or FROM t a, s b) into SQLite's
         /// UPDATE t AS a SET ... FROM s b WHERE c AND w.
         /// </summary>
         private static string UpdateFrom(string st)
