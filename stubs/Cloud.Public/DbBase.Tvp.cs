@@ -14,11 +14,21 @@ namespace Cloud.Public
         {
             var types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             if (string.IsNullOrEmpty(typeName)) return types;
-            foreach (var col in Query("SELECT name, type FROM pragma_table_info(@t)", new { t = typeName.Replace("dbo.", "") }))
+            using (var cmd = conn.CreateCommand())
             {
-                string type = col.GetString("type").ToUpperInvariant();
-                types[col.GetString("name")] = type.StartsWith("DECIMAL") || type.StartsWith("NUMERIC") || type.StartsWith("MONEY") ? "REAL"
-                    : type.Contains("INT") || type == "BIT" ? "INTEGER" : "TEXT";
+                // Straight to SQLite, as FillTable does.
+                cmd.Transaction = tran;
+                cmd.CommandText = "SELECT name, type FROM pragma_table_info(@t)";
+                cmd.Parameters.AddWithValue("@t", typeName.Replace("dbo.", ""));
+                using (var reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        string type = reader.GetString(1).ToUpperInvariant();
+                        types[reader.GetString(0)] = type.StartsWith("DECIMAL") || type.StartsWith("NUMERIC") || type.StartsWith("MONEY") ? "REAL"
+                            : type.Contains("INT") || type == "BIT" ? "INTEGER" : "TEXT";
+                    }
+                }
             }
             return types;
         }

@@ -291,8 +291,14 @@ namespace Cloud.Public
         {
             var cols = dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName)).ToList();
             var types = TableTypeColumns(typeName);
-            Execute("DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"("
-                + string.Join(",", dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName) + (types.ContainsKey(c.ColumnName) ? " " + types[c.ColumnName] : ""))) + ")");
+            using (var create = conn.CreateCommand())
+            {
+                // Straight to SQLite: through Command the kept key lists would fill themselves again.
+                create.Transaction = tran;
+                create.CommandText = "DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"("
+                    + string.Join(",", dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName) + (types.ContainsKey(c.ColumnName) ? " " + types[c.ColumnName] : ""))) + ")";
+                create.ExecuteNonQuery();
+            }
             foreach (DataRow r in dt.Rows)
             {
                 var row = new DbObject();
