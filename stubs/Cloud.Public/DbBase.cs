@@ -296,7 +296,8 @@ namespace Cloud.Public
                 // Straight to SQLite: through Command the kept key lists would fill themselves again.
                 create.Transaction = tran;
                 create.CommandText = "DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"("
-                    + string.Join(",", dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName) + (types.ContainsKey(c.ColumnName) ? " " + types[c.ColumnName] : ""))) + ")";
+                    + string.Join(",", dt.Columns.Count == 0 ? types.Select(t => Quote(t.Key) + " " + t.Value) // an empty table has its type's columns
+                        : dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName) + (types.ContainsKey(c.ColumnName) ? " " + types[c.ColumnName] : ""))) + ")";
                 create.ExecuteNonQuery();
             }
             foreach (DataRow r in dt.Rows)
