@@ -123,6 +123,17 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
+        public void DataAdd_FromABillWithoutLines_FailsAndLeavesTheTargetAsItWas()
+        {
+            Bills();
+            var e = Assert.Throws<ArgumentException>(() => db.Call("system.query.copybill.data.add",
+                Request(@"{""menuid"":""1020109"",""filter_menuid"":""1020109"",""id"":""TGT""}", @"[{""id"":""NONE""}]")));
+            Assert.Contains("style_id", e.Message);
+            Assert.Empty(db.Query("SELECT code FROM u_sellpick"));
+            Assert.Equal(0, db.Query("SELECT znums FROM u_indepot WHERE id='TGT'")[0].GetInt32("znums"));
+        }
+
+        [Fact]
         public void DataAdd_RefreshesPricesFromTheStyles_WhenAsked()
         {
             Bills();
