@@ -11,7 +11,7 @@ namespace CALDATIX.System.BusinessLogic {
     /// Business service for managing system modules.
     /// </summary>
     [ApiAttr("系统模块业务管理")]
-    public class BLMenus : Cloud.Public.Entity.BaseBusiness {
+    public class BLMenus : BaseBusiness {
         [ApiAttr("business.system.apps.reg" ,"系统模块自动注册")]
         public void RegisterApp() {
             

@@ -28,6 +28,13 @@ namespace Cloud.Public
             return Db.StringSet(key, value);
         }
 
+        /// <summary>Stores the value (text as it is, anything else as JSON) under the key, for the given seconds (0: with no end).</summary>
+        public bool Set<T>(string key, T value, int seconds = 0)
+        {
+            object v = value;
+            return Set(key, v is string ? (string)v : JsonHelper.ModelToJson(value), seconds);
+        }
+
         /// <summary>The connection is shared by every helper; nothing to close.</summary>
         public void Dispose() { }
     }

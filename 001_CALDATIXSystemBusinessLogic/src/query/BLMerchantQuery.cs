@@ -32,17 +32,17 @@ namespace CALDATIX.System.BusinessLogic.query
                 {
                     // 获取母单位资金账户情况
                     string fun_parent_id= dm_query.getParentId(Data, merchant_id);
-                    result.Data = JsonHelper.ModelToJson(dm_query.getMerchantAccount(Data, fun_parent_id));
+                    result.Data = JsonHelper.ModelToJson(dm_query.getMerchantAccount(Data, fun_parent_id, self.Params));
                 }
                 //经销店铺
                 if (self.UserType == EnumUserType.FX)
                 {
-                    result.Data = JsonHelper.ModelToJson(dm_query.getMerchantAccount(Data,merchant_id));
+                    result.Data = JsonHelper.ModelToJson(dm_query.getMerchantAccount(Data,merchant_id, self.Params));
                 }
                 //加盟店铺
                 if (self.UserType == EnumUserType.JM)
                 {
-                    result.Data = JsonHelper.ModelToJson(dm_query.getMerchantAccount(Data, merchant_id));
+                    result.Data = JsonHelper.ModelToJson(dm_query.getMerchantAccount(Data, merchant_id, self.Params));
                 }
             }
             return result;

@@ -47,7 +47,7 @@ namespace CALDATIX.System.BusinessLogic.query
 
             using (var _db = self.GetDbBase())
             {
-                DAStyle da = new DAStyle();
+                DAQueryStyle da = new DAQueryStyle();
                 result.Data = JsonHelper.ModelToJson(da.getItem(_db, style_id));
             }
 
@@ -67,10 +67,10 @@ namespace CALDATIX.System.BusinessLogic.query
 
             using (var _db = self.GetDbBase())
             {
-                DAStyle da = new DAStyle();
+                DAQueryStyle da = new DAQueryStyle();
 
                 DbObject dbo = new DbObject();
-                dbo.Add("style_color", JsonHelper.ModelToJson(da.getStyleColor(_db, id)));
+                dbo.Add("style_color", JsonHelper.ModelToJson(da.getStylesubc(_db, id)));
                 dbo.Add("style_size", JsonHelper.ModelToJson(da.getStyleSize(_db, id)));
 
                 result.Data = JsonHelper.ModelToJson(dbo);

@@ -30,7 +30,7 @@ namespace CALDATIX.System.BusinessLogic.query
             using (var _db = self.GetDbBase())
             {
                 DAVipuser da = new DAVipuser();
-                DbObject dbo = da.getBaseInfo(_db, vipcode);
+                DbObject dbo = da.getBaseInfo(_db, vipcode, self.SystemParams.GetBoolean("P100042"));
                 // An empty id means no member row was found; this endpoint turns that into an
                 // error that names the card number.
                 if (dbo.GetString("id") == "")
@@ -57,7 +57,7 @@ namespace CALDATIX.System.BusinessLogic.query
                 DAVipuser da = new DAVipuser();
                 // Unlike GetBaseInfo, a missing member is not an error here; whatever getBaseInfo
                 // returns is serialised as is.
-                DbObject dbo = da.getBaseInfo(_db, vipcode);
+                DbObject dbo = da.getBaseInfo(_db, vipcode, self.SystemParams.GetBoolean("P100042"));
                 result.Data = JsonHelper.ModelToJson(dbo);
             }
 

@@ -96,5 +96,17 @@ WHERE (a.id = @style OR a.styleid =@style) AND a.id = b.style_id
 	AND b.states = 1";
             return db.Query(sql, new { style });
         }
+
+        /// <summary>
+        /// 查询款式资料
+        /// </summary>
+        /// <param name="db"></param>
+        /// <param name="style_id">款式ID或编号</param>
+        /// <returns>款式一行，无则为空</returns>
+        public DbObject getItem(DbBase db, string style_id)
+        {
+            string sql = @"SELECT * FROM b_style WHERE id = @style_id OR styleid = @style_id";
+            return db.QueryItem(sql, new { style_id });
+        }
     }
 }
