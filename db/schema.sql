@@ -101,12 +101,28 @@ CREATE TABLE plat_user_brand (
 
 CREATE TABLE b_depot (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    merchant_id VARCHAR(50) NULL
+    merchant_id VARCHAR(50) NULL,
+    depotid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    helpid VARCHAR(50) NULL,
+    st_area VARCHAR(50) NULL,
+    states INT NULL,
+    d_type INT NULL
 );
 
 CREATE TABLE b_merchant (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    parentid VARCHAR(50) NULL
+    parentid VARCHAR(50) NULL,
+    merchantid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    m_type INT NULL,
+    p_xysums DECIMAL(18,2) NULL,
+    p_dh_backrate DECIMAL(18,2) NULL,
+    p_bh_backrate DECIMAL(18,2) NULL,
+    p_ph_backrate DECIMAL(18,2) NULL,
+    p_dx_backrate DECIMAL(18,2) NULL,
+    p_md_backrate DECIMAL(18,2) NULL,
+    p_th_day INT NULL
 );
 
 CREATE TABLE b_supplier (
@@ -115,5 +131,169 @@ CREATE TABLE b_supplier (
 
 CREATE TABLE b_style (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    brand_id VARCHAR(50) NULL
+    brand_id VARCHAR(50) NULL,
+    styleid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    image_url VARCHAR(500) NULL,
+    rptsizegrp_id VARCHAR(50) NULL,
+    x_price DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    px_price DECIMAL(18,2) NULL,
+    pj_price DECIMAL(18,2) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    h_cost DECIMAL(18,2) NULL,
+    st_wl BIT NULL
+);
+
+-- query: colours, sizes and size groups, a style's colours and sizes, clothing (style-colour-size)
+-- and its barcodes, stock, retail and stock-in bills, depot parameters, bill print counts and the
+-- merchant return-control views.
+CREATE TABLE b_color (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    colorid VARCHAR(50) NULL,
+    colorname VARCHAR(50) NULL
+);
+
+CREATE TABLE b_size (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sizeid VARCHAR(50) NULL,
+    sizename VARCHAR(50) NULL,
+    showorder INT NULL
+);
+
+CREATE TABLE b_sizegroup (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    name VARCHAR(50) NULL,
+    showorder INT NULL
+);
+
+CREATE TABLE b_sizegroups (
+    code VARCHAR(50) NULL,
+    size_id VARCHAR(50) NULL,
+    rptsize_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_stylesubc (
+    style_id VARCHAR(50) NOT NULL,
+    color_id VARCHAR(50) NOT NULL,
+    stylecolor INT NULL,
+    image_url VARCHAR(500) NULL
+);
+
+CREATE TABLE b_stylesubs (
+    style_id VARCHAR(50) NOT NULL,
+    size_id VARCHAR(50) NOT NULL,
+    states INT NULL
+);
+
+CREATE TABLE b_clothing (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    clothingid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    color_id VARCHAR(50) NULL,
+    size_id VARCHAR(50) NULL,
+    styleid VARCHAR(50) NULL,
+    colorid VARCHAR(50) NULL,
+    sizeid VARCHAR(50) NULL
+);
+
+CREATE TABLE b_clothingsub (
+    code VARCHAR(50) NULL,
+    tmid VARCHAR(50) NULL,
+    clothingid VARCHAR(50) NULL
+);
+
+CREATE TABLE b_stock (
+    depot_id VARCHAR(50) NOT NULL,
+    clothing_id VARCHAR(50) NOT NULL,
+    k_num DECIMAL(18,2) NULL,
+    p_num DECIMAL(18,2) NULL,
+    zt_num DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_retail (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    sure INT NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE u_retailsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_indent (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sure INT NULL
+);
+
+CREATE TABLE u_indentsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_quota (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL
+);
+
+CREATE TABLE u_quotasub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_indepot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sure INT NULL
+);
+
+CREATE TABLE u_indepotsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE b_depot_params (
+    depot_id VARCHAR(50) NOT NULL PRIMARY KEY
+);
+
+CREATE TABLE sys_form_printinfo (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    prn_count INT NULL,
+    prn_name VARCHAR(50) NULL,
+    prn_date DATETIME NULL
+);
+
+CREATE TABLE s_merchant_account (
+    merchant_id VARCHAR(50) NOT NULL PRIMARY KEY,
+    yfsums DECIMAL(18,2) NULL,
+    yssums DECIMAL(18,2) NULL,
+    tzsums DECIMAL(18,2) NULL,
+    fcsums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_merchant_outindent_control_sums (
+    merchant_id VARCHAR(50) NULL,
+    fc_sums DECIMAL(18,2) NULL,
+    kt_sums DECIMAL(18,2) NULL,
+    thtz_sums DECIMAL(18,2) NULL,
+    spzy_sums DECIMAL(18,2) NULL,
+    thws_sums DECIMAL(18,2) NULL,
+    th_sums DECIMAL(18,2) NULL,
+    thzy_sums DECIMAL(18,2) NULL,
+    yxkt_sums1 DECIMAL(18,2) NULL,
+    yxkt_sums2 DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_merchant_account_records_ovsure (
+    merchant_id VARCHAR(50) NULL,
+    phwf_sums DECIMAL(18,2) NULL,
+    phfc_sums DECIMAL(18,2) NULL
 );

@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using Cloud.Public;
+using Cloud.Public.Entity;
+using Microsoft.Data.Sqlite;
+using Xunit;
+
+namespace CALDATIX.Tests
+{
+    /// <summary>
+    /// The stock query jobs (a depot's stock of a style, a style-colour's reference figures,
+    /// send/return records, demand gaps) and the HQ user chart.
+    /// </summary>
+    public class QueryStockTests : IDisposable
+    {
+        private readonly TestDb db = new TestDb();
+
+        public QueryStockTests()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd") + " 10:00:00", tenDaysAgo = DateTime.Today.AddDays(-10).ToString("yyyy-MM-dd");
+            db.Exec(@"INSERT INTO b_size(id,sizeid,sizename,showorder) VALUES('Z1','S','Small',1),('Z2','M','Medium',2);
+                INSERT INTO b_clothing(id,clothingid,style_id,color_id,size_id,styleid,colorid,sizeid) VALUES
+                    ('K1','ST00101S','S1','C1','Z1','ST001','01','S'),('K2','ST00101M','S1','C1','Z2','ST001','01','M'),('K3','ST00102S','S1','C2','Z1','ST001','02','S');
+                INSERT INTO b_stock(depot_id,clothing_id,k_num,p_num,zt_num) VALUES
+                    ('D01','K1',5,3,2),('D01','K2',0,0,1),('D01','K3',4,4,0),('D02','K1',9,9,0);
+                INSERT INTO u_retail(id,depot_id,sure,sure_date) VALUES('R1','D01',1,@today),('R2','D01',1,@tenDaysAgo),('R3','D01',1,'2020-01-01'),('R4','D01',0,@today);
+                INSERT INTO u_retailsub(code,clothing_id,nums) VALUES('R1','K1',1),('R2','K2',2),('R3','K1',4),('R4','K1',8)",
+                new { today, tenDaysAgo });
+        }
+
+        public void Dispose() { db.Dispose(); }
+
+        private static string Request(string paramsJson, string data = null, int type = 1)
+        {
+            return QueryStyleTests.Request(paramsJson, data, type);
+        }
+
+        [Fact]
+        public void DepotStyleStock_ListsTheNonZeroSizesOfTheStyleAtTheDepot()
+        {
+            var rows = JsonHelper.JsonToDbArray(db.Call("system.query.dptsty.knum.get", Request(@"{""depot_id"":""D01"",""style_id"":""S1""}")).Data);
+            Assert.Equal(new[] { "01S:5", "02S:4" }, rows.Select(r => r.GetString("colorid") + r.GetString("sizeid") + ":" + r.GetInt32("nums")).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void ColourFigures_HQSeesBothSidesInOrder_SizeBySize()
+        {
+            var rows = JsonHelper.JsonToDbArray(db.Call("system.query.dptstycolor.kcinfo.get",
+                Request(@"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""1021001""}", @"{""setdepot_id"":""D02"",""depot_id"":""D01""}")).Data);
+            Assert.Equal(11, rows.Count);
+            Assert.Equal(9m, rows[3].GetDecimal("sall"));                                   // sending depot's stock
+            string Sizes(DbObject r) { return r.GetInt32("s1") + "/" + r.GetInt32("s2") + "=" + r.GetInt32("sall"); }
+            Assert.Equal(new[] { "5/2=7", "1/2=3", "1/0=1", "5/0=5", "2/1=3", "2/0=2" },
+                new[] { 5, 6, 7, 8, 9, 10 }.Select(i => Sizes(rows[i])));                // sold, 15 days, 7 days, stock, in transit, allocated not sent
+        }
+
+        [Fact]
+        public void ColourFigures_AShopOnTheShopMenu_GetsItsSalesStockAndTransit()
+        {
+            var rows = JsonHelper.JsonToDbArray(db.Call("system.query.dptstycolor.kcinfo.get",
+                Request(@"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""3001001""}", @"{""depot_id"":""D01""}", 4)).Data);
+            Assert.Equal(new[] { 7m, 5m, 3m }, rows.Select(r => r.GetDecimal("sall")));
+        }
+
+        [Theory]
+        [InlineData("system.query.dptsty.knum.get", @"{""depot_id"":"""",""style_id"":""S1""}", "仓店编号不能为空！")]
+        [InlineData("system.query.dptsty.knum.get", @"{""depot_id"":""D01"",""style_id"":""S 1""}", "款式编号格式不正确！")]
+        [InlineData("system.query.dptstycolor.kcinfo.get", @"{""style_id"":""S1"",""color_id"":""""}", "颜色编号不能为空！")]
+        public void StockQueries_RefuseABlankOrBadlyFormedCode(string api, string param, string message)
+        {
+            Assert.Equal(message, Assert.Throws<ResultException>(() => db.Call(api, Request(param, "{}"))).Message);
+        }
+
+        [Theory]
+        [InlineData("system.query.dptstycolor.sellout.records.get", @"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""1023003""}", "IF")]
+        [InlineData("system.query.dptsty.xqphcy.data.get", @"{""depot_id"":""D01"",""style_id"":""S1"",""cz_id"":""Q1""}", "into")]
+        [InlineData("system.query.chart.zbuser.get", "{}", "INSERT")]
+        public void BatchesBeyondTheStandIn_SurfaceSQLitesError(string api, string param, string near)
+        {
+            var e = Assert.Throws<SqliteException>(() => db.Call(api, Request(param, @"{""depot_id"":""D01"",""setdepot_id"":""D01""}")));
+            Assert.Contains("near \"" + near + "\"", e.Message);
+        }
+
+        [Fact]
+        public void DataTest_AnswersWithTheTime()
+        {
+            Assert.Matches(@"^\d{1,2}:\d{2}:\d{2}", db.Call("system.query.dptsty.data.test", Request("{}")).Data);
+        }
+    }
+}
