@@ -130,7 +130,15 @@ CREATE TABLE b_merchant (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     parentid VARCHAR(50) NULL,
     merchantid VARCHAR(50) NULL,
-    s_name VARCHAR(100) NULL
+    s_name VARCHAR(100) NULL,
+    m_type INT NULL,
+    p_xysums DECIMAL(18,2) NULL,
+    p_dh_backrate DECIMAL(18,2) NULL,
+    p_bh_backrate DECIMAL(18,2) NULL,
+    p_ph_backrate DECIMAL(18,2) NULL,
+    p_dx_backrate DECIMAL(18,2) NULL,
+    p_md_backrate DECIMAL(18,2) NULL,
+    p_th_day INT NULL
 );
 
 CREATE TABLE b_supplier (
@@ -171,7 +179,10 @@ CREATE TABLE b_style (
     st_stylist VARCHAR(50) NULL,
     st_price VARCHAR(50) NULL,
     unit VARCHAR(20) NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    px_price DECIMAL(18,2) NULL,
+    pj_price DECIMAL(18,2) NULL,
+    h_cost DECIMAL(18,2) NULL
 );
 
 -- Data sync (V+ / Next)
@@ -228,12 +239,14 @@ CREATE TABLE b_sizegroup (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     name VARCHAR(50) NULL,
-    states INT NULL
+    states INT NULL,
+    showorder INT NULL
 );
 
 CREATE TABLE b_sizegroups (
     code VARCHAR(50) NULL,
-    size_id VARCHAR(50) NULL
+    size_id VARCHAR(50) NULL,
+    rptsize_id VARCHAR(50) NULL
 );
 
 CREATE TABLE b_clothing (
@@ -249,7 +262,8 @@ CREATE TABLE b_clothing (
 
 CREATE TABLE b_clothingsub (
     code VARCHAR(50) NULL,
-    tmid VARCHAR(50) NULL
+    tmid VARCHAR(50) NULL,
+    clothingid VARCHAR(50) NULL
 );
 
 CREATE TABLE view_dptype (
@@ -615,7 +629,8 @@ CREATE TABLE u_indepot (
     cr_name VARCHAR(50) NULL,
     cr_date DATETIME NULL,
     chk_date DATETIME NULL,
-    sure_date DATETIME NULL
+    sure_date DATETIME NULL,
+    sure INT NULL
 );
 
 CREATE TABLE u_indepotstyle (
@@ -678,4 +693,84 @@ CREATE TABLE u_sellpick (
     box_count INT NULL,
     tz_name VARCHAR(50) NULL,
     tz_date DATETIME NULL
+);
+
+-- query: sizes of style groups, a style's colours and sizes, stock-in bills, demand and
+-- allocation lines, bill print counts, merchant accounts and the merchant return-control views.
+CREATE TABLE b_stylesubc (
+    style_id VARCHAR(50) NOT NULL,
+    color_id VARCHAR(50) NOT NULL,
+    stylecolor INT NULL,
+    image_url VARCHAR(500) NULL
+);
+
+CREATE TABLE b_stylesubs (
+    style_id VARCHAR(50) NOT NULL,
+    size_id VARCHAR(50) NOT NULL,
+    states INT NULL
+);
+
+CREATE TABLE u_retailsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_quota (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL
+);
+
+CREATE TABLE u_quotasub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE sys_form_printinfo (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    prn_count INT NULL,
+    prn_name VARCHAR(50) NULL,
+    prn_date DATETIME NULL
+);
+
+CREATE TABLE s_merchant_account (
+    merchant_id VARCHAR(50) NOT NULL PRIMARY KEY,
+    yfsums DECIMAL(18,2) NULL,
+    yssums DECIMAL(18,2) NULL,
+    tzsums DECIMAL(18,2) NULL,
+    fcsums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_merchant_outindent_control_sums (
+    merchant_id VARCHAR(50) NULL,
+    fc_sums DECIMAL(18,2) NULL,
+    kt_sums DECIMAL(18,2) NULL,
+    thtz_sums DECIMAL(18,2) NULL,
+    spzy_sums DECIMAL(18,2) NULL,
+    thws_sums DECIMAL(18,2) NULL,
+    th_sums DECIMAL(18,2) NULL,
+    thzy_sums DECIMAL(18,2) NULL,
+    yxkt_sums1 DECIMAL(18,2) NULL,
+    yxkt_sums2 DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_merchant_account_records_ovsure (
+    merchant_id VARCHAR(50) NULL,
+    phwf_sums DECIMAL(18,2) NULL,
+    phfc_sums DECIMAL(18,2) NULL
+);
+
+-- query: the size and colour views the demand gap reads.
+CREATE TABLE view_b_size (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sizeid VARCHAR(50) NULL,
+    showorder INT NULL
+);
+
+CREATE TABLE view_b_color (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    colorname VARCHAR(50) NULL
 );
