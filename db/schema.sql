@@ -101,12 +101,21 @@ CREATE TABLE plat_user_brand (
 
 CREATE TABLE b_depot (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    merchant_id VARCHAR(50) NULL
+    merchant_id VARCHAR(50) NULL,
+    depotid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    states INT NULL,
+    lockzm_date DATETIME NULL,
+    STOCK_SHARE_FLAG INT NULL
 );
 
 CREATE TABLE b_merchant (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    parentid VARCHAR(50) NULL
+    parentid VARCHAR(50) NULL,
+    m_type INT NULL,
+    p_htenddate DATETIME NULL,
+    dj_sums DECIMAL(18,2) NULL,
+    ye_sums DECIMAL(18,2) NULL
 );
 
 CREATE TABLE b_supplier (
@@ -115,5 +124,368 @@ CREATE TABLE b_supplier (
 
 CREATE TABLE b_style (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    brand_id VARCHAR(50) NULL
+    brand_id VARCHAR(50) NULL,
+    styleid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL,
+    STOCK_SHARE_FLAG INT NULL
+);
+
+-- check: the bill check before approval (system.form.check.get) and the lines holding a depot's
+-- allocatable stock (system.query.kpstock.occupy.item.get). b_depot.states 1 = in use,
+-- lockzm_date = books locked up to that day; b_merchant dj_sums / ye_sums = deposit and account
+-- balances; b_stock k_num on hand, p_num allocatable; stock_depot_data m_nums = a depot's maximum.
+CREATE TABLE b_clothing (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    clothingid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    color_id VARCHAR(50) NULL,
+    size_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_color (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    colorid VARCHAR(50) NULL,
+    colorname VARCHAR(50) NULL
+);
+
+CREATE TABLE b_size (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sizeid VARCHAR(50) NULL,
+    showorder INT NULL
+);
+
+CREATE TABLE b_stock (
+    depot_id VARCHAR(50) NOT NULL,
+    clothing_id VARCHAR(50) NOT NULL,
+    k_num DECIMAL(18,2) NULL,
+    p_num DECIMAL(18,2) NULL
+);
+
+CREATE TABLE stock_depot_data (
+    depot_id VARCHAR(50) NOT NULL,
+    clothing_id VARCHAR(50) NOT NULL,
+    m_nums INT NULL
+);
+
+CREATE TABLE u_tmbox (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL
+);
+
+CREATE TABLE u_tmboxsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_merchantcert (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    merchant_id VARCHAR(50) NULL,
+    sums DECIMAL(18,2) NULL
+);
+
+-- The bills the check reads: a head (cz_id = the bill it refers to when byref > 0; sure > 0
+-- approved; ov_sure closed) and its size lines (code = the head's id).
+
+CREATE TABLE u_indent (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_indentsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_plansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_indepotplan (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_indepotplansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_indepot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_indepotsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_outdepot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_outdepotsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_quota (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    states INT NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_quotasub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_sell (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_sellsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_selljh (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_selljhsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_moveplan (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_moveplansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_move (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_movesub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_msell (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_msellsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_outindentsq (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_outindentsqsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_outindentchk (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_outindentchksub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_outindentset (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_outindentsetsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_inventorysub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
 );

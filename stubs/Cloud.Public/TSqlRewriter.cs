@@ -26,6 +26,7 @@ namespace Cloud.Public
         private static readonly Regex Into = new Regex(@"\bINTO\b", I);
         private static readonly Regex ChainPlus = new Regex(@"\+(?!=)(?=" + Operand + @"\|\|)|(?<=\|\|" + Operand + @")\+(?!=)");
         private static readonly Regex PlusAt = new Regex(@"\G\s*\+(?!=)");
+        private static readonly Regex NextStatement = new Regex(@"(?<!(?:\b(?:THEN|ELSE|BEGIN|AND|OR|NOT|AS)|[;,(])\s*)\n(?=\s*(?:UPDATE|DELETE|INSERT|MERGE|DROP|CREATE|TRUNCATE|DECLARE|IF)\b)", I);
 
         /// <summary>Rewrites one batch of T-SQL into SQLite SQL.</summary>
         public static string Rewrite(string sql)
@@ -33,6 +34,11 @@ namespace Cloud.Public
             if (string.IsNullOrWhiteSpace(sql)) return sql;
             var lits = new List<string>();
             string s = Mask(sql, lits);
+            // T-SQL needs no ';' between statements: a line that starts a new one ends the last.
+            List<int> ends = TopLevel(s, NextStatement);
+            for (int i = ends.Count - 1; i >= 0; i--) s = s.Insert(ends[i], ";");
+            // IF OBJECT_ID(..) <> 0 DROP TABLE t is DROP TABLE IF EXISTS t; a SELECT after a blank line starts a statement.
+            s = Regex.Replace(s, @"\bIF\s+OBJECT_ID\s*\([^)]*\)\s*(?:<>\s*0|>\s*0|IS\s+NOT\s+NULL)\s*DROP\s+TABLE\b|(?<=\n[ \t]*\n\s*)(?=SELECT\b)", m => m.Length > 0 ? "DROP TABLE IF EXISTS" : ";", I);
             s = Regex.Replace(s, @"\s*\bWITH\s*\(\s*NOLOCK\s*\)|\s*\(\s*NOLOCK\s*\)", " ", I);
             s = Regex.Replace(s, @"\[dbo\]\.|\bdbo\.", "", I);
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
