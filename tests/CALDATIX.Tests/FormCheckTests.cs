@@ -158,6 +158,15 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
+        public void Check_InboundWithAnOverRangeAllowance_StopsAtTheDeclareBatchTheStandInCannotRun()
+        {
+            db.Exec("INSERT INTO sys_params(code,value) VALUES('P1003021','5'),('P1003018','明细超出通知数量范围可审核')");
+            Bill("u_indepot", "I1", "K1:3");
+            var ex = Assert.ThrowsAny<Exception>(() => db.Call("system.form.check.get", Request(1020109, "I1", 1)));
+            Assert.Contains("declare", (ex.InnerException ?? ex).Message);
+        }
+
+        [Fact]
         public void Check_BoxingHeldByAnotherUserInRedis_RefusesTheCollectionBill()
         {
             Bill("u_selljh", "J1", "K1:1");
