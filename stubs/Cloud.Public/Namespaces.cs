@@ -5,6 +5,11 @@ namespace Cloud.Public.Enum
     internal static class NamespaceMarker { }
 }
 
+namespace Cloud.Domain.BusinessLogic
+{
+    internal static class NamespaceMarker { }
+}
+
 namespace Cloud.Public.Utility
 {
     internal static class NamespaceMarker { }
