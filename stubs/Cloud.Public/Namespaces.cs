@@ -25,11 +25,6 @@ namespace Cloud.Public.Extension
     internal static class NamespaceMarker { }
 }
 
-namespace Cloud.Domain.BusinessLogic
-{
-    internal static class NamespaceMarker { }
-}
-
 namespace Cloud.Domain.BusinessLogic.business
 {
     internal static class NamespaceMarker { }

@@ -202,11 +202,12 @@ namespace CALDATIX.Tests
 
             db.Exec(@"INSERT INTO u_order(id,depot_id,vipuser_id,cr_name) VALUES('O1','D01','V1','web');
                 INSERT INTO u_ordersub(code,clothing_id,nums,x_price,discount,s_price,fcalcsums,by_stock_out) VALUES('O1','K1',2,159,0.9,143.1,286.2,1)");
-            // The adjustment bill's lines are two INSERT ... SELECT statements with no ';' between
-            // them, beyond the stand-in: the error surfaces and the open transaction is undone.
+            // The out-stock order and its adjustment bill are written and committed; reading the
+            // lines back then runs UPDATE a SET a.x = .. FROM #data a (an alias with no join),
+            // beyond the stand-in: the error surfaces after the commit.
             var sql = Assert.Throws<SqliteException>(() => Call("business.rabbitMQ.outstock.order.tonext.do", @"""params"":{""ids"":""O1""}"));
-            Assert.Contains("near \"insert\"", sql.Message);
-            Assert.Empty(db.Query("SELECT id FROM u_orderoutstock"));
+            Assert.Contains("near \".\"", sql.Message);
+            Assert.Single(db.Query("SELECT id FROM u_orderoutstock"));
         }
 
         [Fact]
