@@ -123,7 +123,9 @@ CREATE TABLE b_depot (
     ec_vs_set INT NULL,
     ec_next_set INT NULL,
     ec_next_stock INT NULL,
-    no_retail_next INT NULL
+    no_retail_next INT NULL,
+    lockzm_date DATETIME NULL,
+    STOCK_SHARE_FLAG INT NULL
 );
 
 CREATE TABLE b_merchant (
@@ -138,7 +140,10 @@ CREATE TABLE b_merchant (
     p_ph_backrate DECIMAL(18,2) NULL,
     p_dx_backrate DECIMAL(18,2) NULL,
     p_md_backrate DECIMAL(18,2) NULL,
-    p_th_day INT NULL
+    p_th_day INT NULL,
+    p_htenddate DATETIME NULL,
+    dj_sums DECIMAL(18,2) NULL,
+    ye_sums DECIMAL(18,2) NULL
 );
 
 CREATE TABLE b_supplier (
@@ -182,7 +187,8 @@ CREATE TABLE b_style (
     comment VARCHAR(500) NULL,
     px_price DECIMAL(18,2) NULL,
     pj_price DECIMAL(18,2) NULL,
-    h_cost DECIMAL(18,2) NULL
+    h_cost DECIMAL(18,2) NULL,
+    STOCK_SHARE_FLAG INT NULL
 );
 
 -- Data sync (V+ / Next)
@@ -365,13 +371,21 @@ CREATE TABLE u_sell (
     d_type INT NULL,
     setdepot_id VARCHAR(50) NULL,
     sure_name VARCHAR(50) NULL,
-    getstates INT NULL
+    getstates INT NULL,
+    depot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
 );
 
 CREATE TABLE u_sellsub (
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums DECIMAL(18,2) NULL
+    nums DECIMAL(18,2) NULL,
+    id VARCHAR(50) NULL
 );
 
 CREATE TABLE u_logistics (
@@ -532,7 +546,17 @@ CREATE TABLE u_indent (
     spsums DECIMAL(18,2) NULL,
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
-    jpsums DECIMAL(18,2) NULL
+    jpsums DECIMAL(18,2) NULL,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
 );
 
 CREATE TABLE u_indentstyle (
@@ -630,7 +654,14 @@ CREATE TABLE u_indepot (
     cr_date DATETIME NULL,
     chk_date DATETIME NULL,
     sure_date DATETIME NULL,
-    sure INT NULL
+    sure INT NULL,
+    d_type INT NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure_name VARCHAR(50) NULL,
+    ov_sure INT NULL
 );
 
 CREATE TABLE u_indepotstyle (
@@ -720,13 +751,24 @@ CREATE TABLE u_retailsub (
 CREATE TABLE u_quota (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     cz_id VARCHAR(50) NULL,
-    sure INT NULL
+    sure INT NULL,
+    code VARCHAR(50) NULL,
+    states INT NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    byref INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
 );
 
 CREATE TABLE u_quotasub (
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    id VARCHAR(50) NOT NULL PRIMARY KEY
 );
 
 CREATE TABLE sys_form_printinfo (
@@ -773,4 +815,220 @@ CREATE TABLE view_b_size (
 CREATE TABLE view_b_color (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     colorname VARCHAR(50) NULL
+);
+
+-- check: the bill check before approval (system.form.check.get) and the lines holding a depot's
+-- allocatable stock (system.query.kpstock.occupy.item.get). b_depot.states 1 = in use,
+-- lockzm_date = books locked up to that day; b_merchant dj_sums / ye_sums = deposit and account
+-- balances; b_stock k_num on hand, p_num allocatable; stock_depot_data m_nums = a depot's maximum.
+CREATE TABLE stock_depot_data (
+    depot_id VARCHAR(50) NOT NULL,
+    clothing_id VARCHAR(50) NOT NULL,
+    m_nums INT NULL
+);
+
+CREATE TABLE u_merchantcert (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    merchant_id VARCHAR(50) NULL,
+    sums DECIMAL(18,2) NULL
+);
+
+-- The bills the check reads: a head (cz_id = the bill it refers to when byref > 0; sure > 0
+-- approved; ov_sure closed) and its size lines (code = the head's id).
+CREATE TABLE u_plansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_indepotplan (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_indepotplansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_outdepot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_selljh (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_selljhsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_moveplan (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_moveplansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_move (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_movesub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_msell (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_msellsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_outindentsq (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_outindentsqsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_outindentchk (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_outindentchksub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_outindentset (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    d_type INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    date DATETIME NULL,
+    cz_id VARCHAR(50) NULL,
+    byref INT NULL,
+    sure INT NULL,
+    sure_name VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    ov_sure INT NULL
+);
+
+CREATE TABLE u_outindentsetsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
 );
