@@ -569,6 +569,7 @@ CREATE TABLE u_tmtake (
     d_nums INT NULL
 );
 
+-- copybill (issue 5): the copy's table types, the bills it copies between, their boxes.
 -- The table types the copy's table-valued parameters name: plain tables of that name, whose
 -- columns type the parameter's rows (the source lines merged, then the target's priced lines).
 CREATE TABLE type_data_copybillsub_nums (
@@ -594,6 +595,55 @@ CREATE TABLE type_data_copybillsub (
     get_x_price DECIMAL(18,2) NULL,
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+-- Goods plan bill (menu 1020106): head, style rows, size lines.
+CREATE TABLE u_plan (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE u_planstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_plansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
     comment VARCHAR(500) NULL
 );
 

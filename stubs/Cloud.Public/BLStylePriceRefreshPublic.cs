@@ -16,6 +16,7 @@ namespace Cloud.Public.BusinessLogic.system
         private static readonly Dictionary<int, string[]> tables = new Dictionary<int, string[]>
         {
             { 1020114, new[] { "u_inventory", "u_inventorystyle", "u_inventorysub" } },
+            { 1020106, new[] { "u_plan", "u_planstyle", "u_plansub" } },
             { 1020109, new[] { "u_indepot", "u_indepotstyle", "u_indepotsub" } }
         };
 

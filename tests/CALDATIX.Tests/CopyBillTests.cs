@@ -2,13 +2,15 @@ using System;
 using System.Linq;
 using Cloud.Public;
 using Cloud.Public.Entity;
+using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace CALDATIX.Tests
 {
     /// <summary>
     /// Copy bill (query/BLCopyformQuery): the copy types, the pick list's columns, the bills to
-    /// pick from, and copying a picked inbound bill (menu 1020109) into the current one.
+    /// pick from, and copying a picked goods plan (menu 1020106) into the current one. The inbound
+    /// bill (1020109) ends its copy with the pick summary's DECLARE batch, beyond the stand-in.
     /// </summary>
     public class CopyBillTests : IDisposable
     {
@@ -16,51 +18,49 @@ namespace CALDATIX.Tests
 
         public void Dispose() { db.Dispose(); }
 
-        private static string Request(string paramsJson, string data = "[]")
+        private static string Request(int menu, string paramsJson, string data = "[]")
         {
-            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depot_id"":""D01""},""menu_id"":1020109,""params"":"
-                + paramsJson + @",""data"":" + data + "}";
+            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depot_id"":""D01""},""menu_id"":" + menu
+                + @",""params"":" + paramsJson + @",""data"":" + data + "}";
         }
 
-        /// <summary>A source inbound bill SRC (two styles, three lines, one box, one label) and an empty target TGT.</summary>
-        private void Bills()
+        /// <summary>A source bill SRC (two styles, three lines, one label) and an empty target TGT of the bill table.</summary>
+        private void Bills(string bill = "u_plan", int menu = 1020106)
         {
-            db.Exec(@"INSERT INTO b_supplier(id,supplierid,s_name) VALUES('S1','GYS01','供应商一');
+            db.Exec(string.Format(@"INSERT INTO b_supplier(id,supplierid,s_name) VALUES('S1','GYS01','供应商一');
                 INSERT INTO b_depot(id,depotid,s_name) VALUES('D01','CK01','总仓');
                 INSERT INTO b_style(id,styleid,j_cost,j_price,x_price) VALUES('ST1','K001',40,90,110),('ST2','K002',50,120,130);
                 INSERT INTO b_clothing(id,style_id) VALUES('C11','ST1'),('C12','ST1'),('C21','ST2');
-                INSERT INTO u_indepot(id,code,supplier_id,depot_id,znums,xpsums,cr_date) VALUES
-                    ('SRC','RK0001','S1','D01',6,600,'2026-03-02 10:00:00'),('TGT','RK0002','S1','D01',0,0,'2026-03-03 10:00:00');
-                INSERT INTO u_indepotsub(id,code,style_code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price,comment) VALUES
+                INSERT INTO {0}(id,code,supplier_id,depot_id,znums,xpsums,cr_date) VALUES
+                    ('SRC','JH0001','S1','D01',6,600,'2026-03-02 10:00:00'),('TGT','JH0002','S1','D01',0,0,'2026-03-03 10:00:00');
+                INSERT INTO {0}sub(id,code,style_code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price,comment) VALUES
                     ('L1','SRC','SS1','C11',3,40,90,100,0.8,80,'a'),('L2','SRC','SS1','C12',2,40,90,100,0.8,80,''),
                     ('L3','SRC','SS2','C21',1,50,120,100,1,100,NULL);
-                INSERT INTO u_tmbox(id,code,cz_id,sellbox,depot_id,znums,comment) VALUES('BX1','X1','SRC',1,'D01',5,'box one');
-                INSERT INTO u_tmboxsub(id,code,clothing_id,nums) VALUES('BS1','BX1','C11',3),('BS2','BX1','C12',2);
-                INSERT INTO tm_formlist(id,menuid,code,tmid,clothing_id,nums) VALUES('T1',1020109,'SRC','TM001','C11',1)");
+                INSERT INTO tm_formlist(id,menuid,code,tmid,clothing_id,nums) VALUES('T1',{1},'SRC','TM001','C11',1)", bill, menu));
         }
 
-        private CloudDataEntity Copy(string moreParams = "")
+        private CloudDataEntity Copy(string moreParams = "", int menu = 1020106, string source = "SRC")
         {
-            return db.Call("system.query.copybill.data.add",
-                Request(@"{""menuid"":""1020109"",""filter_menuid"":""1020109"",""id"":""TGT""" + moreParams + "}", @"[{""id"":""SRC""}]"));
+            return db.Call("system.query.copybill.data.add", Request(menu,
+                @"{""menuid"":""" + menu + @""",""filter_menuid"":""" + menu + @""",""id"":""TGT""" + moreParams + "}", @"[{""id"":""" + source + @"""}]"));
         }
 
         private int Nums(string clothing_id)
         {
-            return db.Query("SELECT nums FROM u_indepotsub WHERE code='TGT' AND clothing_id=@clothing_id", new { clothing_id })[0].GetInt32("nums");
+            return db.Query("SELECT nums FROM u_plansub WHERE code='TGT' AND clothing_id=@clothing_id", new { clothing_id })[0].GetInt32("nums");
         }
 
         [Fact]
         public void TypeGet_OffersThePlanBillType()
         {
-            var types = JsonHelper.JsonToDbArray(db.Call("system.query.copybill.type.get", Request("{}")).Data);
+            var types = JsonHelper.JsonToDbArray(db.Call("system.query.copybill.type.get", Request(1020106, "{}")).Data);
             Assert.Equal(1020106, Assert.Single(types).GetInt32("menuid"));
         }
 
         [Fact]
         public void FieldsGet_GivesTheGridColumns_AndTheTableColumns()
         {
-            var result = db.Call("system.query.copybill.fields.get", Request("{}"));
+            var result = db.Call("system.query.copybill.fields.get", Request(1020106, "{}"));
             var grid = JsonHelper.JsonToDbArray(result.Data);
             Assert.Equal(12, grid.Count);
             Assert.Equal(new[] { "znums", "xpsums" }, grid.Where(f => f.GetString("SumType") == "SUM").Select(f => f.GetString("FieldName")));
@@ -72,36 +72,30 @@ namespace CALDATIX.Tests
         public void DataGet_ListsTheBillsWithQuantityInTheDateRange()
         {
             Bills();
-            db.Exec("INSERT INTO u_indepot(id,code,supplier_id,depot_id,znums,cr_date) VALUES('OLD','RK0000','S1','D01',4,'2025-01-01')");
+            db.Exec("INSERT INTO u_plan(id,code,supplier_id,depot_id,znums,cr_date) VALUES('OLD','JH0000','S1','D01',4,'2025-01-01')");
             var rows = JsonHelper.JsonToDbArray(db.Call("system.query.copybill.data.get",
-                Request(@"{""menuid"":""1020109"",""filter_begdate"":""2026-03-01"",""filter_enddate"":""2026-03-31""}")).Data);
+                Request(1020106, @"{""menuid"":""1020106"",""filter_begdate"":""2026-03-01"",""filter_enddate"":""2026-03-31""}")).Data);
             var bill = Assert.Single(rows);
-            Assert.Equal("RK0001", bill.GetString("code"));
+            Assert.Equal("JH0001", bill.GetString("code"));
             Assert.Equal("供应商一", bill.GetString("setdepot_name"));
             Assert.Equal("CK01", bill.GetString("depotid"));
         }
 
         [Fact]
-        public void DataAdd_CopiesLinesBoxesAndLabels_AndReTotalsStylesAndHead()
+        public void DataAdd_CopiesLinesAndLabels_AndReTotalsStylesAndHead()
         {
             Bills();
             Copy();
-            var lines = db.Query("SELECT clothing_id,nums,x_price,discount,s_price,comment,style_code FROM u_indepotsub WHERE code='TGT' ORDER BY clothing_id");
+            var lines = db.Query("SELECT clothing_id,nums,x_price,discount,s_price,comment,style_code FROM u_plansub WHERE code='TGT' ORDER BY clothing_id");
             Assert.Equal(new[] { "C11:3", "C12:2", "C21:1" }, lines.Select(l => l.GetString("clothing_id") + ":" + l.GetInt32("nums")));
             Assert.Equal(0.8m, lines[0].GetDecimal("discount"));
             Assert.Equal("a", lines[1].GetString("comment"));
-            var styles = db.Query("SELECT id,boxid,style_id,nums,s_price FROM u_indepotstyle WHERE code='TGT' ORDER BY boxid");
+            var styles = db.Query("SELECT id,boxid,style_id,nums,s_price FROM u_planstyle WHERE code='TGT' ORDER BY boxid");
             Assert.Equal(new[] { "L00001:ST1:5", "L00002:ST2:1" }, styles.Select(s => s.GetString("boxid") + ":" + s.GetString("style_id") + ":" + s.GetInt32("nums")));
             Assert.Equal(styles[0].GetString("id"), lines[0].GetString("style_code"));
-            var head = db.Query("SELECT znums,spsums,jcsums,xpsums,jpsums FROM u_indepot WHERE id='TGT'")[0];
+            var head = db.Query("SELECT znums,spsums,jcsums,xpsums,jpsums FROM u_plan WHERE id='TGT'")[0];
             Assert.Equal(new[] { 6m, 500m, 250m, 600m, 570m },
                 new[] { "znums", "spsums", "jcsums", "xpsums", "jpsums" }.Select(head.GetDecimal));
-            var box = db.Query("SELECT id,bill,sellbox,znums FROM u_tmbox WHERE cz_id='TGT'").Single();
-            Assert.Equal("RK0002", box.GetString("bill"));
-            Assert.Equal(5, box.GetInt32("znums"));
-            Assert.Equal(2, db.Query("SELECT id FROM u_tmboxsub WHERE code=@id", new { id = box.GetString("id") }).Count);
-            var pick = db.Query("SELECT box_nums,box_count FROM u_sellpick WHERE code='TGT'").Single();
-            Assert.Equal(5, pick.GetInt32("box_nums"));
             Assert.Equal("TM001", db.Query("SELECT tmid FROM tm_formlist WHERE code='TGT'").Single().GetString("tmid"));
         }
 
@@ -113,12 +107,12 @@ namespace CALDATIX.Tests
         public void DataAdd_ReplacesAddsOrReturnsTheQuantity(string flags, int c11, int c21, int labels)
         {
             Bills();
-            db.Exec(@"INSERT INTO u_indepotstyle(id,code,boxid,style_id,nums) VALUES('TS1','TGT','L00001','ST1',5);
-                INSERT INTO u_indepotsub(id,code,style_code,clothing_id,nums,x_price,s_price) VALUES('TL1','TGT','TS1','C11',5,100,80)");
+            db.Exec(@"INSERT INTO u_planstyle(id,code,boxid,style_id,nums) VALUES('TS1','TGT','L00001','ST1',5);
+                INSERT INTO u_plansub(id,code,style_code,clothing_id,nums,x_price,s_price) VALUES('TL1','TGT','TS1','C11',5,100,80)");
             Copy(flags);
             Assert.Equal(c11, Nums("C11"));
             Assert.Equal(c21, Nums("C21"));
-            Assert.Equal(c11 + c21 + (flags.Contains("ref") ? -2 : 2), db.Query("SELECT znums FROM u_indepot WHERE id='TGT'")[0].GetInt32("znums"));
+            Assert.Equal(c11 + c21 + (flags.Contains("ref") ? -2 : 2), db.Query("SELECT znums FROM u_plan WHERE id='TGT'")[0].GetInt32("znums"));
             Assert.Equal(labels, db.Query("SELECT tmid FROM tm_formlist WHERE code='TGT'").Count);
         }
 
@@ -126,11 +120,10 @@ namespace CALDATIX.Tests
         public void DataAdd_FromABillWithoutLines_FailsAndLeavesTheTargetAsItWas()
         {
             Bills();
-            var e = Assert.Throws<ArgumentException>(() => db.Call("system.query.copybill.data.add",
-                Request(@"{""menuid"":""1020109"",""filter_menuid"":""1020109"",""id"":""TGT""}", @"[{""id"":""NONE""}]")));
+            var e = Assert.Throws<ArgumentException>(() => Copy(source: "NONE"));
             Assert.Contains("style_id", e.Message);
-            Assert.Empty(db.Query("SELECT code FROM u_sellpick"));
-            Assert.Equal(0, db.Query("SELECT znums FROM u_indepot WHERE id='TGT'")[0].GetInt32("znums"));
+            Assert.Empty(db.Query("SELECT id FROM u_plansub WHERE code='TGT'"));
+            Assert.Equal(0, db.Query("SELECT znums FROM u_plan WHERE id='TGT'")[0].GetInt32("znums"));
         }
 
         [Fact]
@@ -138,10 +131,28 @@ namespace CALDATIX.Tests
         {
             Bills();
             Copy(@",""filter_refresh_price"":""1""");
-            var line = db.Query("SELECT x_price,s_price FROM u_indepotsub WHERE code='TGT' AND clothing_id='C11'")[0];
+            var line = db.Query("SELECT x_price,s_price FROM u_plansub WHERE code='TGT' AND clothing_id='C11'")[0];
             Assert.Equal(110m, line.GetDecimal("x_price"));
             Assert.Equal(88m, line.GetDecimal("s_price"));
-            Assert.Equal(88m * 5 + 130m, db.Query("SELECT spsums FROM u_indepot WHERE id='TGT'")[0].GetDecimal("spsums"));
+            Assert.Equal(88m * 5 + 130m, db.Query("SELECT spsums FROM u_plan WHERE id='TGT'")[0].GetDecimal("spsums"));
+        }
+
+        /// <summary>
+        /// The inbound bill's copy ends with the pick summary (EditSellpickSummary), a DECLARE
+        /// batch the stand-in can't run: SQLite's error surfaces and the whole copy rolls back.
+        /// </summary>
+        [Fact]
+        public void DataAdd_ToAnInboundBill_StopsAtThePickSummaryDeclare_AndRollsBack()
+        {
+            Bills("u_indepot", 1020109);
+            db.Exec(@"INSERT INTO u_tmbox(id,code,cz_id,sellbox,depot_id,znums,comment) VALUES('BX1','X1','SRC',1,'D01',5,'box one');
+                INSERT INTO u_tmboxsub(id,code,clothing_id,nums) VALUES('BS1','BX1','C11',3),('BS2','BX1','C12',2)");
+            var e = Assert.Throws<SqliteException>(() => Copy(menu: 1020109));
+            Assert.Contains("near \"declare\": syntax error", e.Message);
+            Assert.Empty(db.Query("SELECT id FROM u_indepotsub WHERE code='TGT'"));
+            Assert.Empty(db.Query("SELECT id FROM u_tmbox WHERE cz_id='TGT'"));
+            Assert.Empty(db.Query("SELECT id FROM tm_formlist WHERE code='TGT'"));
+            Assert.Equal(0, db.Query("SELECT znums FROM u_indepot WHERE id='TGT'")[0].GetInt32("znums"));
         }
     }
 }
