@@ -42,7 +42,7 @@ namespace Cloud.Public
         }
 
         /// <summary>The request.</summary>
-        public CloudParamEntity Params { get; }
+        public CloudParamEntity Params { get; set; }
 
         /// <summary>A named param of the request.</summary>
         public DbValue Get(string name) { return Params.Get(name); }

@@ -19,3 +19,18 @@ namespace Cloud.Public.Extension
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Cloud.Public.BusinessLogic.domain.scm
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Domain.BusinessLogic
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Entity.formcheck
+{
+    internal static class NamespaceMarker { }
+}

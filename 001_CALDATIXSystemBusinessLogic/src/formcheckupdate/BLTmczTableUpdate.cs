@@ -42,7 +42,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         {
                             // The scanned quantity string is bound as the single parameter of the
                             // line update for this clothing id.
-                            ApList<string> ap = new ApList<string>(item.GetString("nums"));
+                            var ap = new { nums = item.GetString("nums") };
                             datk.UpdateIndepotSub(lincq, ap, item.GetString("clothing_id"), id);
                         }
 
@@ -59,27 +59,27 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                             // The box code is "L" plus the box id left-padded with zeros to five
                             // digits, for example box 42 gives "L00042". PadLeft never truncates,
                             // so 123456 stays six digits.
-                            Ap<string, string, string, object, object, object, object, object, object, object, object> ap = new Ap<string, string, string, object, object, object, object, object, object, object, object>(item.GetString("id"), id, "L" + item.GetString("boxid").PadLeft(5, '0'),
-                                item.GetValue("style_id"),
-                                item.GetValue("nums"),
-                                item.GetValue("j_cost"),
-                                item.GetValue("j_price"),
-                                item.GetValue("x_price"),
-                                item.GetValue("discount"),
-                                item.GetValue("s_price"),
-                                item.GetValue("comment")
-                                );
+                            var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                                style_id = item.GetValue("style_id"),
+                                nums = item.GetValue("nums"),
+                                j_cost = item.GetValue("j_cost"),
+                                j_price = item.GetValue("j_price"),
+                                x_price = item.GetValue("x_price"),
+                                discount = item.GetValue("discount"),
+                                s_price = item.GetValue("s_price"),
+                                comment = item.GetValue("comment")
+                                };
                             datk.AddIndepotStyle(lincq, ap);
                         }
 
                         // Header totals are read only after the style rows are rebuilt, so they
                         // match the rebuilt rows.
                         DbObject row = datk.GetIndepotSummany(lincq, id);
-                        Ap<object, object, object, object, object> ap2 = new Ap<object, object, object, object, object>(row.GetValue("znums"),
-                            row.GetValue("spsums"),
-                            row.GetValue("jcsums"),
-                            row.GetValue("xpsums"),
-                            row.GetValue("jpsums"));
+                        var ap2 = new { znums = row.GetValue("znums"),
+                            spsums = row.GetValue("spsums"),
+                            jcsums = row.GetValue("jcsums"),
+                            xpsums = row.GetValue("xpsums"),
+                            jpsums = row.GetValue("jpsums") };
 
                         datk.UpdateIndepotSummany(lincq, ap2, id);
 
@@ -98,7 +98,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         DbArray rows = datk.GetOutdepotSub(lincq, id);
                         foreach (var item in rows)
                         {
-                            ApList<string> ap = new ApList<string>(item.GetString("nums"));
+                            var ap = new { nums = item.GetString("nums") };
                             datk.UpdateOutdepotSub(lincq, ap, item.GetString("clothing_id"), id);
                         }
 
@@ -108,25 +108,25 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         DbArray drowsStyle = datk.GetOutdepotStyleSummary(lincq, id);
                         foreach (var item in drowsStyle)
                         {
-                            Ap<string, string, string, object, object, object, object, object, object, object, object> ap = new Ap<string, string, string, object, object, object, object, object, object, object, object>(item.GetString("id"), id, "L" + item.GetString("boxid").PadLeft(5, '0'),
-                                item.GetValue("style_id"),
-                                item.GetValue("nums"),
-                                item.GetValue("j_cost"),
-                                item.GetValue("j_price"),
-                                item.GetValue("x_price"),
-                                item.GetValue("discount"),
-                                item.GetValue("s_price"),
-                                item.GetValue("comment")
-                                );
+                            var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                                style_id = item.GetValue("style_id"),
+                                nums = item.GetValue("nums"),
+                                j_cost = item.GetValue("j_cost"),
+                                j_price = item.GetValue("j_price"),
+                                x_price = item.GetValue("x_price"),
+                                discount = item.GetValue("discount"),
+                                s_price = item.GetValue("s_price"),
+                                comment = item.GetValue("comment")
+                                };
                             datk.AddOutdepotStyle(lincq, ap);
                         }
 
                         DbObject row = datk.GetOutdepotSummany(lincq, id);
-                        Ap<object, object, object, object, object> ap2 = new Ap<object, object, object, object, object>(row.GetValue("znums"),
-                            row.GetValue("spsums"),
-                            row.GetValue("jcsums"),
-                            row.GetValue("xpsums"),
-                            row.GetValue("jpsums"));
+                        var ap2 = new { znums = row.GetValue("znums"),
+                            spsums = row.GetValue("spsums"),
+                            jcsums = row.GetValue("jcsums"),
+                            xpsums = row.GetValue("xpsums"),
+                            jpsums = row.GetValue("jpsums") };
 
                         datk.UpdateOutdepotSummany(lincq, ap2, id);
 
@@ -143,7 +143,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         DbArray rows = datk.GetMoveSetSub(lincq, id);
                         foreach (var item in rows)
                         {
-                            ApList<string> ap = new ApList<string>(item.GetString("nums"));
+                            var ap = new { nums = item.GetString("nums") };
                             datk.UpdateMoveSetSub(lincq, ap, item.GetString("clothing_id"), id);
                         }
 
@@ -153,25 +153,25 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         DbArray drowsStyle = datk.GetMoveSetStyleSummary(lincq, id);
                         foreach (var item in drowsStyle)
                         {
-                            Ap<string, string, string, object, object, object, object, object, object, object, object> ap = new Ap<string, string, string, object, object, object, object, object, object, object, object>(item.GetString("id"), id, "L" + item.GetString("boxid").PadLeft(5, '0'),
-                                item.GetValue("style_id"),
-                                item.GetValue("nums"),
-                                item.GetValue("j_cost"),
-                                item.GetValue("j_price"),
-                                item.GetValue("x_price"),
-                                item.GetValue("discount"),
-                                item.GetValue("s_price"),
-                                item.GetValue("comment")
-                                );
+                            var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                                style_id = item.GetValue("style_id"),
+                                nums = item.GetValue("nums"),
+                                j_cost = item.GetValue("j_cost"),
+                                j_price = item.GetValue("j_price"),
+                                x_price = item.GetValue("x_price"),
+                                discount = item.GetValue("discount"),
+                                s_price = item.GetValue("s_price"),
+                                comment = item.GetValue("comment")
+                                };
                             datk.AddMoveSetStyle(lincq, ap);
                         }
 
                         DbObject row = datk.GetMoveSetSummany(lincq, id);
-                        Ap<object, object, object, object, object> ap2 = new Ap<object, object, object, object, object>(row.GetValue("znums"),
-                            row.GetValue("spsums"),
-                            row.GetValue("jcsums"),
-                            row.GetValue("xpsums"),
-                            row.GetValue("jpsums"));
+                        var ap2 = new { znums = row.GetValue("znums"),
+                            spsums = row.GetValue("spsums"),
+                            jcsums = row.GetValue("jcsums"),
+                            xpsums = row.GetValue("xpsums"),
+                            jpsums = row.GetValue("jpsums") };
 
                         datk.UpdateMoveSetSummany(lincq, ap2, id);
 
@@ -188,7 +188,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         DbArray rows = datk.GetMSellSetSub(lincq, id);
                         foreach (var item in rows)
                         {
-                            ApList<string> ap = new ApList<string>(item.GetString("nums"));
+                            var ap = new { nums = item.GetString("nums") };
                             datk.UpdateMSellSetSub(lincq, ap, item.GetString("clothing_id"), id);
                         }
 
@@ -198,25 +198,25 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         DbArray drowsStyle = datk.GetMSellSetStyleSummary(lincq, id);
                         foreach (var item in drowsStyle)
                         {
-                            Ap<string, string, string, object, object, object, object, object, object, object, object> ap = new Ap<string, string, string, object, object, object, object, object, object, object, object>(item.GetString("id"), id, "L" + item.GetString("boxid").PadLeft(5, '0'),
-                                item.GetValue("style_id"),
-                                item.GetValue("nums"),
-                                item.GetValue("j_cost"),
-                                item.GetValue("j_price"),
-                                item.GetValue("x_price"),
-                                item.GetValue("discount"),
-                                item.GetValue("s_price"),
-                                item.GetValue("comment")
-                                );
+                            var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                                style_id = item.GetValue("style_id"),
+                                nums = item.GetValue("nums"),
+                                j_cost = item.GetValue("j_cost"),
+                                j_price = item.GetValue("j_price"),
+                                x_price = item.GetValue("x_price"),
+                                discount = item.GetValue("discount"),
+                                s_price = item.GetValue("s_price"),
+                                comment = item.GetValue("comment")
+                                };
                             datk.AddMSellSetStyle(lincq, ap);
                         }
 
                         DbObject row = datk.GetMSellSetSummany(lincq, id);
-                        Ap<object, object, object, object, object> ap2 = new Ap<object, object, object, object, object>(row.GetValue("znums"),
-                            row.GetValue("spsums"),
-                            row.GetValue("jcsums"),
-                            row.GetValue("xpsums"),
-                            row.GetValue("jpsums"));
+                        var ap2 = new { znums = row.GetValue("znums"),
+                            spsums = row.GetValue("spsums"),
+                            jcsums = row.GetValue("jcsums"),
+                            xpsums = row.GetValue("xpsums"),
+                            jpsums = row.GetValue("jpsums") };
 
                         datk.UpdateMSellSetSummany(lincq, ap2, id);
 
@@ -248,7 +248,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                 
                 foreach (var item in rows)
                 {
-                    ApList<string> ap = new ApList<string>(item.GetString("nums"));
+                    var ap = new { nums = item.GetString("nums") };
                     datk.UpdateIndepotSub(lincq, ap, item.GetString("clothing_id"), id);
                 }
 
@@ -258,16 +258,16 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                 DbArray drowsStyle = datk.GetIndepotStyleSummary(lincq, id);
                 foreach (var item in drowsStyle)
                 {
-                    Ap<string, string, string, object, object, object, object, object, object, object, object> ap = new Ap<string, string, string, object, object, object, object, object, object, object, object>(item.GetString("id"), id, "L" + item.GetString("boxid").PadLeft(5, '0'),
-                        item.GetValue("style_id"),
-                        item.GetValue("nums"),
-                        item.GetValue("j_cost"),
-                        item.GetValue("j_price"),
-                        item.GetValue("x_price"),
-                        item.GetValue("discount"),
-                        item.GetValue("s_price"),
-                        item.GetValue("comment")
-                        );
+                    var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                        style_id = item.GetValue("style_id"),
+                        nums = item.GetValue("nums"),
+                        j_cost = item.GetValue("j_cost"),
+                        j_price = item.GetValue("j_price"),
+                        x_price = item.GetValue("x_price"),
+                        discount = item.GetValue("discount"),
+                        s_price = item.GetValue("s_price"),
+                        comment = item.GetValue("comment")
+                        };
                     datk.AddIndepotStyle(lincq, ap);
                 }
 
@@ -290,7 +290,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                     }
                     // Marks the new receipt with the text "差异入库" so it can be told apart from
                     // ordinary receipts.
-                    datk.UpdateIndepot(lincq, new ApList<string>("差异入库"),newid);
+                    datk.UpdateIndepot(lincq, new { source = "差异入库" },newid);
 
                     rs.RefreshIndepot(lincq, newid);
                 }
