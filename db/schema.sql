@@ -115,5 +115,590 @@ CREATE TABLE b_supplier (
 
 CREATE TABLE b_style (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
-    brand_id VARCHAR(50) NULL
+    brand_id VARCHAR(50) NULL,
+    styleid VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL
+);
+
+-- correct
+-- Bill corrections (after a check, a scan, by discount). Stock: a depot's current (k_num) and
+-- allocatable (p_num) stock, and its target stock (m_nums, stock database); the SKUs (b_clothing).
+CREATE TABLE b_stock (
+    depot_id VARCHAR(50) NOT NULL,
+    clothing_id VARCHAR(50) NOT NULL,
+    k_num INT NULL,
+    p_num INT NULL
+);
+
+CREATE TABLE stock_depot_data (
+    depot_id VARCHAR(50) NOT NULL,
+    clothing_id VARCHAR(50) NOT NULL,
+    m_nums INT NULL
+);
+
+CREATE TABLE b_clothing (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    style_id VARCHAR(50) NULL,
+    color_id VARCHAR(50) NULL,
+    size_id VARCHAR(50) NULL,
+    clothingid VARCHAR(50) NULL
+);
+
+-- Scans: the scanned quantity of a SKU against a bill (u_tmtake, code = the bill), and the
+-- cartons packed for a bill (u_tmbox.cz_id = the bill) with their SKUs.
+CREATE TABLE u_tmtake (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    cz_nums INT NULL
+);
+
+CREATE TABLE u_tmbox (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    cz_id VARCHAR(50) NULL
+);
+
+CREATE TABLE u_tmboxsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+-- Bills the corrections cut back: a head (u_<bill>), its style rows (u_<bill>style) and its size
+-- lines (u_<bill>sub: code = the head, style_code = the style row). The pick-up sale (u_selljh)
+-- has no style rows.
+
+CREATE TABLE u_outdepot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_outdepotstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outdepotsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_quota (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    ov_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_quotastyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_quotasub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_sell (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_sellstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_sellsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_moveplan (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    get_money DECIMAL(18,2) NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_moveplanstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_moveplansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_move (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_movestyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_movesub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_msell (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    get_money DECIMAL(18,2) NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_msellstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_msellsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindentset (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_outindentsetstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindentsetsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_indepot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    source VARCHAR(50) NULL,
+    remark VARCHAR(200) NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_indepotstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_indepotsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_indepotplan (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_indepotplanstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_indepotplansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindentsq (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_outindentsqstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindentsqsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindent (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_outindentstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindentsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_selljh (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_selljhsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );

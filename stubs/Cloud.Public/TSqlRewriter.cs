@@ -26,6 +26,7 @@ namespace Cloud.Public
         private static readonly Regex Into = new Regex(@"\bINTO\b", I);
         private static readonly Regex ChainPlus = new Regex(@"\+(?!=)(?=" + Operand + @"\|\|)|(?<=\|\|" + Operand + @")\+(?!=)");
         private static readonly Regex PlusAt = new Regex(@"\G\s*\+(?!=)");
+        private static readonly Regex NextStatement = new Regex(@"(?<!(?:\b(?:THEN|ELSE|BEGIN|AND|OR|NOT|AS)|[;,(])\s*)\n(?=\s*(?:UPDATE|DELETE|INSERT|MERGE|DROP|CREATE|TRUNCATE|DECLARE|IF)\b)", I);
 
         /// <summary>Rewrites one batch of T-SQL into SQLite SQL.</summary>
         public static string Rewrite(string sql)
@@ -33,6 +34,9 @@ namespace Cloud.Public
             if (string.IsNullOrWhiteSpace(sql)) return sql;
             var lits = new List<string>();
             string s = Mask(sql, lits);
+            // T-SQL needs no ';' between statements: a line that starts a new one ends the last.
+            List<int> ends = TopLevel(s, NextStatement);
+            for (int i = ends.Count - 1; i >= 0; i--) s = s.Insert(ends[i], ";");
             s = Regex.Replace(s, @"\s*\bWITH\s*\(\s*NOLOCK\s*\)|\s*\(\s*NOLOCK\s*\)", " ", I);
             s = Regex.Replace(s, @"\[dbo\]\.|\bdbo\.", "", I);
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
@@ -235,11 +239,13 @@ namespace Cloud.Public
         /// </summary>
         private static string UpdateFrom(string st)
         {
+            List<int> upd = Regex.IsMatch(st, @"^\s*WITH\b", I) ? TopLevel(st, new Regex(@"\bUPDATE\b", I)) : null;
+            if (upd != null) return upd.Count == 0 ? st : st.Substring(0, upd[0]) + UpdateFrom(st.Substring(upd[0])); // WITH ... UPDATE
             Match h = UpdateHead.Match(st);
             List<int> from = h.Success ? TopLevel(st, From) : null;
             if (from == null || from.Count == 0) return st;
             string sets = st.Substring(h.Index + h.Length, from[0] - h.Index - h.Length), alias = h.Groups[1].Value;
-            Match t = new Regex(@"\GFROM\s+(" + Name + @")(?:\s+(?:AS\s+)?(?!(?:INNER|LEFT|CROSS|JOIN|WHERE)\b)(\w+))?\s*(,|(?:INNER\s+)?JOIN\b)?", I).Match(st, from[0]);
+            Match t = new Regex(@"\GFROM\s+(" + Name + @")(?:\s+(?:AS\s+)?(?!(?:INNER|LEFT|CROSS|JOIN|WHERE)\b)(\w+))?\s*(,|(?:INNER\s+|LEFT\s+(?:OUTER\s+)?)?JOIN\b)?", I).Match(st, from[0]);
             string name = t.Groups[2].Success ? t.Groups[2].Value : t.Groups[1].Value;
             if (!t.Success || !name.Equals(alias, StringComparison.OrdinalIgnoreCase) || !t.Groups[3].Success) return st;
             string rest = st.Substring(t.Index + t.Length).TrimStart(), cond = null;
@@ -251,6 +257,13 @@ namespace Cloud.Public
                 int stop = next.Count > 0 ? next[0] : rest.Length;
                 cond = rest.Substring(on.Index + 2, stop - on.Index - 2).Trim();
                 rest = rest.Substring(0, on.Index) + " " + rest.Substring(stop);
+            }
+            Match left = Regex.Match(t.Groups[3].Value.StartsWith("LEFT", StringComparison.OrdinalIgnoreCase) ? rest : "", @"^(\S+)\s+(?:AS\s+)?(\w+)", I);
+            if (left.Success) // a LEFT JOIN keeps every target row: join inside, then match the target by rowid
+            {
+                rest = "(SELECT " + alias + ".rowid AS rowid_, " + left.Groups[2].Value + ".* FROM " + t.Groups[1].Value + " AS " + alias + " LEFT JOIN "
+                    + left.Value + " ON " + cond + ") AS " + left.Groups[2].Value + rest.Substring(left.Length);
+                cond = alias + ".rowid = " + left.Groups[2].Value + ".rowid_";
             }
             List<int> where = TopLevel(rest, new Regex(@"\bWHERE\b", I));
             if (cond != null)

@@ -59,7 +59,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                             // The box code is "L" plus the box id left-padded with zeros to five
                             // digits, for example box 42 gives "L00042". PadLeft never truncates,
                             // so 123456 stays six digits.
-                            var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                            var ap = new { id = item.GetString("id"), code = id, boxid = "L" + item.GetString("boxid").PadLeft(5, '0'),
                                 style_id = item.GetValue("style_id"),
                                 nums = item.GetValue("nums"),
                                 j_cost = item.GetValue("j_cost"),
@@ -108,7 +108,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         DbArray drowsStyle = datk.GetOutdepotStyleSummary(lincq, id);
                         foreach (var item in drowsStyle)
                         {
-                            var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                            var ap = new { id = item.GetString("id"), code = id, boxid = "L" + item.GetString("boxid").PadLeft(5, '0'),
                                 style_id = item.GetValue("style_id"),
                                 nums = item.GetValue("nums"),
                                 j_cost = item.GetValue("j_cost"),
@@ -153,7 +153,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         DbArray drowsStyle = datk.GetMoveSetStyleSummary(lincq, id);
                         foreach (var item in drowsStyle)
                         {
-                            var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                            var ap = new { id = item.GetString("id"), code = id, boxid = "L" + item.GetString("boxid").PadLeft(5, '0'),
                                 style_id = item.GetValue("style_id"),
                                 nums = item.GetValue("nums"),
                                 j_cost = item.GetValue("j_cost"),
@@ -198,7 +198,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                         DbArray drowsStyle = datk.GetMSellSetStyleSummary(lincq, id);
                         foreach (var item in drowsStyle)
                         {
-                            var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                            var ap = new { id = item.GetString("id"), code = id, boxid = "L" + item.GetString("boxid").PadLeft(5, '0'),
                                 style_id = item.GetValue("style_id"),
                                 nums = item.GetValue("nums"),
                                 j_cost = item.GetValue("j_cost"),
@@ -258,7 +258,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                 DbArray drowsStyle = datk.GetIndepotStyleSummary(lincq, id);
                 foreach (var item in drowsStyle)
                 {
-                    var ap = new { id = item.GetString("id"), code = id, line_id = "L" + item.GetString("boxid").PadLeft(5, '0'),
+                    var ap = new { id = item.GetString("id"), code = id, boxid = "L" + item.GetString("boxid").PadLeft(5, '0'),
                         style_id = item.GetValue("style_id"),
                         nums = item.GetValue("nums"),
                         j_cost = item.GetValue("j_cost"),

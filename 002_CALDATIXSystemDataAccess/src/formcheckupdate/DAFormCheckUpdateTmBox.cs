@@ -21,19 +21,19 @@ WHERE a.id=b.code AND a.cz_id = @id
             return db.ExistsSql(sql,new { id = id });
         }
         /// <summary>
-        /// Sets nums to 0 on the rows of tablename whose id column equals id. The table name is
+        /// Sets nums to 0 on the rows of tablename whose code (bill) column equals id. The table name is
         /// passed in rather than bound as a parameter.
         /// </summary>
         public void clearSubNums(DbFactory db, string tablename, string id)
         {
-            db.Update(tablename,new { nums = 0 }, new { id = id });
+            db.Update(tablename,new { nums = 0 }, new { code = id });
         }
         /// <summary>
         /// Same as clearSubNums, but also zeroes get_nums and k_nums.
         /// </summary>
         public void clearSubNums2(DbFactory db, string tablename, string id)
         {
-            db.Update(tablename, new { nums = 0, get_nums=0,k_nums=0 }, new { id = id });
+            db.Update(tablename, new { nums = 0, get_nums=0,k_nums=0 }, new { code = id });
         }
         //更新单据表
         public void updateIndepotSub(DbFactory db, string id, DbObject obj)

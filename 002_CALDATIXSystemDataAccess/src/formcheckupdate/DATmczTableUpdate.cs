@@ -44,8 +44,8 @@ GROUP BY a.clothing_id,c.styleid,c.s_name,d.colorid,d.colorname ,e.sizeid,b.clot
 HAVING SUM(ISNULL(a.cznums, 0)) <= SUM(ISNULL(a.nums, 0)) AND SUM(ISNULL(a.cznums, 0)) != 0", new { id });
     }
     public void UpdateIndepotSub(DbBase db, Object data, String clothing_id,String id) {
-        // Matches on both the line id and clothing_id, so a mismatched pair updates nothing.
-        db.Update("u_indepotsub", data, new { id, clothing_id });
+        // Matches on both the bill (code) and clothing_id, so a mismatched pair updates nothing.
+        db.Update("u_indepotsub", data, new { code = id, clothing_id });
     }
     public void DeleteIndepotSub(DbBase db, String id) {
         // ISNULL makes lines with a null quantity count as empty and get deleted too.
@@ -100,7 +100,7 @@ LEFT JOIN u_tmtake b ON a.code=b.code AND b.clothing_id = a.clothing_id
 WHERE a.code=@id", new { id });
     }
     public void UpdateOutdepotSub(DbBase db, Object data, String clothing_id,String id) {
-        db.Update("u_outdepotsub", data, new { id, clothing_id });
+        db.Update("u_outdepotsub", data, new { code = id, clothing_id });
     }
     public void DeleteOutdepotSub(DbBase db, String id) {
         // Matches nums = 0 exactly, so lines with a null nums are kept, unlike DeleteIndepotSub
@@ -148,7 +148,7 @@ LEFT JOIN u_tmtake b ON a.code=b.code AND b.clothing_id = a.clothing_id
 WHERE a.code=@id", new { id });
     }
     public void UpdateMoveSetSub(DbBase db, Object data, String clothing_id,String id) {
-        db.Update("u_movesub", data, new { id, clothing_id });
+        db.Update("u_movesub", data, new { code = id, clothing_id });
     }
     public void DeleteMoveSetSub(DbBase db, String id) {
         db.Execute(@"DELETE a from dbo.u_movesub a WHERE a.code=@id and a.nums=0", new { id });
@@ -199,7 +199,7 @@ LEFT JOIN u_tmtake b ON a.code=b.code AND b.clothing_id = a.clothing_id
 WHERE a.code=@id", new { id });
     }
     public void UpdateMSellSetSub(DbBase db, Object data, String clothing_id,String id) {
-        db.Update("u_msellsub", data, new { id, clothing_id });
+        db.Update("u_msellsub", data, new { code = id, clothing_id });
     }
     public void DeleteMSellSetSub(DbBase db, String id) {
         db.Execute(@"DELETE a from dbo.u_msellsub a WHERE a.code=@id and a.nums=0", new { id });
