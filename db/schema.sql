@@ -124,7 +124,8 @@ CREATE TABLE b_style (
 
 -- correct
 -- Bill corrections (after a check, a scan, by discount). Stock: a depot's current (k_num) and
--- allocatable (p_num) stock, and its target stock (m_nums, stock database); the SKUs (b_clothing).
+-- allocatable (p_num) stock, and its target stock (m_nums, stock database); the SKUs (b_clothing)
+-- with their prices.
 CREATE TABLE b_stock (
     depot_id VARCHAR(50) NOT NULL,
     clothing_id VARCHAR(50) NOT NULL,
@@ -143,7 +144,10 @@ CREATE TABLE b_clothing (
     style_id VARCHAR(50) NULL,
     color_id VARCHAR(50) NULL,
     size_id VARCHAR(50) NULL,
-    clothingid VARCHAR(50) NULL
+    clothingid VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL
 );
 
 -- Scans: the scanned quantity of a SKU against a bill (u_tmtake, code = the bill), and the

@@ -45,13 +45,13 @@ namespace Cloud.DataService.BusinessLogic
 
         /// <summary>
         /// Adds item.nums of the clothing item.clothing_id to the receipt: under its style row
-        /// (made when the style has none yet), at the style's prices (cost, tag, retail; sold at
+        /// (made when the style has none yet), at the clothing's prices (cost, tag, retail; sold at
         /// retail, discount 1).
         /// </summary>
         public void AddSubForCloth(DbBase db, DbObject item, string id)
         {
-            DbObject cloth = db.QueryItem(@"SELECT b.style_id, s.j_cost, s.j_price, s.x_price
-FROM b_clothing b INNER JOIN b_style s ON s.id = b.style_id WHERE b.id = @clothing_id", new { clothing_id = item.GetString("clothing_id") });
+            DbObject cloth = db.QueryItem("SELECT style_id, j_cost, j_price, x_price FROM b_clothing WHERE id = @clothing_id",
+                new { clothing_id = item.GetString("clothing_id") });
             if (cloth.IsEmpty()) return;
             var price = new
             {

@@ -26,7 +26,7 @@ namespace Cloud.Public
         private static readonly Regex Into = new Regex(@"\bINTO\b", I);
         private static readonly Regex ChainPlus = new Regex(@"\+(?!=)(?=" + Operand + @"\|\|)|(?<=\|\|" + Operand + @")\+(?!=)");
         private static readonly Regex PlusAt = new Regex(@"\G\s*\+(?!=)");
-        private static readonly Regex NextStatement = new Regex(@"(?<!(?:\b(?:THEN|ELSE|BEGIN|AND|OR|NOT|AS)|[;,(])\s*)\n(?=\s*(?:UPDATE|DELETE|INSERT|MERGE|DROP|CREATE|TRUNCATE|DECLARE|IF)\b)", I);
+        private static readonly Regex NextStatement = new Regex(@"(?<!(?:\b(?:THEN|ELSE|BEGIN|AND|OR|NOT|AS)|[;,(])\s*)\n(?=[ \t]*(?:UPDATE|DELETE|INSERT|MERGE|DROP|CREATE|TRUNCATE|DECLARE|IF)\b)", I);
 
         /// <summary>Rewrites one batch of T-SQL into SQLite SQL.</summary>
         public static string Rewrite(string sql)
@@ -34,9 +34,10 @@ namespace Cloud.Public
             if (string.IsNullOrWhiteSpace(sql)) return sql;
             var lits = new List<string>();
             string s = Mask(sql, lits);
-            // T-SQL needs no ';' between statements: a line that starts a new one ends the last.
+            // T-SQL needs no ';' between statements: a line that starts a new one ends the last (not a WITH's own).
             List<int> ends = TopLevel(s, NextStatement);
-            for (int i = ends.Count - 1; i >= 0; i--) s = s.Insert(ends[i], ";");
+            for (int i = ends.Count - 1, from; i >= 0; i--)
+                if (!Regex.IsMatch(s.Substring(from = Math.Max(s.LastIndexOf(';', ends[i]) + 1, i > 0 ? ends[i - 1] : 0), ends[i] - from), @"^\s*WITH\b", I)) s = s.Insert(ends[i], ";");
             s = Regex.Replace(s, @"\s*\bWITH\s*\(\s*NOLOCK\s*\)|\s*\(\s*NOLOCK\s*\)", " ", I);
             s = Regex.Replace(s, @"\[dbo\]\.|\bdbo\.", "", I);
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
@@ -260,11 +261,8 @@ namespace Cloud.Public
             }
             Match left = Regex.Match(t.Groups[3].Value.StartsWith("LEFT", StringComparison.OrdinalIgnoreCase) ? rest : "", @"^(\S+)\s+(?:AS\s+)?(\w+)", I);
             if (left.Success) // a LEFT JOIN keeps every target row: join inside, then match the target by rowid
-            {
-                rest = "(SELECT " + alias + ".rowid AS rowid_, " + left.Groups[2].Value + ".* FROM " + t.Groups[1].Value + " AS " + alias + " LEFT JOIN "
-                    + left.Value + " ON " + cond + ") AS " + left.Groups[2].Value + rest.Substring(left.Length);
-                cond = alias + ".rowid = " + left.Groups[2].Value + ".rowid_";
-            }
+                (rest, cond) = ("(SELECT " + alias + ".rowid AS rowid_, " + left.Groups[2].Value + ".* FROM " + t.Groups[1].Value + " AS " + alias + " LEFT JOIN "
+                    + left.Value + " ON " + cond + ") AS " + left.Groups[2].Value + rest.Substring(left.Length), alias + ".rowid = " + left.Groups[2].Value + ".rowid_");
             List<int> where = TopLevel(rest, new Regex(@"\bWHERE\b", I));
             if (cond != null)
                 rest = where.Count > 0 ? rest.Substring(0, where[0]) + "WHERE (" + cond + ") AND (" + rest.Substring(where[0] + 5).TrimEnd() + ")"
