@@ -5,6 +5,11 @@ namespace Cloud.Public.Enum
     internal static class NamespaceMarker { }
 }
 
+namespace Cloud.Domain.BusinessLogic
+{
+    internal static class NamespaceMarker { }
+}
+
 namespace Cloud.Public.Utility
 {
     internal static class NamespaceMarker { }
@@ -20,12 +25,27 @@ namespace Cloud.Public.Extension
     internal static class NamespaceMarker { }
 }
 
-namespace Cloud.Public.BusinessLogic.domain.scm
+namespace Cloud.Domain.BusinessLogic.business
 {
     internal static class NamespaceMarker { }
 }
 
-namespace Cloud.Domain.BusinessLogic
+namespace Cloud.Domain.BusinessLogic.wholesale
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Entity.domain
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.BusinessLogic.sms
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.BusinessLogic.domain.scm
 {
     internal static class NamespaceMarker { }
 }

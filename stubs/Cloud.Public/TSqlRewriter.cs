@@ -43,6 +43,8 @@ namespace Cloud.Public
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
             s = Regex.Replace(s, @"(?<![\w""#\[])(##?[A-Za-z_]\w*)", "\"$1\"");
             s = Regex.Replace(s, @"\bCREATE\s+TABLE\s+(?=""#)", "CREATE TEMP TABLE ", I);
+            // A line that begins DELETE FROM begins a statement: T-SQL needs no ';' before it, SQLite does.
+            s = Regex.Replace(s, @"([^;\s(])(\s*\n\s*)(?=DELETE\s+FROM\b)", "$1;$2", I);
             s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(" + Name + @")\s+(?:AS\s+)?\1(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $2 AS $1", I);
             s = Regex.Replace(s, @"\bDELETE\s+(?!FROM\b)(" + Name + @")(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $1", I);
             // The date part of DATEDIFF/DATEPART/DATEADD is a bare word in T-SQL: pass it as text.
@@ -281,17 +283,17 @@ namespace Cloud.Public
             return string.Join(",", parts.ConvertAll(x => Regex.Replace(x, @"^\s*\w+\.(?=[\w""\[]+\s*=)", " ")));
         }
 
-        /// <summary>Turns SELECT cols INTO t FROM ... into CREATE [TEMP] TABLE t AS SELECT cols FROM ....</summary>
+        /// <summary>Turns [WITH ...] SELECT cols INTO t FROM ... into CREATE [TEMP] TABLE t AS [WITH ...] SELECT cols FROM ....</summary>
         private static string SelectInto(string st)
         {
-            Match head = Regex.Match(st, @"^(\s*)SELECT\b", I);
+            Match head = Regex.Match(st, @"^(\s*)(?=SELECT\b|WITH\b)", I);
             List<int> into = head.Success ? TopLevel(st, Into) : null;
             if (into == null || into.Count == 0) return st;
             Match m = new Regex(@"\GINTO\s+(" + Name + @")\s*", I).Match(st, into[0]);
             if (!m.Success) return st;
             string table = m.Groups[1].Value;
             return head.Groups[1].Value + (table.Contains("#") ? "CREATE TEMP TABLE " : "CREATE TABLE ") + table
-                + " AS SELECT" + st.Substring(head.Length, into[0] - head.Length) + " " + st.Substring(m.Index + m.Length);
+                + " AS " + st.Substring(head.Length, into[0] - head.Length) + " " + st.Substring(m.Index + m.Length);
         }
     }
 }
