@@ -118,7 +118,7 @@ namespace CALDATIX.System.BusinessLogic.query
             // share a query, and some ids use a query with a different number.
             CloudDataEntity backData = new CloudDataEntity();//返回数据格式化实体
             int menuid = self.Get("menuid").ToInt32();
-            using (DbBase dbBase = self.GetDbBase())
+            using (DbFactory dbBase = self.GetDbBase())
             {
                 DACopyformQuery daCopyformQuery = new DACopyformQuery();
                 //1020106	商品计划单 拷贝为商品计划单
@@ -745,12 +745,13 @@ namespace CALDATIX.System.BusinessLogic.query
                 DbArray data = new DbArray();
                 foreach (DbObject t1 in unionall)
                 {
-                    // Only clothing_id, nums, s_price, get_s_price and comment go into the merge.
+                    // Only clothing_id, nums, x_price, s_price, get_s_price and comment go into the merge.
                     // Every other price the new details need comes from the target type's own
                     // query.
                     DbObject dataObj = new DbObject();
                     dataObj.Add("clothing_id", t1.GetString("clothing_id"));
                     dataObj.Add("nums", t1.GetInt32("nums"));
+                    dataObj.Add("x_price", t1.GetDecimal("x_price"));
                     dataObj.Add("s_price", t1.GetDecimal("s_price"));
                     dataObj.Add("get_s_price", t1.GetDecimal("get_s_price"));
                     // An empty or missing comment becomes a single space, so every merged row
@@ -778,6 +779,7 @@ namespace CALDATIX.System.BusinessLogic.query
                                                                            // are never kept apart.
                                                                            g.Key.clothing_id,
                                                                            nums = g.Sum(j => j.GetInt32("nums")),
+                                                                           x_price = g.Max(j => j.GetDecimal("x_price")),
                                                                            s_price = g.Max(j => j.GetDecimal("s_price")),
                                                                            get_s_price = g.Max(j => j.GetDecimal("get_s_price")),
                                                                            comment = g.Max(j => j.GetString("comment"))
@@ -918,7 +920,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     {
                         // The box id is padded to five digits with a leading L: boxid "12" becomes
                         // "L00012". PadLeft never truncates, so "123456" becomes "L123456".
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020106style(dbBase, ds);
                     }
                     //更新汇总数据
@@ -1018,7 +1020,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020115style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020115style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020115(dbBase, id);
@@ -1113,7 +1115,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020107style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020107style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020107(dbBase, id);
@@ -1210,7 +1212,7 @@ namespace CALDATIX.System.BusinessLogic.query
 
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020108style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020108(dbBase, id);
@@ -1304,7 +1306,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020109style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020109style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020109(dbBase, id);
@@ -1397,7 +1399,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020110style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020110style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020110(dbBase, id);
@@ -1491,7 +1493,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020111style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020111style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020111(dbBase, id);
@@ -1598,7 +1600,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020101style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020101style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020101(dbBase, id);
@@ -1692,7 +1694,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1021001style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1021001style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1021001(dbBase, id);
@@ -1787,7 +1789,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1021002style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1021002style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1021002(dbBase, id);
@@ -1885,8 +1887,8 @@ namespace CALDATIX.System.BusinessLogic.query
                         // get_s_price and get_discount, so the add1022001style call receives them.
                         var ds = new
                         {
-                            id1 = g2.GetString("id"),
-                            parent = id,
+                            id = g2.GetString("id"),
+                            code = id,
                             boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'),
                             style_id = g2.GetValue("style_id"),
                             nums = g2.GetValue("nums"),
@@ -2026,8 +2028,8 @@ namespace CALDATIX.System.BusinessLogic.query
                     {
                         var ds = new
                         {
-                            id1 = g2.GetString("id"),
-                            parent = id,
+                            id = g2.GetString("id"),
+                            code = id,
                             boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'),
                             style_id = g2.GetValue("style_id"),
                             nums = g2.GetValue("nums"),
@@ -2139,7 +2141,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1022003style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1022003style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1022003(dbBase, id);
@@ -2253,8 +2255,8 @@ namespace CALDATIX.System.BusinessLogic.query
                         // fields filled in the pricing loop.
                         var ds = new
                         {
-                            id1 = g2.GetString("id"),
-                            parent = id,
+                            id = g2.GetString("id"),
+                            code = id,
                             boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'),
                             style_id = g2.GetValue("style_id"),
                             nums = g2.GetValue("nums"),
@@ -2370,7 +2372,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1023001style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1023001style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1023001(dbBase, id);
@@ -2465,7 +2467,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1023003style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1023003style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1023003(dbBase, id);
@@ -2562,7 +2564,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1023004style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1023004style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1023004(dbBase, id);
@@ -2655,7 +2657,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1023005style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1023005style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1023005(dbBase, id);
@@ -2750,7 +2752,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1021008style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1021008style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1021008(dbBase, id);
@@ -2847,7 +2849,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020113style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020113style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020113(dbBase, id);
@@ -2949,7 +2951,7 @@ namespace CALDATIX.System.BusinessLogic.query
                     DbArray dbstyles = dacpform.get1020114style(dbBase, id);
                     foreach (DbObject g2 in dbstyles)
                     {
-                        var ds = new { id1 = g2.GetString("id"), parent = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
+                        var ds = new { id = g2.GetString("id"), code = id, boxid = "L" + g2.GetString("boxid").PadLeft(5, '0'), style_id = g2.GetValue("style_id"), nums = g2.GetValue("nums"), j_cost = g2.GetValue("j_cost"), j_price = g2.GetValue("j_price"), x_price = g2.GetValue("x_price"), discount = g2.GetValue("discount"), s_price = g2.GetValue("s_price"), comment = g2.GetValue("comment") };
                         dacpform.add1020114style(dbBase, ds);
                     }
                     DbObject t3 = dacpform.getsummany1020114(dbBase, id);
@@ -3047,8 +3049,8 @@ namespace CALDATIX.System.BusinessLogic.query
                                 sure = 0,
                                 code = formBill.GetID(dbBase, EnumFormType.TmBox, self.UserId, boxId),
                                 bill = billInfo.GetString("code"),
-                                parent = id,
-                                boxno = sellboxNo,
+                                cz_id = id,
+                                sellbox = sellboxNo,
                                 boxtype = boxType,
                                 depot_id = billInfo.GetValue("depot_id"),
                                 znums = 0,
