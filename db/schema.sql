@@ -607,24 +607,13 @@ CREATE TABLE stock_depot_data (
     m_nums INT NULL
 );
 
--- Scans: the scanned quantity of a SKU against a bill (u_tmtake, above: cz_nums added), and the
--- cartons packed for a bill (u_tmbox.cz_id = the bill) with their SKUs.
-CREATE TABLE u_tmbox (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    cz_id VARCHAR(50) NULL
-);
-
-CREATE TABLE u_tmboxsub (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    code VARCHAR(50) NULL,
-    clothing_id VARCHAR(50) NULL,
-    nums INT NULL
-);
+-- Scans: the scanned quantity of a SKU against a bill (u_tmtake, above: cz_nums added); the
+-- cartons packed for a bill (u_tmbox.cz_id = the bill, u_tmboxsub) are with the copy's tables below.
 
 -- Bills the corrections cut back: a head (u_<bill>), its style rows (u_<bill>style) and its size
 -- lines (u_<bill>sub: code = the head, style_code = the style row). The pick-up sale (u_selljh)
--- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above, with the columns added.)
-
+-- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above and the u_indepot tables
+-- below, with the columns added.)
 CREATE TABLE u_outdepot (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
@@ -904,52 +893,6 @@ CREATE TABLE u_outindentsetsub (
     comment VARCHAR(200) NULL
 );
 
-CREATE TABLE u_indepot (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    code VARCHAR(50) NULL,
-    depot_id VARCHAR(50) NULL,
-    setdepot_id VARCHAR(50) NULL,
-    cz_id VARCHAR(50) NULL,
-    sure INT NULL,
-    chk_sure INT NULL,
-    source VARCHAR(50) NULL,
-    remark VARCHAR(200) NULL,
-    znums INT NULL,
-    spsums DECIMAL(18,2) NULL,
-    jcsums DECIMAL(18,2) NULL,
-    xpsums DECIMAL(18,2) NULL,
-    jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
-);
-
-CREATE TABLE u_indepotstyle (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    code VARCHAR(50) NULL,
-    boxid VARCHAR(50) NULL,
-    style_id VARCHAR(50) NULL,
-    nums INT NULL,
-    j_cost DECIMAL(18,2) NULL,
-    j_price DECIMAL(18,2) NULL,
-    x_price DECIMAL(18,2) NULL,
-    discount DECIMAL(18,6) NULL,
-    s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
-);
-
-CREATE TABLE u_indepotsub (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    code VARCHAR(50) NULL,
-    style_code VARCHAR(50) NULL,
-    clothing_id VARCHAR(50) NULL,
-    nums INT NULL,
-    j_cost DECIMAL(18,2) NULL,
-    j_price DECIMAL(18,2) NULL,
-    x_price DECIMAL(18,2) NULL,
-    discount DECIMAL(18,6) NULL,
-    s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
-);
-
 CREATE TABLE u_indepotplan (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
@@ -1158,7 +1101,14 @@ CREATE TABLE u_indepot (
     cr_name VARCHAR(50) NULL,
     cr_date DATETIME NULL,
     chk_date DATETIME NULL,
-    sure_date DATETIME NULL
+    sure_date DATETIME NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    source VARCHAR(50) NULL,
+    remark VARCHAR(200) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_indepotstyle (
