@@ -130,7 +130,15 @@ CREATE TABLE b_merchant (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     parentid VARCHAR(50) NULL,
     merchantid VARCHAR(50) NULL,
-    s_name VARCHAR(100) NULL
+    s_name VARCHAR(100) NULL,
+    m_type INT NULL,
+    p_xysums DECIMAL(18,2) NULL,
+    p_dh_backrate DECIMAL(18,2) NULL,
+    p_bh_backrate DECIMAL(18,2) NULL,
+    p_ph_backrate DECIMAL(18,2) NULL,
+    p_dx_backrate DECIMAL(18,2) NULL,
+    p_md_backrate DECIMAL(18,2) NULL,
+    p_th_day INT NULL
 );
 
 CREATE TABLE b_supplier (
@@ -171,7 +179,10 @@ CREATE TABLE b_style (
     st_stylist VARCHAR(50) NULL,
     st_price VARCHAR(50) NULL,
     unit VARCHAR(20) NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    px_price DECIMAL(18,2) NULL,
+    pj_price DECIMAL(18,2) NULL,
+    h_cost DECIMAL(18,2) NULL
 );
 
 -- Data sync (V+ / Next)
@@ -228,12 +239,14 @@ CREATE TABLE b_sizegroup (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     name VARCHAR(50) NULL,
-    states INT NULL
+    states INT NULL,
+    showorder INT NULL
 );
 
 CREATE TABLE b_sizegroups (
     code VARCHAR(50) NULL,
-    size_id VARCHAR(50) NULL
+    size_id VARCHAR(50) NULL,
+    rptsize_id VARCHAR(50) NULL
 );
 
 CREATE TABLE b_clothing (
@@ -252,7 +265,8 @@ CREATE TABLE b_clothing (
 
 CREATE TABLE b_clothingsub (
     code VARCHAR(50) NULL,
-    tmid VARCHAR(50) NULL
+    tmid VARCHAR(50) NULL,
+    clothingid VARCHAR(50) NULL
 );
 
 CREATE TABLE view_dptype (
@@ -612,8 +626,8 @@ CREATE TABLE stock_depot_data (
 
 -- Bills the corrections cut back: a head (u_<bill>), its style rows (u_<bill>style) and its size
 -- lines (u_<bill>sub: code = the head, style_code = the style row). The pick-up sale (u_selljh)
--- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above and the u_indepot tables
--- below, with the columns added.)
+-- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above, u_indepot* and u_quota,
+-- u_quotasub below, with the columns added.)
 CREATE TABLE u_outdepot (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
@@ -644,42 +658,11 @@ CREATE TABLE u_outdepotstyle (
     comment VARCHAR(200) NULL
 );
 
-CREATE TABLE u_quota (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    code VARCHAR(50) NULL,
-    depot_id VARCHAR(50) NULL,
-    setdepot_id VARCHAR(50) NULL,
-    cz_id VARCHAR(50) NULL,
-    sure INT NULL,
-    chk_sure INT NULL,
-    ov_sure INT NULL,
-    znums INT NULL,
-    spsums DECIMAL(18,2) NULL,
-    jcsums DECIMAL(18,2) NULL,
-    xpsums DECIMAL(18,2) NULL,
-    jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
-);
-
 CREATE TABLE u_quotastyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     boxid VARCHAR(50) NULL,
     style_id VARCHAR(50) NULL,
-    nums INT NULL,
-    j_cost DECIMAL(18,2) NULL,
-    j_price DECIMAL(18,2) NULL,
-    x_price DECIMAL(18,2) NULL,
-    discount DECIMAL(18,6) NULL,
-    s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
-);
-
-CREATE TABLE u_quotasub (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    code VARCHAR(50) NULL,
-    style_code VARCHAR(50) NULL,
-    clothing_id VARCHAR(50) NULL,
     nums INT NULL,
     j_cost DECIMAL(18,2) NULL,
     j_price DECIMAL(18,2) NULL,
@@ -1171,4 +1154,103 @@ CREATE TABLE u_sellpick (
     box_count INT NULL,
     tz_name VARCHAR(50) NULL,
     tz_date DATETIME NULL
+);
+
+-- query: sizes of style groups, a style's colours and sizes, stock-in bills, demand and
+-- allocation lines, bill print counts, merchant accounts and the merchant return-control views.
+CREATE TABLE b_stylesubc (
+    style_id VARCHAR(50) NOT NULL,
+    color_id VARCHAR(50) NOT NULL,
+    stylecolor INT NULL,
+    image_url VARCHAR(500) NULL
+);
+
+CREATE TABLE b_stylesubs (
+    style_id VARCHAR(50) NOT NULL,
+    size_id VARCHAR(50) NOT NULL,
+    states INT NULL
+);
+
+CREATE TABLE u_retailsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_quota (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    chk_sure INT NULL,
+    ov_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_quotasub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    id VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE sys_form_printinfo (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    prn_count INT NULL,
+    prn_name VARCHAR(50) NULL,
+    prn_date DATETIME NULL
+);
+
+CREATE TABLE s_merchant_account (
+    merchant_id VARCHAR(50) NOT NULL PRIMARY KEY,
+    yfsums DECIMAL(18,2) NULL,
+    yssums DECIMAL(18,2) NULL,
+    tzsums DECIMAL(18,2) NULL,
+    fcsums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_merchant_outindent_control_sums (
+    merchant_id VARCHAR(50) NULL,
+    fc_sums DECIMAL(18,2) NULL,
+    kt_sums DECIMAL(18,2) NULL,
+    thtz_sums DECIMAL(18,2) NULL,
+    spzy_sums DECIMAL(18,2) NULL,
+    thws_sums DECIMAL(18,2) NULL,
+    th_sums DECIMAL(18,2) NULL,
+    thzy_sums DECIMAL(18,2) NULL,
+    yxkt_sums1 DECIMAL(18,2) NULL,
+    yxkt_sums2 DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_merchant_account_records_ovsure (
+    merchant_id VARCHAR(50) NULL,
+    phwf_sums DECIMAL(18,2) NULL,
+    phfc_sums DECIMAL(18,2) NULL
+);
+
+-- query: the size and colour views the demand gap reads.
+CREATE TABLE view_b_size (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sizeid VARCHAR(50) NULL,
+    showorder INT NULL
+);
+
+CREATE TABLE view_b_color (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    colorname VARCHAR(50) NULL
 );
