@@ -263,7 +263,10 @@ CREATE TABLE b_clothing (
     size_id VARCHAR(50) NULL,
     styleid VARCHAR(50) NULL,
     colorid VARCHAR(50) NULL,
-    sizeid VARCHAR(50) NULL
+    sizeid VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL
 );
 
 CREATE TABLE b_clothingsub (
@@ -378,14 +381,28 @@ CREATE TABLE u_sell (
     byref INT NULL,
     sure INT NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_sellsub (
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums DECIMAL(18,2) NULL,
-    id VARCHAR(50) NULL
+    id VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_logistics (
@@ -596,7 +613,13 @@ CREATE TABLE u_outdepotsub (
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
-    x_price DECIMAL(18,2) NULL
+    x_price DECIMAL(18,2) NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_tmtake (
@@ -604,7 +627,8 @@ CREATE TABLE u_tmtake (
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
-    d_nums INT NULL
+    d_nums INT NULL,
+    cz_nums INT NULL
 );
 
 -- copybill (issue 5): the copy's table types, the bills it copies between, their boxes.
@@ -711,7 +735,11 @@ CREATE TABLE u_indepot (
     cz_id VARCHAR(50) NULL,
     byref INT NULL,
     sure_name VARCHAR(50) NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    source VARCHAR(50) NULL,
+    remark VARCHAR(200) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_indepotstyle (
@@ -811,14 +839,28 @@ CREATE TABLE u_quota (
     byref INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_quotasub (
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
-    id VARCHAR(50) NOT NULL PRIMARY KEY
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE sys_form_printinfo (
@@ -885,12 +927,7 @@ CREATE TABLE u_merchantcert (
 
 -- The bills the check reads: a head (cz_id = the bill it refers to when byref > 0; sure > 0
 -- approved; ov_sure closed) and its size lines (code = the head's id).
-CREATE TABLE u_plansub (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    code VARCHAR(50) NULL,
-    clothing_id VARCHAR(50) NULL,
-    nums INT NULL
-);
+
 
 CREATE TABLE u_indepotplan (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
@@ -904,14 +941,28 @@ CREATE TABLE u_indepotplan (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_indepotplansub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outdepot (
@@ -926,7 +977,14 @@ CREATE TABLE u_outdepot (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_selljh (
@@ -941,14 +999,28 @@ CREATE TABLE u_selljh (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_selljhsub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_moveplan (
@@ -963,14 +1035,32 @@ CREATE TABLE u_moveplan (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    get_money DECIMAL(18,2) NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_moveplansub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_move (
@@ -985,14 +1075,28 @@ CREATE TABLE u_move (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_movesub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_msell (
@@ -1007,14 +1111,32 @@ CREATE TABLE u_msell (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    get_money DECIMAL(18,2) NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_msellsub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outindentsq (
@@ -1029,14 +1151,28 @@ CREATE TABLE u_outindentsq (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_outindentsqsub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outindentchk (
@@ -1073,12 +1209,208 @@ CREATE TABLE u_outindentset (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_outindentsetsub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+-- Scans: the scanned quantity of a SKU against a bill (u_tmtake, above: cz_nums added); the
+-- cartons packed for a bill (u_tmbox.cz_id = the bill, u_tmboxsub) are with the copy's tables below.
+-- Bills the corrections cut back: a head (u_<bill>), its style rows (u_<bill>style) and its size
+-- lines (u_<bill>sub: code = the head, style_code = the style row). The pick-up sale (u_selljh)
+-- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above, u_indepot* and u_quota,
+-- u_quotasub below, with the columns added.)
+CREATE TABLE u_outdepotstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_quotastyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_sellstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_moveplanstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_movestyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_msellstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindentsetstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_indepotplanstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindentsqstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindent (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL,
+    chk_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_outindentstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindentsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );

@@ -44,3 +44,13 @@ namespace Cloud.Public.BusinessLogic.sms
 {
     internal static class NamespaceMarker { }
 }
+
+namespace Cloud.Public.BusinessLogic.domain.scm
+{
+    internal static class NamespaceMarker { }
+}
+
+namespace Cloud.Public.Entity.formcheck
+{
+    internal static class NamespaceMarker { }
+}

@@ -195,18 +195,17 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void OutStockOrder_NeedsTheOrder_AndStopsAtItsTwoStatementInsert()
+        public void OutStockOrder_NeedsTheOrder_BooksTheAdjustment_AndStopsAtTheIfBlockOfItsLines()
         {
             var e = Assert.Throws<ResultException>(() => Call("business.rabbitMQ.outstock.order.tonext.do", @"""params"":{""ids"":""O9""}"));
             Assert.Equal("原订单不存在：O9", e.Message);
 
             db.Exec(@"INSERT INTO u_order(id,depot_id,vipuser_id,cr_name) VALUES('O1','D01','V1','web');
                 INSERT INTO u_ordersub(code,clothing_id,nums,x_price,discount,s_price,fcalcsums,by_stock_out) VALUES('O1','K1',2,159,0.9,143.1,286.2,1)");
-            // The out-stock order and its adjustment bill are written and committed; reading the
-            // lines back then runs UPDATE a SET a.x = .. FROM #data a (an alias with no join),
-            // beyond the stand-in: the error surfaces after the commit.
+            // The adjustment bill is booked and committed; reading its lines back starts with an
+            // IF OBJECT_ID(...) block, beyond the stand-in: the error surfaces there.
             var sql = Assert.Throws<SqliteException>(() => Call("business.rabbitMQ.outstock.order.tonext.do", @"""params"":{""ids"":""O1""}"));
-            Assert.Contains("near \".\"", sql.Message);
+            Assert.Contains("near \"IF\"", sql.Message);
             Assert.Single(db.Query("SELECT id FROM u_orderoutstock"));
         }
 
