@@ -2,6 +2,7 @@
 // prices from its styles' current prices, by the bill's menu.
 using System.Collections.Generic;
 using Cloud.Public;
+using Cloud.Public.Entity;
 
 namespace Cloud.Public.BusinessLogic.system
 {
