@@ -125,7 +125,7 @@ namespace CALDATIX.System.BusinessLogic
                 //更新-删除关联的报表参数
                 m_db.Delete("s_report_params", new
                 {
-                    report_id = main_id
+                    code = main_id
                 });
 
 
@@ -522,15 +522,15 @@ namespace CALDATIX.System.BusinessLogic
                     if (this.self.Params.CheckParameter("add")){
                         //添加
                         m_DAReportTools.addRole(m_db, new {
-                            code_role_type=Cloud.Public.Entity.enum_role_type.报表工具,
-                            obj_id = m_Row_item.GetString("id"),
+                            role_type=Cloud.Public.Entity.enum_role_type.报表工具,
+                            data_id = m_Row_item.GetString("id"),
                             role_id=role_id
                         });
                     }else{
                         //删除
                         m_DAReportTools.delRole(m_db, new {
-                            code_role_type = Cloud.Public.Entity.enum_role_type.报表工具,
-                            obj_id = m_Row_item.GetString("id"),
+                            role_type = Cloud.Public.Entity.enum_role_type.报表工具,
+                            data_id = m_Row_item.GetString("id"),
                             role_id = role_id
                         });
 

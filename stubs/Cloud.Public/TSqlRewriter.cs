@@ -35,9 +35,15 @@ namespace Cloud.Public
             string s = Mask(sql, lits);
             s = Regex.Replace(s, @"\s*\bWITH\s*\(\s*NOLOCK\s*\)|\s*\(\s*NOLOCK\s*\)", " ", I);
             s = Regex.Replace(s, @"\[dbo\]\.|\bdbo\.", "", I);
+            s = Regex.Replace(s, @"\bSET\s+NOCOUNT\s+(?:ON|OFF)\b\s*;?", " ", I);
+            s = Regex.Replace(s, @"\bTRUNCATE\s+TABLE\b", "DELETE FROM", I);
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
             s = Regex.Replace(s, @"(?<![\w""#\[])(##?[A-Za-z_]\w*)", "\"$1\"");
-            s = Regex.Replace(s, @"\bCREATE\s+TABLE\s+(?=""#)", "CREATE TEMP TABLE ", I);
+            // A ##global table outlives its connection (other calls read it): only #local ones are TEMP.
+            s = Regex.Replace(s, @"\bCREATE\s+TABLE\s+(?=""#(?!#))", "CREATE TEMP TABLE ", I);
+            // DELETE a FROM t a, s b WHERE c deletes the rows of t that some row of s b matches.
+            s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(" + Name + @")\s+(?:AS\s+)?\1\s*,([^;]*?)\bWHERE\b([^;]*?)(?=;|$)",
+                "DELETE FROM $2 AS $1 WHERE EXISTS (SELECT 1 FROM $3 WHERE $4)", I);
             s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(" + Name + @")\s+(?:AS\s+)?\1(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $2 AS $1", I);
             s = Regex.Replace(s, @"\bDELETE\s+(?!FROM\b)(" + Name + @")(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $1", I);
             // The date part of DATEDIFF/DATEPART/DATEADD is a bare word in T-SQL: pass it as text.
@@ -279,7 +285,7 @@ namespace Cloud.Public
             Match m = new Regex(@"\GINTO\s+(" + Name + @")\s*", I).Match(st, into[0]);
             if (!m.Success) return st;
             string table = m.Groups[1].Value;
-            return head.Groups[1].Value + (table.Contains("#") ? "CREATE TEMP TABLE " : "CREATE TABLE ") + table
+            return head.Groups[1].Value + (table.Contains("#") && !table.Contains("##") ? "CREATE TEMP TABLE " : "CREATE TABLE ") + table
                 + " AS SELECT" + st.Substring(head.Length, into[0] - head.Length) + " " + st.Substring(m.Index + m.Length);
         }
     }
