@@ -108,5 +108,79 @@ namespace CALDATIX.Tests
             Assert.Equal(new[] { "r1", "r2" }, db.Query("SELECT id FROM stock_jxc_records ORDER BY id").Select(r => r.GetString("id")));
             Assert.Equal("k0", db.Query("SELECT keycode FROM b_jxc_stockset").Single().GetString("keycode"));
         }
+
+        // ---- reference data of the two-dimensional bill editor ----
+
+        private void StyleStock()
+        {
+            db.Exec(@"INSERT INTO b_size(id,sizeid,sizename,showorder) VALUES('Z1','S','S',1),('Z2','M','M',2);
+                INSERT INTO b_clothing(id,style_id,color_id,size_id) VALUES('C1','S1','RED','Z1'),('C2','S1','RED','Z2');
+                INSERT INTO b_stock(id,depot_id,clothing_id,k_num,p_num,zt_num) VALUES('a','D01','C1',5,3,1),('b','D01','C2',2,2,0),('c','D02','C1',7,7,0);
+                INSERT INTO u_retail(id,depot_id,sure,sure_date) VALUES('RT1','D02',1,@day);
+                INSERT INTO u_retailsub(code,clothing_id,nums) VALUES('RT1','C2',4)", new { day = DateTime.Now.AddDays(-2) });
+        }
+
+        private static string EditRequest(int menuid, int type = 1, string style = "S1")
+        {
+            return AdminJobsTests.Request(new { style_id = style, color_id = "RED", menuid }, new { setdepot_id = "D01", depot_id = "D02" }, type);
+        }
+
+        /// <summary>The figures given, as label:sizes/total.</summary>
+        private string Figures(int menuid, int type = 1)
+        {
+            var rows = JsonHelper.JsonToDbArray(db.Call("system.query.formedit.data.get", EditRequest(menuid, type)).Data);
+            return string.Join(",", rows.Select(r => r.GetString("d_type") + ":" + r.GetInt32("s1") + "/" + r.GetInt32("s2") + "/" + r.GetInt32("sall")));
+        }
+
+        [Fact]
+        public void FormEditData_GivesTheMenusChosenFiguresBySize()
+        {
+            StyleStock();
+            db.Exec("INSERT INTO s_formedit_info(menuid,info_id,selection) VALUES(1021002,'1001',1),(1021002,'2004',1),(1021002,'2001',0)");
+            var result = db.Call("system.query.formedit.data.get", EditRequest(1021002));
+            Assert.Equal("发货地目前库存:5/2/7,收货地销售明细:0/4/4", Figures(1021002));
+            Assert.Equal(new[] { "S", "M" }, JsonHelper.JsonToDbArray(result.MessageInfo).Select(s => s.GetString("sizeid")));
+        }
+
+        [Theory]
+        [InlineData(1021001, 1, "发货地销售明细,发货地15天销售,发货地7天销售,发货地目前库存,发货地在途库存,发货地总库存,发货地可配库存,收货地销售明细,收货地15天销售,收货地7天销售,收货地目前库存,收货地在途库存,收货地总库存,收货地已配未发")]
+        [InlineData(1020108, 1, "发货地在途库存,收货地销售明细,收货地15天销售,收货地7天销售,收货地目前库存,收货地在途库存,收货地总库存")]
+        [InlineData(1021002, 4, "发货地销售明细,发货地目前库存,发货地在途库存,发货地可配库存,发货地总库存")]
+        [InlineData(1021002, 2, "发货地目前库存,发货地可配库存,收货地销售明细,收货地目前库存,收货地在途库存")]
+        [InlineData(3001001, 4, "收货地销售明细,收货地目前库存,收货地在途库存")]
+        [InlineData(1021008, 1, "发货地销售明细,发货地15天销售,发货地7天销售,发货地目前库存,发货地可配库存")]
+        public void FormEditData_WithoutSettings_ShowsWhatTheUserAndMenuAllow(int menuid, int type, string expected)
+        {
+            StyleStock();
+            var rows = JsonHelper.JsonToDbArray(db.Call("system.query.formedit.data.get", EditRequest(menuid, type)).Data);
+            Assert.Equal(expected, string.Join(",", rows.Select(r => r.GetString("d_type"))));
+        }
+
+        [Fact]
+        public void FormEditData_ForTheReceivingMenu_ReadsTheReceivingDepotAsSender()
+        {
+            StyleStock();
+            Assert.Contains("发货地目前库存:7/0/7", Figures(1021008));
+            Assert.Contains("发货地7天销售:0/4/4", Figures(1021008));
+        }
+
+        [Fact]
+        public void FormEditParamsSet_RefreshesTheCachedSettingsOfEachMenu()
+        {
+            StyleStock();
+            db.Exec("INSERT INTO view_formedit_menu(menuid) VALUES(1021002); INSERT INTO s_formedit_info(menuid,info_id,selection) VALUES(1021002,'1001',1),(1021002,'2001',0)");
+            Assert.Equal("发货地目前库存:5/2/7", Figures(1021002));
+            db.Exec("UPDATE s_formedit_info SET selection = 1 - selection");
+            Assert.Equal("发货地目前库存:5/2/7", Figures(1021002));
+            db.Call("system.query.formedit.data.params.set", AdminJobsTests.Request(null));
+            Assert.Equal("收货地目前库存:7/0/7", Figures(1021002));
+        }
+
+        [Fact]
+        public void FormEditData_RequiresTheStyle()
+        {
+            var e = Assert.Throws<ResultException>(() => db.Call("system.query.formedit.data.get", EditRequest(1021002, 1, "")));
+            Assert.Equal("款式编号不能为空！", e.Message);
+        }
     }
 }
