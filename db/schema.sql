@@ -130,7 +130,15 @@ CREATE TABLE b_merchant (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     parentid VARCHAR(50) NULL,
     merchantid VARCHAR(50) NULL,
-    s_name VARCHAR(100) NULL
+    s_name VARCHAR(100) NULL,
+    m_type INT NULL,
+    p_xysums DECIMAL(18,2) NULL,
+    p_dh_backrate DECIMAL(18,2) NULL,
+    p_bh_backrate DECIMAL(18,2) NULL,
+    p_ph_backrate DECIMAL(18,2) NULL,
+    p_dx_backrate DECIMAL(18,2) NULL,
+    p_md_backrate DECIMAL(18,2) NULL,
+    p_th_day INT NULL
 );
 
 CREATE TABLE b_supplier (
@@ -169,7 +177,10 @@ CREATE TABLE b_style (
     st_stylist VARCHAR(50) NULL,
     st_price VARCHAR(50) NULL,
     unit VARCHAR(20) NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    px_price DECIMAL(18,2) NULL,
+    pj_price DECIMAL(18,2) NULL,
+    h_cost DECIMAL(18,2) NULL
 );
 
 -- Data sync (V+ / Next)
@@ -226,12 +237,14 @@ CREATE TABLE b_sizegroup (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     name VARCHAR(50) NULL,
-    states INT NULL
+    states INT NULL,
+    showorder INT NULL
 );
 
 CREATE TABLE b_sizegroups (
     code VARCHAR(50) NULL,
-    size_id VARCHAR(50) NULL
+    size_id VARCHAR(50) NULL,
+    rptsize_id VARCHAR(50) NULL
 );
 
 CREATE TABLE b_clothing (
@@ -247,7 +260,8 @@ CREATE TABLE b_clothing (
 
 CREATE TABLE b_clothingsub (
     code VARCHAR(50) NULL,
-    tmid VARCHAR(50) NULL
+    tmid VARCHAR(50) NULL,
+    clothingid VARCHAR(50) NULL
 );
 
 CREATE TABLE view_dptype (
@@ -277,7 +291,10 @@ CREATE TABLE b_stock (
     clothing_id VARCHAR(50) NOT NULL,
     k_num DECIMAL(18,2) NULL,
     p_num DECIMAL(18,2) NULL,
-    zt_num DECIMAL(18,2) NULL
+    zt_num DECIMAL(18,2) NULL,
+    id VARCHAR(50) NULL,
+    ec_znum DECIMAL(18,2) NULL,
+    cr_date DATETIME NULL
 );
 
 CREATE TABLE b_stock_share (
@@ -667,24 +684,8 @@ CREATE TABLE view_formedit_menu (
     menuid INT NOT NULL PRIMARY KEY
 );
 
--- Stock by depot and size line (k current, zt in transit, p allocatable), the stock movements
--- it is recalculated from, and the merchant balances with the records they are re-totalled from.
-CREATE TABLE b_clothing (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    style_id VARCHAR(50) NULL
-);
-
-CREATE TABLE b_stock (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    depot_id VARCHAR(50) NULL,
-    clothing_id VARCHAR(50) NULL,
-    k_num INT NULL,
-    p_num INT NULL,
-    zt_num INT NULL,
-    ec_znum INT NULL,
-    cr_date DATETIME NULL
-);
-
+-- Stock recalculation: the movements b_stock (above; k current, zt in transit, p allocatable) is
+-- rebuilt from, and the records the merchant balances (s_merchant_account, above) are re-totalled from.
 CREATE TABLE b_stock_total (
     depot_id VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
@@ -707,16 +708,6 @@ CREATE TABLE view_stock_formquota (
     fh_nums INT NULL
 );
 
-CREATE TABLE s_merchant_account (
-    merchant_id VARCHAR(50) NOT NULL PRIMARY KEY,
-    yfsums DECIMAL(18,2) NULL,
-    yssums DECIMAL(18,2) NULL,
-    phwf_sums DECIMAL(18,2) NULL,
-    phfc_sums DECIMAL(18,2) NULL,
-    cr_date DATETIME NULL,
-    cr_name VARCHAR(50) NULL
-);
-
 CREATE TABLE view_merchant_account_records (
     merchant_id VARCHAR(50) NULL,
     fc_sums DECIMAL(18,2) NULL,
@@ -724,12 +715,6 @@ CREATE TABLE view_merchant_account_records (
     kq_sums DECIMAL(18,2) NULL,
     th_sums DECIMAL(18,2) NULL,
     ys_sums DECIMAL(18,2) NULL
-);
-
-CREATE TABLE view_merchant_account_records_ovsure (
-    merchant_id VARCHAR(50) NULL,
-    phwf_sums DECIMAL(18,2) NULL,
-    phfc_sums DECIMAL(18,2) NULL
 );
 
 -- Period close: the stock movements up to a date are carried into stock_jxc_records, and the
@@ -782,4 +767,87 @@ CREATE TABLE b_jxc_stockset (
     jzdate DATETIME NULL,
     opername VARCHAR(50) NULL,
     opertime DATETIME NULL
+);
+
+-- query: sizes of style groups, a style's colours and sizes, stock-in bills, demand and
+-- allocation lines, bill print counts, merchant accounts and the merchant return-control views.
+CREATE TABLE b_stylesubc (
+    style_id VARCHAR(50) NOT NULL,
+    color_id VARCHAR(50) NOT NULL,
+    stylecolor INT NULL,
+    image_url VARCHAR(500) NULL
+);
+
+CREATE TABLE b_stylesubs (
+    style_id VARCHAR(50) NOT NULL,
+    size_id VARCHAR(50) NOT NULL,
+    states INT NULL
+);
+
+CREATE TABLE u_retailsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_quota (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL
+);
+
+CREATE TABLE u_quotasub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_indepot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sure INT NULL
+);
+
+CREATE TABLE u_indepotsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE sys_form_printinfo (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    prn_count INT NULL,
+    prn_name VARCHAR(50) NULL,
+    prn_date DATETIME NULL
+);
+
+CREATE TABLE s_merchant_account (
+    merchant_id VARCHAR(50) NOT NULL PRIMARY KEY,
+    yfsums DECIMAL(18,2) NULL,
+    yssums DECIMAL(18,2) NULL,
+    tzsums DECIMAL(18,2) NULL,
+    fcsums DECIMAL(18,2) NULL,
+    phwf_sums DECIMAL(18,2) NULL,
+    phfc_sums DECIMAL(18,2) NULL,
+    cr_date DATETIME NULL,
+    cr_name VARCHAR(50) NULL
+);
+
+CREATE TABLE view_merchant_outindent_control_sums (
+    merchant_id VARCHAR(50) NULL,
+    fc_sums DECIMAL(18,2) NULL,
+    kt_sums DECIMAL(18,2) NULL,
+    thtz_sums DECIMAL(18,2) NULL,
+    spzy_sums DECIMAL(18,2) NULL,
+    thws_sums DECIMAL(18,2) NULL,
+    th_sums DECIMAL(18,2) NULL,
+    thzy_sums DECIMAL(18,2) NULL,
+    yxkt_sums1 DECIMAL(18,2) NULL,
+    yxkt_sums2 DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_merchant_account_records_ovsure (
+    merchant_id VARCHAR(50) NULL,
+    phwf_sums DECIMAL(18,2) NULL,
+    phfc_sums DECIMAL(18,2) NULL
 );
