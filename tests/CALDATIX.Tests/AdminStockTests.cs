@@ -14,7 +14,16 @@ namespace CALDATIX.Tests
     {
         private readonly TestDb db = new TestDb();
 
-        public void Dispose() { db.Dispose(); }
+        public void Dispose()
+        {
+            // The editor's menu settings are cached under this database's name: drop them with it.
+            using (var redis = StackExchange.Redis.ConnectionMultiplexer.Connect(Environment.GetEnvironmentVariable("CALDATIX_REDIS") ?? "localhost:6379"))
+            {
+                foreach (var server in redis.GetServers())
+                    foreach (var key in server.Keys(pattern: myHelper.DataBaseRedisKeyName + ":*")) redis.GetDatabase().KeyDelete(key);
+            }
+            db.Dispose();
+        }
 
         private static string Request(object param, int type = 1) { return AdminJobsTests.Request(param, null, type); }
 
