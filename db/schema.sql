@@ -142,7 +142,9 @@ CREATE TABLE b_merchant (
 );
 
 CREATE TABLE b_supplier (
-    id VARCHAR(50) NOT NULL PRIMARY KEY
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    supplierid VARCHAR(50) NULL,
+    s_name VARCHAR(100) NULL
 );
 
 CREATE TABLE b_style (
@@ -584,6 +586,202 @@ CREATE TABLE u_tmtake (
     d_nums INT NULL
 );
 
+-- The table types the copy's table-valued parameters name: plain tables of that name, whose
+-- columns type the parameter's rows (the source lines merged, then the target's priced lines).
+CREATE TABLE type_data_copybillsub_nums (
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    x_price DECIMAL(18,2) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE type_data_copybillsub (
+    id VARCHAR(50) NULL,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    get_x_price DECIMAL(18,2) NULL,
+    get_discount DECIMAL(18,6) NULL,
+    get_s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+-- Inbound bill (menu 1020109): head, style rows, size lines.
+CREATE TABLE u_indepot (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_date DATETIME NULL,
+    sure INT NULL
+);
+
+CREATE TABLE u_indepotstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_indepotsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+-- Boxes of a bill (cz_id), their lines, and the bill's pick summary.
+CREATE TABLE u_tmbox (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sure INT NULL,
+    code VARCHAR(50) NULL,
+    bill VARCHAR(50) NULL,
+    cz_id VARCHAR(50) NULL,
+    sellbox INT NULL,
+    boxtype INT NULL,
+    depot_id VARCHAR(50) NULL,
+    znums INT NULL,
+    zcounts INT NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+CREATE TABLE u_tmboxsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE u_sellpick (
+    code VARCHAR(50) NOT NULL PRIMARY KEY,
+    states INT NULL,
+    prn_count INT NULL,
+    box_nums INT NULL,
+    box_count INT NULL,
+    tz_name VARCHAR(50) NULL,
+    tz_date DATETIME NULL
+);
+
+-- query: sizes of style groups, a style's colours and sizes, stock-in bills, demand and
+-- allocation lines, bill print counts, merchant accounts and the merchant return-control views.
+CREATE TABLE b_stylesubc (
+    style_id VARCHAR(50) NOT NULL,
+    color_id VARCHAR(50) NOT NULL,
+    stylecolor INT NULL,
+    image_url VARCHAR(500) NULL
+);
+
+CREATE TABLE b_stylesubs (
+    style_id VARCHAR(50) NOT NULL,
+    size_id VARCHAR(50) NOT NULL,
+    states INT NULL
+);
+
+CREATE TABLE u_retailsub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_quota (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    cz_id VARCHAR(50) NULL,
+    sure INT NULL
+);
+
+CREATE TABLE u_quotasub (
+    code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL
+);
+
+CREATE TABLE sys_form_printinfo (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    prn_count INT NULL,
+    prn_name VARCHAR(50) NULL,
+    prn_date DATETIME NULL
+);
+
+CREATE TABLE s_merchant_account (
+    merchant_id VARCHAR(50) NOT NULL PRIMARY KEY,
+    yfsums DECIMAL(18,2) NULL,
+    yssums DECIMAL(18,2) NULL,
+    tzsums DECIMAL(18,2) NULL,
+    fcsums DECIMAL(18,2) NULL,
+    phwf_sums DECIMAL(18,2) NULL,
+    phfc_sums DECIMAL(18,2) NULL,
+    cr_date DATETIME NULL,
+    cr_name VARCHAR(50) NULL
+);
+
+CREATE TABLE view_merchant_outindent_control_sums (
+    merchant_id VARCHAR(50) NULL,
+    fc_sums DECIMAL(18,2) NULL,
+    kt_sums DECIMAL(18,2) NULL,
+    thtz_sums DECIMAL(18,2) NULL,
+    spzy_sums DECIMAL(18,2) NULL,
+    thws_sums DECIMAL(18,2) NULL,
+    th_sums DECIMAL(18,2) NULL,
+    thzy_sums DECIMAL(18,2) NULL,
+    yxkt_sums1 DECIMAL(18,2) NULL,
+    yxkt_sums2 DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_merchant_account_records_ovsure (
+    merchant_id VARCHAR(50) NULL,
+    phwf_sums DECIMAL(18,2) NULL,
+    phfc_sums DECIMAL(18,2) NULL
+);
+
+-- query: the size and colour views the demand gap reads.
+CREATE TABLE view_b_size (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sizeid VARCHAR(50) NULL,
+    showorder INT NULL
+);
+
+CREATE TABLE view_b_color (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    colorname VARCHAR(50) NULL
+);
+
 -- admin
 -- Report tools: the reports (their SQL: sql_fields fills the column tables, sql_query the rows),
 -- their query parameters (code: the report's id) and the reports a role may open
@@ -767,87 +965,4 @@ CREATE TABLE b_jxc_stockset (
     jzdate DATETIME NULL,
     opername VARCHAR(50) NULL,
     opertime DATETIME NULL
-);
-
--- query: sizes of style groups, a style's colours and sizes, stock-in bills, demand and
--- allocation lines, bill print counts, merchant accounts and the merchant return-control views.
-CREATE TABLE b_stylesubc (
-    style_id VARCHAR(50) NOT NULL,
-    color_id VARCHAR(50) NOT NULL,
-    stylecolor INT NULL,
-    image_url VARCHAR(500) NULL
-);
-
-CREATE TABLE b_stylesubs (
-    style_id VARCHAR(50) NOT NULL,
-    size_id VARCHAR(50) NOT NULL,
-    states INT NULL
-);
-
-CREATE TABLE u_retailsub (
-    code VARCHAR(50) NULL,
-    clothing_id VARCHAR(50) NULL,
-    nums INT NULL,
-    s_price DECIMAL(18,2) NULL
-);
-
-CREATE TABLE u_quota (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    cz_id VARCHAR(50) NULL,
-    sure INT NULL
-);
-
-CREATE TABLE u_quotasub (
-    code VARCHAR(50) NULL,
-    clothing_id VARCHAR(50) NULL,
-    nums INT NULL
-);
-
-CREATE TABLE u_indepot (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    sure INT NULL
-);
-
-CREATE TABLE u_indepotsub (
-    code VARCHAR(50) NULL,
-    clothing_id VARCHAR(50) NULL,
-    nums INT NULL
-);
-
-CREATE TABLE sys_form_printinfo (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    prn_count INT NULL,
-    prn_name VARCHAR(50) NULL,
-    prn_date DATETIME NULL
-);
-
-CREATE TABLE s_merchant_account (
-    merchant_id VARCHAR(50) NOT NULL PRIMARY KEY,
-    yfsums DECIMAL(18,2) NULL,
-    yssums DECIMAL(18,2) NULL,
-    tzsums DECIMAL(18,2) NULL,
-    fcsums DECIMAL(18,2) NULL,
-    phwf_sums DECIMAL(18,2) NULL,
-    phfc_sums DECIMAL(18,2) NULL,
-    cr_date DATETIME NULL,
-    cr_name VARCHAR(50) NULL
-);
-
-CREATE TABLE view_merchant_outindent_control_sums (
-    merchant_id VARCHAR(50) NULL,
-    fc_sums DECIMAL(18,2) NULL,
-    kt_sums DECIMAL(18,2) NULL,
-    thtz_sums DECIMAL(18,2) NULL,
-    spzy_sums DECIMAL(18,2) NULL,
-    thws_sums DECIMAL(18,2) NULL,
-    th_sums DECIMAL(18,2) NULL,
-    thzy_sums DECIMAL(18,2) NULL,
-    yxkt_sums1 DECIMAL(18,2) NULL,
-    yxkt_sums2 DECIMAL(18,2) NULL
-);
-
-CREATE TABLE view_merchant_account_records_ovsure (
-    merchant_id VARCHAR(50) NULL,
-    phwf_sums DECIMAL(18,2) NULL,
-    phfc_sums DECIMAL(18,2) NULL
 );

@@ -275,7 +275,7 @@ namespace Cloud.Public
                 {
                     // A table-valued parameter becomes a temp table of its rows, named in its place.
                     string tname = "tvp_" + name + "_" + (++tableCount);
-                    FillTable(tname, dt);
+                    FillTable(tname, dt, sp.TypeName);
                     sql = Regex.Replace(sql, "@" + Regex.Escape(name) + @"\b", "\"" + tname + "\"", RegexOptions.IgnoreCase);
                 }
                 else named[name] = sp.Value;
@@ -290,14 +290,17 @@ namespace Cloud.Public
             return cmd;
         }
 
-        private void FillTable(string name, DataTable dt)
+        private void FillTable(string name, DataTable dt, string typeName)
         {
             var cols = dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName)).ToList();
+            var types = TableTypeColumns(typeName);
             using (var create = conn.CreateCommand())
             {
                 // Straight to SQLite: through Command the kept key lists would fill themselves again.
                 create.Transaction = tran;
-                create.CommandText = "DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"(" + string.Join(",", cols) + ")";
+                create.CommandText = "DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"("
+                    + string.Join(",", dt.Columns.Count == 0 ? types.Select(t => Quote(t.Key) + " " + t.Value) // an empty table has its type's columns
+                        : dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName) + (types.ContainsKey(c.ColumnName) ? " " + types[c.ColumnName] : ""))) + ")";
                 create.ExecuteNonQuery();
             }
             foreach (DataRow r in dt.Rows)
