@@ -112,7 +112,7 @@ namespace CALDATIX.Tests
         public void ProduceSale_GivesStockedInSoldAndTheirRatio()
         {
             db.Exec(@"INSERT INTO u_indepot(id,sure) VALUES('I1',1),('I2',0);
-                INSERT INTO u_indepotsub(code,clothing_id,nums) VALUES('I1','K1',10),('I1','K2',6),('I2','K1',50);
+                INSERT INTO u_indepotsub(id,code,clothing_id,nums) VALUES('L1','I1','K1',10),('L2','I1','K2',6),('L3','I2','K1',50);
                 INSERT INTO u_retail(id,depot_id,sure,sure_date) VALUES('R1','D01',1,'2026-01-02');
                 INSERT INTO u_retailsub(code,clothing_id,nums) VALUES('R1','K1',4)");
             var dbo = Object("system.query.styproducesale.get", @"{""style_id"":""ST001""}");
