@@ -8,11 +8,8 @@ using Microsoft.Data.Sqlite;
 
 namespace Cloud.Public
 {
-    /// <summary>
-    /// Rewrites T-SQL into SQLite SQL and registers the SQL Server functions the project's SQL
-    /// calls. Comments are dropped and string literals set aside first, so no rewrite reaches
-    /// inside a literal; what the rewrite does not know is passed on for SQLite to judge.
-    /// </summary>
+    /// <summary>Rewrites T-SQL into SQLite SQL. Comments are dropped and string literals set aside first, so no
+    /// rewrite reaches inside a literal; what the rewrite does not know is passed on for SQLite to judge.</summary>
     internal static class TSqlRewriter
     {
         private const char Open = '\uE000', Close = '\uE001';
@@ -38,11 +35,16 @@ namespace Cloud.Public
             List<int> ends = TopLevel(s, NextStatement);
             for (int i = ends.Count - 1, from; i >= 0; i--)
                 if (!Regex.IsMatch(s.Substring(from = Math.Max(s.LastIndexOf(';', ends[i]) + 1, i > 0 ? ends[i - 1] : 0), ends[i] - from), @"^\s*WITH\b", I)) s = s.Insert(ends[i], ";");
-            s = Regex.Replace(s, @"\s*\bWITH\s*\(\s*NOLOCK\s*\)|\s*\(\s*NOLOCK\s*\)", " ", I);
+            s = Regex.Replace(s, @"\s*\bWITH\s*\(\s*NOLOCK\s*\)|\s*\(\s*NOLOCK\s*\)|\bSET\s+NOCOUNT\s+(?:ON|OFF)\b\s*;?", " ", I);
             s = Regex.Replace(s, @"\[dbo\]\.|\bdbo\.", "", I);
+            s = Regex.Replace(s, @"\bTRUNCATE\s+TABLE\b", "DELETE FROM", I);
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
             s = Regex.Replace(s, @"(?<![\w""#\[])(##?[A-Za-z_]\w*)", "\"$1\"");
-            s = Regex.Replace(s, @"\bCREATE\s+TABLE\s+(?=""#)", "CREATE TEMP TABLE ", I);
+            // A ##global table outlives its connection (other calls read it): only #local ones are TEMP.
+            s = Regex.Replace(s, @"\bCREATE\s+TABLE\s+(?=""#(?!#))", "CREATE TEMP TABLE ", I);
+            // DELETE a FROM t a, s b WHERE c deletes the rows of t that some row of s b matches.
+            s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(" + Name + @")\s+(?:AS\s+)?\1\s*,([^;]*?)\bWHERE\b([^;]*?)(?=;|$)",
+                "DELETE FROM $2 AS $1 WHERE EXISTS (SELECT 1 FROM $3 WHERE $4)", I);
             // A line that begins DELETE FROM begins a statement: T-SQL needs no ';' before it, SQLite does.
             s = Regex.Replace(s, @"([^;\s(])(\s*\n\s*)(?=DELETE\s+FROM\b)", "$1;$2", I);
             s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(" + Name + @")\s+(?:AS\s+)?\1(?=\s+WHERE\b|\s*;|\s*$)", "DELETE FROM $2 AS $1", I);
@@ -194,7 +196,7 @@ namespace Cloud.Public
             }
         }
 
-        private static readonly Regex MergeHead = new Regex(@"^\s*MERGE\s+(?:INTO\s+)?(" + Name + @")\s+(?:AS\s+)?(\w+)\s+USING\s+", I);
+        private static readonly Regex MergeHead = new Regex(@"^\s*MERGE\s+(?:INTO\s+)?(" + Name + @")\s+(?:AS\s+)?(\w+)\s+USING\s*", I);
         private static readonly Regex Alias = new Regex(@"\G\s*(?:AS\s+)?(\w+)\s+ON\s+", I);
         private static readonly Regex When = new Regex(@"\bWHEN\b", I);
         private static readonly Regex Clause = new Regex(@"^WHEN\s+(NOT\s+)?MATCHED(?:\s+BY\s+TARGET)?(?:\s+AND\s+(.*?))?\s+THEN\s+(UPDATE\s+SET\s+(.*)|INSERT\s*(\(.*?\))\s*VALUES\s*\((.*)\)|DELETE)\s*$", I | RegexOptions.Singleline);
@@ -202,10 +204,8 @@ namespace Cloud.Public
         private static readonly Regex From = new Regex(@"\bFROM\b", I);
         private static readonly Regex JoinOrWhere = new Regex(@"\b(?:(?:INNER|LEFT|CROSS)\s+(?:OUTER\s+)?)?JOIN\b|\bWHERE\b", I);
 
-        /// <summary>
-        /// Turns a MERGE of one target and one source into an UPDATE ... FROM for the matched rows,
-        /// then an INSERT ... WHERE NOT EXISTS for the others (both see the target as it was).
-        /// </summary>
+        /// <summary>Turns a MERGE of one target and one source into an UPDATE ... FROM for the matched rows,
+        /// then an INSERT ... WHERE NOT EXISTS for the others (both see the target as it was).</summary>
         private static string Merge(string st)
         {
             Match h = MergeHead.Match(st);
@@ -236,10 +236,8 @@ namespace Cloud.Public
             return "\n" + string.Join(";\n", outs);
         }
 
-        /// <summary>
-        /// Turns [WITH x AS (..)] UPDATE a SET ... FROM t a JOIN s b ON c [WHERE w] (or FROM t a, s b) into SQLite's
-        /// UPDATE t AS a SET ... FROM s b WHERE c AND w.
-        /// </summary>
+        /// <summary>Turns [WITH x AS (..)] UPDATE a SET ... FROM t a JOIN s b ON c [WHERE w] (or FROM t a, s b)
+        /// into SQLite's UPDATE t AS a SET ... FROM s b WHERE c AND w.</summary>
         private static string UpdateFrom(string st)
         {
             List<int> upd = Regex.IsMatch(st, @"^\s*WITH\b", I) ? TopLevel(st, new Regex(@"\bUPDATE\b", I)) : null;
@@ -292,7 +290,7 @@ namespace Cloud.Public
             Match m = new Regex(@"\GINTO\s+(" + Name + @")\s*", I).Match(st, into[0]);
             if (!m.Success) return st;
             string table = m.Groups[1].Value;
-            return head.Groups[1].Value + (table.Contains("#") ? "CREATE TEMP TABLE " : "CREATE TABLE ") + table
+            return head.Groups[1].Value + (table.Contains("#") && !table.Contains("##") ? "CREATE TEMP TABLE " : "CREATE TABLE ") + table
                 + " AS " + st.Substring(head.Length, into[0] - head.Length) + " " + st.Substring(m.Index + m.Length);
         }
     }
