@@ -68,7 +68,7 @@ namespace CALDATIX.System.BusinessLogic
 
                 var bill_id = this.self.Get("id").Value;
 
-                this.self.CheckStringParams("单据编号", bill_id, true, 301);
+                this.self.CheckStringParams("单据编号", bill_id);
 
                 #region 独立业务单据
 
@@ -851,7 +851,7 @@ namespace CALDATIX.System.BusinessLogic
 
                 var bill_id = this.self.Get("id").Value;
 
-                this.self.CheckStringParams("单据编号", bill_id, true, 301);
+                this.self.CheckStringParams("单据编号", bill_id);
 
                 var menuId = this.self.Get("menuid").ToInt32();
                 #region 装箱

@@ -115,6 +115,12 @@ namespace Cloud.Public
             if (value.Length > max || !Regex.IsMatch(value, @"^[\w\-./#]+$")) ShowRaiseMessage(label + "格式不正确！");
         }
 
+        /// <summary>Stops the call when the value is blank or is not a well-formed code.</summary>
+        public void CheckStringParams(string label, string value)
+        {
+            CheckStringParams(label, value, true, (int)RuleEnum.Code);
+        }
+
         /// <summary>Stops the call when a required value is blank or breaks the rule.</summary>
         public void CheckStringParams(string label, string value, bool required, RuleEnum rule)
         {

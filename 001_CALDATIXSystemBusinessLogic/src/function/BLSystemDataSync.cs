@@ -3621,7 +3621,7 @@ namespace CALDATIX.System.BusinessLogic.function
             using (DbBase dbBase = self.GetDbBase()) 
             {
                 string order_id = self.Get("order_id").Value;
-                self.CheckStringParams("订单编号", order_id, true, 301);
+                self.CheckStringParams("订单编号", order_id);
 
                 DbObject model = dbBase.QueryItem(@"select b.mobtel from u_order a inner join vip_user b on a.vipuser_id=b.id where a.id=@id",new { id=order_id});
 
