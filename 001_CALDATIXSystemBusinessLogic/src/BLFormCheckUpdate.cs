@@ -232,7 +232,7 @@ namespace CALDATIX.System.BusinessLogic
                         // header and lines, then delete lines whose quantity and balance are zero.
                         // Refreshing before the delete means the totals are built from the
                         // recalculated lines.
-                        bLCheckUpdateKpStock.UpdateOutdepotSub((DbFactory)pDb, bill_id);
+                        bLCheckUpdateKpStock.UpdateOutdepotSub(pDb, bill_id);
 
                         //刷新主体，明细
 
@@ -278,7 +278,7 @@ namespace CALDATIX.System.BusinessLogic
                         {
                             this.self.ShowRaiseMessage("单据已审核，不允许此操作！");
                         }
-                        bLCheckUpdateKpStock.UpdateQuotaSub((DbFactory)pDb, bill_id);
+                        bLCheckUpdateKpStock.UpdateQuotaSub(pDb, bill_id);
 
                         //刷新主体，明细
 
@@ -324,7 +324,7 @@ namespace CALDATIX.System.BusinessLogic
                         {
                             this.self.ShowRaiseMessage("单据已审核，不允许此操作！");
                         }
-                        bLCheckUpdateKpStock.UpdateSellSub((DbFactory)pDb, bill_id);
+                        bLCheckUpdateKpStock.UpdateSellSub(pDb, bill_id);
 
                         //刷新主体，明细
 
@@ -630,7 +630,7 @@ namespace CALDATIX.System.BusinessLogic
 
 
 
-                    bLCheckUpdateKmStock.UpdateSellJhsub((DbFactory)pDb, bill_id);
+                    bLCheckUpdateKmStock.UpdateSellJhsub(pDb, bill_id);
 
                     //刷新主体，明细
 
@@ -667,7 +667,7 @@ namespace CALDATIX.System.BusinessLogic
 
                     BLCheckUpdateKmStock bLCheckUpdateKmStock = new BLCheckUpdateKmStock(this.self.Params);//卡片库存
 
-                    bLCheckUpdateKmStock.UpdateOutindentsetsub((DbFactory)pDb, bill_id);
+                    bLCheckUpdateKmStock.UpdateOutindentsetsub(pDb, bill_id);
 
                     //刷新主体，明细
 
@@ -700,7 +700,7 @@ namespace CALDATIX.System.BusinessLogic
 
                     BLCheckUpdateKmStock bLCheckUpdateKmStock = new BLCheckUpdateKmStock(this.self.Params);//卡片库存
 
-                    bLCheckUpdateKmStock.UpdateMovesub((DbFactory)pDb, bill_id);
+                    bLCheckUpdateKmStock.UpdateMovesub(pDb, bill_id);
 
                     //刷新主体，明细
 
@@ -732,7 +732,7 @@ namespace CALDATIX.System.BusinessLogic
 
                     BLCheckUpdateKmStock bLCheckUpdateKmStock = new BLCheckUpdateKmStock(this.self.Params);//卡片库存
 
-                    bLCheckUpdateKmStock.UpdateMsellsub((DbFactory)pDb, bill_id);
+                    bLCheckUpdateKmStock.UpdateMsellsub(pDb, bill_id);
 
                     //刷新主体，明细
 
@@ -797,7 +797,7 @@ namespace CALDATIX.System.BusinessLogic
 
                     BLCheckUpdateMBStock bLCheckUpdateMBStock = new BLCheckUpdateMBStock(this.self.Params);//目标库存
 
-                    bLCheckUpdateMBStock.UpdateQuotaSub((DbFactory)pDb, bill_id);
+                    bLCheckUpdateMBStock.UpdateQuotaSub(pDb, bill_id);
 
                     //刷新主体，明细
 
@@ -901,7 +901,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateSell((DbFactory)pDb, bill_id);
+                    botm.UpdateSell(pDb, bill_id);
                     return response;
 
                 }
@@ -924,7 +924,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateIndepotplan((DbFactory)pDb, bill_id);
+                    botm.UpdateIndepotplan(pDb, bill_id);
                 }
 
 
@@ -947,7 +947,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateIndepot((DbFactory)pDb, bill_id);
+                    botm.UpdateIndepot(pDb, bill_id);
                 }
 
 
@@ -970,7 +970,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateOutdepot((DbFactory)pDb, bill_id);
+                    botm.UpdateOutdepot(pDb, bill_id);
                 }
                 // Three menu ids repair the customer-order table with the same box routine.
                 if (menuId == 1023001 || menuId == 3001012 || menuId == 3001003)//客户定单
@@ -991,7 +991,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateOutindentsq((DbFactory)pDb, bill_id);
+                    botm.UpdateOutindentsq(pDb, bill_id);
                 }
                 // This menu repeats the same check and box routine as the customer-order branch
                 // above.
@@ -1013,7 +1013,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateOutindentsq((DbFactory)pDb, bill_id);
+                    botm.UpdateOutindentsq(pDb, bill_id);
                 }
 
                 if (menuId == 1023004 || menuId == 3001004)//客户变价单
@@ -1034,7 +1034,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateOutindentset((DbFactory)pDb, bill_id);
+                    botm.UpdateOutindentset(pDb, bill_id);
                 }
 
                 if (menuId == 1022003 || menuId == 3001018)//门店调货
@@ -1055,7 +1055,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateMoveset((DbFactory)pDb, bill_id);
+                    botm.UpdateMoveset(pDb, bill_id);
                 }
 
                 if (menuId == 1022005)//市场销售
@@ -1076,7 +1076,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateMsellset((DbFactory)pDb, bill_id);
+                    botm.UpdateMsellset(pDb, bill_id);
                 }
 
                 if (menuId == 1021012)//配货调整
@@ -1130,7 +1130,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateOutindentsq((DbFactory)pDb, bill_id);
+                    botm.UpdateOutindentsq(pDb, bill_id);
                 }
 
                 if (menuId == 2001012)//客户变价单
@@ -1151,7 +1151,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateOutindentset((DbFactory)pDb, bill_id);
+                    botm.UpdateOutindentset(pDb, bill_id);
                 }
 
 
@@ -1175,7 +1175,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateMoveset((DbFactory)pDb, bill_id);
+                    botm.UpdateMoveset(pDb, bill_id);
                 }
 
                 // The market price change shares the market-sale table and the same box routine.
@@ -1197,7 +1197,7 @@ namespace CALDATIX.System.BusinessLogic
                     }
 
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
-                    botm.UpdateMsellset((DbFactory)pDb, bill_id);
+                    botm.UpdateMsellset(pDb, bill_id);
                 }
 
                 #endregion
@@ -1236,7 +1236,7 @@ namespace CALDATIX.System.BusinessLogic
             // The quota lines are recomputed against their reference document. The header is
             // refreshed before zero lines are removed, so the totals reflect the recalculated
             // lines.
-            bLCheckUpdateKpStock.UpdateQuotaSubRef((DbFactory)db, bill_id);
+            bLCheckUpdateKpStock.UpdateQuotaSubRef(db, bill_id);
 
             //刷新主体，明细
 
@@ -1276,7 +1276,7 @@ namespace CALDATIX.System.BusinessLogic
 
             // The call returns the reference lines found to differ. These lines become the content
             // of a new receipt when filter_new is set.
-            var l_ref_items = bLCheckUpdateKpStock.UpdateIndepotSubRef((DbFactory)db, bill_id);//更新入库单
+            var l_ref_items = bLCheckUpdateKpStock.UpdateIndepotSubRef(db, bill_id);//更新入库单
             if (this.self.Get("filter_new").ToBool())
             {
                 #region 计算新入库单

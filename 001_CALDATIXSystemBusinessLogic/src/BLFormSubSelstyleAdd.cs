@@ -43,7 +43,7 @@ namespace CALDATIX.System.BusinessLogic
                 {
                     // Every branch returns, so a matched menu id never opens the second connection
                     // used by the reflection path.
-                    da.AddIndent((DbFactory)db, id, this.self.Params);
+                    da.AddIndent(db, id, this.self.Params);
                     return;
                 }
                 else if (menuid == 1020106)

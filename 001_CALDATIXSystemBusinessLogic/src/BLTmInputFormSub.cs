@@ -51,11 +51,11 @@ namespace CALDATIX.System.BusinessLogic
                 {
                     case 1020113:
                         BLTminputInventory bl = new BLTminputInventory();
-                        cde.Data = bl.Query((DbFactory)db, g_id);
+                        cde.Data = bl.Query(db, g_id);
                         return cde;
                     case 2001013:
                         BLTminputInventory bl2 = new BLTminputInventory();
-                        cde.Data = bl2.Query((DbFactory)db, g_id);
+                        cde.Data = bl2.Query(db, g_id);
                         return cde;
                 }
 
@@ -248,7 +248,7 @@ namespace CALDATIX.System.BusinessLogic
                     BLTminputInventory bl = new BLTminputInventory();
                     // Only this path passes style_id. Every path below needs just clothing_id and
                     // the document id.
-                    bl.EditNums((DbFactory)db, ls_nums, this.id, clothing_id, style_id);
+                    bl.EditNums(db, ls_nums, this.id, clothing_id, style_id);
                     // The count is written first and the refresh second. The refresh then sums the
                     // new value within the same transaction.
                     refresh.RefreshInventory(db, this.id);
@@ -549,7 +549,7 @@ namespace CALDATIX.System.BusinessLogic
                     if (dao.CheckInventoryCheckSub(db, o.GetString("clothing_id"), this.id, self.Params))
                     {
                         var ls_nums = new { nums = o.GetInt32("nums") };
-                        bl.EditNums((DbFactory)db, ls_nums, this.id, o.GetString("clothing_id"), o.GetString("style_id"));
+                        bl.EditNums(db, ls_nums, this.id, o.GetString("clothing_id"), o.GetString("style_id"));
                     }
                     else
                     {

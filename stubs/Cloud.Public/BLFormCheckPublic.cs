@@ -50,7 +50,7 @@ namespace Cloud.Public.BusinessLogic.form
         /// <summary>
         /// Raises when the bill (id) of the call's menu is gone or already approved (sure &gt; 0).
         /// </summary>
-        public void CheckBillStates(DbBase db, string id)
+        public void CheckBillStates(DbFactory db, string id)
         {
             string table;
             if (!tables.TryGetValue(param.MenuId, out table)) return;

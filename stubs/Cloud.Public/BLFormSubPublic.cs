@@ -11,45 +11,45 @@ namespace Cloud.Public.BusinessLogic.form
     public class BLFormSubPublic
     {
         /// <summary>Lines of a goods plan (u_plan).</summary>
-        public DbArray PlanSub(DbBase db, string id) { return Lines(db, "u_plan", id); }
+        public DbArray PlanSub(DbFactory db, string id) { return Lines(db, "u_plan", id); }
         /// <summary>Lines of an internal account bill (u_make).</summary>
-        public DbArray MakeSub(DbBase db, string id) { return Lines(db, "u_make", id); }
+        public DbArray MakeSub(DbFactory db, string id) { return Lines(db, "u_make", id); }
         /// <summary>Lines of a style-colour plan (u_plansked).</summary>
-        public DbArray PlanskedSub(DbBase db, string id) { return Lines(db, "u_plansked", id); }
+        public DbArray PlanskedSub(DbFactory db, string id) { return Lines(db, "u_plansked", id); }
         /// <summary>Lines of an inbound plan (u_indepotplan).</summary>
-        public DbArray IndepotplanSub(DbBase db, string id) { return Lines(db, "u_indepotplan", id); }
+        public DbArray IndepotplanSub(DbFactory db, string id) { return Lines(db, "u_indepotplan", id); }
         /// <summary>Lines of an inbound bill (u_indepot).</summary>
-        public DbArray IndepotSub(DbBase db, string id) { return Lines(db, "u_indepot", id); }
+        public DbArray IndepotSub(DbFactory db, string id) { return Lines(db, "u_indepot", id); }
         /// <summary>Lines of an outbound plan (u_outdepotplan).</summary>
-        public DbArray OutdepotplanSub(DbBase db, string id) { return Lines(db, "u_outdepotplan", id); }
+        public DbArray OutdepotplanSub(DbFactory db, string id) { return Lines(db, "u_outdepotplan", id); }
         /// <summary>Lines of an outbound bill (u_outdepot).</summary>
-        public DbArray OutdepotSub(DbBase db, string id) { return Lines(db, "u_outdepot", id); }
+        public DbArray OutdepotSub(DbFactory db, string id) { return Lines(db, "u_outdepot", id); }
         /// <summary>Lines of an order, wholesale or retail bill (u_indent).</summary>
-        public DbArray IndentSub(DbBase db, string id) { return Lines(db, "u_indent", id); }
+        public DbArray IndentSub(DbFactory db, string id) { return Lines(db, "u_indent", id); }
         /// <summary>Lines of an allocation bill (u_quota).</summary>
-        public DbArray QuotaSub(DbBase db, string id) { return Lines(db, "u_quota", id); }
+        public DbArray QuotaSub(DbFactory db, string id) { return Lines(db, "u_quota", id); }
         /// <summary>Lines of a wholesale sale (u_sell).</summary>
-        public DbArray SellSub(DbBase db, string id) { return Lines(db, "u_sell", id); }
+        public DbArray SellSub(DbFactory db, string id) { return Lines(db, "u_sell", id); }
         /// <summary>Lines of a transfer plan or request (u_moveplan).</summary>
-        public DbArray MoveplanSub(DbBase db, string id) { return Lines(db, "u_moveplan", id); }
+        public DbArray MoveplanSub(DbFactory db, string id) { return Lines(db, "u_moveplan", id); }
         /// <summary>Lines of a transfer (u_move).</summary>
-        public DbArray MoveSub(DbBase db, string id) { return Lines(db, "u_move", id); }
+        public DbArray MoveSub(DbFactory db, string id) { return Lines(db, "u_move", id); }
         /// <summary>Lines of a quantity sale or quotation (u_msell).</summary>
-        public DbArray MsellSub(DbBase db, string id) { return Lines(db, "u_msell", id); }
+        public DbArray MsellSub(DbFactory db, string id) { return Lines(db, "u_msell", id); }
         /// <summary>Lines of a shipment plan or request (u_outindentsq).</summary>
-        public DbArray OutindentsqSub(DbBase db, string id) { return Lines(db, "u_outindentsq", id); }
+        public DbArray OutindentsqSub(DbFactory db, string id) { return Lines(db, "u_outindentsq", id); }
         /// <summary>Lines of a shipment adjustment (u_outindentchk).</summary>
-        public DbArray OutindentchkSub(DbBase db, string id) { return Lines(db, "u_outindentchk", id); }
+        public DbArray OutindentchkSub(DbFactory db, string id) { return Lines(db, "u_outindentchk", id); }
         /// <summary>Lines of a shipment execution (u_outindentset).</summary>
-        public DbArray OutindentsetSub(DbBase db, string id) { return Lines(db, "u_outindentset", id); }
+        public DbArray OutindentsetSub(DbFactory db, string id) { return Lines(db, "u_outindentset", id); }
         /// <summary>Lines of a shipment notice (u_outindent).</summary>
-        public DbArray OutindentSub(DbBase db, string id) { return Lines(db, "u_outindent", id); }
+        public DbArray OutindentSub(DbFactory db, string id) { return Lines(db, "u_outindent", id); }
         /// <summary>Lines of a retail sale (u_retail).</summary>
-        public DbArray RetailSub(DbBase db, string id) { return Lines(db, "u_retail", id); }
+        public DbArray RetailSub(DbFactory db, string id) { return Lines(db, "u_retail", id); }
         /// <summary>Lines of a stock-take, adjustment or opening bill (u_inventory).</summary>
-        public DbArray InventorySub(DbBase db, string id) { return Lines(db, "u_inventory", id); }
+        public DbArray InventorySub(DbFactory db, string id) { return Lines(db, "u_inventory", id); }
 
-        private static DbArray Lines(DbBase db, string bill, string id)
+        private static DbArray Lines(DbFactory db, string bill, string id)
         {
             return db.Query("SELECT * FROM " + bill + "sub WHERE code = @id", new { id });
         }

@@ -11,7 +11,7 @@ namespace Cloud.Public.BusinessLogic.domain
     public class BLPrintInfoDomain
     {
         /// <summary>Adds one print to the bill, by the user named.</summary>
-        public void AddPrnCount(DbBase db, string id, string user_name)
+        public void AddPrnCount(DbFactory db, string id, string user_name)
         {
             var values = new { id, user_name, prn_date = DateTime.Now };
             if (db.Execute("UPDATE sys_form_printinfo SET prn_count = prn_count + 1, prn_name = @user_name, prn_date = @prn_date WHERE id = @id", values) == 0)
@@ -19,7 +19,7 @@ namespace Cloud.Public.BusinessLogic.domain
         }
 
         /// <summary>Adds one print to each bill of the list (its rows' id).</summary>
-        public void AddArrayPrnCount(DbBase db, DbArray list, string user_name)
+        public void AddArrayPrnCount(DbFactory db, DbArray list, string user_name)
         {
             foreach (DbObject row in list) AddPrnCount(db, row.GetString("id"), user_name);
         }

@@ -18,7 +18,7 @@ namespace Cloud.Public.BusinessLogic.system
         private readonly Dictionary<string, int> order = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>Reads the sizes of the style and colour (its clothing rows).</summary>
-        public BLQueryStyleColorKcRetailInfo(DbBase db, string style_id, string color_id)
+        public BLQueryStyleColorKcRetailInfo(DbFactory db, string style_id, string color_id)
         {
             this.style_id = style_id;
             this.color_id = color_id;
@@ -37,36 +37,36 @@ ORDER BY b.showorder,b.sizeid", new { style_id, color_id });
         public DbArray getGridinit() { return sizes; }
 
         /// <summary>发货地销售（全部已审零售）</summary>
-        public DbObject GetSetdptx_num(DbBase db, string depot_id) { return Retail(db, depot_id, null); }
+        public DbObject GetSetdptx_num(DbFactory db, string depot_id) { return Retail(db, depot_id, null); }
         /// <summary>发货地最近15天零售销售</summary>
-        public DbObject GetSetdpls15_num(DbBase db, string depot_id) { return Retail(db, depot_id, 15); }
+        public DbObject GetSetdpls15_num(DbFactory db, string depot_id) { return Retail(db, depot_id, 15); }
         /// <summary>发货地最近7天零售销售</summary>
-        public DbObject GetSetdpls7_num(DbBase db, string depot_id) { return Retail(db, depot_id, 7); }
+        public DbObject GetSetdpls7_num(DbFactory db, string depot_id) { return Retail(db, depot_id, 7); }
         /// <summary>发货地目前库存 (k_num)</summary>
-        public DbObject GetSetdptk_num(DbBase db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)"); }
+        public DbObject GetSetdptk_num(DbFactory db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)"); }
         /// <summary>发货地可配库存 (p_num)</summary>
-        public DbObject GetSetdptp_num(DbBase db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.p_num,0)"); }
+        public DbObject GetSetdptp_num(DbFactory db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.p_num,0)"); }
         /// <summary>发货地在途库存 (zt_num)</summary>
-        public DbObject GetSetdptz_num(DbBase db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.zt_num,0)"); }
+        public DbObject GetSetdptz_num(DbFactory db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.zt_num,0)"); }
         /// <summary>发货地总库存：库存加在途</summary>
-        public DbObject GetSetdptStockTotal(DbBase db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)+ISNULL(a.zt_num,0)"); }
+        public DbObject GetSetdptStockTotal(DbFactory db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)+ISNULL(a.zt_num,0)"); }
         /// <summary>收货地销售（全部已审零售）</summary>
-        public DbObject GetGetdptx_num(DbBase db, string depot_id) { return Retail(db, depot_id, null); }
+        public DbObject GetGetdptx_num(DbFactory db, string depot_id) { return Retail(db, depot_id, null); }
         /// <summary>收货地最近15天零售销售</summary>
-        public DbObject GetGetdpls15_num(DbBase db, string depot_id) { return Retail(db, depot_id, 15); }
+        public DbObject GetGetdpls15_num(DbFactory db, string depot_id) { return Retail(db, depot_id, 15); }
         /// <summary>收货地最近7天零售销售</summary>
-        public DbObject GetGetdpls7_num(DbBase db, string depot_id) { return Retail(db, depot_id, 7); }
+        public DbObject GetGetdpls7_num(DbFactory db, string depot_id) { return Retail(db, depot_id, 7); }
         /// <summary>收货地目前库存 (k_num)</summary>
-        public DbObject GetGetdptk_num(DbBase db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)"); }
+        public DbObject GetGetdptk_num(DbFactory db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)"); }
         /// <summary>收货地在途库存 (zt_num)</summary>
-        public DbObject GetGetdptz_num(DbBase db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.zt_num,0)"); }
+        public DbObject GetGetdptz_num(DbFactory db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.zt_num,0)"); }
         /// <summary>收货地总库存：库存加在途</summary>
-        public DbObject GetGetdptStockTotal(DbBase db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)+ISNULL(a.zt_num,0)"); }
+        public DbObject GetGetdptStockTotal(DbFactory db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)+ISNULL(a.zt_num,0)"); }
         /// <summary>已配未发：库存中已配出、未发走的数量（库存减可配）</summary>
-        public DbObject GetYPWF_num(DbBase db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)-ISNULL(a.p_num,0)"); }
+        public DbObject GetYPWF_num(DbFactory db, string depot_id) { return Stock(db, depot_id, "ISNULL(a.k_num,0)-ISNULL(a.p_num,0)"); }
 
         /// <summary>A figure from the depot's b_stock rows; figure is one of the fixed expressions above.</summary>
-        private DbObject Stock(DbBase db, string depot_id, string figure)
+        private DbObject Stock(DbFactory db, string depot_id, string figure)
         {
             return Row(depot_id, db.Query(@"SELECT a.clothing_id,SUM(" + figure + @") AS nums
 FROM b_stock a,b_clothing b
@@ -75,7 +75,7 @@ GROUP BY a.clothing_id", new { depot_id, style_id, color_id }));
         }
 
         /// <summary>Retail sold at the depot on confirmed bills, in the last days given (all when null).</summary>
-        private DbObject Retail(DbBase db, string depot_id, int? days)
+        private DbObject Retail(DbFactory db, string depot_id, int? days)
         {
             string from = days == null ? "1900-01-01" : DateTime.Today.AddDays(1 - days.Value).ToString("yyyy-MM-dd");
             return Row(depot_id, db.Query(@"SELECT b.clothing_id,SUM(b.nums) AS nums

@@ -11,28 +11,28 @@ namespace Cloud.Public.BusinessLogic.domain
     /// </summary>
     public class BLRefreshSummary
     {
-        public void RefreshIndepot(DbBase db, string id) { Refresh(db, "u_indepot", id, true); }
-        public void RefreshIndepotplan(DbBase db, string id) { Refresh(db, "u_indepotplan", id, true); }
-        public void RefreshOutdepot(DbBase db, string id) { Refresh(db, "u_outdepot", id, true); }
-        public void RefreshOutdepotplan(DbBase db, string id) { Refresh(db, "u_outdepotplan", id, true); }
-        public void RefreshIndent(DbBase db, string id) { Refresh(db, "u_indent", id, true); }
-        public void RefreshInventory(DbBase db, string id) { Refresh(db, "u_inventory", id, true); }
-        public void RefreshMake(DbBase db, string id) { Refresh(db, "u_make", id, true); }
-        public void RefreshMove(DbBase db, string id) { Refresh(db, "u_move", id, true); }
-        public void RefreshMoveplan(DbBase db, string id) { Refresh(db, "u_moveplan", id, true); }
-        public void RefreshMsell(DbBase db, string id) { Refresh(db, "u_msell", id, true); }
-        public void RefreshOutindentchk(DbBase db, string id) { Refresh(db, "u_outindentchk", id, true); }
-        public void RefreshOutindentset(DbBase db, string id) { Refresh(db, "u_outindentset", id, true); }
-        public void RefreshOutindentsq(DbBase db, string id) { Refresh(db, "u_outindentsq", id, true); }
-        public void RefreshPlan(DbBase db, string id) { Refresh(db, "u_plan", id, true); }
-        public void RefreshPlansked(DbBase db, string id) { Refresh(db, "u_plansked", id, true); }
-        public void RefreshQuota(DbBase db, string id) { Refresh(db, "u_quota", id, true); }
-        public void RefreshRetail(DbBase db, string id) { Refresh(db, "u_retail", id, true); }
-        public void RefreshSell(DbBase db, string id) { Refresh(db, "u_sell", id, true); }
+        public void RefreshIndepot(DbFactory db, string id) { Refresh(db, "u_indepot", id, true); }
+        public void RefreshIndepotplan(DbFactory db, string id) { Refresh(db, "u_indepotplan", id, true); }
+        public void RefreshOutdepot(DbFactory db, string id) { Refresh(db, "u_outdepot", id, true); }
+        public void RefreshOutdepotplan(DbFactory db, string id) { Refresh(db, "u_outdepotplan", id, true); }
+        public void RefreshIndent(DbFactory db, string id) { Refresh(db, "u_indent", id, true); }
+        public void RefreshInventory(DbFactory db, string id) { Refresh(db, "u_inventory", id, true); }
+        public void RefreshMake(DbFactory db, string id) { Refresh(db, "u_make", id, true); }
+        public void RefreshMove(DbFactory db, string id) { Refresh(db, "u_move", id, true); }
+        public void RefreshMoveplan(DbFactory db, string id) { Refresh(db, "u_moveplan", id, true); }
+        public void RefreshMsell(DbFactory db, string id) { Refresh(db, "u_msell", id, true); }
+        public void RefreshOutindentchk(DbFactory db, string id) { Refresh(db, "u_outindentchk", id, true); }
+        public void RefreshOutindentset(DbFactory db, string id) { Refresh(db, "u_outindentset", id, true); }
+        public void RefreshOutindentsq(DbFactory db, string id) { Refresh(db, "u_outindentsq", id, true); }
+        public void RefreshPlan(DbFactory db, string id) { Refresh(db, "u_plan", id, true); }
+        public void RefreshPlansked(DbFactory db, string id) { Refresh(db, "u_plansked", id, true); }
+        public void RefreshQuota(DbFactory db, string id) { Refresh(db, "u_quota", id, true); }
+        public void RefreshRetail(DbFactory db, string id) { Refresh(db, "u_retail", id, true); }
+        public void RefreshSell(DbFactory db, string id) { Refresh(db, "u_sell", id, true); }
         /// <summary>The pick-up sale has no style rows: only its head is re-totalled.</summary>
-        public void RefreshSellJh(DbBase db, string id) { Refresh(db, "u_selljh", id, false); }
+        public void RefreshSellJh(DbFactory db, string id) { Refresh(db, "u_selljh", id, false); }
 
-        private static void Refresh(DbBase db, string bill, string id, bool styles)
+        private static void Refresh(DbFactory db, string bill, string id, bool styles)
         {
             if (styles)
             {

@@ -28,7 +28,7 @@ namespace Cloud.Public.BusinessLogic.system
         }
 
         /// <summary>Refreshes the prices of the bill (id) of the menu.</summary>
-        public void RefreshPricePublic(DbBase db, string id, int menuid)
+        public void RefreshPricePublic(DbFactory db, string id, int menuid)
         {
             string[] t;
             if (!tables.TryGetValue(menuid, out t)) throw new ResultException("该单据不支持刷新价格：" + menuid);

@@ -84,7 +84,7 @@ namespace Cloud.Public
         /// <summary>The posted values of a queued message.</summary>
         public List<DbValue> Items { get { return Params.Items.Select(x => new DbValue(x)).ToList(); } }
 
-        public DbFactory GetDbBase() { return new DbFactory(); }
+        public DbBase GetDbBase() { return new DbBase(); }
         public DbLog GetDbLog() { return new DbLog(); }
         public DbReport GetDbReport() { return new DbReport(); }
         public DbStock GetDbStock() { return new DbStock(); }
@@ -128,7 +128,7 @@ namespace Cloud.Public
         }
 
         /// <summary>Inserts one row into the table.</summary>
-        public void TableInsert(DbBase db, string table, object row) { db.Insert(table, row); }
+        public void TableInsert(DbFactory db, string table, object row) { db.Insert(table, row); }
     }
 
     /// <summary>

@@ -12,18 +12,18 @@ namespace Cloud.Public.DataAccess.system
     public class DASystemFormBill
     {
         /// <summary>A new number for a bill of the table.</summary>
-        public string GetCode(DbBase db, string table, string user_id)
+        public string GetCode(DbFactory db, string table, string user_id)
         {
             return Next(db, table);
         }
 
         /// <summary>A new number for the bill (id) of the bill type.</summary>
-        public string GetID(DbBase db, EnumFormType type, string user_id, string id)
+        public string GetID(DbFactory db, EnumFormType type, string user_id, string id)
         {
             return Next(db, type.ToString());
         }
 
-        private static string Next(DbBase db, string form)
+        private static string Next(DbFactory db, string form)
         {
             string no_date = DateTime.Now.ToString("yyyyMMdd");
             if (db.Execute("UPDATE sys_billno SET last_no=last_no+1 WHERE form=@form AND no_date=@no_date", new { form, no_date }) == 0)

@@ -19,7 +19,7 @@ namespace Cloud.DataService.BusinessLogic
         }
 
         /// <summary>The receipt's head row, or an empty object.</summary>
-        public DbObject GetIndepotItem(DbBase db, string id)
+        public DbObject GetIndepotItem(DbFactory db, string id)
         {
             return db.QueryItem("SELECT * FROM u_indepot WHERE id=@id", new { id });
         }
@@ -28,7 +28,7 @@ namespace Cloud.DataService.BusinessLogic
         /// Opens a new receipt with the head of receipt id (same depot, supplier, reference),
         /// a new id and number, not confirmed, no lines and zero totals; returns the new id.
         /// </summary>
-        public string AddForIndepot(DbBase db, string id)
+        public string AddForIndepot(DbFactory db, string id)
         {
             DbObject head = GetIndepotItem(db, id);
             if (head.IsEmpty()) throw new Cloud.Public.Entity.ResultException("单据已删除，不允许此操作！");
@@ -48,7 +48,7 @@ namespace Cloud.DataService.BusinessLogic
         /// (made when the style has none yet), at the clothing's prices (cost, tag, retail; sold at
         /// retail, discount 1).
         /// </summary>
-        public void AddSubForCloth(DbBase db, DbObject item, string id)
+        public void AddSubForCloth(DbFactory db, DbObject item, string id)
         {
             DbObject cloth = db.QueryItem("SELECT style_id, j_cost, j_price, x_price FROM b_clothing WHERE id = @clothing_id",
                 new { clothing_id = item.GetString("clothing_id") });

@@ -18,7 +18,7 @@ namespace Cloud.DataService.BusinessLogic
         }
 
         /// <summary>Confirms the bill on the date.</summary>
-        public void Chksure(DbBase db, string id, DateTime date, string name)
+        public void Chksure(DbFactory db, string id, DateTime date, string name)
         {
             db.Execute("UPDATE u_inventory SET chksure_flag=1, chksure_date=@date WHERE id=@id", new { id, date });
         }
@@ -27,7 +27,7 @@ namespace Cloud.DataService.BusinessLogic
         /// Submits the bill on the date, by name (blank: the calling user), and adds each line's
         /// quantity to the depot's current and allocatable stock (b_stock k_num, p_num).
         /// </summary>
-        public void Sure(DbBase db, string id, DateTime date, string name)
+        public void Sure(DbFactory db, string id, DateTime date, string name)
         {
             string sure_name = string.IsNullOrEmpty(name) ? param.UserInfo.GetString("name") : name;
             string depot_id = db.QueryItem("SELECT depot_id FROM u_inventory WHERE id=@id", new { id }).GetString("depot_id");

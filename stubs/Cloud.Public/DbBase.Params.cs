@@ -4,7 +4,7 @@ using System.Data.SqlClient;
 
 namespace Cloud.Public
 {
-    public partial class DbBase
+    public partial class DbFactory
     {
         /// <summary>Keeps (or replaces) a named value for the statements that follow, until ClearParameters.</summary>
         internal void KeepParameter(string name, object value)

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace Cloud.Public
 {
-    public partial class DbBase
+    public partial class DbFactory
     {
         /// <summary>The column types of the table type (SQLite's names), by column; empty when there is no such table.</summary>
         private Dictionary<string, string> TableTypeColumns(string typeName)

@@ -16,9 +16,11 @@ using Microsoft.Data.Sqlite;
 namespace Cloud.Public
 {
     /// <summary>
-    /// A connection to the business database, with the query helpers the DA classes call.
+    /// A connection to a database, with the query helpers the DA classes call. Every database
+    /// (DbBase and the log, report, stock, label and temp ones) is one, so a DA method that takes
+    /// a DbFactory takes any of them.
     /// </summary>
-    public partial class DbBase : IDisposable
+    public partial class DbFactory : IDisposable
     {
         private static readonly object schemaLock = new object();
         private readonly SqliteConnection conn;
@@ -32,7 +34,7 @@ namespace Cloud.Public
             get { return Environment.GetEnvironmentVariable("CALDATIX_DB") ?? Path.GetFullPath("caldatix.db"); }
         }
 
-        public DbBase()
+        public DbFactory()
         {
             string path = DatabasePath;
             lock (schemaLock)
@@ -353,21 +355,21 @@ namespace Cloud.Public
     }
 
     /// <summary>
-    /// The connection GetDbBase really hands out; the DA code casts a DbBase to it.
+    /// The connection to the business database that GetDbBase hands out.
     /// </summary>
-    public partial class DbFactory : DbBase { }
+    public partial class DbBase : DbFactory { }
 
     /// <summary>The report database (stand-in: the same SQLite file).</summary>
-    public partial class DbReport : DbFactory { }
+    public partial class DbReport : DbBase { }
 
     /// <summary>The stock database (stand-in: the same SQLite file).</summary>
-    public partial class DbStock : DbFactory { }
+    public partial class DbStock : DbBase { }
 
     /// <summary>The label database (stand-in: the same SQLite file).</summary>
-    public partial class DbLabel : DbFactory { }
+    public partial class DbLabel : DbBase { }
 
     /// <summary>The temp database (stand-in: the same SQLite file).</summary>
-    public partial class DbTemp : DbFactory { }
+    public partial class DbTemp : DbBase { }
 
     /// <summary>
     /// One page of a query: set Sql, PrimaryKey (the ORDER BY), PageIndex and PageSize, then
@@ -390,5 +392,5 @@ namespace Cloud.Public
 namespace Cloud.Public.Domain
 {
     /// <summary>The log database (stand-in: the same SQLite file).</summary>
-    public partial class DbLog : DbFactory { }
+    public partial class DbLog : DbBase { }
 }

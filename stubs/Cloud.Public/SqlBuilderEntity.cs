@@ -18,12 +18,12 @@ namespace Cloud.Public
     /// </summary>
     public partial class SqlBuilderEntity
     {
-        private readonly DbBase db;
+        private readonly DbFactory db;
         private readonly CloudParamEntity param;
 
-        public SqlBuilderEntity(DbBase db) : this(db, null) { }
+        public SqlBuilderEntity(DbFactory db) : this(db, null) { }
 
-        public SqlBuilderEntity(DbBase db, CloudParamEntity p)
+        public SqlBuilderEntity(DbFactory db, CloudParamEntity p)
         {
             this.db = db;
             param = p;

@@ -13,7 +13,7 @@ namespace Cloud.Public.DataAccess
         /// The depot's parameters (its b_depot_params row) from the cache; on a miss they are read
         /// from the database and cached for a day. An unknown depot gives an empty object, not cached.
         /// </summary>
-        public static DbObject GetRdsDepotParams(DbBase db, string depot_id)
+        public static DbObject GetRdsDepotParams(DbFactory db, string depot_id)
         {
             string key = "cloudstore.system.params:database." + CloudHelper.BaseDB_Name + ".depot_params:" + depot_id;
             using (var rds = new RedisHelper())

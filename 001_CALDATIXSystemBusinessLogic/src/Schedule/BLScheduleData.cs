@@ -138,7 +138,7 @@ namespace CALDATIX.System.BusinessLogic.Schedule
                 {
                     //设置事件为取消
                     DAScheduleData dallot = new DAScheduleData();
-                    dallot.Edit((DbFactory)db, new { states = -1 }, new { id = id });
+                    dallot.Edit(db, new { states = -1 }, new { id = id });
                 }
             }
         }

@@ -198,17 +198,17 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
         /// </summary>
         public void UpdateInventoryBox(DbBase db, string id)
         {
-            ExistsTmBox((DbFactory)db, id);
+            ExistsTmBox(db, id);
             DAFormCheckUpdateTmBox da = new DAFormCheckUpdateTmBox();
             // Uses clearSubNums2, not clearSubNums, for the stocktake lines. The two should not be
             // swapped without checking the data access layer.
-            da.clearSubNums2((DbFactory)db, "u_inventorysub", id);
-            foreach (var item in getTmboxSub((DbFactory)db, id))
+            da.clearSubNums2(db, "u_inventorysub", id);
+            foreach (var item in getTmboxSub(db, id))
             {
                 item.Add("id", id);
-                da.updateInventorySub((DbFactory)db, id, item);
+                da.updateInventorySub(db, id, item);
             }
-            da.DeleteInvertorySubNumsByZero((DbFactory)db, id);
+            da.DeleteInvertorySubNumsByZero(db, id);
 
             Cloud.Public.BusinessLogic.domain.BLRefreshSummary rs = new Cloud.Public.BusinessLogic.domain.BLRefreshSummary();
             rs.RefreshInventory(db, id);

@@ -47,7 +47,7 @@ namespace CALDATIX.System.BusinessLogic.function
                 using (DbBase dbBase = self.GetDbBase())
                 {
                     DASystemDataSync da = new DASystemDataSync();
-                    DbObject styinfo = da.getNotBIStyInfo((DbFactory)dbBase, new { by_notbi_sync = 1 });
+                    DbObject styinfo = da.getNotBIStyInfo(dbBase, new { by_notbi_sync = 1 });
                     if (styinfo != null)
                     {
                         en_bi_style _style = new en_bi_style();

@@ -118,7 +118,7 @@ namespace CALDATIX.System.BusinessLogic.query
             // share a query, and some ids use a query with a different number.
             CloudDataEntity backData = new CloudDataEntity();//返回数据格式化实体
             int menuid = self.Get("menuid").ToInt32();
-            using (DbFactory dbBase = self.GetDbBase())
+            using (DbBase dbBase = self.GetDbBase())
             {
                 DACopyformQuery daCopyformQuery = new DACopyformQuery();
                 //1020106	商品计划单 拷贝为商品计划单

@@ -39,7 +39,7 @@ namespace CALDATIX.System.BusinessLogic.query
                 DAStockQuery stockquery = new DAStockQuery();
                 
                 //获取菜单
-                DbObject menu = GetMenuInfo((DbFactory)db, menuid);
+                DbObject menu = GetMenuInfo(db, menuid);
                 // When a menu has no selected settings, every figure code is switched on, so an
                 // unconfigured menu shows everything its role allows. Because of this, a menu
                 // whose rows are all deselected behaves the same as a menu with no rows at all.
@@ -358,7 +358,7 @@ namespace CALDATIX.System.BusinessLogic.query
                 DbArray menus = db.Query("SELECT * FROM dbo.view_formedit_menu ORDER BY menuid;");
                 foreach (DbObject menu in menus)
                 {
-                    UpdateMenuInfo((DbFactory)db, menu.GetInt32("menuid"));
+                    UpdateMenuInfo(db, menu.GetInt32("menuid"));
                 }
             }
         }

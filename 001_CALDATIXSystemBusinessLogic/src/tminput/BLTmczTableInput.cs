@@ -31,28 +31,28 @@ namespace CALDATIX.System.BusinessLogic.tminput
                 // and msell queries.
                 if (menuid == 1020109) //店铺到店铺
                 {
-                    result.Data = QueryIndepotsubcz((DbFactory)db, id);
+                    result.Data = QueryIndepotsubcz(db, id);
                     return result;
                 }
                 if (menuid == 1020111) //仓库到店铺
                 {
-                    result.Data = Queryoutdepotsubcz((DbFactory)db, id);
+                    result.Data = Queryoutdepotsubcz(db, id);
                     return result;
                 }
                 if (menuid == 1023004) //通知单到成品订单
                 {
-                    result.Data = Queryoutindentsetsubcz((DbFactory)db, id);
+                    result.Data = Queryoutindentsetsubcz(db, id);
                     return result;
                 }
 
-                if (menuid == 1022003) { result.Data = Querymovesubcz((DbFactory)db, id); return result; }
-                if (menuid == 1022005) { result.Data = Querymsellsubcz((DbFactory)db, id); return result; }
+                if (menuid == 1022003) { result.Data = Querymovesubcz(db, id); return result; }
+                if (menuid == 1022005) { result.Data = Querymsellsubcz(db, id); return result; }
 
-                if (menuid == 2001006) { result.Data = Querymovesubcz((DbFactory)db, id); return result; }
-                if (menuid == 2001008) { result.Data = Querymsellsubcz((DbFactory)db, id); return result; }
+                if (menuid == 2001006) { result.Data = Querymovesubcz(db, id); return result; }
+                if (menuid == 2001008) { result.Data = Querymsellsubcz(db, id); return result; }
 
-                if (menuid == 3001018) { result.Data = Querymovesubcz((DbFactory)db, id); return result; }
-                if (menuid == 3001036 || menuid == 3001039) { result.Data = Querymsellsubcz((DbFactory)db, id); return result; }
+                if (menuid == 3001018) { result.Data = Querymovesubcz(db, id); return result; }
+                if (menuid == 3001036 || menuid == 3001039) { result.Data = Querymsellsubcz(db, id); return result; }
                 
             }
             // An unmatched menuid returns a result with Data unset, not an error.

@@ -48,12 +48,12 @@ namespace CALDATIX.System.BusinessLogic.tminput
             //先修正预设的款式ID
             if (string.IsNullOrEmpty(obj.GetString("style_id")))
             {
-                DbObject iobj = DA.GetStyleIdByCltothing((DbFactory)db, obj.GetString("clothing_id"));
+                DbObject iobj = DA.GetStyleIdByCltothing(db, obj.GetString("clothing_id"));
                 obj.Set("style_id", iobj.GetString("style_id"));
             }
 
             //检查是否有款式....没显示的款式也会重复输入问题
-            DbObject style = DA.getStyle((DbFactory)db, obj.GetString("style_id"), id);
+            DbObject style = DA.getStyle(db, obj.GetString("style_id"), id);
             // A style line exists, so only a detail row under it is added and its prices are
             // copied from the style line.
             if (style.Count != 0)
