@@ -23,7 +23,7 @@ namespace CALDATIX.System.DataAccess
         {
             // The line is found by both clothing_id and line id. If either does not match, no row
             // changes.
-            db.Update("u_plansub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_plansub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_plansub where cod
         /// <param name="id"></param>
         public void EditMakeSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_makesub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_makesub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_makesub where cod
         /// <param name="id"></param>
         public void EditPlanSkedSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_planskedsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_planskedsub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_planskedsub where
         /// <param name="id"></param>
         public void EditIndepotPlanSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_indepotplansub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_indepotplansub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_indepotplansub wh
         /// <param name="id"></param>
         public void EditIndepotSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_indepotsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_indepotsub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_indepotsub where 
         /// <param name="id"></param>
         public void EditOutdepotPlanSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_outdepotplansub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_outdepotplansub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -351,7 +351,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outdepotplansub w
         /// <param name="id"></param>
         public void EditOutdepotSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_outdepotsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_outdepotsub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -404,7 +404,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outdepotsub where
         /// <param name="id"></param>
         public void EditIndentSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_indentsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_indentsub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -457,7 +457,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_indentsub where c
         /// <param name="id"></param>
         public void EditQuotaSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_quotasub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_quotasub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -512,7 +512,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_quotasub where co
         /// <param name="id"></param>
         public void EditSellSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_sellsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_sellsub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -565,7 +565,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_sellsub where cod
         /// <param name="id"></param>
         public void EditMovePlanSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_moveplansub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_moveplansub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -618,7 +618,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_moveplansub where
         /// <param name="id"></param>
         public void EditMoveSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_movesub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_movesub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -671,7 +671,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_movesub where cod
         /// <param name="id"></param>
         public void EditMSellSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_msellsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_msellsub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -725,7 +725,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_msellsub where co
         /// <param name="id"></param>
         public void EditOutIndentsqSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_outindentsqsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_outindentsqsub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -781,7 +781,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outindentsqsub wh
         /// <param name="id"></param>
         public void EditOutIndentchkSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_outindentchksub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_outindentchksub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -834,7 +834,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outindentchksub w
         /// <param name="id"></param>
         public void EditOutIndentsetSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_outindentsetsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_outindentsetsub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -890,7 +890,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outindentsetsub w
         /// <param name="id"></param>
         public void EditOutIndentSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_outindentsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_outindentsub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -943,7 +943,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outindentsub wher
         /// <param name="id"></param>
         public void EditInventorySub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_inventorysub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_inventorysub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -991,7 +991,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_inventorysub wher
         public void EditInventoryStockSub(DbBase db, object data, string clothing_id, string id)
         {
             // This works on the same u_inventorysub table as EditInventorySub.
-            db.Update("u_inventorysub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_inventorysub",data, new { clothing_id = clothing_id, code = id });
         }
         public void EditInventoryStockStyle(DbBase db, string id)
         {
@@ -2214,7 +2214,7 @@ WHERE id=@clothing_id";
         //盘点才用
         public void EditStockCheckSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_inventorysub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_inventorysub",data, new { clothing_id = clothing_id, code = id });
         }
 
         /// <summary>
@@ -2310,7 +2310,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_inventorysub wher
         /// <param name="id"></param>
         public void EditRetailSub(DbBase db, object data, string clothing_id, string id)
         {
-            db.Update("u_retailsub",data, new { clothing_id = clothing_id, id = id });
+            db.Update("u_retailsub",data, new { clothing_id = clothing_id, code = id });
         }
         public bool CheckRetailSub(DbBase db, string clothing_id, string id, CloudParamEntity p)
         {

@@ -56,11 +56,12 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void TminputEdit_ReTotalsTheBillFromItsLines()
+        public void TminputEdit_SetsTheLinesQuantity_AndReTotalsTheBill()
         {
             db.Call("system.formsub.tminput.edit", Request(@"{""id"":""IND1"",""menuid"":""1020101""}", data: @"{""clothing_id"":""K1"",""nums"":4}"));
-            Assert.Equal(5, Head().GetInt32("znums"));
-            Assert.Equal(510m, Head().GetDecimal("spsums"));
+            Assert.Equal(4, db.Query("SELECT nums FROM u_indentsub WHERE id = 'L1'")[0].GetInt32("nums"));
+            Assert.Equal(8, Head().GetInt32("znums"));
+            Assert.Equal(780m, Head().GetDecimal("spsums"));
         }
 
         [Fact]
