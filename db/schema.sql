@@ -359,7 +359,8 @@ CREATE TABLE u_retail (
     depot_id VARCHAR(50) NULL,
     d_type INT NULL,
     sure INT NULL,
-    sure_date DATETIME NULL
+    sure_date DATETIME NULL,
+    vipuser_id VARCHAR(50) NULL
 );
 
 CREATE TABLE c_next_uploadretail_history (
@@ -1605,4 +1606,19 @@ CREATE TABLE b_jxc_stockset (
     jzdate DATETIME NULL,
     opername VARCHAR(50) NULL,
     opertime DATETIME NULL
+);
+
+-- query: the look-up lists (code 1004: the style subclasses the HQ chart ranks).
+CREATE TABLE view_looksub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    name VARCHAR(100) NULL
+);
+
+-- query: the bills sent to a depot and not yet received (sale, transfer, cross-area, return).
+CREATE TABLE view_sell_move_msell_outindent_noget (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    setdepot_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    sure_date DATETIME NULL
 );

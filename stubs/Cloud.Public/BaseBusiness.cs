@@ -67,7 +67,7 @@ namespace Cloud.Public
         public DateTime GetDate { get { return DateTime.Now; } }
 
         /// <summary>A new temp table name for this call.</summary>
-        public string GetTempTable { get { return "#tmp_" + Guid.NewGuid().ToString("N"); } }
+        public string GetTempTable { get { return "##tmp_" + Guid.NewGuid().ToString("N"); } }
 
         /// <summary>The posted data as JSON text.</summary>
         public string Data { get { return Params.Data == null ? "" : Params.Data.ToString(Newtonsoft.Json.Formatting.None); } }

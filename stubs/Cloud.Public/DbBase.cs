@@ -261,7 +261,7 @@ namespace Cloud.Public
             return values;
         }
 
-        private SqliteCommand Command(string sql, object param)
+        private ScopedCommand Command(string sql, object param)
         {
             var cmd = conn.CreateCommand();
             cmd.Transaction = tran;
@@ -269,7 +269,6 @@ namespace Cloud.Public
             var named = new DbObject();
             if (param is IEnumerable<SqlParameter> sps) given.AddRange(sps);
             else foreach (var kv in ToValues(param)) named[kv.Key.TrimStart('@')] = kv.Value;
-            var prelude = new StringBuilder();
             foreach (var sp in given)
             {
                 string name = sp.ParameterName.TrimStart('@');
@@ -289,7 +288,37 @@ namespace Cloud.Public
                 if (cmd.Parameters.Contains("@" + token) || !named.ContainsKey(token)) continue;
                 cmd.Parameters.AddWithValue("@" + token, ToDb(named[token]));
             }
-            return cmd;
+            if (named.Count > 0 || given.Count > 0)
+            {
+                // SQL Server runs a batch with parameters as its own scope: the #temp tables it
+                // makes are dropped when it ends.
+                var before = TempTables();
+                return new ScopedCommand(cmd, () =>
+                {
+                    foreach (var t in TempTables().Except(before))
+                    {
+                        using (var drop = conn.CreateCommand())
+                        {
+                            drop.Transaction = tran;
+                            drop.CommandText = "DROP TABLE temp.\"" + t + "\"";
+                            drop.ExecuteNonQuery();
+                        }
+                    }
+                });
+            }
+            return new ScopedCommand(cmd, null);
+        }
+
+        private List<string> TempTables()
+        {
+            var names = new List<string>();
+            using (var c = conn.CreateCommand())
+            {
+                c.Transaction = tran;
+                c.CommandText = "SELECT name FROM temp.sqlite_master WHERE type = 'table'";
+                using (var r = c.ExecuteReader()) while (r.Read()) names.Add(r.GetString(0));
+            }
+            return names;
         }
 
         private void FillTable(string name, DataTable dt, string typeName)
@@ -351,6 +380,24 @@ namespace Cloud.Public
         {
             Rollback();
             conn.Dispose();
+        }
+    }
+
+    /// <summary>A command that ends its batch's scope when disposed.</summary>
+    internal sealed class ScopedCommand : IDisposable
+    {
+        private readonly SqliteCommand cmd;
+        private readonly Action end;
+
+        public ScopedCommand(SqliteCommand cmd, Action end) { this.cmd = cmd; this.end = end; }
+
+        public SqliteDataReader ExecuteReader() { return cmd.ExecuteReader(); }
+        public int ExecuteNonQuery() { return cmd.ExecuteNonQuery(); }
+
+        public void Dispose()
+        {
+            cmd.Dispose();
+            end?.Invoke();
         }
     }
 

@@ -74,7 +74,7 @@ namespace CALDATIX.Tests
         [Theory]
         [InlineData("system.query.dptstycolor.sellout.records.get", @"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""1023003""}", "near \"IF\"")]
         [InlineData("system.query.dptsty.xqphcy.data.get", @"{""depot_id"":""D01"",""style_id"":""S1"",""cz_id"":""Q1""}", "no such table: func_get_style_size_order")]
-        [InlineData("system.query.chart.zbuser.get", "{}", "table \"#table\" already exists")]
+        [InlineData("system.query.chart.zbuser.get", "{}", "near \"DECLARE\"")]
         public void BatchesBeyondTheStandIn_SurfaceSQLitesError(string api, string param, string error)
         {
             var e = Assert.Throws<SqliteException>(() => db.Call(api, Request(param, @"{""depot_id"":""D01"",""setdepot_id"":""D01""}")));
