@@ -520,7 +520,7 @@ CREATE TABLE u_inventorysub (
     comment VARCHAR(500) NULL
 );
 
--- lines (issue 8): bill lines by barcode, serial barcodes, viewing lines, adding and deleting by
+-- Bill lines: bill lines by barcode, serial barcodes, viewing lines, adding and deleting by
 -- style. A user's rights on a menu (GetMenuPower); the label database's serial barcode records;
 -- the presell range of a depot; the indent bill (head, style rows, size lines; the barcode input
 -- writes the lines' pid/subid as it names them); a return bill's lines and the scans taken
@@ -635,7 +635,7 @@ CREATE TABLE u_tmtake (
     cz_nums INT NULL
 );
 
--- copybill (issue 5): the copy's table types, the bills it copies between, their boxes.
+-- Copy bill: the copy's table types, the bills it copies between, their boxes.
 -- The table types the copy's table-valued parameters name: plain tables of that name, whose
 -- columns type the parameter's rows (the source lines merged, then the target's priced lines).
 CREATE TABLE type_data_copybillsub_nums (
@@ -808,7 +808,7 @@ CREATE TABLE u_sellpick (
     tz_date DATETIME NULL
 );
 
--- query: sizes of style groups, a style's colours and sizes, stock-in bills, demand and
+-- Queries: sizes of style groups, a style's colours and sizes, stock-in bills, demand and
 -- allocation lines, bill print counts, merchant accounts and the merchant return-control views.
 CREATE TABLE b_stylesubc (
     style_id VARCHAR(50) NOT NULL,
@@ -905,7 +905,7 @@ CREATE TABLE view_merchant_account_records_ovsure (
     phfc_sums DECIMAL(18,2) NULL
 );
 
--- query: the size and colour views the demand gap reads.
+-- Queries: the size and colour views the demand gap reads.
 CREATE TABLE view_b_size (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     sizeid VARCHAR(50) NULL,
@@ -917,7 +917,7 @@ CREATE TABLE view_b_color (
     colorname VARCHAR(50) NULL
 );
 
--- check: the bill check before approval (system.form.check.get) and the lines holding a depot's
+-- Bill check: the bill check before approval (system.form.check.get) and the lines holding a depot's
 -- allocatable stock (system.query.kpstock.occupy.item.get). b_depot.states 1 = in use,
 -- lockzm_date = books locked up to that day; b_merchant dj_sums / ye_sums = deposit and account
 -- balances; b_stock k_num on hand, p_num allocatable; stock_depot_data m_nums = a depot's maximum.
@@ -1608,14 +1608,14 @@ CREATE TABLE b_jxc_stockset (
     opertime DATETIME NULL
 );
 
--- query: the look-up lists (code 1004: the style subclasses the HQ chart ranks).
+-- Queries: the look-up lists (code 1004: the style subclasses the HQ chart ranks).
 CREATE TABLE view_looksub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     name VARCHAR(100) NULL
 );
 
--- query: the bills sent to a depot and not yet received (sale, transfer, cross-area, return).
+-- Queries: the bills sent to a depot and not yet received (sale, transfer, cross-area, return).
 CREATE TABLE view_sell_move_msell_outindent_noget (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     setdepot_id VARCHAR(50) NULL,
