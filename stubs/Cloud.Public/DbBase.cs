@@ -2,7 +2,6 @@
 // had here, so each connection runs the project's SQL on SQLite, in the file named by the setting
 // CALDATIX_DB (default caldatix.db in the working folder), made from db/schema.sql when new.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
@@ -134,7 +133,6 @@ namespace Cloud.Public
         public DataTable QueryTable(string sql, object param = null)
         {
             var table = new DataTable();
-            var rows = new List<DbObject>();
             using (var cmd = Command(sql, param))
             using (var reader = cmd.ExecuteReader())
             {
@@ -288,25 +286,28 @@ namespace Cloud.Public
                 if (cmd.Parameters.Contains("@" + token) || !named.ContainsKey(token)) continue;
                 cmd.Parameters.AddWithValue("@" + token, ToDb(named[token]));
             }
-            if (named.Count > 0 || given.Count > 0)
+            if ((named.Count > 0 || given.Count > 0) && cmd.CommandText.Contains("\"#"))
             {
                 // SQL Server runs a batch with parameters as its own scope: the #temp tables it
-                // makes are dropped when it ends.
+                // makes are dropped when it ends. Only a batch that names a #table can make one.
                 var before = TempTables();
                 return new ScopedCommand(cmd, () =>
                 {
-                    foreach (var t in TempTables().Except(before))
-                    {
-                        using (var drop = conn.CreateCommand())
-                        {
-                            drop.Transaction = tran;
-                            drop.CommandText = "DROP TABLE temp.\"" + t + "\"";
-                            drop.ExecuteNonQuery();
-                        }
-                    }
+                    foreach (var t in TempTables().Except(before)) Raw("DROP TABLE temp.\"" + t + "\"");
                 });
             }
             return new ScopedCommand(cmd, null);
+        }
+
+        /// <summary>Runs SQL of the stand-in's own straight on the connection, in its transaction.</summary>
+        private void Raw(string sql)
+        {
+            using (var cmd = conn.CreateCommand())
+            {
+                cmd.Transaction = tran;
+                cmd.CommandText = sql;
+                cmd.ExecuteNonQuery();
+            }
         }
 
         private List<string> TempTables()
@@ -325,19 +326,12 @@ namespace Cloud.Public
         {
             var cols = dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName)).ToList();
             var types = TableTypeColumns(typeName);
-            using (var create = conn.CreateCommand())
-            {
-                // Straight to SQLite: through Command the kept key lists would fill themselves again.
-                create.Transaction = tran;
-                create.CommandText = "DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"("
-                    + string.Join(",", dt.Columns.Count == 0 ? types.Select(t => Quote(t.Key) + " " + t.Value) // an empty table has its type's columns
-                        : dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName) + (types.ContainsKey(c.ColumnName) ? " " + types[c.ColumnName] : ""))) + ")";
-                create.ExecuteNonQuery();
-            }
+            // Straight to SQLite: through Command the kept key lists would fill themselves again.
+            Raw("DROP TABLE IF EXISTS temp.\"" + name + "\"; CREATE TEMP TABLE \"" + name + "\"("
+                + string.Join(",", dt.Columns.Count == 0 ? types.Select(t => Quote(t.Key) + " " + t.Value) // an empty table has its type's columns
+                    : dt.Columns.Cast<DataColumn>().Select(c => Quote(c.ColumnName) + (types.ContainsKey(c.ColumnName) ? " " + types[c.ColumnName] : ""))) + ")");
             foreach (DataRow r in dt.Rows)
             {
-                var row = new DbObject();
-                foreach (DataColumn c in dt.Columns) row[c.ColumnName] = r[c];
                 using (var cmd = conn.CreateCommand())
                 {
                     cmd.Transaction = tran;
