@@ -1,5 +1,6 @@
--- The tables (and within them the columns) the jobs read or write. Views the SQL names are
--- plain tables of that name. Plain CREATE TABLE statements that SQL Server and SQLite both take.
+-- The tables (and within them the columns) the jobs read or write, for every bill type they
+-- handle. A view the SQL names is a view of its base table where its rows are that table's, else
+-- a plain table of that name. Plain statements that SQL Server and SQLite both take.
 
 -- System parameters (self.SystemParams): one row a code, such as P1137.
 CREATE TABLE sys_params (
@@ -125,7 +126,10 @@ CREATE TABLE b_depot (
     ec_next_stock INT NULL,
     no_retail_next INT NULL,
     lockzm_date DATETIME NULL,
-    STOCK_SHARE_FLAG INT NULL
+    STOCK_SHARE_FLAG INT NULL,
+    parentid VARCHAR(50) NULL,
+    paramjson VARCHAR(4000) NULL,
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE b_merchant (
@@ -149,7 +153,13 @@ CREATE TABLE b_merchant (
 CREATE TABLE b_supplier (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     supplierid VARCHAR(50) NULL,
-    s_name VARCHAR(100) NULL
+    s_name VARCHAR(100) NULL,
+    states INT NULL,
+    helpid VARCHAR(50) NULL,
+    st_area VARCHAR(50) NULL,
+    st_lx_name VARCHAR(50) NULL,
+    st_phone VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE b_style (
@@ -188,7 +198,11 @@ CREATE TABLE b_style (
     px_price DECIMAL(18,2) NULL,
     pj_price DECIMAL(18,2) NULL,
     h_cost DECIMAL(18,2) NULL,
-    STOCK_SHARE_FLAG INT NULL
+    STOCK_SHARE_FLAG INT NULL,
+    supplier_id VARCHAR(50) NULL,
+    st_sup_stycode VARCHAR(50) NULL,
+    st_sup_stycard VARCHAR(50) NULL,
+    st_weight DECIMAL(18,2) NULL
 );
 
 -- Data sync (V+ / Next)
@@ -317,13 +331,31 @@ CREATE TABLE vip_type (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     name VARCHAR(50) NULL,
-    states INT NULL
+    states INT NULL,
+    param_way_scale VARCHAR(50) NULL
 );
 
 CREATE TABLE vip_user (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     depot_id VARCHAR(50) NULL,
-    mobtel VARCHAR(50) NULL
+    mobtel VARCHAR(50) NULL,
+    vipcode VARCHAR(50) NULL,
+    code VARCHAR(50) NULL,
+    name VARCHAR(50) NULL,
+    viptype_id VARCHAR(50) NULL,
+    vipcard_id VARCHAR(50) NULL,
+    expvip_id VARCHAR(50) NULL,
+    employe_id VARCHAR(50) NULL,
+    cr_depot_id VARCHAR(50) NULL,
+    cr_emp_id VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    lastbuydate DATETIME NULL,
+    st_birthday DATETIME NULL,
+    st_province VARCHAR(50) NULL,
+    st_city VARCHAR(50) NULL,
+    st_sex VARCHAR(50) NULL,
+    sms_phone VARCHAR(50) NULL,
+    states INT NULL
 );
 
 CREATE TABLE vip_ticktype (
@@ -350,7 +382,9 @@ CREATE TABLE vip_ticketsub (
     cr_date DATETIME NULL,
     begdate DATETIME NULL,
     enddate DATETIME NULL,
-    ec_next INT NULL
+    ec_next INT NULL,
+    vipuser_id VARCHAR(50) NULL,
+    states INT NULL
 );
 
 CREATE TABLE u_retail (
@@ -360,7 +394,26 @@ CREATE TABLE u_retail (
     d_type INT NULL,
     sure INT NULL,
     sure_date DATETIME NULL,
-    vipuser_id VARCHAR(50) NULL
+    vipuser_id VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    fcalcsums DECIMAL(18,2) NULL,
+    yhsums DECIMAL(18,2) NULL,
+    dk_centum DECIMAL(18,2) NULL,
+    back INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_name VARCHAR(50) NULL,
+    update_name VARCHAR(50) NULL,
+    update_date DATETIME NULL
 );
 
 CREATE TABLE c_next_uploadretail_history (
@@ -392,7 +445,15 @@ CREATE TABLE u_sell (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    setmerchant_id VARCHAR(50) NULL,
+    wms_states INT NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_sellsub (
@@ -406,7 +467,9 @@ CREATE TABLE u_sellsub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_logistics (
@@ -483,7 +546,12 @@ CREATE TABLE u_inventory (
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
     d_type INT NULL,
-    cyref INT NULL
+    cyref INT NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_inventorystyle (
@@ -498,7 +566,8 @@ CREATE TABLE u_inventorystyle (
     discount DECIMAL(18,4) NULL,
     s_price DECIMAL(18,2) NULL,
     pid VARCHAR(50) NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_inventorysub (
@@ -517,7 +586,9 @@ CREATE TABLE u_inventorysub (
     k_nums INT NULL,
     k_num INT NULL,
     dnums INT NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    subid VARCHAR(50) NULL,
+    get_nums INT NULL
 );
 
 -- Bill lines: bill lines by barcode, serial barcodes, viewing lines, adding and deleting by
@@ -577,7 +648,17 @@ CREATE TABLE u_indent (
     byref INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    merchant_id VARCHAR(50) NULL,
+    ds_type INT NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_indentstyle (
@@ -623,7 +704,9 @@ CREATE TABLE u_outdepotsub (
     j_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_tmtake (
@@ -632,7 +715,12 @@ CREATE TABLE u_tmtake (
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
     d_nums INT NULL,
-    cz_nums INT NULL
+    cz_nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL
 );
 
 -- Copy bill: the copy's table types, the bills it copies between, their boxes.
@@ -682,7 +770,9 @@ CREATE TABLE u_plan (
     cr_name VARCHAR(50) NULL,
     cr_date DATETIME NULL,
     chk_date DATETIME NULL,
-    sure_date DATETIME NULL
+    sure_date DATETIME NULL,
+    money DECIMAL(18,2) NULL,
+    sure INT NULL
 );
 
 CREATE TABLE u_planstyle (
@@ -696,7 +786,9 @@ CREATE TABLE u_planstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_plansub (
@@ -710,7 +802,9 @@ CREATE TABLE u_plansub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 -- Inbound bill (menu 1020109): head, style rows, size lines.
@@ -757,7 +851,10 @@ CREATE TABLE u_indepotstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    line_id VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_indepotsub (
@@ -771,7 +868,9 @@ CREATE TABLE u_indepotsub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 -- Boxes of a bill (cz_id), their lines, and the bill's pick summary.
@@ -827,7 +926,20 @@ CREATE TABLE u_retailsub (
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
-    s_price DECIMAL(18,2) NULL
+    s_price DECIMAL(18,2) NULL,
+    id VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    fcalcprice DECIMAL(18,2) NULL,
+    fcalcsums DECIMAL(18,2) NULL,
+    vipcentum DECIMAL(18,2) NULL,
+    states INT NULL,
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE u_quota (
@@ -850,7 +962,13 @@ CREATE TABLE u_quota (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_quotasub (
@@ -864,7 +982,9 @@ CREATE TABLE u_quotasub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE sys_form_printinfo (
@@ -905,17 +1025,11 @@ CREATE TABLE view_merchant_account_records_ovsure (
     phfc_sums DECIMAL(18,2) NULL
 );
 
--- Queries: the size and colour views the demand gap reads.
-CREATE TABLE view_b_size (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    sizeid VARCHAR(50) NULL,
-    showorder INT NULL
-);
-
-CREATE TABLE view_b_color (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    colorname VARCHAR(50) NULL
-);
+-- Views whose rows are one base table's, under its own names: sizes, colours, styles, SKUs.
+CREATE VIEW view_b_size AS SELECT * FROM b_size;
+CREATE VIEW view_b_color AS SELECT * FROM b_color;
+CREATE VIEW view_b_style AS SELECT * FROM b_style;
+CREATE VIEW view_b_clothing AS SELECT * FROM b_clothing;
 
 -- Bill check: the bill check before approval (system.form.check.get) and the lines holding a depot's
 -- allocatable stock (system.query.kpstock.occupy.item.get). b_depot.states 1 = in use,
@@ -956,7 +1070,15 @@ CREATE TABLE u_indepotplan (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_indepotplansub (
@@ -970,7 +1092,9 @@ CREATE TABLE u_indepotplansub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_outdepot (
@@ -992,7 +1116,14 @@ CREATE TABLE u_outdepot (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_selljh (
@@ -1051,7 +1182,16 @@ CREATE TABLE u_moveplan (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    getxpsums DECIMAL(18,2) NULL,
+    getspsums DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_moveplansub (
@@ -1068,7 +1208,9 @@ CREATE TABLE u_moveplansub (
     get_x_price DECIMAL(18,2) NULL,
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_move (
@@ -1090,7 +1232,14 @@ CREATE TABLE u_move (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_movesub (
@@ -1104,7 +1253,9 @@ CREATE TABLE u_movesub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_msell (
@@ -1127,7 +1278,18 @@ CREATE TABLE u_msell (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    getselltype VARCHAR(50) NULL,
+    get_sure INT NULL,
+    states INT NULL,
+    getxpsums DECIMAL(18,2) NULL,
+    getspsums DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_msellsub (
@@ -1144,7 +1306,9 @@ CREATE TABLE u_msellsub (
     get_x_price DECIMAL(18,2) NULL,
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_outindentsq (
@@ -1166,7 +1330,14 @@ CREATE TABLE u_outindentsq (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_outindentsqsub (
@@ -1180,7 +1351,9 @@ CREATE TABLE u_outindentsqsub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_outindentchk (
@@ -1195,14 +1368,36 @@ CREATE TABLE u_outindentchk (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_outindentchksub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    style_code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE u_outindentset (
@@ -1224,7 +1419,14 @@ CREATE TABLE u_outindentset (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_outindentsetsub (
@@ -1238,7 +1440,9 @@ CREATE TABLE u_outindentsetsub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 -- Scans: the scanned quantity of a SKU against a bill (u_tmtake, above: cz_nums added); the
@@ -1258,7 +1462,9 @@ CREATE TABLE u_outdepotstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_quotastyle (
@@ -1272,7 +1478,9 @@ CREATE TABLE u_quotastyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_sellstyle (
@@ -1286,7 +1494,9 @@ CREATE TABLE u_sellstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_moveplanstyle (
@@ -1303,7 +1513,9 @@ CREATE TABLE u_moveplanstyle (
     get_x_price DECIMAL(18,2) NULL,
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_movestyle (
@@ -1317,7 +1529,9 @@ CREATE TABLE u_movestyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_msellstyle (
@@ -1334,7 +1548,9 @@ CREATE TABLE u_msellstyle (
     get_x_price DECIMAL(18,2) NULL,
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_outindentsetstyle (
@@ -1348,7 +1564,9 @@ CREATE TABLE u_outindentsetstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_indepotplanstyle (
@@ -1362,7 +1580,9 @@ CREATE TABLE u_indepotplanstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_outindentsqstyle (
@@ -1376,7 +1596,9 @@ CREATE TABLE u_outindentsqstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(200) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL
 );
 
 CREATE TABLE u_outindent (
@@ -1392,7 +1614,15 @@ CREATE TABLE u_outindent (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    sure_date DATETIME NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_outindentstyle (
@@ -1421,6 +1651,207 @@ CREATE TABLE u_outindentsub (
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
     comment VARCHAR(200) NULL
+);
+
+-- Bills of the other menus: internal account (u_make, 1020115), style-colour plan (u_plansked,
+-- 1020107) and outbound plan (u_outdepotplan, 1020110), each a head, style rows and size lines;
+-- and the style rows of shipment adjustments (u_outindentchk) and retail sales (u_retail).
+CREATE TABLE u_make (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE u_makestyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL,
+    get_date DATETIME NULL,
+    st_diamond VARCHAR(50) NULL,
+    st_plating VARCHAR(50) NULL
+);
+
+CREATE TABLE u_makesub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_plansked (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    sure INT NULL,
+    cz_id VARCHAR(50) NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE u_planskedstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_planskedsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_outdepotplan (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE u_outdepotplanstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_outdepotplansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_outindentchkstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_retailstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    pid VARCHAR(50) NULL,
+    subid VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
 );
 
 -- admin
@@ -1621,4 +2052,183 @@ CREATE TABLE view_sell_move_msell_outindent_noget (
     setdepot_id VARCHAR(50) NULL,
     depot_id VARCHAR(50) NULL,
     sure_date DATETIME NULL
+);
+
+-- Bill check (P1002034): the ratios a style's lines are filled out by (b_quotadp: the items
+-- with a ratio; b_quotadpsub: dp_nums of dp_clothing_id for each clothing_id; sure > 0 in use).
+CREATE TABLE b_quotadp (
+    clothing_id VARCHAR(50) NULL,
+    sure INT NULL
+);
+
+CREATE TABLE b_quotadpsub (
+    clothing_id VARCHAR(50) NULL,
+    dp_clothing_id VARCHAR(50) NULL,
+    dp_nums INT NULL,
+    sure INT NULL
+);
+
+-- Queries: the send and return records carried over from earlier years (formtype 4 sent,
+-- 11 returned, 8 and 9 cross-area sent and received).
+CREATE TABLE u_stock_getrecords (
+    formtype INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    selltype VARCHAR(50) NULL,
+    getselltype VARCHAR(50) NULL,
+    nums INT NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+-- Copy bill: the warehouse states a sale is listed with (menu 3001031).
+CREATE TABLE view_wms_states (
+    wms_states INT NULL,
+    wms_name VARCHAR(50) NULL
+);
+
+-- Members: cards, accounts, wishes, top-ups (the query scripts read vip_balance*) and the
+-- members view the HQ chart counts.
+CREATE TABLE vip_cardvip (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    viptype_id VARCHAR(50) NULL,
+    states INT NULL,
+    up_date DATETIME NULL
+);
+
+CREATE TABLE vip_account (
+    vipuser_id VARCHAR(50) NULL,
+    spsums DECIMAL(18,2) NULL,
+    sssums DECIMAL(18,2) NULL,
+    centum DECIMAL(18,2) NULL,
+    balance DECIMAL(18,2) NULL,
+    waysums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE vip_user_ext (
+    vipuser_id VARCHAR(50) NULL,
+    st_hope_gift VARCHAR(1000) NULL,
+    st_hope_service VARCHAR(1000) NULL
+);
+
+CREATE TABLE vip_balance (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    d_type INT NULL,
+    set_date DATETIME NULL,
+    depot_id VARCHAR(50) NULL,
+    sure INT NULL,
+    cz_id VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE vip_balancesub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    vipuser_id VARCHAR(50) NULL,
+    balance DECIMAL(18,2) NULL,
+    waysums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_vip_user (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+-- Retail: a sale's sales staff, payments and promotions, the tickets it took, and the
+-- retail views the charts total (view_u_retailsub.emp_id: the line's sales staff).
+CREATE TABLE u_retailemp (
+    code VARCHAR(50) NULL,
+    emp_id VARCHAR(50) NULL,
+    sums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_retailskfs (
+    code VARCHAR(50) NULL,
+    skfs_id VARCHAR(50) NULL,
+    sums DECIMAL(18,2) NULL,
+    byfcalc INT NULL
+);
+
+CREATE TABLE u_retailsalespro (
+    code VARCHAR(50) NULL,
+    salespro_id VARCHAR(50) NULL
+);
+
+CREATE TABLE u_salespro (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sales_name VARCHAR(100) NULL
+);
+
+CREATE TABLE view_u_retail (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    vipuser_id VARCHAR(50) NULL,
+    sure INT NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE view_u_retailsub (
+    code VARCHAR(50) NULL,
+    emp_id VARCHAR(50) NULL,
+    nums INT NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_u_retailemp (
+    code VARCHAR(50) NULL,
+    emp_id VARCHAR(50) NULL,
+    sums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_u_retailticket (
+    code VARCHAR(50) NULL,
+    ticket_id VARCHAR(50) NULL
+);
+
+CREATE TABLE view_vip_ticketsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    ticktype_id VARCHAR(50) NULL,
+    ticket_code VARCHAR(50) NULL
+);
+
+CREATE TABLE view_vip_ticktype (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    name VARCHAR(50) NULL
+);
+
+-- Data sync: the stock places (seats) of a style, or of a style and colour, in a depot: a
+-- default (defseat_id) and the places listed under it.
+CREATE TABLE b_seat (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    seatid VARCHAR(50) NULL
+);
+
+CREATE TABLE b_seatstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    defseat_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_seatstylesub (
+    code VARCHAR(50) NULL,
+    seat_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_seatstylec (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    color_id VARCHAR(50) NULL,
+    defseat_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_seatstylecsub (
+    code VARCHAR(50) NULL,
+    seat_id VARCHAR(50) NULL
 );
