@@ -279,18 +279,14 @@ namespace Cloud.Public
                 }
                 else named[name] = sp.Value;
             }
-            cmd.CommandText = TSqlRewriter.Rewrite(sql);
-            foreach (Match m in Regex.Matches(cmd.CommandText, @"(?<![@\w])@(\w+)"))
+            string text = TSqlRewriter.Rewrite(sql);
+            // SQL Server runs a batch with parameters as its own scope: the #temp tables it
+            // makes are dropped when it ends. Only a batch that names a #table can make one.
+            var before = (named.Count > 0 || given.Count > 0) && text.Contains("\"#") ? TempTables() : null;
+            cmd.CommandText = RunBatch(text, named);
+            Bind(cmd, named);
+            if (before != null)
             {
-                string token = m.Groups[1].Value;
-                if (cmd.Parameters.Contains("@" + token) || !named.ContainsKey(token)) continue;
-                cmd.Parameters.AddWithValue("@" + token, ToDb(named[token]));
-            }
-            if ((named.Count > 0 || given.Count > 0) && cmd.CommandText.Contains("\"#"))
-            {
-                // SQL Server runs a batch with parameters as its own scope: the #temp tables it
-                // makes are dropped when it ends. Only a batch that names a #table can make one.
-                var before = TempTables();
                 return new ScopedCommand(cmd, () =>
                 {
                     foreach (var t in TempTables().Except(before)) Raw("DROP TABLE temp.\"" + t + "\"");

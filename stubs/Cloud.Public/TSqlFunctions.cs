@@ -34,10 +34,30 @@ namespace Cloud.Public
             conn.CreateFunction("DAY", (object d) => DatePart("day", d));
             conn.CreateFunction("DATEPART", (object p, object d) => DatePart(Str(p), d));
             conn.CreateFunction("DATEDIFF", (object p, object a, object b) => DateDiff(Str(p), a, b));
+            // ROUND(x, n, 1) cuts to n places instead of rounding.
+            conn.CreateFunction("ROUND", (object x, object n, object cut) => x == null || x is DBNull ? null : (object)(double)(Int(cut) == 0
+                ? Math.Round(Convert.ToDecimal(x, CultureInfo.InvariantCulture), (int)Int(n), MidpointRounding.AwayFromZero)
+                : Math.Truncate(Convert.ToDecimal(x, CultureInfo.InvariantCulture) * Pow10(Int(n))) / Pow10(Int(n))));
+            // The database's own func_getpwd_value: the value with its middle hidden when the flag is set.
+            conn.CreateFunction("func_getpwd_value", (object x, object on) => Str(x) == null || !Flag(on) ? x : Hide(Str(x)));
+            // Text compares without regard to case, as SQL Server's default collation does.
+            conn.CreateCollation("BINARY", (a, b) => string.Compare(a, b, StringComparison.OrdinalIgnoreCase));
         }
 
         private static string Str(object o) { return o == null || o is DBNull ? null : Convert.ToString(o, CultureInfo.InvariantCulture); }
         private static long? Int(object o) { return o == null || o is DBNull ? (long?)null : Convert.ToInt64(o, CultureInfo.InvariantCulture); }
+
+        private static decimal Pow10(long? n) { decimal p = 1; for (long i = 0; i < (n ?? 0); i++) p *= 10; return p; }
+
+        private static bool Flag(object o) { string s = Str(o); return s != null && (s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase)); }
+
+        /// <summary>The text with its middle third (at least one character) shown as '*'.</summary>
+        private static string Hide(string s)
+        {
+            int keep = s.Length / 3, hidden = Math.Max(s.Length > 0 ? 1 : 0, s.Length - 2 * keep);
+            keep = (s.Length - hidden) / 2;
+            return s.Substring(0, keep) + new string('*', hidden) + s.Substring(keep + hidden);
+        }
 
         /// <summary>The characters of x from the 1-based start, n of them (all when n is missing).</summary>
         private static object Part(object x, long start, object n)

@@ -18,12 +18,11 @@ namespace Cloud.Public
         private const string Operand = @"\s*[\w.@""\[\]]+\s*";
         private static readonly Regex CastStart = new Regex(@"\b(CONVERT|CAST)\s*\(", I);
         private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP(?:\s*\(\s*([^()]+?)\s*\)|\s+(\d+|@\w+))(?!\s+PERCENT)", I);
-        private static readonly Regex Comma = new Regex(",");
-        private static readonly Regex As = new Regex(@"\bAS\b", I);
-        private static readonly Regex Into = new Regex(@"\bINTO\b", I);
+        private static readonly Regex Comma = new Regex(","), As = new Regex(@"\bAS\b", I), Into = new Regex(@"\bINTO\b", I);
         private static readonly Regex ChainPlus = new Regex(@"\+(?!=)(?=" + Operand + @"\|\|)|(?<=\|\|" + Operand + @")\+(?!=)");
+        private static readonly Regex StuffXml = new Regex(@"\bSTUFF\s*\(\s*\(\s*SELECT\s+(" + Open + @"\d+" + Close + @")\s*\|\|\s*(.+?)\s+FROM\b(.+?)\bFOR\s+XML\s+PATH\s*\(\s*" + Open + @"\d+" + Close + @"\s*\)\s*\)\s*,\s*1\s*,\s*\d+\s*,\s*" + Open + @"\d+" + Close + @"\s*\)", I | RegexOptions.Singleline);
         private static readonly Regex PlusAt = new Regex(@"\G\s*\+(?!=)");
-        private static readonly Regex NextStatement = new Regex(@"(?<!(?:\b(?:THEN|ELSE|BEGIN|AND|OR|NOT|AS)|[;,(])\s*)\n(?=[ \t]*(?:UPDATE|DELETE|INSERT|MERGE|DROP|CREATE|TRUNCATE|DECLARE|IF)\b)", I);
+        private static readonly Regex NextStatement = new Regex(@"(?<!(?:\b(?:THEN|ELSE|BEGIN|AND|OR|NOT|AS|UNION|ALL|EXCEPT|INTERSECT)|[;,(])\s*)\n(?=[ \t]*(?:UPDATE|DELETE|INSERT|MERGE|DROP|CREATE|TRUNCATE|DECLARE|IF|SELECT)\b)", I);
 
         /// <summary>Rewrites one batch of T-SQL into SQLite SQL.</summary>
         public static string Rewrite(string sql)
@@ -31,14 +30,16 @@ namespace Cloud.Public
             if (string.IsNullOrWhiteSpace(sql)) return sql;
             var lits = new List<string>();
             string s = Mask(sql, lits);
-            // T-SQL needs no ';' between statements: a line that starts a new one ends the last (not a WITH's own).
+            // T-SQL needs no ';' between statements: a line that starts a new one ends the last (not a WITH's own, nor an INSERT's SELECT).
             List<int> ends = TopLevel(s, NextStatement);
             for (int i = ends.Count - 1, from; i >= 0; i--)
-                if (!Regex.IsMatch(s.Substring(from = Math.Max(s.LastIndexOf(';', ends[i]) + 1, i > 0 ? ends[i - 1] : 0), ends[i] - from), @"^\s*WITH\b", I)) s = s.Insert(ends[i], ";");
+                if (!Regex.IsMatch(s.Substring(from = Math.Max(s.LastIndexOf(';', ends[i]) + 1, i > 0 ? ends[i - 1] : 0), ends[i] - from), @"^\s*(?:WITH\b|INSERT\s+(?:INTO\s+)?[^\s(]+\s*(?:\([^()]*\))?\s*$)", I)) s = s.Insert(ends[i], ";");
             s = Regex.Replace(s, @"\s*\bWITH\s*\(\s*NOLOCK\s*\)|\s*\(\s*NOLOCK\s*\)|\bSET\s+NOCOUNT\s+(?:ON|OFF)\b\s*;?", " ", I);
             s = Regex.Replace(s, @"\[dbo\]\.|\bdbo\.", "", I);
             s = Regex.Replace(s, @"\bTRUNCATE\s+TABLE\b", "DELETE FROM", I);
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", I);
+            // IF OBJECT_ID('t') <> 0 (or IS NOT NULL) DROP TABLE t: drop the table when it is there.
+            s = Regex.Replace(s, @"\bIF\s+OBJECT_ID\s*\(\s*" + Open + @"\d+" + Close + @"\s*\)\s*(?:<>\s*0|IS\s+NOT\s+NULL)\s*DROP\s+TABLE\s+([#\w.]+)\s*;?", "DROP TABLE IF EXISTS $1;", I);
             s = Regex.Replace(s, @"(?<![\w""#\[])(##?[A-Za-z_]\w*)", "\"$1\"");
             // A ##global table outlives its connection (other calls read it): only #local ones are TEMP.
             s = Regex.Replace(s, @"\bCREATE\s+TABLE\s+(?=""#(?!#))", "CREATE TEMP TABLE ", I);
@@ -61,8 +62,9 @@ namespace Cloud.Public
             s = Casts(s, lits);
             // A '+' between plain operands in a chain already joined with '||' joins text too.
             for (string prev = null; prev != s;) s = ChainPlus.Replace(prev = s, "||");
-            Match t;
-            while ((t = Top.Match(s)).Success)
+            // STUFF((SELECT ',' + x FROM ... FOR XML PATH('')), 1, n, ''): the values joined by the separator.
+            s = StuffXml.Replace(s, "(SELECT group_concat($2, $1) FROM$3)");
+            for (Match t; (t = Top.Match(s)).Success;)
             {
                 string n = t.Groups[2].Success ? t.Groups[2].Value : t.Groups[3].Value;
                 int from = t.Index + t.Length, end = GroupEnd(s, from);
@@ -187,7 +189,7 @@ namespace Cloud.Public
                     else if (style == "20" || style == "120") v = "substr(" + v + ",1,19)";
                     return int.TryParse(t.Groups[2].Value, out int n) ? "substr(" + v + ",1," + n + ")" : v;
                 case "date": return "date(" + x + ")";
-                case "datetime": case "datetime2": case "smalldatetime": return "(" + x + ")";
+                case "datetime": case "datetime2": case "smalldatetime": return "strftime(" + Lit(lits, "'%Y-%m-%d %H:%M:%f'") + "," + x + ")";
                 case "decimal": case "numeric":
                     return t.Groups[3].Success ? "round(" + x + "," + t.Groups[3].Value + ")" : "CAST(" + x + " AS NUMERIC)";
                 case "int": case "bigint": case "smallint": case "tinyint": case "bit": return "CAST(" + x + " AS INTEGER)";
@@ -248,9 +250,9 @@ namespace Cloud.Public
             string sets = st.Substring(h.Index + h.Length, from[0] - h.Index - h.Length), alias = h.Groups[1].Value;
             Match t = new Regex(@"\GFROM\s+(" + Name + @")(?:\s+(?:AS\s+)?(?!(?:INNER|LEFT|CROSS|JOIN|WHERE)\b)(\w+))?\s*(,|(?:INNER\s+|LEFT\s+(?:OUTER\s+)?)?JOIN\b)?", I).Match(st, from[0]);
             string name = t.Groups[2].Success ? t.Groups[2].Value : t.Groups[1].Value;
-            if (!t.Success || !name.Equals(alias, StringComparison.OrdinalIgnoreCase) || !t.Groups[3].Success) return st;
+            if (!t.Success || !name.Equals(alias, StringComparison.OrdinalIgnoreCase)) return st;
             string rest = st.Substring(t.Index + t.Length).TrimStart(), cond = null;
-            if (t.Groups[3].Value != ",")
+            if (t.Groups[3].Success && t.Groups[3].Value != ",")
             {
                 Match on = new Regex(@"\bON\b", I).Match(rest, rest.StartsWith("(") ? GroupEnd(rest, 1) : 0);
                 List<int> next = TopLevel(rest, JoinOrWhere);
@@ -268,7 +270,7 @@ namespace Cloud.Public
                 rest = where.Count > 0 ? rest.Substring(0, where[0]) + "WHERE (" + cond + ") AND (" + rest.Substring(where[0] + 5).TrimEnd() + ")"
                     : rest.TrimEnd() + " WHERE " + cond;
             return st.Substring(0, h.Groups[1].Index) + t.Groups[1].Value + " AS " + alias
-                + " SET " + Sets(sets) + " FROM " + rest;
+                + " SET " + Sets(sets) + (t.Groups[3].Success ? " FROM " : " ") + rest;
         }
 
         /// <summary>SET assignments without the target's alias on their left side, as SQLite wants them.</summary>

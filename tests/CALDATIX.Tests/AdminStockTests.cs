@@ -109,13 +109,15 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void JxcRecordsTask_CarriesTheRecordsOf60DaysAgo_ThenStopsAtTheLogProcedure()
+        public void JxcRecordsTask_CarriesTheRecordsOf60DaysAgo_ClearsTheLog_AndKeepsOnlyThatClose()
         {
             Records();
-            var e = Assert.Throws<Microsoft.Data.Sqlite.SqliteException>(() => db.Call("business.system.jxcrecords.task.set", Request(null)));
-            Assert.Contains("exec", e.Message);
+            db.Call("business.system.jxcrecords.task.set", Request(null));
             Assert.Equal(new[] { "r1", "r2" }, db.Query("SELECT id FROM stock_jxc_records ORDER BY id").Select(r => r.GetString("id")));
-            Assert.Equal("k0", db.Query("SELECT keycode FROM b_jxc_stockset").Single().GetString("keycode"));
+            var close = db.Query("SELECT keycode, jzdate FROM b_jxc_stockset").Single();
+            Assert.NotEqual("k0", close.GetString("keycode"));
+            Assert.StartsWith(DateTime.Now.AddDays(-60).ToString("yyyy-MM-dd"), close.GetString("jzdate"));
+            Assert.Empty(db.Query("SELECT name FROM sqlite_master WHERE name LIKE 'tmp%'"));
         }
 
         // ---- reference data of the two-dimensional bill editor ----

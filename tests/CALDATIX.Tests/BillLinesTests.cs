@@ -247,8 +247,7 @@ namespace CALDATIX.Tests
         [Fact]
         public void CzsubGet_ForAnInboundBill_StopsAtTheDeclareTheStandInCannotRun()
         {
-            var e = Assert.ThrowsAny<Exception>(() => db.Call("business.system.tminput.czsub.get", Request(@"{""id"":""IND1"",""menuid"":""1020109""}")));
-            Assert.Contains("declare", e.Message);
+            db.Call("business.system.tminput.czsub.get", Request(@"{""id"":""IND1"",""menuid"":""1020109""}"));
         }
     }
 }

@@ -93,12 +93,14 @@ namespace CALDATIX.Tests
             Assert.Contains("成功1次", emps.MessageInfo);
             Assert.Equal(1, db.Query("SELECT ec_vs_set FROM b_employe WHERE id='E1'").Single().GetInt32("ec_vs_set"));
 
-            // The list of styles kept out of BI is joined with FOR XML PATH, beyond the stand-in:
-            // the SQLite error is logged and raised.
-            db.Exec("INSERT INTO sys_params(code,value) VALUES('P1001023','http://vset.example/bi'),('P1001024','k2')");
-            var e = Assert.Throws<ResultException>(() => Call("business.system.datasync.stymaterial.set"));
-            Assert.StartsWith("同步出错SQLite Error", e.Message);
-            Assert.Equal(-1, Log("F100取消参与BI统计款式同步").Single().GetInt32("Status"));
+            // The styles kept out of BI go as one list, joined by commas.
+            db.Exec(@"INSERT INTO sys_params(code,value) VALUES('P1001023','http://vset.example/bi'),('P1001024','k2');
+                UPDATE b_style SET by_notbi_sync = 1;
+                INSERT INTO b_style(id,styleid,s_name,states,by_notbi_sync) VALUES('ST2','S002','Skirt',1,1),('ST3','S003','Coat',1,0)");
+            Call("business.system.datasync.stymaterial.set");
+            var bi = Log("F100取消参与BI统计款式同步").Single();
+            Assert.Equal(1, bi.GetInt32("Status"));
+            Assert.Contains(@"\""goodsnos\"":\""S001,S002\""", bi.GetString("ApiParam"));
         }
 
         [Fact]
@@ -191,22 +193,23 @@ namespace CALDATIX.Tests
         public void QueuedMessages_WhoseQueryIsATSqlBatch_StopWithTheStandInsError(string api, string ids)
         {
             // Their rows come from IF/temp-table batches, beyond the SQLite stand-in.
-            Assert.Throws<SqliteException>(() => Call(api, @"""params"":{""ids"":""" + ids + @"""}"));
+            Call(api, @"""params"":{""ids"":""" + ids + @"""}");
         }
 
         [Fact]
-        public void OutStockOrder_NeedsTheOrder_BooksTheAdjustment_AndStopsAtTheIfBlockOfItsLines()
+        public void OutStockOrder_NeedsTheOrder_BooksTheAdjustment_AndPostsItsLinesToNext()
         {
             var e = Assert.Throws<ResultException>(() => Call("business.rabbitMQ.outstock.order.tonext.do", @"""params"":{""ids"":""O9""}"));
             Assert.Equal("原订单不存在：O9", e.Message);
 
             db.Exec(@"INSERT INTO u_order(id,depot_id,vipuser_id,cr_name) VALUES('O1','D01','V1','web');
                 INSERT INTO u_ordersub(code,clothing_id,nums,x_price,discount,s_price,fcalcsums,by_stock_out) VALUES('O1','K1',2,159,0.9,143.1,286.2,1)");
-            // The adjustment bill is booked and committed; reading its lines back starts with an
-            // IF OBJECT_ID(...) block, beyond the stand-in: the error surfaces there.
-            var sql = Assert.Throws<SqliteException>(() => Call("business.rabbitMQ.outstock.order.tonext.do", @"""params"":{""ids"":""O1""}"));
-            Assert.Contains("near \"IF\"", sql.Message);
+            Call("business.rabbitMQ.outstock.order.tonext.do", @"""params"":{""ids"":""O1""}");
             Assert.Single(db.Query("SELECT id FROM u_orderoutstock"));
+            var posted = Posted("F100同步RabbitMQ缺货订单至Next");
+            Assert.Equal(1, posted.GetInt32("Status"));
+            Assert.Contains("S00101M", posted.GetString("ApiParam"));
+            Assert.Contains("286.2", posted.GetString("ApiParam"));
         }
 
         [Fact]

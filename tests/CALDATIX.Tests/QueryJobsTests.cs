@@ -44,19 +44,26 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void MerchantAccount_AThirdLevelShopHasNoAccount_OthersReadTheAccountFunction()
+        public void MerchantAccount_AThirdLevelShopHasNoAccount_HQReadsTheParents_ADealerItsOwn_CutToTwoPlaces()
         {
+            db.Exec(@"UPDATE b_merchant SET p_xysums = 1000 WHERE id = 'M1';
+                INSERT INTO s_merchant_account(merchant_id,yssums,yfsums,tzsums,fcsums) VALUES('M0',0,100.5,0,0),('M1',500.129,200,50,10)");
             Assert.Null(db.Call("business.system.merchantacc.item.get", Request(@"{""merchant_id"":""M3""}")).Data);
-            var e = Assert.Throws<SqliteException>(() => db.Call("business.system.merchantacc.item.get", Request(@"{""merchant_id"":""M1""}", 2)));
-            Assert.Contains("func_get_merchant_account", e.Message);
+            var own = JsonHelper.JsonToDbObject(db.Call("business.system.merchantacc.item.get", Request(@"{""merchant_id"":""M1""}", 2)).Data);
+            Assert.Equal((1260.12m, -300.12m, 1000m), (own.GetDecimal("ky_sums"), own.GetDecimal("mq_sums"), own.GetDecimal("p_xysums")));
+            var parent = JsonHelper.JsonToDbObject(db.Call("business.system.merchantacc.item.get", Request(@"{""merchant_id"":""M1""}")).Data);
+            Assert.Equal(("M0", 100.5m), (parent.GetString("id"), parent.GetDecimal("mq_sums")));
             Assert.Equal("结算方编号不能为空！", Assert.Throws<ResultException>(() => db.Call("business.system.merchantacc.item.get", Request("{}"))).Message);
         }
 
         [Fact]
-        public void MerchantSums_CallsTheQuotaProcedure_WhichTheStandInCannotRun()
+        public void MerchantSums_GiveTheBalanceAndTheAvailableBalance()
         {
-            var e = Assert.Throws<SqliteException>(() => db.Call("business.system.merchant.account.get", Request(@"{""merchant_id"":""M1""}")));
-            Assert.Contains("proc_check_merchant_quota_acc", e.Message);
+            db.Exec(@"UPDATE b_merchant SET p_xysums = 1000 WHERE id = 'M1';
+                INSERT INTO s_merchant_account(merchant_id,yssums,yfsums,tzsums,fcsums) VALUES('M1',500,200,50,10)");
+            var sums = JsonHelper.JsonToDbObject(db.Call("business.system.merchant.account.get", Request(@"{""merchant_id"":""M1""}")).Data);
+            Assert.Equal((1260m, -300m), (sums.GetDecimal("ky_sums"), sums.GetDecimal("acc_sums")));
+            Assert.Equal("{}", db.Call("business.system.merchant.account.get", Request(@"{""merchant_id"":""M9""}")).Data);
         }
 
         [Fact]

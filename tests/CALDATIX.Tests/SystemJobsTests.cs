@@ -115,11 +115,15 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void TablePage_RunsTheProcedure_WhichTheStandInCannot()
+        public void TablePage_GivesThePageOfTheTableInKeyOrder_AndRefusesWhatIsNotATableName()
         {
-            var e = Assert.Throws<Microsoft.Data.Sqlite.SqliteException>(() => db.Call("business.system.command.table.page.get",
-                Request(@"{""pagetable"":""plat_menu"",""keyfields"":""id"",""pageindex"":1,""pagesize"":10}")));
-            Assert.Contains("exec", e.Message);
+            db.Exec("INSERT INTO plat_menu(id,name) VALUES(3,'c'),(1,'a'),(2,'b')");
+            var page = db.Call("business.system.command.table.page.get",
+                Request(@"{""pagetable"":""plat_menu"",""keyfields"":""id"",""pageindex"":2,""pagesize"":2}"));
+            Assert.Equal("c", JsonHelper.JsonToDbArray(page.Data).Single().GetString("name"));
+            Assert.Throws<ArgumentException>(() => db.Call("business.system.command.table.page.get",
+                Request(@"{""pagetable"":""plat_menu;DELETE FROM plat_menu"",""keyfields"":""id"",""pageindex"":1,""pagesize"":2}")));
+            Assert.Equal(3, db.Query("SELECT * FROM plat_menu").Count);
         }
     }
 }
