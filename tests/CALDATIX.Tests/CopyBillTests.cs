@@ -9,8 +9,8 @@ namespace CALDATIX.Tests
 {
     /// <summary>
     /// Copy bill (query/BLCopyformQuery): the copy types, the pick list's columns, the bills to
-    /// pick from, and copying a picked goods plan (menu 1020106) into the current one. The inbound
-    /// bill (1020109) ends its copy with the pick summary's DECLARE batch, beyond the stand-in.
+    /// pick from, and copying a picked bill into the current one: a goods plan (menu 1020106), and an
+    /// inbound bill (1020109) with its boxes.
     /// </summary>
     public class CopyBillTests : IDisposable
     {
@@ -137,22 +137,19 @@ namespace CALDATIX.Tests
             Assert.Equal(88m * 5 + 130m, db.Query("SELECT spsums FROM u_plan WHERE id='TGT'")[0].GetDecimal("spsums"));
         }
 
-        /// <summary>
-        /// The inbound bill's copy ends with the pick summary (EditSellpickSummary), a DECLARE
-        /// batch the stand-in can't run: SQLite's error surfaces and the whole copy rolls back.
-        /// </summary>
         [Fact]
-        public void DataAdd_ToAnInboundBill_StopsAtThePickSummaryDeclare_AndRollsBack()
+        public void DataAdd_ToAnInboundBill_CopiesItsLinesBoxesAndLabels_AndSumsThePickSummary()
         {
             Bills("u_indepot", 1020109);
-            db.Exec(@"INSERT INTO u_tmbox(id,code,cz_id,sellbox,depot_id,znums,comment) VALUES('BX1','X1','SRC',1,'D01',5,'box one');
-                INSERT INTO u_tmboxsub(id,code,clothing_id,nums) VALUES('BS1','BX1','C11',3),('BS2','BX1','C12',2)");
-            var e = Assert.Throws<SqliteException>(() => Copy(menu: 1020109));
-            Assert.Contains("near \"declare\": syntax error", e.Message);
-            Assert.Empty(db.Query("SELECT id FROM u_indepotsub WHERE code='TGT'"));
-            Assert.Empty(db.Query("SELECT id FROM u_tmbox WHERE cz_id='TGT'"));
-            Assert.Empty(db.Query("SELECT id FROM tm_formlist WHERE code='TGT'"));
-            Assert.Equal(0, db.Query("SELECT znums FROM u_indepot WHERE id='TGT'")[0].GetInt32("znums"));
+            db.Exec(@"INSERT INTO u_tmbox(id,code,cz_id,sellbox,depot_id,znums,comment) VALUES('BX1','X1','SRC',1,'D01',5,'box one'),('BX2','X2','SRC',2,'D01',1,'');
+                INSERT INTO u_tmboxsub(id,code,clothing_id,nums) VALUES('BS1','BX1','C11',3),('BS2','BX1','C12',2),('BS3','BX2','C21',1)");
+            Copy(menu: 1020109);
+            Assert.Equal(6, db.Query("SELECT SUM(nums) AS n FROM u_indepotsub WHERE code='TGT'")[0].GetInt32("n"));
+            Assert.Equal(new[] { 5, 1 }, db.Query("SELECT znums FROM u_tmbox WHERE cz_id='TGT' ORDER BY sellbox").Select(r => r.GetInt32("znums")));
+            Assert.Single(db.Query("SELECT id FROM tm_formlist WHERE code='TGT'"));
+            var pick = db.Query("SELECT box_nums, box_count FROM u_sellpick WHERE code='TGT'").Single();
+            Assert.Equal((6, 2), (pick.GetInt32("box_nums"), pick.GetInt32("box_count")));
+            Assert.Equal(6, db.Query("SELECT znums FROM u_indepot WHERE id='TGT'")[0].GetInt32("znums"));
         }
     }
 }

@@ -63,12 +63,16 @@ namespace CALDATIX.Tests
         // ---- one test a job ----
 
         [Fact]
-        public void RefUpdate_PurchaseOrder_StopsAtTheIfBlock_TheStandInCannotRun()
+        public void RefUpdate_PurchaseOrder_CutsLinesToTheOrderLessOtherPostedQuotas_DropsOthers_ReTotals()
         {
             Bill("quota");
-            var e = Assert.Throws<SqliteException>(() => db.Call("system.form.check.ref.update", Request(1021001)));
-            Assert.Contains("IF", e.Message);
-            Assert.Equal("C11=8,C12=8,C21=4", Lines("quota"));
+            db.Exec(@"UPDATE u_quota SET cz_id = 'IND1';
+                INSERT INTO u_indentsub(id,code,clothing_id,nums) VALUES('I1','IND1','C11',10),('I2','IND1','C12',5);
+                INSERT INTO u_quota(id,code,cz_id,sure) VALUES('Q0','NO0','IND1',1);
+                INSERT INTO u_quotasub(id,code,clothing_id,nums) VALUES('Q0L1','Q0','C11',4)");
+            db.Call("system.form.check.ref.update", Request(1021001));
+            Assert.Equal("C11=6,C12=5", Lines("quota"));
+            Assert.Equal(11, Head("quota").GetInt32("znums"));
         }
 
         [Fact]

@@ -158,12 +158,16 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void Check_InboundWithAnOverRangeAllowance_StopsAtTheDeclareBatchTheStandInCannotRun()
+        public void Check_InboundOverItsPlanPlusTheAllowance_AsksForTheOverRangeConfirmation()
         {
             db.Exec("INSERT INTO sys_params(code,value) VALUES('P1003021','5'),('P1003018','明细超出通知数量范围可审核')");
-            Bill("u_indepot", "I1", "K1:3");
-            var ex = Assert.ThrowsAny<Exception>(() => db.Call("system.form.check.get", Request(1020109, "I1", 1)));
-            Assert.Contains("declare", (ex.InnerException ?? ex).Message);
+            Bill("u_indepot", "I1", "K1:3", ",1,'IP1'");
+            db.Exec("INSERT INTO u_indepotplan(id,znums) VALUES('IP1',100); UPDATE u_indepot SET znums = 105");
+            Assert.NotEqual(9996, db.Call("system.form.check.get", Request(1020109, "I1", 1)).Tag);
+            db.Exec("UPDATE u_indepot SET znums = 106");
+            var over = db.Call("system.form.check.get", Request(1020109, "I1", 1));
+            Assert.Equal(9996, over.Tag);
+            Assert.Equal("I1", JsonHelper.JsonToDbObject(over.Data).GetString("id"));
         }
 
         [Fact]
