@@ -497,7 +497,6 @@ CREATE TABLE u_inventorystyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,4) NULL,
     s_price DECIMAL(18,2) NULL,
-    pid VARCHAR(50) NULL,
     comment VARCHAR(500) NULL
 );
 
@@ -512,8 +511,6 @@ CREATE TABLE u_inventorysub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,4) NULL,
     s_price DECIMAL(18,2) NULL,
-    pid VARCHAR(50) NULL,
-    sub1_id VARCHAR(50) NULL,
     k_nums INT NULL,
     k_num INT NULL,
     dnums INT NULL,
@@ -522,9 +519,9 @@ CREATE TABLE u_inventorysub (
 
 -- Bill lines: bill lines by barcode, serial barcodes, viewing lines, adding and deleting by
 -- style. A user's rights on a menu (GetMenuPower); the label database's serial barcode records;
--- the presell range of a depot; the indent bill (head, style rows, size lines; the barcode input
--- writes the lines' pid/subid as it names them); a return bill's lines and the scans taken
--- against a bill. (Columns these jobs read are also added above to b_style and u_inventory*.)
+-- the presell range of a depot; the indent bill (head, style rows, size lines); a return bill's
+-- lines and the scans taken against a bill. (Columns these jobs read are also added above to
+-- b_style and u_inventory*.)
 CREATE TABLE plat_menupower (
     user_id VARCHAR(50) NOT NULL,
     menu_id INT NOT NULL,
@@ -583,8 +580,6 @@ CREATE TABLE u_indent (
 CREATE TABLE u_indentstyle (
     id VARCHAR(50) NULL,
     code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     boxid VARCHAR(50) NULL,
     style_id VARCHAR(50) NULL,
     nums INT NULL,
@@ -600,8 +595,6 @@ CREATE TABLE u_indentsub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     style_code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
     j_cost DECIMAL(18,2) NULL,

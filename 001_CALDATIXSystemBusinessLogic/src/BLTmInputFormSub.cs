@@ -550,6 +550,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         var ls_nums = new { nums = o.GetInt32("nums") };
                         bl.EditNums(db, ls_nums, this.id, o.GetString("clothing_id"), o.GetString("style_id"));
+                        new BLRefreshSummary().RefreshInventory(db, this.id);
                     }
                     else
                     {
@@ -571,13 +572,13 @@ namespace CALDATIX.System.BusinessLogic
                     // CheckPlanSub chooses between two kinds of insert. When it returns true, one
                     // more line is attached to the row that GetPlanSub finds for this clothing_id
                     // on this document. When it returns false, a new group is written: a sub row
-                    // and a style row that share a fresh subid. self.Params is passed through
-                    // whole.
+                    // and a style row whose fresh id is the line's style_code. self.Params is
+                    // passed through whole.
                     if (dao.CheckPlanSub(db, o.GetString("clothing_id"), this.id, self.Params))
                     {
                         // This line is reached only when the check returns true. The row read here
-                        // gives its own id as the subid, so the new line joins that row's group
-                        // and no style row is written in this branch.
+                        // gives its own id as the style_code, so the new line joins that row's
+                        // group and no style row is written in this branch.
                         DbObject plansub = dao.GetPlanSub(db, o.GetString("clothing_id"), this.id);
 
                         // In this branch the prices and comment are copied from the existing row,
@@ -585,7 +586,7 @@ namespace CALDATIX.System.BusinessLogic
                         // already stored for the article on this document, and only nums comes
                         // from the request. The plan, stock-check and retail blocks copy prices
                         // this way. Every other kind takes them from the request.
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = plansub.GetValue("j_cost"), j_price = plansub.GetValue("j_price"),
                             x_price = plansub.GetValue("x_price"), discount = plansub.GetValue("discount"),
@@ -601,7 +602,7 @@ namespace CALDATIX.System.BusinessLogic
                         string subid = self.NewId;
                         // In this branch nums is passed as o.GetValue, the raw request value. The
                         // branch above converts it with GetInt32.
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -619,7 +620,7 @@ namespace CALDATIX.System.BusinessLogic
                         // If GetString yields null, PadLeft throws and Commit is never reached.
                         // The style row repeats the nums, prices and comment of the sub row
                         // written above.
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -643,8 +644,8 @@ namespace CALDATIX.System.BusinessLogic
 
                         // Unlike the plan block, the prices and comment here come from the request
                         // even when an existing row was found. The existing row supplies only its
-                        // id as the subid.
-                        var add = new { id = self.NewId, pid = this.id, subid = makesub.GetString("id"),
+                        // id as the style_code.
+                        var add = new { id = self.NewId, code = this.id, style_code = makesub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -655,7 +656,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -666,7 +667,7 @@ namespace CALDATIX.System.BusinessLogic
                         // padded value in the style row below.
                         DbObject fi = dao.GetMakeStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -688,7 +689,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetPlanSkedSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -699,7 +700,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -708,7 +709,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetPlanSkedStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -728,7 +729,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetIndepotPlanSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -739,7 +740,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -748,7 +749,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetIndepotPlanStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -768,7 +769,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetIndepotSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -779,7 +780,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -788,7 +789,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetIndepotStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -808,7 +809,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetOutdepotPlanSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -819,7 +820,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -828,7 +829,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutdepotPlanStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -848,7 +849,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetOutdepotSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -859,7 +860,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -868,7 +869,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutdepotStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -892,7 +893,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetIndentSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -903,7 +904,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -912,7 +913,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetIndentStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -931,7 +932,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetQuotaSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -942,7 +943,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -951,7 +952,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetQuotaStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -971,7 +972,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetSellSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -982,7 +983,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -991,7 +992,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetSellStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1011,7 +1012,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetMovePlanSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1022,7 +1023,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1031,7 +1032,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetMovePlanStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1050,7 +1051,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetMoveSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1061,7 +1062,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1070,7 +1071,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetMoveStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1090,7 +1091,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetMSellSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1101,7 +1102,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1110,7 +1111,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetMSellStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1130,14 +1131,14 @@ namespace CALDATIX.System.BusinessLogic
                 {
                     if (dao.CheckOutIndentsqSub(db, o.GetString("clothing_id"), this.id, self.Params))
                     {
-                        // The parameter object carries only pid, clothing_id and nums. No new id
-                        // or subid is drawn in this branch.
-                        dao.UpdateOutindentsqsub(db, new { pid = this.id, clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums") });
+                        // The parameter object carries only code, clothing_id and nums. No new id
+                        // is drawn in this branch.
+                        dao.UpdateOutindentsqsub(db, new { code = this.id, clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums") });
                     }
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1146,7 +1147,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutIndentsqStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1166,7 +1167,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetOutIndentchkSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1177,7 +1178,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1186,7 +1187,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutIndentchkStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1206,7 +1207,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetOutIndentsetSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1217,7 +1218,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1226,7 +1227,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutIndentsetStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1248,7 +1249,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         // As in the plan block, the prices and comment of the added line are
                         // copied from the existing stock-check row, not from the request.
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = plansub.GetValue("j_cost"), j_price = plansub.GetValue("j_price"),
                             x_price = plansub.GetValue("x_price"), discount = plansub.GetValue("discount"),
@@ -1259,7 +1260,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1268,7 +1269,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetStockCheckStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1289,9 +1290,9 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetRetailSub(db, o.GetString("clothing_id"), this.id);
 
-                        // The retail rows found by the check supply both the subid and the prices.
-                        // The request contributes only clothing_id and nums.
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        // The retail rows found by the check supply both the style_code and the
+                        // prices. The request contributes only clothing_id and nums.
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = plansub.GetValue("j_cost"), j_price = plansub.GetValue("j_price"),
                             x_price = plansub.GetValue("x_price"), discount = plansub.GetValue("discount"),
@@ -1302,7 +1303,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1311,7 +1312,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetRetailStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1331,7 +1332,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetIndentSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1342,7 +1343,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1351,7 +1352,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetIndentStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1370,7 +1371,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetMoveSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1381,7 +1382,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1390,7 +1391,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetMoveStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1409,7 +1410,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetMSellSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1420,7 +1421,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1429,7 +1430,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetMSellStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1447,12 +1448,12 @@ namespace CALDATIX.System.BusinessLogic
                 {
                     if (dao.CheckOutIndentsqSub(db, o.GetString("clothing_id"), this.id, self.Params))
                     {
-                        dao.UpdateOutindentsqsub(db, new { pid = this.id, clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums") });
+                        dao.UpdateOutindentsqsub(db, new { code = this.id, clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums") });
                     }
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1461,7 +1462,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutIndentsqStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1480,7 +1481,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetOutIndentsetSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1491,7 +1492,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1500,7 +1501,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutIndentsetStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1522,7 +1523,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         // This has the same price source as the stock-check block for 1020117: the
                         // existing row supplies the prices and comment.
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = plansub.GetValue("j_cost"), j_price = plansub.GetValue("j_price"),
                             x_price = plansub.GetValue("x_price"), discount = plansub.GetValue("discount"),
@@ -1533,7 +1534,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1542,7 +1543,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetStockCheckStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1565,7 +1566,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetIndentSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1576,7 +1577,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1585,7 +1586,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetIndentStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1604,7 +1605,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetQuotaSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1615,7 +1616,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1624,7 +1625,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetQuotaStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1644,7 +1645,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetSellSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1655,7 +1656,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1664,7 +1665,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetSellStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1685,7 +1686,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetMovePlanSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1696,7 +1697,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1705,7 +1706,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetMovePlanStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1724,7 +1725,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetMoveSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1735,7 +1736,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1744,7 +1745,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetMoveStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1764,7 +1765,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetMSellSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1775,7 +1776,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1784,7 +1785,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetMSellStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1805,12 +1806,12 @@ namespace CALDATIX.System.BusinessLogic
                 {
                     if (dao.CheckOutIndentsqSub(db, o.GetString("clothing_id"), this.id, self.Params))
                     {
-                        dao.UpdateOutindentsqsub(db, new { pid = this.id, clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums") });
+                        dao.UpdateOutindentsqsub(db, new { code = this.id, clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums") });
                     }
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1819,7 +1820,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutIndentsqStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1838,7 +1839,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetOutIndentchkSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1849,7 +1850,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1858,7 +1859,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutIndentchkStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1878,7 +1879,7 @@ namespace CALDATIX.System.BusinessLogic
                     {
                         DbObject plansub = dao.GetOutIndentsetSub(db, o.GetString("clothing_id"), this.id);
 
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"),
                             x_price = o.GetValue("x_price"), discount = o.GetValue("discount"),
@@ -1889,7 +1890,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1898,7 +1899,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetOutIndentsetStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1922,7 +1923,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         // The existing retail row supplies the prices and comment, as in the block
                         // for 1021008 and 1021009.
-                        var add = new { id = self.NewId, pid = this.id, subid = plansub.GetString("id"),
+                        var add = new { id = self.NewId, code = this.id, style_code = plansub.GetString("id"),
                             clothing_id = o.GetString("clothing_id"), nums = o.GetInt32("nums"),
                             j_cost = plansub.GetValue("j_cost"), j_price = plansub.GetValue("j_price"),
                             x_price = plansub.GetValue("x_price"), discount = plansub.GetValue("discount"),
@@ -1933,7 +1934,7 @@ namespace CALDATIX.System.BusinessLogic
                     else
                     {
                         string subid = self.NewId;
-                        var asub = new { id = self.NewId, pid = this.id, subid = subid,
+                        var asub = new { id = self.NewId, code = this.id, style_code = subid,
                             clothing_id = o.GetString("clothing_id"), nums = o.GetValue("nums"),
                             j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };
@@ -1942,7 +1943,7 @@ namespace CALDATIX.System.BusinessLogic
 
                         DbObject fi = dao.GetRetailStyle(db, o.GetString("clothing_id"), this.id);
 
-                        var str = new { subid = subid, pid = this.id,
+                        var str = new { id = subid, code = this.id,
                             boxid = "L" + fi.GetString("boxid").PadLeft(5, '0'), style_id = fi.GetValue("style_id"),
                             nums = o.GetValue("nums"), j_cost = o.GetValue("j_cost"), j_price = o.GetValue("j_price"), x_price = o.GetValue("x_price"),
                             discount = o.GetValue("discount"), s_price = o.GetValue("s_price"), comment = o.GetValue("comment") };

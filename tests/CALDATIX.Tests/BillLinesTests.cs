@@ -64,28 +64,39 @@ namespace CALDATIX.Tests
             Assert.Equal(780m, Head().GetDecimal("spsums"));
         }
 
-        [Fact]
-        public void TminputAdd_ANewStyleGetsALineAndAStyleRowInTheNextBox()
+        /// <summary>Scans K1 x2 and K2 x3 (both style S1) onto bill B9 of the menu; both are listed.</summary>
+        private void ScanTwice(int menu, string bill)
         {
-            db.Exec("DELETE FROM u_indentstyle WHERE id = 'IS2'");
-            db.Call("system.formsub.tminput.add", Request(@"{""id"":""IND1"",""menuid"":""1020101""}",
-                data: @"{""clothing_id"":""K3"",""nums"":3,""x_price"":120,""s_price"":110}"));
-            var line = db.Query("SELECT subid, nums, s_price FROM u_indentsub WHERE pid = 'IND1'").Single();
-            var style = db.Query("SELECT boxid, style_id, nums FROM u_indentstyle WHERE pid = 'IND1'").Single();
-            Assert.Equal(3, line.GetInt32("nums"));
-            Assert.Equal(110m, line.GetDecimal("s_price"));
-            Assert.Equal(("L00002", "S2", 3), (style.GetString("boxid"), style.GetString("style_id"), style.GetInt32("nums")));
+            db.Exec("INSERT INTO " + bill + "(id) VALUES('B9')");
+            string req = @"{""id"":""B9"",""menuid"":""" + menu + @"""}";
+            db.Call("system.formsub.tminput.add", Request(req, menu, @"{""clothing_id"":""K1"",""nums"":2,""s_price"":90}"));
+            db.Call("system.formsub.tminput.add", Request(req, menu, @"{""clothing_id"":""K2"",""nums"":3,""s_price"":90}"));
+            var rows = Rows(db.Call("system.formsub.tminput.query", Request(req, menu)).Data);
+            Assert.Equal(new[] { "ST00101M", "ST00101L" }, rows.Select(r => r.GetString("clothingid")));
+        }
+
+        [Theory]
+        [InlineData(1020101, "u_indent")]
+        [InlineData(1021001, "u_quota")]
+        [InlineData(1023001, "u_outindentsq")]
+        public void TminputAdd_ScansAreListedAndTotalled_UnderOneStyleRow(int menu, string bill)
+        {
+            ScanTwice(menu, bill);
+            var head = db.Query("SELECT znums, spsums FROM " + bill + " WHERE id = 'B9'")[0];
+            Assert.Equal((5, 450m), (head.GetInt32("znums"), head.GetDecimal("spsums")));
+            var style = db.Query("SELECT boxid, style_id, nums FROM " + bill + "style WHERE code = 'B9'").Single();
+            Assert.Equal(("L00001", "S1", 5), (style.GetString("boxid"), style.GetString("style_id"), style.GetInt32("nums")));
         }
 
         [Fact]
-        public void TminputAdd_InventoryCountAddsTheStyleAndTheLine()
+        public void TminputAdd_InventoryCountAddsOneStyleRow_AndARescanSetsTheCountAndTotals()
         {
-            db.Call("system.formsub.tminput.add", Request(@"{""id"":""INV1"",""menuid"":""1020113""}", 1020113,
-                @"{""clothing_id"":""K2"",""nums"":5,""x_price"":100,""s_price"":80}"));
-            var style = db.Query("SELECT id, style_id, nums FROM u_inventorystyle WHERE pid = 'INV1'").Single();
-            var line = db.Query("SELECT sub1_id, clothing_id, nums, s_price FROM u_inventorysub WHERE pid = 'INV1'").Single();
-            Assert.Equal(("S1", 5), (style.GetString("style_id"), style.GetInt32("nums")));
-            Assert.Equal((style.GetString("id"), "K2", 80m), (line.GetString("sub1_id"), line.GetString("clothing_id"), line.GetDecimal("s_price")));
+            ScanTwice(1020113, "u_inventory");
+            db.Call("system.formsub.tminput.add", Request(@"{""id"":""B9"",""menuid"":""1020113""}", 1020113, @"{""clothing_id"":""K2"",""nums"":4}"));
+            var style = db.Query("SELECT boxid, style_id, nums FROM u_inventorystyle WHERE code = 'B9'").Single();
+            Assert.Equal(("AV0001", "S1", 6), (style.GetString("boxid"), style.GetString("style_id"), style.GetInt32("nums")));
+            Assert.Equal(4, db.Query("SELECT nums FROM u_inventorysub WHERE code = 'B9' AND clothing_id = 'K2'").Single().GetInt32("nums"));
+            Assert.Equal(6, db.Query("SELECT znums FROM u_inventory WHERE id = 'B9'")[0].GetInt32("znums"));
         }
 
         [Fact]

@@ -62,8 +62,8 @@ namespace CALDATIX.System.BusinessLogic.tminput
                 var sub = new
                 {
                     id = self.NewId,
-                    pid = id,
-                    sub1_id = style.GetString("id"),
+                    code = id,
+                    style_code = style.GetString("id"),
                     clothing_id = obj.GetString("clothing_id"),  //输入的规则码需要转换为清池码
                     nums = obj.GetInt32("nums"),
                     k_nums = 0,
@@ -83,8 +83,8 @@ namespace CALDATIX.System.BusinessLogic.tminput
                 var styleItem = new
                 {
                     id = self.NewId,
-                    pid = id,
-                    code = "AV0001",
+                    code = id,
+                    boxid = "AV0001",
                     style_id = obj.GetString("style_id"),
                     nums = obj.GetInt32("nums"),
                     j_cost = obj.GetValue("j_cost"),
@@ -100,8 +100,8 @@ namespace CALDATIX.System.BusinessLogic.tminput
                 var sub = new
                 {
                     id = self.NewId,
-                    pid = id,
-                    sub1_id = styleItem.id,
+                    code = id,
+                    style_code = styleItem.id,
                     clothing_id = obj.GetString("clothing_id"),  //输入的规则码需要转换为清池码
                     nums = obj.GetInt32("nums"),
                     j_cost = obj.GetValue("j_cost"),

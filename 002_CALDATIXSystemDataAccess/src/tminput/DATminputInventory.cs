@@ -93,9 +93,9 @@ WHERE a.code=@id and a.style_id=@style_id;";
         /// <param name="data"></param>
         public void editNums(DbFactory db,object data,string id,string clothing_id)
         {
-            // The where object matches on both id and clothing_id, so a line is updated only when
-            // the two belong together.
-            db.Update("u_inventorysub", data, new { id = id, clothing_id = clothing_id });
+            // The where object matches on both the bill (code) and clothing_id, so only the
+            // bill's line of that article is updated.
+            db.Update("u_inventorysub", data, new { code = id, clothing_id = clothing_id });
         }
         /// <summary>
         /// 保存至款式单
