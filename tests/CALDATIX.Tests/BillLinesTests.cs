@@ -56,6 +56,18 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
+        public void LineViews_OfASaleBill_ListItsLines()
+        {
+            db.Exec(@"INSERT INTO u_sell(id,code) VALUES('SL1','XS1');
+                INSERT INTO u_sellsub(id,code,clothing_id,nums,s_price) VALUES('SL1a','SL1','K2',3,90),('SL1b','SL1','K1',1,90)");
+            foreach (var api in new[] { "system.formsub.tminput.query", "system.formsub.view.get" })
+            {
+                var rows = db.Query("SELECT * FROM " + db.Call(api, Request(@"{""id"":""SL1"",""menuid"":""1021002""}", 1021002)).Data + " ORDER BY system_xuhao");
+                Assert.Equal(new[] { "ST00101M:1", "ST00101L:3" }, rows.Select(r => r.GetString("clothingid") + ":" + r.GetInt32("nums")));
+            }
+        }
+
+        [Fact]
         public void TminputEdit_SetsTheLinesQuantity_AndReTotalsTheBill()
         {
             db.Call("system.formsub.tminput.edit", Request(@"{""id"":""IND1"",""menuid"":""1020101""}", data: @"{""clothing_id"":""K1"",""nums"":4}"));
