@@ -101,7 +101,7 @@ namespace Cloud.Public
         public string User_Id { get { return UserInfo.GetString("id"); } }
 
         [JsonIgnore]
-        public string Depot_Id { get { return UserInfo.GetString("depot_id"); } }
+        public string Depot_Id { get { return UserInfo.GetString("depotid"); } }
 
         [JsonIgnore]
         public string Merchant_Id { get { return UserInfo.GetString("merchant_id"); } }

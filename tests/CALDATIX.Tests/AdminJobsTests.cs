@@ -20,7 +20,7 @@ namespace CALDATIX.Tests
         {
             return JsonHelper.ModelToJson(new
             {
-                user = new { id = "u1", name = "Ann", type = type, depot_id = "D01" },
+                user = new { id = "u1", name = "Ann", type = type, depotid = "D01" },
                 menu_id = 1090001,
                 @params = param ?? new { },
                 data = data
@@ -134,18 +134,19 @@ namespace CALDATIX.Tests
         [InlineData(1, 1, "D01:8,D02:7")]
         [InlineData(1, -1, "D01:2")]
         [InlineData(4, 1, "D01:8")]
-        public void ReportQuery_ParamsReachTheSql_WithinTheUsersDepots(int userType, int ioType, string expected)
+        public void ReportQuery_ParamsAndTheUsersDepotReachTheSql_WithinTheUsersDepots(int userType, int ioType, string expected)
         {
             db.Exec(@"INSERT INTO s_report(id,code,name,sel_dpt,sql_fields,sql_query) VALUES('R1','RP01','Sales',1,
                 'insert into @@tablefields(field_name,field_label,field_width) values(''depot_id'',''店铺'',100),(''nums'',''数量'',80);
                  insert into @@summaryfields(field_name,field_type) values(''nums'',''sum''),(''depot_id'','''');',
-                'select a.depot_id, sum(a.nums) as nums into @@temptable from b_stock_total a, #dpt t
+                'select a.depot_id, sum(a.nums) as nums, @depotid as user_depot into @@temptable from b_stock_total a, #dpt t
                  where a.depot_id = t.id and a.io_type = @io_type group by a.depot_id');
                 INSERT INTO b_depot(id) VALUES('D01'),('D02');
                 INSERT INTO b_stock_total(depot_id,clothing_id,io_type,nums) VALUES('D01','C1',1,5),('D01','C2',1,3),('D01','C1',-1,2),('D02','C1',1,7)");
             var result = db.Call("business.system.reprottools.report.query", Request(new { id = "R1" }, new { io_type = ioType }, userType));
-            var rows = db.Query("SELECT depot_id, nums FROM " + result.Data + " ORDER BY depot_id");
+            var rows = db.Query("SELECT depot_id, nums, user_depot FROM " + result.Data + " ORDER BY depot_id");
             Assert.Equal(expected, string.Join(",", rows.Select(r => r.GetString("depot_id") + ":" + r.GetInt32("nums"))));
+            Assert.All(rows, r => Assert.Equal("D01", r.GetString("user_depot")));  // the caller's own depot
             var fields = JsonHelper.JsonToDbArray(result.MessageInfo);
             Assert.Equal(new[] { "depot_id:店铺:100:", "nums:数量:80:SUM" },
                 fields.Select(f => f.GetString("FieldName") + ":" + f.GetString("FieldLabel") + ":" + f.GetInt32("FieldWidth") + ":" + f.GetString("SumType")));

@@ -38,7 +38,7 @@ namespace CALDATIX.Tests
         private static string Request(string paramsJson, int menu = 1020101, string data = "null", string user = "u1")
         {
             string type = user == "u1" ? "1" : "0";
-            return @"{""user"":{""id"":""" + user + @""",""name"":""Ann"",""type"":" + type + @",""depot_id"":""D01""},""menu_id"":" + menu
+            return @"{""user"":{""id"":""" + user + @""",""name"":""Ann"",""type"":" + type + @",""depotid"":""D01""},""menu_id"":" + menu
                 + @",""params"":" + paramsJson + @",""data"":" + data + "}";
         }
 

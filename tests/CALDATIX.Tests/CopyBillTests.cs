@@ -20,7 +20,7 @@ namespace CALDATIX.Tests
 
         private static string Request(int menu, string paramsJson, string data = "[]")
         {
-            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depot_id"":""D01""},""menu_id"":" + menu
+            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depotid"":""D01""},""menu_id"":" + menu
                 + @",""params"":" + paramsJson + @",""data"":" + data + "}";
         }
 

@@ -26,7 +26,7 @@ namespace CALDATIX.Tests
 
         private static string Request(int menuid, string moreParams = "", string id = "B1")
         {
-            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depot_id"":""D01""},""menu_id"":" + menuid
+            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depotid"":""D01""},""menu_id"":" + menuid
                 + @",""params"":{""id"":""" + id + @""",""menuid"":""" + menuid + @"""" + moreParams + "}}";
         }
 

@@ -19,7 +19,7 @@ namespace CALDATIX.Tests
         private readonly TestDb db = new TestDb();
         private readonly string mq = Path.Combine(Path.GetTempPath(), "caldatix-mq-" + Guid.NewGuid().ToString("N"));
 
-        private const string User = @"""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depot_id"":""D01""}";
+        private const string User = @"""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depotid"":""D01""}";
 
         public DataSyncTests()
         {

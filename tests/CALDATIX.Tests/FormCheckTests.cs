@@ -29,7 +29,7 @@ namespace CALDATIX.Tests
 
         private static string Request(int menu, string id, int states, string setdepot = "D01", string date = "2026-03-02")
         {
-            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depot_id"":""D01""},""menu_id"":" + menu
+            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depotid"":""D01""},""menu_id"":" + menu
                 + @",""params"":{""id"":""" + id + @""",""menuid"":""" + menu + @""",""states"":""" + states + @"""},"
                 + @"""data"":{""setdepot_id"":""" + setdepot + @""",""depot_id"":""D02"",""date"":""" + date + @""",""d_type"":0}}";
         }

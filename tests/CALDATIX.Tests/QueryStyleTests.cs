@@ -34,7 +34,7 @@ namespace CALDATIX.Tests
 
         internal static string Request(string paramsJson, string data = null, int type = 1, string user = "u1")
         {
-            return @"{""user"":{""id"":""" + user + @""",""name"":""Ann"",""type"":" + type + @",""depot_id"":""D01"",""merchant_id"":""M1""},""menu_id"":0,""params"":"
+            return @"{""user"":{""id"":""" + user + @""",""name"":""Ann"",""type"":" + type + @",""depotid"":""D01"",""merchant_id"":""M1""},""menu_id"":0,""params"":"
                 + paramsJson + (data == null ? "" : @",""data"":" + data) + "}";
         }
 

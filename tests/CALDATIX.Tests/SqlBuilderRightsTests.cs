@@ -35,7 +35,7 @@ namespace CALDATIX.Tests
         private static CloudParamEntity User(string id, int type, string depot = "", string merchant = "")
         {
             var p = new CloudParamEntity();
-            p.UserInfo.Set("id", id).Set("type", type).Set("depot_id", depot).Set("merchant_id", merchant);
+            p.UserInfo.Set("id", id).Set("type", type).Set("depotid", depot).Set("merchant_id", merchant);
             return p;
         }
 

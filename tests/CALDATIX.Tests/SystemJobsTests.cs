@@ -18,7 +18,7 @@ namespace CALDATIX.Tests
 
         private static string Request(string paramsJson, string extra = "")
         {
-            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depot_id"":""D01""},""menu_id"":1020101,""page_index"":1," + extra + @"""params"":" + paramsJson + "}";
+            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depotid"":""D01""},""menu_id"":1020101,""page_index"":1," + extra + @"""params"":" + paramsJson + "}";
         }
 
         [Fact]
