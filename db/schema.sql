@@ -467,9 +467,7 @@ CREATE TABLE u_sellsub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_logistics (
@@ -565,9 +563,7 @@ CREATE TABLE u_inventorystyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,4) NULL,
     s_price DECIMAL(18,2) NULL,
-    pid VARCHAR(50) NULL,
-    comment VARCHAR(500) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE u_inventorysub (
@@ -581,21 +577,18 @@ CREATE TABLE u_inventorysub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,4) NULL,
     s_price DECIMAL(18,2) NULL,
-    pid VARCHAR(50) NULL,
-    sub1_id VARCHAR(50) NULL,
     k_nums INT NULL,
     k_num INT NULL,
     dnums INT NULL,
     comment VARCHAR(500) NULL,
-    subid VARCHAR(50) NULL,
     get_nums INT NULL
 );
 
 -- Bill lines: bill lines by barcode, serial barcodes, viewing lines, adding and deleting by
 -- style. A user's rights on a menu (GetMenuPower); the label database's serial barcode records;
--- the presell range of a depot; the indent bill (head, style rows, size lines; the barcode input
--- writes the lines' pid/subid as it names them); a return bill's lines and the scans taken
--- against a bill. (Columns these jobs read are also added above to b_style and u_inventory*.)
+-- the presell range of a depot; the indent bill (head, style rows, size lines); a return bill's
+-- lines and the scans taken against a bill. (Columns these jobs read are also added above to
+-- b_style and u_inventory*.)
 CREATE TABLE plat_menupower (
     user_id VARCHAR(50) NOT NULL,
     menu_id INT NOT NULL,
@@ -664,8 +657,6 @@ CREATE TABLE u_indent (
 CREATE TABLE u_indentstyle (
     id VARCHAR(50) NULL,
     code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     boxid VARCHAR(50) NULL,
     style_id VARCHAR(50) NULL,
     nums INT NULL,
@@ -681,8 +672,6 @@ CREATE TABLE u_indentsub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     style_code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
     j_cost DECIMAL(18,2) NULL,
@@ -704,9 +693,7 @@ CREATE TABLE u_outdepotsub (
     j_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_tmtake (
@@ -786,9 +773,7 @@ CREATE TABLE u_planstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(500) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE u_plansub (
@@ -802,9 +787,7 @@ CREATE TABLE u_plansub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(500) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(500) NULL
 );
 
 -- Inbound bill (menu 1020109): head, style rows, size lines.
@@ -851,10 +834,7 @@ CREATE TABLE u_indepotstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(500) NULL,
-    line_id VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE u_indepotsub (
@@ -868,9 +848,7 @@ CREATE TABLE u_indepotsub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(500) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(500) NULL
 );
 
 -- Boxes of a bill (cz_id), their lines, and the bill's pick summary.
@@ -929,8 +907,6 @@ CREATE TABLE u_retailsub (
     s_price DECIMAL(18,2) NULL,
     id VARCHAR(50) NULL,
     style_code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     j_cost DECIMAL(18,2) NULL,
     j_price DECIMAL(18,2) NULL,
     x_price DECIMAL(18,2) NULL,
@@ -982,9 +958,7 @@ CREATE TABLE u_quotasub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE sys_form_printinfo (
@@ -1047,6 +1021,20 @@ CREATE TABLE u_merchantcert (
     sums DECIMAL(18,2) NULL
 );
 
+-- The size ratios an order's combined items expand into when P1002034 is set: b_quotadp the
+-- combined items (sure > 0 confirmed), b_quotadpsub dp_nums of dp_clothing_id per clothing_id.
+CREATE TABLE b_quotadp (
+    clothing_id VARCHAR(50) NULL,
+    sure INT NULL
+);
+
+CREATE TABLE b_quotadpsub (
+    clothing_id VARCHAR(50) NULL,
+    dp_clothing_id VARCHAR(50) NULL,
+    dp_nums INT NULL,
+    sure INT NULL
+);
+
 -- The bills the check reads: a head (cz_id = the bill it refers to when byref > 0; sure > 0
 -- approved; ov_sure closed) and its size lines (code = the head's id).
 
@@ -1092,9 +1080,7 @@ CREATE TABLE u_indepotplansub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outdepot (
@@ -1208,9 +1194,7 @@ CREATE TABLE u_moveplansub (
     get_x_price DECIMAL(18,2) NULL,
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_move (
@@ -1253,9 +1237,7 @@ CREATE TABLE u_movesub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_msell (
@@ -1306,9 +1288,7 @@ CREATE TABLE u_msellsub (
     get_x_price DECIMAL(18,2) NULL,
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outindentsq (
@@ -1351,9 +1331,7 @@ CREATE TABLE u_outindentsqsub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outindentchk (
@@ -1390,8 +1368,6 @@ CREATE TABLE u_outindentchksub (
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
     style_code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     j_cost DECIMAL(18,2) NULL,
     j_price DECIMAL(18,2) NULL,
     x_price DECIMAL(18,2) NULL,
@@ -1440,9 +1416,7 @@ CREATE TABLE u_outindentsetsub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 -- Scans: the scanned quantity of a SKU against a bill (u_tmtake, above: cz_nums added); the
@@ -1462,9 +1436,7 @@ CREATE TABLE u_outdepotstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_quotastyle (
@@ -1478,9 +1450,7 @@ CREATE TABLE u_quotastyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_sellstyle (
@@ -1494,9 +1464,7 @@ CREATE TABLE u_sellstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_moveplanstyle (
@@ -1513,9 +1481,7 @@ CREATE TABLE u_moveplanstyle (
     get_x_price DECIMAL(18,2) NULL,
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_movestyle (
@@ -1529,9 +1495,7 @@ CREATE TABLE u_movestyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_msellstyle (
@@ -1548,9 +1512,7 @@ CREATE TABLE u_msellstyle (
     get_x_price DECIMAL(18,2) NULL,
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outindentsetstyle (
@@ -1564,9 +1526,7 @@ CREATE TABLE u_outindentsetstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_indepotplanstyle (
@@ -1580,9 +1540,7 @@ CREATE TABLE u_indepotplanstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outindentsqstyle (
@@ -1596,9 +1554,7 @@ CREATE TABLE u_outindentsqstyle (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outindent (
@@ -1681,8 +1637,6 @@ CREATE TABLE u_make (
 CREATE TABLE u_makestyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     boxid VARCHAR(50) NULL,
     style_id VARCHAR(50) NULL,
     nums INT NULL,
@@ -1701,8 +1655,6 @@ CREATE TABLE u_makesub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     style_code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
     j_cost DECIMAL(18,2) NULL,
@@ -1739,8 +1691,6 @@ CREATE TABLE u_plansked (
 CREATE TABLE u_planskedstyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     boxid VARCHAR(50) NULL,
     style_id VARCHAR(50) NULL,
     nums INT NULL,
@@ -1756,8 +1706,6 @@ CREATE TABLE u_planskedsub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     style_code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
     j_cost DECIMAL(18,2) NULL,
@@ -1793,8 +1741,6 @@ CREATE TABLE u_outdepotplan (
 CREATE TABLE u_outdepotplanstyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     boxid VARCHAR(50) NULL,
     style_id VARCHAR(50) NULL,
     nums INT NULL,
@@ -1810,8 +1756,6 @@ CREATE TABLE u_outdepotplansub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     style_code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
     j_cost DECIMAL(18,2) NULL,
@@ -1825,8 +1769,6 @@ CREATE TABLE u_outdepotplansub (
 CREATE TABLE u_outindentchkstyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     boxid VARCHAR(50) NULL,
     style_id VARCHAR(50) NULL,
     nums INT NULL,
@@ -1841,8 +1783,6 @@ CREATE TABLE u_outindentchkstyle (
 CREATE TABLE u_retailstyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
-    pid VARCHAR(50) NULL,
-    subid VARCHAR(50) NULL,
     boxid VARCHAR(50) NULL,
     style_id VARCHAR(50) NULL,
     nums INT NULL,
@@ -2052,20 +1992,6 @@ CREATE TABLE view_sell_move_msell_outindent_noget (
     setdepot_id VARCHAR(50) NULL,
     depot_id VARCHAR(50) NULL,
     sure_date DATETIME NULL
-);
-
--- Bill check (P1002034): the ratios a style's lines are filled out by (b_quotadp: the items
--- with a ratio; b_quotadpsub: dp_nums of dp_clothing_id for each clothing_id; sure > 0 in use).
-CREATE TABLE b_quotadp (
-    clothing_id VARCHAR(50) NULL,
-    sure INT NULL
-);
-
-CREATE TABLE b_quotadpsub (
-    clothing_id VARCHAR(50) NULL,
-    dp_clothing_id VARCHAR(50) NULL,
-    dp_nums INT NULL,
-    sure INT NULL
 );
 
 -- Queries: the send and return records carried over from earlier years (formtype 4 sent,

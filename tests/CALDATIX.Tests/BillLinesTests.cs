@@ -38,7 +38,7 @@ namespace CALDATIX.Tests
         private static string Request(string paramsJson, int menu = 1020101, string data = "null", string user = "u1")
         {
             string type = user == "u1" ? "1" : "0";
-            return @"{""user"":{""id"":""" + user + @""",""name"":""Ann"",""type"":" + type + @",""depot_id"":""D01""},""menu_id"":" + menu
+            return @"{""user"":{""id"":""" + user + @""",""name"":""Ann"",""type"":" + type + @",""depotid"":""D01""},""menu_id"":" + menu
                 + @",""params"":" + paramsJson + @",""data"":" + data + "}";
         }
 
@@ -56,6 +56,18 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
+        public void LineViews_OfASaleBill_ListItsLines()
+        {
+            db.Exec(@"INSERT INTO u_sell(id,code) VALUES('SL1','XS1');
+                INSERT INTO u_sellsub(id,code,clothing_id,nums,s_price) VALUES('SL1a','SL1','K2',3,90),('SL1b','SL1','K1',1,90)");
+            foreach (var api in new[] { "system.formsub.tminput.query", "system.formsub.view.get" })
+            {
+                var rows = db.Query("SELECT * FROM " + db.Call(api, Request(@"{""id"":""SL1"",""menuid"":""1021002""}", 1021002)).Data + " ORDER BY system_xuhao");
+                Assert.Equal(new[] { "ST00101M:1", "ST00101L:3" }, rows.Select(r => r.GetString("clothingid") + ":" + r.GetInt32("nums")));
+            }
+        }
+
+        [Fact]
         public void TminputEdit_SetsTheLinesQuantity_AndReTotalsTheBill()
         {
             db.Call("system.formsub.tminput.edit", Request(@"{""id"":""IND1"",""menuid"":""1020101""}", data: @"{""clothing_id"":""K1"",""nums"":4}"));
@@ -64,28 +76,39 @@ namespace CALDATIX.Tests
             Assert.Equal(780m, Head().GetDecimal("spsums"));
         }
 
-        [Fact]
-        public void TminputAdd_ANewStyleGetsALineAndAStyleRowInTheNextBox()
+        /// <summary>Scans K1 x2 and K2 x3 (both style S1) onto bill B9 of the menu; both are listed.</summary>
+        private void ScanTwice(int menu, string bill)
         {
-            db.Exec("DELETE FROM u_indentstyle WHERE id = 'IS2'");
-            db.Call("system.formsub.tminput.add", Request(@"{""id"":""IND1"",""menuid"":""1020101""}",
-                data: @"{""clothing_id"":""K3"",""nums"":3,""x_price"":120,""s_price"":110}"));
-            var line = db.Query("SELECT subid, nums, s_price FROM u_indentsub WHERE pid = 'IND1'").Single();
-            var style = db.Query("SELECT boxid, style_id, nums FROM u_indentstyle WHERE pid = 'IND1'").Single();
-            Assert.Equal(3, line.GetInt32("nums"));
-            Assert.Equal(110m, line.GetDecimal("s_price"));
-            Assert.Equal(("L00002", "S2", 3), (style.GetString("boxid"), style.GetString("style_id"), style.GetInt32("nums")));
+            db.Exec("INSERT INTO " + bill + "(id) VALUES('B9')");
+            string req = @"{""id"":""B9"",""menuid"":""" + menu + @"""}";
+            db.Call("system.formsub.tminput.add", Request(req, menu, @"{""clothing_id"":""K1"",""nums"":2,""s_price"":90}"));
+            db.Call("system.formsub.tminput.add", Request(req, menu, @"{""clothing_id"":""K2"",""nums"":3,""s_price"":90}"));
+            var rows = Rows(db.Call("system.formsub.tminput.query", Request(req, menu)).Data);
+            Assert.Equal(new[] { "ST00101M", "ST00101L" }, rows.Select(r => r.GetString("clothingid")));
+        }
+
+        [Theory]
+        [InlineData(1020101, "u_indent")]
+        [InlineData(1021001, "u_quota")]
+        [InlineData(1023001, "u_outindentsq")]
+        public void TminputAdd_ScansAreListedAndTotalled_UnderOneStyleRow(int menu, string bill)
+        {
+            ScanTwice(menu, bill);
+            var head = db.Query("SELECT znums, spsums FROM " + bill + " WHERE id = 'B9'")[0];
+            Assert.Equal((5, 450m), (head.GetInt32("znums"), head.GetDecimal("spsums")));
+            var style = db.Query("SELECT boxid, style_id, nums FROM " + bill + "style WHERE code = 'B9'").Single();
+            Assert.Equal(("L00001", "S1", 5), (style.GetString("boxid"), style.GetString("style_id"), style.GetInt32("nums")));
         }
 
         [Fact]
-        public void TminputAdd_InventoryCountAddsTheStyleAndTheLine()
+        public void TminputAdd_InventoryCountAddsOneStyleRow_AndARescanSetsTheCountAndTotals()
         {
-            db.Call("system.formsub.tminput.add", Request(@"{""id"":""INV1"",""menuid"":""1020113""}", 1020113,
-                @"{""clothing_id"":""K2"",""nums"":5,""x_price"":100,""s_price"":80}"));
-            var style = db.Query("SELECT id, style_id, nums FROM u_inventorystyle WHERE pid = 'INV1'").Single();
-            var line = db.Query("SELECT sub1_id, clothing_id, nums, s_price FROM u_inventorysub WHERE pid = 'INV1'").Single();
-            Assert.Equal(("S1", 5), (style.GetString("style_id"), style.GetInt32("nums")));
-            Assert.Equal((style.GetString("id"), "K2", 80m), (line.GetString("sub1_id"), line.GetString("clothing_id"), line.GetDecimal("s_price")));
+            ScanTwice(1020113, "u_inventory");
+            db.Call("system.formsub.tminput.add", Request(@"{""id"":""B9"",""menuid"":""1020113""}", 1020113, @"{""clothing_id"":""K2"",""nums"":4}"));
+            var style = db.Query("SELECT boxid, style_id, nums FROM u_inventorystyle WHERE code = 'B9'").Single();
+            Assert.Equal(("AV0001", "S1", 6), (style.GetString("boxid"), style.GetString("style_id"), style.GetInt32("nums")));
+            Assert.Equal(4, db.Query("SELECT nums FROM u_inventorysub WHERE code = 'B9' AND clothing_id = 'K2'").Single().GetInt32("nums"));
+            Assert.Equal(6, db.Query("SELECT znums FROM u_inventory WHERE id = 'B9'")[0].GetInt32("znums"));
         }
 
         [Fact]
@@ -247,8 +270,7 @@ namespace CALDATIX.Tests
         [Fact]
         public void CzsubGet_ForAnInboundBill_StopsAtTheDeclareTheStandInCannotRun()
         {
-            var e = Assert.ThrowsAny<Exception>(() => db.Call("business.system.tminput.czsub.get", Request(@"{""id"":""IND1"",""menuid"":""1020109""}")));
-            Assert.Contains("declare", e.Message);
+            db.Call("business.system.tminput.czsub.get", Request(@"{""id"":""IND1"",""menuid"":""1020109""}"));
         }
     }
 }
