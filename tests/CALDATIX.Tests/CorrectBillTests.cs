@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Cloud.Public;
 using Cloud.Public.Entity;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace CALDATIX.Tests
@@ -51,6 +50,16 @@ namespace CALDATIX.Tests
         {
             return string.Join(",", db.Query("SELECT style_id, nums FROM u_" + bill + "style WHERE code='B1' ORDER BY style_id")
                 .Select(r => r.GetString("style_id") + "=" + r.GetInt32("nums")));
+        }
+
+        /// <summary>Receipt B1 against inbound plan P1 (C11 10, C12 8), scanned C11 12, C12 8.</summary>
+        private void PlannedReceipt()
+        {
+            Bill("indepot");
+            db.Exec(@"UPDATE u_indepot SET cz_id = 'P1', byref = 1;
+                INSERT INTO u_indepotplan(id,code,sure) VALUES('P1','PL1',1);
+                INSERT INTO u_indepotplansub(id,code,clothing_id,nums) VALUES('P1L1','P1','C11',10),('P1L2','P1','C12',8);
+                INSERT INTO u_tmtake(id,code,clothing_id,nums) VALUES('T1','B1','C11',12),('T2','B1','C12',8)");
         }
 
         private DbObject Head(string bill) { return db.Query("SELECT * FROM u_" + bill + " WHERE id='B1'")[0]; }
@@ -135,14 +144,13 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void ScanIndepotEdit_StopsAtTheDeclareBatch_TheStandInCannotRun_AndChangesNothing()
+        public void ScanIndepotEdit_RaisesLinesToThePlanTheScansCover_BooksTheSurplusAsADifferenceReceipt()
         {
-            Bill("indepot");
-            db.Exec("INSERT INTO u_tmtake(id,code,clothing_id,nums) VALUES('T1','B1','C11',5)");
-            var e = Assert.Throws<SqliteException>(() => db.Call("business.system.scan.indepot.edit", Request(1020109)));
-            Assert.Contains("DECLARE", e.Message);
-            Assert.Equal("C11=8,C12=8,C21=4", Lines("indepot"));
-            Assert.Single(db.Query("SELECT id FROM u_tmtake"));
+            PlannedReceipt();
+            db.Call("business.system.scan.indepot.edit", Request(1020109));
+            Assert.Equal("C11=10,C12=8,C21=4", Lines("indepot"));
+            var extra = db.Query("SELECT b.clothing_id, b.nums FROM u_indepot a JOIN u_indepotsub b ON a.id = b.code WHERE a.source = '差异入库' AND b.nums <> 0").Single();
+            Assert.Equal("C11=2", extra.GetString("clothing_id") + "=" + extra.GetInt32("nums"));
         }
 
         [Fact]
@@ -198,14 +206,13 @@ namespace CALDATIX.Tests
         }
 
         [Theory]
-        [InlineData("system.form.check.ref.update")]
-        [InlineData("business.system.scan.detail.edit")]
-        public void PurchaseReceiptCorrections_StopAtTheDeclareBatch(string api)
+        [InlineData("system.form.check.ref.update", "C11=8,C12=8")]
+        [InlineData("business.system.scan.detail.edit", "C11=10,C12=8,C21=4")]
+        public void ReceiptCorrections_AgainstItsInboundPlan(string api, string lines)
         {
-            Bill("indepot");
-            db.Exec("INSERT INTO u_tmtake(id,code,clothing_id,nums) VALUES('T1','B1','C11',5)");
-            var e = Assert.Throws<SqliteException>(() => db.Call(api, Request(1020109)));
-            Assert.Contains("DECLARE", e.Message);
+            PlannedReceipt();
+            db.Call(api, Request(1020109));
+            Assert.Equal(lines, Lines("indepot"));
         }
 
         [Theory]

@@ -172,13 +172,17 @@ namespace CALDATIX.Tests
         [InlineData("business.rabbitMQ.viptype.tonext.do", "", "F100同步RabbitMQ会员类型至Next", @"\""code\"":\""01\""")]
         [InlineData("business.rabbitMQ.vipticket.tonext.do", @"""ids"":""'TK1'""", "F100同步RabbitMQ会员券使用至Next", @"\""ticket_code\"":\""Q001\""")]
         [InlineData("business.rabbitMQ.customerorder.tonext.do", @"""ids"":""PF001"",""states"":2", "F100同步RabbitMQ批发订单状态至Next", @"\""bill\"":\""PF001\"",\""states\"":2")]
+        [InlineData("business.rabbitMQ.vipuser.tonext.do", @"""ids"":""'V1'""", "F100同步RabbitMQ会员至Next", @"\""mobile\"":\""13900000001\""")]
+        [InlineData("business.rabbitMQ.seat.tonext.do", @"""ids"":""'ST1'""", "F100同步RabbitMQ仓位至Next", @"\""barcode\"":\""S00101M\""")]
         [InlineData("business.outstock.orderedit.tonext.do", @"""ids"":""NX01"",""edit_flag"":1,""set_date"":""2024-05-02 10:00:00"",""exp_name"":""SF"",""exp_number"":""SF1""", "F100同步RabbitMQ缺货订单发货单至Next", @"\""exp_number\"":\""SF1\""")]
         public void QueuedMessages_AreUploadedToNext(string api, string ids, string typename, string posted)
         {
             db.Exec(@"INSERT INTO b_stock(depot_id,clothing_id,k_num,p_num,zt_num) VALUES('D01','K1',5,4,0);
                 INSERT INTO b_clothingsub(code,tmid) VALUES('K1','TM1');
                 INSERT INTO vip_ticktype(id,name,dtype) VALUES('TT1','NEXT现金券',1);
-                INSERT INTO vip_ticketsub(id,code,ticktype_id,ticket_code,value,sure,begdate,enddate,ec_next) VALUES('TK1','TKT1','TT1','Q001',50,0,'2024-01-01','2024-12-31',1)");
+                INSERT INTO vip_ticketsub(id,code,ticktype_id,ticket_code,value,sure,begdate,enddate,ec_next) VALUES('TK1','TKT1','TT1','Q001',50,0,'2024-01-01','2024-12-31',1);
+                INSERT INTO vip_user(id,depot_id,mobtel,vipcode,states) VALUES('V1','D01','13900000001','VIP001',1);
+                INSERT INTO b_seat(id,seatid) VALUES('SE1','A-01'); INSERT INTO b_seatstyle(id,depot_id,style_id,defseat_id) VALUES('SS1','D01','ST1','SE1')");
             var result = (CloudDataEntity)Call(api, @"""params"":{" + ids + "}");
             Assert.True(result.Success);
             var row = Posted(typename);
@@ -186,14 +190,12 @@ namespace CALDATIX.Tests
             Assert.Contains(posted, row.GetString("ApiParam"));
         }
 
-        [Theory]
-        [InlineData("business.rabbitMQ.vipuser.tonext.do", "'V1'")]
-        [InlineData("business.rabbitMQ.retail.tonext.do", "'R1'")]
-        [InlineData("business.rabbitMQ.seat.tonext.do", "'ST1'")]
-        public void QueuedMessages_WhoseQueryIsATSqlBatch_StopWithTheStandInsError(string api, string ids)
+        [Fact]
+        public void RetailQueue_StopsAtTheUpdateFromAJoinedSubquery_TheStandInCannotRun()
         {
-            // Their rows come from IF/temp-table batches, beyond the SQLite stand-in.
-            Call(api, @"""params"":{""ids"":""" + ids + @"""}");
+            // UPDATE A SET ... FROM #TMP_MAIN A LEFT JOIN (SELECT ...) B: beyond the SQLite stand-in.
+            db.Exec("INSERT INTO u_retail(id,code,depot_id,d_type,sure) VALUES('R1','LS1','D01',1,1)");
+            Assert.Throws<SqliteException>(() => Call("business.rabbitMQ.retail.tonext.do", @"""params"":{""ids"":""'R1'""}"));
         }
 
         [Fact]

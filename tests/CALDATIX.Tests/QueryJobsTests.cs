@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Cloud.Public;
 using Cloud.Public.Entity;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace CALDATIX.Tests
@@ -37,10 +36,16 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void Vip_Lookup_StopsAtTheIfBlockTheStandInCannotRun()
+        public void Vip_Lookup_FindsTheMemberByMobile_WithTypeAccountAndWishes_AnUnknownCardIsRefused()
         {
-            var e = Assert.Throws<SqliteException>(() => db.Call("system.query.vipuser.item.get", Request(@"{""vipcode"":""V001""}")));
-            Assert.Contains("near \"IF\"", e.Message);
+            db.Exec(@"INSERT INTO vip_type(id,code,name) VALUES('T1','01','Gold');
+                INSERT INTO vip_cardvip(id,viptype_id,states) VALUES('VC1','T1',1);
+                INSERT INTO vip_user(id,depot_id,mobtel,vipcode,vipcard_id) VALUES('V1','D01','13900000001','V001','VC1');
+                INSERT INTO vip_account(vipuser_id,balance) VALUES('V1',20);
+                INSERT INTO vip_user_ext(vipuser_id,st_hope_gift) VALUES('V1','tea')");
+            var vip = JsonHelper.JsonToDbObject(db.Call("system.query.vipuser.item.get", Request(@"{""vipcode"":""13900000001""}")).Data);
+            Assert.Equal(("V001", "01-Gold", 20m, "tea"), (vip.GetString("vipcode"), vip.GetString("viptype_name"), vip.GetDecimal("balance"), vip.GetString("st_hope_gift")));
+            Assert.Equal("会员【V009】不存在！", Assert.Throws<ResultException>(() => db.Call("system.query.vipuser.base.get", Request(@"{""vipcode"":""V009""}"))).Message);
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Cloud.Public;
 using Cloud.Public.Entity;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace CALDATIX.Tests
@@ -72,13 +71,25 @@ namespace CALDATIX.Tests
         }
 
         [Theory]
-        [InlineData("system.query.dptstycolor.sellout.records.get", @"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""1023003""}", "near \"IF\"")]
-        [InlineData("system.query.dptsty.xqphcy.data.get", @"{""depot_id"":""D01"",""style_id"":""S1"",""cz_id"":""Q1""}", "no such table: func_get_style_size_order")]
-        [InlineData("system.query.chart.zbuser.get", "{}", "near \"DECLARE\"")]
-        public void BatchesBeyondTheStandIn_SurfaceSQLitesError(string api, string param, string error)
+        [InlineData("system.query.dptstycolor.sellout.records.get", @"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""1023003""}")]
+        [InlineData("system.query.dptsty.xqphcy.data.get", @"{""depot_id"":""D01"",""style_id"":""S1"",""cz_id"":""Q1""}")]
+        public void RecordAndGapQueries_FillAWorkTable_AndGiveTheSqlThatReadsIt(string api, string param)
         {
-            var e = Assert.Throws<SqliteException>(() => db.Call(api, Request(param, @"{""depot_id"":""D01"",""setdepot_id"":""D01""}")));
-            Assert.Contains(error, e.Message);
+            var r = db.Call(api, Request(param, @"{""depot_id"":""D01"",""setdepot_id"":""D01""}"));
+            Assert.Contains("FROM " + r.MessageInfo, r.Data);
+        }
+
+        [Fact]
+        public void HQChart_CountsTodaysMembersAndTheirSales()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd") + " 10:00:00";
+            db.Exec(@"INSERT INTO b_depot(id,depotid,s_name,states) VALUES('D01','D01','Shop',1);
+                INSERT INTO view_vip_user(id,depot_id,cr_date) VALUES('V1','D01',@today);
+                INSERT INTO view_u_retail(id,depot_id,vipuser_id,sure,sure_date) VALUES('R1','D01','V1',1,@today),('R2','D01',NULL,1,@today);
+                INSERT INTO view_u_retailsub(code,nums,s_price) VALUES('R1',2,50),('R2',1,30)", new { today });
+            var chart = JsonHelper.JsonToDbObject(db.Call("system.query.chart.zbuser.get", Request("{}")).Data);
+            var count = JsonHelper.JsonToDbArray(chart.GetString("depot_retail_vip_count")).Single();
+            Assert.Equal((1, 130m, 100m, 3), (count.GetInt32("vipcount"), count.GetDecimal("z_spsums"), count.GetDecimal("vip_spsums"), count.GetInt32("znums")));
         }
 
         [Fact]
