@@ -1109,7 +1109,8 @@ CREATE TABLE u_outdepot (
     comment VARCHAR(500) NULL,
     cr_name VARCHAR(50) NULL,
     cr_date DATETIME NULL,
-    chk_date DATETIME NULL
+    chk_date DATETIME NULL,
+    states INT NULL
 );
 
 CREATE TABLE u_selljh (
