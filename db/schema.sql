@@ -1195,14 +1195,40 @@ CREATE TABLE u_outindentchk (
     sure INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_outindentchksub (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
-    nums INT NULL
+    nums INT NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_outindentchkstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(200) NULL
 );
 
 CREATE TABLE u_outindentset (

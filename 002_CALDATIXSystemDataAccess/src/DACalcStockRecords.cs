@@ -311,7 +311,8 @@ USING
 	GROUP BY a.depot_id,a.clothing_id
 	) bb ON aa.depot_id = bb.depot_id AND aa.clothing_id = bb.clothing_id
 WHEN NOT MATCHED THEN INSERT(id,depot_id,clothing_id,k_num,p_num,cr_date)
-	VALUES(dbo.func_newid(),bb.depot_id,bb.clothing_id,bb.k_nums,bb.p_nums,GETDATE());
+	VALUES(dbo.func_newid(),bb.depot_id,bb.clothing_id,bb.k_nums,bb.p_nums,GETDATE())
+WHEN MATCHED THEN UPDATE SET aa.k_num = bb.k_nums,aa.p_num = bb.p_nums;
 
 --计算在途库存
 MERGE INTO b_stock AS aa

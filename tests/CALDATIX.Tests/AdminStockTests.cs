@@ -71,11 +71,11 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void CalcDepotStock_ZeroesTheDepotsLines_AndAddsOnlyTheMissingOnes()
+        public void CalcDepotStock_RebuildsTheUsersDepotsLines_AndAddsTheMissingOnes()
         {
             Movements();
             db.Call("business.system.calcstock.depot.set", Request(null, 4));
-            Assert.Equal("D01/C1:0/-3/5,D01/C2:4/4/,D02/C2:50/50/0", Stock());
+            Assert.Equal("D01/C1:7/4/5,D01/C2:4/4/,D02/C2:50/50/0", Stock());
         }
 
         [Fact]

@@ -100,6 +100,22 @@ namespace CALDATIX.Tests
         }
 
         [Theory]
+        [InlineData("u_indent", 1020101)]
+        [InlineData("u_quota", 1021001)]
+        [InlineData("u_outindentchk", 1023003)]
+        public void DataAdd_WritesTheHeadTotals_OfOrderAllocationAndReturnTargets(string bill, int menu)
+        {
+            db.Exec(string.Format(@"INSERT INTO b_style(id,styleid,j_cost,j_price) VALUES('ST1','K001',40,90);
+                INSERT INTO b_clothing(id,style_id) VALUES('C11','ST1'),('C12','ST1');
+                INSERT INTO {0}(id,code) VALUES('SRC','N1'),('TGT','N2');
+                INSERT INTO {0}sub(id,code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price) VALUES
+                    ('L1','SRC','C11',3,40,90,100,0.8,80),('L2','SRC','C12',2,40,90,100,1,100)", bill));
+            Copy(menu: menu);
+            var head = db.Query("SELECT znums,spsums,jcsums,xpsums,jpsums FROM " + bill + " WHERE id='TGT'")[0];
+            Assert.Equal(new[] { 5m, 440m, 200m, 500m, 450m }, new[] { "znums", "spsums", "jcsums", "xpsums", "jpsums" }.Select(head.GetDecimal));
+        }
+
+        [Theory]
         [InlineData("", 3, 1, 1)]
         [InlineData(@",""filter_addnums"":""1""", 8, 1, 1)]
         [InlineData(@",""filter_addnums"":""1"",""filter_refnums"":""1""", 2, -1, 0)]

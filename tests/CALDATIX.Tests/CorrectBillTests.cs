@@ -250,13 +250,13 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void KStockUpdate_PickAdjustment_OnlyTouchesLinesBelowStock_SoNothingShrinks_HeadReTotalled()
+        public void KStockUpdate_PickAdjustment_CutsLinesToCurrentStock_DropsEmptyLines_HeadReTotalled()
         {
             Bill("selljh");
             Stock("k_num", 3, 20, -2);
             db.Call("system.form.check.kstock.update", Request(1021012));
-            Assert.Equal("C11=8,C12=8,C21=4", Lines("selljh"));
-            Assert.Equal(20, Head("selljh").GetInt32("znums"));
+            Assert.Equal("C11=3,C12=8", Lines("selljh"));
+            Assert.Equal(11, Head("selljh").GetInt32("znums"));
         }
 
         [Theory]
@@ -301,13 +301,16 @@ namespace CALDATIX.Tests
             Assert.Equal(240m, Head("indepot").GetDecimal("spsums"));
         }
 
-        [Fact]
-        public void BoxUpdate_PickWithoutCartons_SetsEveryLineToZeroAndDropsThem()
+        [Theory]
+        [InlineData(1021003, "sell")]
+        [InlineData(1021012, "selljh")]
+        public void BoxUpdate_PickWithoutCartons_IsRefused_AndKeepsItsLines(int menuid, string bill)
         {
-            Bill("sell");
-            db.Call("system.form.check.box.update", Request(1021003));
-            Assert.Equal("", Lines("sell"));
-            Assert.Equal("", Styles("sell"));
+            Bill(bill);
+            db.Exec("INSERT INTO u_tmbox(id,cz_id) VALUES('X1','OTHER'); INSERT INTO u_tmboxsub(id,code,clothing_id,nums) VALUES('X11','X1','C11',6)");
+            var e = Assert.Throws<ResultException>(() => db.Call("system.form.check.box.update", Request(menuid)));
+            Assert.Equal("没有录入装箱单，不允许此操作！", e.Message);
+            Assert.Equal("C11=8,C12=8,C21=4", Lines(bill));
         }
 
         [Theory]
@@ -336,18 +339,18 @@ namespace CALDATIX.Tests
         }
 
         [Theory]
-        // menu key, menu, bill, filter_stype, edit_d_type, value, column written, C11's value and C21's value there
-        [InlineData("menuid", 1020109, "indepot", "0", "0", "0.5", "s_price", 50, 40)]
-        [InlineData("menuid", 1020109, "indepot", "1", "0", "50", "discount", 0.5, 0.625)]
-        [InlineData("system_menu_id", 1020109, "indepot", "0", "0", "0.5", "s_price", 50, 40)]
-        [InlineData("menuid", 1023005, "outindent", "0", "0", "50", "discount", 0.5, 0.625)]
-        [InlineData("menuid", 1023005, "outindent", "1", "0", "0.5", "s_price", 50, 40)]
-        [InlineData("menuid", 1022001, "moveplan", "0", "1", "0.5", "get_s_price", 50, 40)]
-        [InlineData("menuid", 1022001, "moveplan", "0", "0", "0.5", "s_price", 50, 40)]
-        [InlineData("menuid", 1022005, "msell", "1", "1", "50", "get_discount", 0.5, 0.625)]
-        [InlineData("menuid", 1099999, "indepot", "0", "0", "0.5", "s_price", 100, 80)]
-        public void DiscountBatchEdit_WritesTheDiscountOrThePrice_ByMenuAndFlags(string key, int menuid, string bill, string filter_stype,
-            string edit_d_type, string value, string column, double c11, double c21)
+        // menu key, menu, bill, filter_stype, edit_d_type, value, column written, C11's value and C21's value there, the head's (get_)money
+        [InlineData("menuid", 1020109, "indepot", "0", "0", "0.5", "s_price", 50, 40, 960)]
+        [InlineData("menuid", 1020109, "indepot", "1", "0", "50", "discount", 0.5, 0.625, 1000)]
+        [InlineData("system_menu_id", 1020109, "indepot", "0", "0", "0.5", "s_price", 50, 40, 960)]
+        [InlineData("menuid", 1023005, "outindent", "0", "0", "50", "discount", 0.5, 0.625, 1000)]
+        [InlineData("menuid", 1023005, "outindent", "1", "0", "0.5", "s_price", 50, 40, 960)]
+        [InlineData("menuid", 1022001, "moveplan", "0", "1", "0.5", "get_s_price", 50, 40, 960)]
+        [InlineData("menuid", 1022001, "moveplan", "0", "0", "0.5", "s_price", 50, 40, 960)]
+        [InlineData("menuid", 1022005, "msell", "1", "1", "50", "get_discount", 0.5, 0.625, 1000)]
+        [InlineData("menuid", 1099999, "indepot", "0", "0", "0.5", "s_price", 100, 80, 0)]
+        public void DiscountBatchEdit_WritesTheDiscountOrThePrice_ByMenuAndFlags_AndTheHeadsTotal(string key, int menuid, string bill, string filter_stype,
+            string edit_d_type, string value, string column, double c11, double c21, int money)
         {
             Bill(bill);
             if (column.StartsWith("get_")) db.Exec("UPDATE u_" + bill + "sub SET get_x_price = x_price");
@@ -356,6 +359,7 @@ namespace CALDATIX.Tests
             db.Call("business.system.discount.batch.edit", request);
             var lines = db.Query("SELECT " + column + " AS v FROM u_" + bill + "sub WHERE code='B1' ORDER BY clothing_id");
             Assert.Equal(new[] { (decimal)c11, (decimal)c11, (decimal)c21 }, lines.Select(r => r.GetDecimal("v")));
+            Assert.Equal(money, Head(bill).GetDecimal(column.StartsWith("get_") ? "get_money" : "money"));
         }
     }
 }

@@ -15,10 +15,8 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
         }
 
         /// <summary>
-        /// Unlike the other three methods, the WHERE clause keeps only lines whose quantity is
-        /// below stock. Those lines are then given their own quantity, so nothing shrinks here, and
-        /// only the delete of zero-quantity lines has an effect. The zero delete also filters on
-        /// id, not code.
+        /// Trims each u_selljhsub line to stock as UpdateOutindentsetsub does, then deletes the
+        /// lines left at zero.
         /// </summary>
         public void UpdateSellJhsub(DbFactory db, string id)
         {
@@ -32,12 +30,12 @@ USING
 	FROM dbo.u_selljh a
 	INNER JOIN u_selljhsub b ON a.id = b.code 
 	LEFT JOIN b_stock c(nolock) ON a.setdepot_id = c.depot_id AND b.clothing_id = c.clothing_id
-	WHERE a.id = @id and isnull(b.nums,0) < isnull(c.k_num,0)		
+	WHERE a.id = @id		
 	) AS b ON a.id = b.id
 WHEN MATCHED THEN UPDATE SET a.nums = b.nums;
 
 --删除数量为0的明细
-DELETE a FROM u_selljhsub a WHERE a.id = @id AND a.nums=0");
+DELETE a FROM u_selljhsub a WHERE a.code = @id AND a.nums=0");
             s.Execute(new
             {
                 id=id

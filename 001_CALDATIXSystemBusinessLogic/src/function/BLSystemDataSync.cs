@@ -2571,7 +2571,7 @@ namespace CALDATIX.System.BusinessLogic.function
                         v_style.birthday = data.GetString("birthday");
                         v_style.cr_date = data.GetString("cr_date");
                         v_style.lastbuy_date = data.GetString("lastbuy_date");
-                        v_style.lastbuy_depot = data.GetString("lastbuy_date");
+                        v_style.lastbuy_depot = data.GetString("lastbuy_depot");
                         v_style.retail_cnt = data.GetInt32("retail_cnt");
                         v_style.retail_spsums = data.GetDecimal("retail_spsums");
                         v_style.retail_fcalcsums = data.GetDecimal("retail_fcalcsums");

@@ -70,8 +70,8 @@ UPDATE dbo.u_outindentsqstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN 
             // The value may be DBNull when the document has no priced lines. It is then written to
             // the header as it is.
             var model = new { money = dt.Rows[0]["spsums"] };
-            // The header row is matched on Code, the same value the line updates match on.
-            db.Update("u_outindentsq", model, new { Code = code });
+            // The header row is matched on its id, the value the line updates match on as code.
+            db.Update("u_outindentsq", model, new { id = code });
         }
 
         #endregion
@@ -116,7 +116,7 @@ UPDATE dbo.u_outindentchkstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN
         {
             DataTable dt = GetOutIndentChkSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_outindentchk", model, new { Code = code });
+            db.Update("u_outindentchk", model, new { id = code });
         }
         #endregion
 
@@ -152,7 +152,7 @@ UPDATE dbo.u_outindentsetstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN
         {
             DataTable dt = GetOutIndentSetSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_outindentset", model, new { Code = code });
+            db.Update("u_outindentset", model, new { id = code });
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ UPDATE dbo.u_outindentstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CA
         {
             DataTable dt = GetOutIndentSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_outindent", model, new { Code = code });
+            db.Update("u_outindent", model, new { id = code });
         }
         #endregion
 
@@ -250,7 +250,7 @@ UPDATE dbo.u_moveplanstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAS
             DataTable dt = GetMovePlanSummany(db, code);
             // Writes only the sending-side total to money. get_money is left as it is.
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_moveplan", model, new { Code = code });
+            db.Update("u_moveplan", model, new { id = code });
         }
 
         /// <summary>
@@ -287,7 +287,7 @@ UPDATE dbo.u_moveplanstyle SET get_discount=(CASE WHEN ISNULL(get_x_price,0)!=0 
             // Writes only the receiving-side total, getspsums, to get_money. money is left as it
             // is.
             var model = new { get_money = dt.Rows[0]["getspsums"] };
-            db.Update("u_moveplan", model, new { Code = code });
+            db.Update("u_moveplan", model, new { id = code });
         }
         #endregion
 
@@ -330,7 +330,7 @@ UPDATE dbo.u_movestyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAST(@s
         {
             DataTable dt = GetMoveSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_move", model, new { Code = code });
+            db.Update("u_move", model, new { id = code });
         }
         #endregion
 
@@ -364,7 +364,7 @@ UPDATE dbo.u_msellstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAST(@
         /// </summary>
         public DataTable GetMSellSummany(DbBase db, string code)
         {
-            return db.QueryTable("select sum(nums*s_price) as spsums from u_msellsub where code=@code", new { code });
+            return db.QueryTable("select sum(nums*s_price) as spsums,sum(nums*get_s_price) as getspsums from u_msellsub where code=@code", new { code });
         }
 
         /// <summary>
@@ -374,7 +374,7 @@ UPDATE dbo.u_msellstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAST(@
         {
             DataTable dt = GetMSellSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_msell", model, new { Code = code });
+            db.Update("u_msell", model, new { id = code });
         }
 
         /// <summary>
@@ -408,10 +408,10 @@ UPDATE dbo.u_msellstyle SET get_discount=(CASE WHEN ISNULL(get_x_price,0)!=0 THE
         public void BackMSellGet(DbBase db, string code)
         {
             // Reads its total from the getspsums column and writes it to get_money on the u_msell
-            // row whose Code matches.
-            DataTable dt = GetMovePlanSummany(db, code);
+            // row whose id matches.
+            DataTable dt = GetMSellSummany(db, code);
             var model = new { get_money = dt.Rows[0]["getspsums"] };
-            db.Update("u_msell", model, new { Code = code });
+            db.Update("u_msell", model, new { id = code });
         }
         #endregion
 
@@ -454,7 +454,7 @@ UPDATE dbo.u_indentstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAST(
         {
             DataTable dt = GetIndentSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_indent", model, new { Code = code });
+            db.Update("u_indent", model, new { id = code });
         }
         #endregion
 
@@ -497,7 +497,7 @@ UPDATE dbo.u_quotastyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAST(@
         {
             DataTable dt = GetQuotaSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_quota", model, new { Code = code });
+            db.Update("u_quota", model, new { id = code });
         }
         #endregion
 
@@ -540,7 +540,7 @@ UPDATE dbo.u_sellstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAST(@s
         {
             DataTable dt = GetSellSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_sell", model, new { Code = code });
+            db.Update("u_sell", model, new { id = code });
         }
         #endregion
 
@@ -582,7 +582,7 @@ UPDATE dbo.u_planstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAST(@s
         {
             DataTable dt = GetPlanSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_plan", model, new { Code = code });
+            db.Update("u_plan", model, new { id = code });
         }
         #endregion
 
@@ -624,7 +624,7 @@ UPDATE dbo.u_makestyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAST(@s
         {
             DataTable dt = GetMakeSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_make", model, new { Code = code });
+            db.Update("u_make", model, new { id = code });
         }
         #endregion
 
@@ -666,7 +666,7 @@ UPDATE dbo.u_planskedstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAS
         {
             DataTable dt = GetPlanSkedSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_plansked", model, new { Code = code });
+            db.Update("u_plansked", model, new { id = code });
         }
         #endregion
 
@@ -709,7 +709,7 @@ UPDATE dbo.u_indepotplanstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN 
         {
             DataTable dt = GetIndepotPlanSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_indepotplan", model, new { Code = code });
+            db.Update("u_indepotplan", model, new { id = code });
         }
         #endregion
 
@@ -753,7 +753,7 @@ UPDATE dbo.u_indepotstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAST
         {
             DataTable dt = GetIndepotSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_indepot", model, new { Code = code });
+            db.Update("u_indepot", model, new { id = code });
         }
         #endregion
 
@@ -796,7 +796,7 @@ UPDATE dbo.u_outdepotplanstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN
         {
             DataTable dt = GetOutdepotPlanSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_outdepotplan", model, new { Code = code });
+            db.Update("u_outdepotplan", model, new { id = code });
         }
         #endregion
 
@@ -840,7 +840,7 @@ UPDATE dbo.u_outdepotstyle SET discount=(CASE WHEN ISNULL(x_price,0)!=0 THEN CAS
         {
             DataTable dt = GetOutdepotSummany(db, code);
             var model = new { money = dt.Rows[0]["spsums"] };
-            db.Update("u_outdepot", model, new { Code = code });
+            db.Update("u_outdepot", model, new { id = code });
         }
         #endregion
 

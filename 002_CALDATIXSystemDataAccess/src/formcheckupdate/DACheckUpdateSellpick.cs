@@ -11,11 +11,11 @@ namespace CALDATIX.System.DataAccess.formcheckupdate
     public class DACheckUpdateSellpick
     {
         /// <summary>
-        /// Always returns true; neither argument is read.
+        /// True when the bill has at least one box (u_tmbox whose cz_id is the bill's id).
         /// </summary>
         public bool existsTmbox(DbBase db,string billId)
         {
-            return true;
+            return db.ExistsSql("SELECT TOP 1 1 FROM dbo.u_tmbox WHERE cz_id = @id", new { id = billId });
         }
         /// <summary>
         /// Lines with no picked total become 0 through the LEFT JOIN and are then deleted. If a

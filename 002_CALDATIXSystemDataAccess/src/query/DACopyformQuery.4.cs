@@ -168,7 +168,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_indentsub where c
         }
         public void updatesummany1020101(DbBase db, object data, string code)
         {
-            ((DbFactory)db).Update("u_indent", data, new { code });
+            ((DbFactory)db).Update("u_indent", data, new { id = code });
         }
         /// <summary>
         /// Copies each style row's comment down onto every size line that carries that style_code.
@@ -391,7 +391,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_quotasub where co
         }
         public void updatesummany1021001(DbBase db, object data, string code)
         {
-            ((DbFactory)db).Update("u_quota", data, new { code });
+            ((DbFactory)db).Update("u_quota", data, new { id = code });
         }
         public void update1021001stylecomment(DbBase db, string id)
         {
@@ -630,7 +630,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_sellsub where cod
         }
         public void updatesummany1021002(DbBase db, object data, string code)
         {
-            ((DbFactory)db).Update("u_sell", data, new { code });
+            ((DbFactory)db).Update("u_sell", data, new { id = code });
         }
         public void update1021002stylecomment(DbBase db, string id)
         {

@@ -173,7 +173,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outindentchksub w
         /// <param name="code">单据编号</param>
         public void updatesummany1023003(DbBase db, Object data, string code)
         {
-            db.Update("u_outindentchk", data, new { code = code });
+            db.Update("u_outindentchk", data, new { id = code });
         }
 
         /// <summary>
@@ -489,7 +489,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outindentsetsub w
         /// <param name="code">单据编号</param>
         public void updatesummany1023004(DbBase db, Object data, string code)
         {
-            db.Update("u_outindentset", data, new { code = code });
+            db.Update("u_outindentset", data, new { id = code });
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_outindentsub wher
         /// <param name="code">单据编号</param>
         public void updatesummany1023005(DbBase db, Object data, string code)
         {
-            db.Update("u_outindent", data, new { code = code });
+            db.Update("u_outindent", data, new { id = code });
         }
 
         /// <summary>
