@@ -125,7 +125,8 @@ CREATE TABLE b_depot (
     ec_next_stock INT NULL,
     no_retail_next INT NULL,
     lockzm_date DATETIME NULL,
-    STOCK_SHARE_FLAG INT NULL
+    STOCK_SHARE_FLAG INT NULL,
+    parentid VARCHAR(50) NULL
 );
 
 CREATE TABLE b_merchant (
@@ -323,7 +324,30 @@ CREATE TABLE vip_type (
 CREATE TABLE vip_user (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     depot_id VARCHAR(50) NULL,
-    mobtel VARCHAR(50) NULL
+    mobtel VARCHAR(50) NULL,
+    vipcode VARCHAR(50) NULL,
+    name VARCHAR(50) NULL,
+    viptype_id VARCHAR(50) NULL,
+    st_birthday DATETIME NULL,
+    st_province VARCHAR(50) NULL,
+    st_city VARCHAR(50) NULL,
+    st_sex VARCHAR(10) NULL,
+    cr_depot_id VARCHAR(50) NULL,
+    cr_emp_id VARCHAR(50) NULL,
+    employe_id VARCHAR(50) NULL,
+    expvip_id VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    lastbuydate DATETIME NULL,
+    states INT NULL
+);
+
+CREATE TABLE vip_account (
+    vipuser_id VARCHAR(50) NOT NULL PRIMARY KEY,
+    spsums DECIMAL(18,2) NULL,
+    sssums DECIMAL(18,2) NULL,
+    centum DECIMAL(18,2) NULL,
+    balance DECIMAL(18,2) NULL,
+    waysums DECIMAL(18,2) NULL
 );
 
 CREATE TABLE vip_ticktype (
@@ -350,7 +374,9 @@ CREATE TABLE vip_ticketsub (
     cr_date DATETIME NULL,
     begdate DATETIME NULL,
     enddate DATETIME NULL,
-    ec_next INT NULL
+    ec_next INT NULL,
+    vipuser_id VARCHAR(50) NULL,
+    states INT NULL
 );
 
 CREATE TABLE u_retail (
@@ -392,7 +418,8 @@ CREATE TABLE u_sell (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL
 );
 
 CREATE TABLE u_sellsub (
@@ -1120,7 +1147,10 @@ CREATE TABLE u_msell (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    getselltype VARCHAR(50) NULL,
+    get_sure INT NULL
 );
 
 CREATE TABLE u_msellsub (
@@ -1138,6 +1168,19 @@ CREATE TABLE u_msellsub (
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
     comment VARCHAR(200) NULL
+);
+
+CREATE TABLE u_stock_getrecords (
+    formtype INT NULL,
+    sure_date DATETIME NULL,
+    selltype VARCHAR(50) NULL,
+    getselltype VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_outindentsq (
@@ -1411,7 +1454,9 @@ CREATE TABLE u_outindent (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    sure_date DATETIME NULL
 );
 
 CREATE TABLE u_outindentstyle (

@@ -102,8 +102,11 @@ namespace CALDATIX.Tests
         [Theory]
         [InlineData("u_indent", 1020101)]
         [InlineData("u_quota", 1021001)]
+        [InlineData("u_sell", 1021002)]
         [InlineData("u_outindentchk", 1023003)]
-        public void DataAdd_WritesTheHeadTotals_OfOrderAllocationAndReturnTargets(string bill, int menu)
+        [InlineData("u_outindentset", 1023004)]
+        [InlineData("u_outindent", 1023005)]
+        public void DataAdd_WritesTheHeadTotals_OfOrderAllocationSaleAndReturnTargets(string bill, int menu)
         {
             db.Exec(string.Format(@"INSERT INTO b_style(id,styleid,j_cost,j_price) VALUES('ST1','K001',40,90);
                 INSERT INTO b_clothing(id,style_id) VALUES('C11','ST1'),('C12','ST1');

@@ -186,8 +186,19 @@ namespace CALDATIX.Tests
             Assert.Contains(posted, row.GetString("ApiParam"));
         }
 
+        [Fact]
+        public void VipUpload_SendsEachVipsLastPurchaseDepot()
+        {
+            db.Exec(@"INSERT INTO b_depot(id,depotid,ec_next_set) VALUES('D02','D02',1);
+                INSERT INTO vip_user(id,vipcode,viptype_id,depot_id,mobtel,states) VALUES('V1','VC1','T1','D01','13800000001',1),('V2','VC2','T1','D01','13800000002',1);
+                INSERT INTO u_retail(id,depot_id,sure,sure_date,vipuser_id) VALUES('R1','D01',1,'2024-04-01','V1'),('R2','D02',1,'2024-05-03','V1'),('R3','D01',1,'2024-05-01','V2')");
+            Call("business.rabbitMQ.vipuser.tonext.do", @"""params"":{""ids"":""'V1','V2'""}");
+            string posted = Posted("F100同步RabbitMQ会员至Next").GetString("ApiParam");
+            Assert.Contains(@"\""lastbuy_depot\"":\""D02\"",\""retail_cnt\"":2", posted);
+            Assert.Contains(@"\""lastbuy_depot\"":\""D01\"",\""retail_cnt\"":1", posted);
+        }
+
         [Theory]
-        [InlineData("business.rabbitMQ.vipuser.tonext.do", "'V1'")]
         [InlineData("business.rabbitMQ.retail.tonext.do", "'R1'")]
         [InlineData("business.rabbitMQ.seat.tonext.do", "'ST1'")]
         public void QueuedMessages_WhoseQueryIsATSqlBatch_StopWithTheStandInsError(string api, string ids)

@@ -72,7 +72,22 @@ namespace CALDATIX.Tests
         }
 
         [Theory]
-        [InlineData("system.query.dptstycolor.sellout.records.get", @"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""1023003""}", "near \"IF\"")]
+        [InlineData(1, "D02", "P2")]
+        [InlineData(4, "D03", "P1")]
+        public void SellOutRecords_ListTheSendsOfTheOneColour_SizeBySize(int type, string sender, string parent)
+        {
+            db.Exec(@"INSERT INTO b_depot(id,depotid,parentid) VALUES('D01','DP01','P1'),(@sender,'DP09',@parent);
+                INSERT INTO b_stylesubs(style_id,size_id,states) VALUES('S1','Z1',1),('S1','Z2',1);
+                INSERT INTO u_sell(id,depot_id,setdepot_id,sure,sure_date,selltype) VALUES('SL1','D01',@sender,1,'2026-03-02','A');
+                INSERT INTO u_sellsub(id,code,clothing_id,nums,discount,s_price) VALUES('a1','SL1','K1',3,1,100),('a2','SL1','K2',2,1,100),('a3','SL1','K3',5,1,100)",
+                new { sender, parent });
+            var result = db.Call("system.query.dptstycolor.sellout.records.get",
+                Request(@"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""1021002""}", @"{""depot_id"":""D01""}", type));
+            var row = db.Query(result.Data).Single();
+            Assert.Equal("C1 商品发货 3/2=5", row.GetString("color_id") + " " + row.GetString("formtype_name") + " " + row.GetInt32("s1") + "/" + row.GetInt32("s2") + "=" + row.GetInt32("sall"));
+        }
+
+        [Theory]
         [InlineData("system.query.dptsty.xqphcy.data.get", @"{""depot_id"":""D01"",""style_id"":""S1"",""cz_id"":""Q1""}", "no such table: func_get_style_size_order")]
         [InlineData("system.query.chart.zbuser.get", "{}", "near \"DECLARE\"")]
         public void BatchesBeyondTheStandIn_SurfaceSQLitesError(string api, string param, string error)
