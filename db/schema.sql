@@ -933,6 +933,20 @@ CREATE TABLE u_merchantcert (
     sums DECIMAL(18,2) NULL
 );
 
+-- The size ratios an order's combined items expand into when P1002034 is set: b_quotadp the
+-- combined items (sure > 0 confirmed), b_quotadpsub dp_nums of dp_clothing_id per clothing_id.
+CREATE TABLE b_quotadp (
+    clothing_id VARCHAR(50) NULL,
+    sure INT NULL
+);
+
+CREATE TABLE b_quotadpsub (
+    clothing_id VARCHAR(50) NULL,
+    dp_clothing_id VARCHAR(50) NULL,
+    dp_nums INT NULL,
+    sure INT NULL
+);
+
 -- The bills the check reads: a head (cz_id = the bill it refers to when byref > 0; sure > 0
 -- approved; ov_sure closed) and its size lines (code = the head's id).
 

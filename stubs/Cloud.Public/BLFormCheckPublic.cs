@@ -10,8 +10,8 @@ namespace Cloud.Public.BusinessLogic.form
     /// </summary>
     public class BLFormCheckPublic
     {
-        /// <summary>The head table of each menu's bills.</summary>
-        private static readonly Dictionary<int, string> tables = new Dictionary<int, string>();
+        /// <summary>The head table of each menu's bills (BLStylePriceRefreshPublic takes its bill tables from it).</summary>
+        internal static readonly Dictionary<int, string> tables = new Dictionary<int, string>();
 
         static BLFormCheckPublic()
         {

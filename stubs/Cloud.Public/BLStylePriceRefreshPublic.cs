@@ -1,6 +1,5 @@
 // Stand-in for the maker's platform (Cloud.Public.BusinessLogic.system): refreshing a bill's
 // prices from its styles' current prices, by the bill's menu.
-using System.Collections.Generic;
 using Cloud.Public;
 using Cloud.Public.Entity;
 
@@ -12,14 +11,6 @@ namespace Cloud.Public.BusinessLogic.system
     /// </summary>
     public class BLStylePriceRefreshPublic
     {
-        /// <summary>The bill tables of each menu: head, style rows, size lines.</summary>
-        private static readonly Dictionary<int, string[]> tables = new Dictionary<int, string[]>
-        {
-            { 1020114, new[] { "u_inventory", "u_inventorystyle", "u_inventorysub" } },
-            { 1020106, new[] { "u_plan", "u_planstyle", "u_plansub" } },
-            { 1020109, new[] { "u_indepot", "u_indepotstyle", "u_indepotsub" } }
-        };
-
         private readonly CloudParamEntity param;
 
         public BLStylePriceRefreshPublic(CloudParamEntity param)
@@ -30,8 +21,11 @@ namespace Cloud.Public.BusinessLogic.system
         /// <summary>Refreshes the prices of the bill (id) of the menu.</summary>
         public void RefreshPricePublic(DbFactory db, string id, int menuid)
         {
-            string[] t;
-            if (!tables.TryGetValue(menuid, out t)) throw new ResultException("该单据不支持刷新价格：" + menuid);
+            // The bill's head is the one BLFormCheckPublic maps the menu to; its style rows and
+            // size lines are the head's table with "style" and "sub".
+            string head;
+            if (!Cloud.Public.BusinessLogic.form.BLFormCheckPublic.tables.TryGetValue(menuid, out head)) throw new ResultException("该单据不支持刷新价格：" + menuid);
+            string[] t = { head, head + "style", head + "sub" };
             string price = "(SELECT s.{0} FROM b_clothing c INNER JOIN b_style s ON c.style_id=s.id WHERE c.id=" + t[2] + ".clothing_id)";
             string stylePrice = "(SELECT s.{0} FROM b_style s WHERE s.id=" + t[1] + ".style_id)";
             db.Execute(string.Format(@"

@@ -69,7 +69,7 @@ namespace Cloud.DataService.BusinessLogic
                 int n = db.QueryItem("SELECT COUNT(*) AS n FROM u_indepotstyle WHERE code=@id", new { id }).GetInt32("n") + 1;
                 db.Insert("u_indepotstyle", new
                 {
-                    id = style_code, code = id, line_id = "L" + n.ToString("00000"), style_id = cloth.GetString("style_id"),
+                    id = style_code, code = id, boxid = "L" + n.ToString("00000"), style_id = cloth.GetString("style_id"),
                     nums = item.GetInt32("nums"), price.j_cost, price.j_price, price.x_price, price.discount, price.s_price
                 });
             }

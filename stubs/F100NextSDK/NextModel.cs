@@ -2,6 +2,12 @@
 // service it posts to. No network: each call checks its request as the service would (address
 // given, data parses as the entities the method takes, required members filled), keeps what
 // would be posted in the response's postValues, and answers Success or the reason it refuses.
+// Next's VIPs, which the VIP lookup answers from, are a JSON file named by CALDATIX_NEXT_VIPS.
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using StubServices;
 
 namespace F100NextSDK
@@ -65,10 +71,22 @@ namespace F100NextSDK
         public NextEditOrderResponse EditOrderToNext(NextEditOrderRequest req) { return Post<next_en_editorder, NextEditOrderResponse>("editorder", req, true); }
 
         /// <summary>
-        /// Asks for a VIP's information (one next_en_vipinfo). The stand-in holds no VIP of Next,
-        /// so a request that passes the check is answered with no data.
+        /// Asks for a VIP's information (one next_en_vipinfo). Next's VIPs are the JSON list in the
+        /// file named by CALDATIX_NEXT_VIPS ({"mobile", "adresslist": [...]} each); a request that
+        /// passes the check is answered with the VIP of its mobile, or no data when there is none.
         /// </summary>
-        public NextVipInfoResponse GetVipInfoFromNext(NextVipInfoRequest req) { return Post<next_en_vipinfo, NextVipInfoResponse>("vipinfo", req, false); }
+        public NextVipInfoResponse GetVipInfoFromNext(NextVipInfoRequest req)
+        {
+            NextVipInfoResponse res = Post<next_en_vipinfo, NextVipInfoResponse>("vipinfo", req, false);
+            string file = Environment.GetEnvironmentVariable("CALDATIX_NEXT_VIPS");
+            if (res.Success && !string.IsNullOrEmpty(file))
+            {
+                string mobile = JsonConvert.DeserializeObject<next_en_vipinfo>(req.data).mobile;
+                JToken vip = JArray.Parse(File.ReadAllText(file)).FirstOrDefault(v => (string)v["mobile"] == mobile);
+                if (vip != null) res.data = vip.ToString(Formatting.None);
+            }
+            return res;
+        }
 
         private R Post<T, R>(string method, NextRequest req, bool list) where R : NextResponse, new()
         {

@@ -127,14 +127,18 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void DataAdd_RefreshesPricesFromTheStyles_WhenAsked()
+        public void DataAdd_IntoAnOrder_RefreshesPricesFromTheStyles_WhenAsked()
         {
             Bills();
-            Copy(@",""filter_refresh_price"":""1""");
-            var line = db.Query("SELECT x_price,s_price FROM u_plansub WHERE code='TGT' AND clothing_id='C11'")[0];
+            db.Exec(@"INSERT INTO u_indent(id,code,depot_id) VALUES('SRC','DH0001','D01'),('TGT','DH0002','D01');
+                INSERT INTO u_indentsub(id,code,style_code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price)
+                    SELECT id,code,style_code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price FROM u_plansub");
+            Copy(@",""filter_refresh_price"":""1""", 1020101);
+            var line = db.Query("SELECT x_price,s_price FROM u_indentsub WHERE code='TGT' AND clothing_id='C11'")[0];
             Assert.Equal(110m, line.GetDecimal("x_price"));
             Assert.Equal(88m, line.GetDecimal("s_price"));
-            Assert.Equal(88m * 5 + 130m, db.Query("SELECT spsums FROM u_plan WHERE id='TGT'")[0].GetDecimal("spsums"));
+            Assert.Equal(88m, db.Query("SELECT s_price FROM u_indentstyle WHERE code='TGT' AND style_id='ST1'")[0].GetDecimal("s_price"));
+            Assert.Equal(88m * 5 + 130m, db.Query("SELECT spsums FROM u_indent WHERE id='TGT'")[0].GetDecimal("spsums"));
         }
 
         /// <summary>

@@ -44,6 +44,7 @@ namespace CALDATIX.Tests
         public void Dispose()
         {
             db.Dispose();
+            Environment.SetEnvironmentVariable("CALDATIX_NEXT_VIPS", null);
             if (Directory.Exists(mq)) Directory.Delete(mq, true);
         }
 
@@ -210,13 +211,21 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void VipLogistics_AsksNextForTheOrdersVip()
+        public void VipLogistics_MapsTheAddressesNextHoldsForTheOrdersVip()
         {
-            db.Exec(@"INSERT INTO vip_user(id,depot_id,mobtel) VALUES('V1','D01','13900000001');
-                INSERT INTO u_order(id,depot_id,vipuser_id) VALUES('O1','D01','V1')");
-            // The stand-in service holds no VIP of Next, so the address list is empty.
-            var result = (CloudDataEntity)Call("business.online.order.viplogistics.get", @"""params"":{""order_id"":""O1""}");
-            Assert.Equal("[]", result.Data);
+            db.Exec(@"INSERT INTO vip_user(id,depot_id,mobtel) VALUES('V1','D01','13900000001'),('V2','D01','13800000000');
+                INSERT INTO u_order(id,depot_id,vipuser_id) VALUES('O1','D01','V1'),('O2','D01','V2')");
+            Directory.CreateDirectory(mq);
+            string vips = Path.Combine(mq, "vips.json");
+            File.WriteAllText(vips, @"[{""mobile"":""13900000001"",""adresslist"":[
+                {""id"":""A1"",""receiver"":""Lily"",""phone"":""139"",""province"":""浙江"",""city"":""杭州"",""county"":""西湖"",""adress"":""文三路1号"",""defaultflag"":1},
+                {""id"":""A2"",""receiver"":""Tom"",""phone"":""138"",""province"":""上海"",""city"":""上海"",""county"":""徐汇"",""adress"":""漕溪路2号"",""defaultflag"":0}]}]");
+            Environment.SetEnvironmentVariable("CALDATIX_NEXT_VIPS", vips);
+            var rows = JsonHelper.JsonToDbArray(((CloudDataEntity)Call("business.online.order.viplogistics.get", @"""params"":{""order_id"":""O1""}")).Data);
+            Assert.Equal(new[] { "1:A1:Lily:139:浙江杭州西湖:浙江杭州西湖文三路1号", "0:A2:Tom:138:上海上海徐汇:上海上海徐汇漕溪路2号" }, rows.Select(r =>
+                string.Join(":", r.GetInt32("states"), r.GetString("get_id"), r.GetString("get_name"), r.GetString("get_mobile"), r.GetString("get_region"), r.GetString("get_address"))));
+            // A mobile Next doesn't hold has no address.
+            Assert.Equal("[]", ((CloudDataEntity)Call("business.online.order.viplogistics.get", @"""params"":{""order_id"":""O2""}")).Data);
             var e = Assert.Throws<ResultException>(() => Call("business.online.order.viplogistics.get", @"""params"":{""order_id"":""""}"));
             Assert.Equal("订单编号不能为空！", e.Message);
         }

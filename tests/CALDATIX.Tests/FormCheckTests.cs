@@ -52,6 +52,25 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
+        public void Check_OrderWithSizeRatios_ExpandsTheCombinedItem_AtTheStylesCurrentPrices()
+        {
+            // P1002034: the combined K8 (style 101) expands into 3 of K9 (style 102) per piece;
+            // the prices are then refreshed from the styles and the order re-totalled.
+            db.Exec(@"INSERT INTO sys_params(code,value) VALUES('P1002034','1');
+                INSERT INTO b_style(id,styleid,j_cost,j_price,x_price) VALUES('101','T100',60,150,120),('102','T200',20,50,40);
+                INSERT INTO b_clothing(id,style_id) VALUES('K8','101'),('K9','102');
+                INSERT INTO b_quotadp(clothing_id,sure) VALUES('K8',1);
+                INSERT INTO b_quotadpsub(clothing_id,dp_clothing_id,dp_nums,sure) VALUES('K8','K9',3,1);
+                INSERT INTO u_indentstyle(id,code,boxid,style_id,nums,x_price,discount,s_price) VALUES('Y1','O1','L00001','101',2,100,0.8,80)");
+            Bill("u_indent", "O1", "K8:2");
+            db.Exec("UPDATE u_indentsub SET style_code='Y1',x_price=100,discount=0.8,s_price=80");
+            db.Call("system.form.check.get", Request(1020101, "O1", 1));
+            var lines = db.Query("SELECT clothing_id,nums,x_price,s_price FROM u_indentsub ORDER BY clothing_id");
+            Assert.Equal(new[] { "K8:2:120:96", "K9:6:40:40" }, lines.Select(l => string.Join(":", l.GetString("clothing_id"), l.GetInt32("nums"), l.GetDecimal("x_price"), l.GetDecimal("s_price"))));
+            Assert.Equal(2 * 96m + 6 * 40m, db.Query("SELECT spsums FROM u_indent")[0].GetDecimal("spsums"));
+        }
+
+        [Fact]
         public void Check_QuotaShortOfAllocatableStock_TagsItAndListsTheShortLine()
         {
             Bill("u_quota", "Q1", "K1:3,K2:2");
