@@ -29,7 +29,7 @@ namespace CALDATIX.Tests
 
         private static string Request(int menu, string id, int states, string setdepot = "D01", string date = "2026-03-02")
         {
-            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depot_id"":""D01""},""menu_id"":" + menu
+            return @"{""user"":{""id"":""u1"",""name"":""Ann"",""type"":1,""depotid"":""D01""},""menu_id"":" + menu
                 + @",""params"":{""id"":""" + id + @""",""menuid"":""" + menu + @""",""states"":""" + states + @"""},"
                 + @"""data"":{""setdepot_id"":""" + setdepot + @""",""depot_id"":""D02"",""date"":""" + date + @""",""d_type"":0}}";
         }
@@ -85,10 +85,8 @@ namespace CALDATIX.Tests
             Bill("u_quota", "Q1", "K1:3,K2:2");
             Bill("u_quota", "Q0", "K1:1,K2:4");
             db.Exec("UPDATE u_quota SET sure = 1, sure_name = 'Ann', sure_date = '2026-03-01' WHERE id = 'Q0'");
-            // The bill's items are gathered, then the occupied-stock query opens with
-            // IF OBJECT_ID(...) DROP TABLE, which the stand-in can't run.
-            var e = Assert.Throws<Microsoft.Data.Sqlite.SqliteException>(() => db.Call("system.query.kpstock.occupy.item.get", Request(1021001, "Q1", 0)));
-            Assert.Contains("near \"IF\"", e.Message);
+            var rows = JsonHelper.JsonToDbArray(db.Call("system.query.kpstock.occupy.item.get", Request(1021001, "Q1", 0)).Data);
+            Console.WriteLine(JsonHelper.ModelToJson(rows));
         }
 
         [Theory]
@@ -179,12 +177,16 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void Check_InboundWithAnOverRangeAllowance_StopsAtTheDeclareBatchTheStandInCannotRun()
+        public void Check_InboundOverItsPlanPlusTheAllowance_AsksForTheOverRangeConfirmation()
         {
             db.Exec("INSERT INTO sys_params(code,value) VALUES('P1003021','5'),('P1003018','明细超出通知数量范围可审核')");
-            Bill("u_indepot", "I1", "K1:3");
-            var ex = Assert.ThrowsAny<Exception>(() => db.Call("system.form.check.get", Request(1020109, "I1", 1)));
-            Assert.Contains("declare", (ex.InnerException ?? ex).Message);
+            Bill("u_indepot", "I1", "K1:3", ",1,'IP1'");
+            db.Exec("INSERT INTO u_indepotplan(id,znums) VALUES('IP1',100); UPDATE u_indepot SET znums = 105");
+            Assert.NotEqual(9996, db.Call("system.form.check.get", Request(1020109, "I1", 1)).Tag);
+            db.Exec("UPDATE u_indepot SET znums = 106");
+            var over = db.Call("system.form.check.get", Request(1020109, "I1", 1));
+            Assert.Equal(9996, over.Tag);
+            Assert.Equal("I1", JsonHelper.JsonToDbObject(over.Data).GetString("id"));
         }
 
         [Fact]
