@@ -907,6 +907,7 @@ CREATE TABLE view_b_size (
 
 CREATE TABLE view_b_color (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
+    colorid VARCHAR(50) NULL,
     colorname VARCHAR(50) NULL
 );
 
@@ -1254,6 +1255,12 @@ CREATE TABLE u_outindentsetsub (
 -- lines (u_<bill>sub: code = the head, style_code = the style row). The pick-up sale (u_selljh)
 -- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above, u_indepot* and u_quota,
 -- u_quotasub below, with the columns added.)
+-- The scans' netting against an inbound plan groups by the clothing and style views: the rows
+-- of b_clothing and b_style.
+CREATE VIEW view_b_clothing AS SELECT * FROM b_clothing;
+
+CREATE VIEW view_b_style AS SELECT * FROM b_style;
+
 CREATE TABLE u_outdepotstyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,

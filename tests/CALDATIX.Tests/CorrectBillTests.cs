@@ -135,14 +135,21 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void ScanIndepotEdit_StopsAtTheDeclareBatch_TheStandInCannotRun_AndChangesNothing()
+        public void ScanIndepotEdit_KeepsThePlansOutstanding_AndBooksTheSurplusScansAsADifferenceReceipt()
         {
+            // Plan 501: 8, 8, 4; scanned 10, 8, 3. C21 falls short of the plan and is left as it was.
             Bill("indepot");
-            db.Exec("INSERT INTO u_tmtake(id,code,clothing_id,nums) VALUES('T1','B1','C11',5)");
-            var e = Assert.Throws<SqliteException>(() => db.Call("business.system.scan.indepot.edit", Request(1020109)));
-            Assert.Contains("DECLARE", e.Message);
+            db.Exec(@"UPDATE u_indepot SET cz_id='501';
+                INSERT INTO u_indepotplansub(id,code,clothing_id,nums) VALUES('P1','501','C11',8),('P2','501','C12',8),('P3','501','C21',4);
+                INSERT INTO u_tmtake(id,code,clothing_id,nums) VALUES('T1','B1','C11',10),('T2','B1','C12',8),('T3','B1','C21',3)");
+            db.Call("business.system.scan.indepot.edit", Request(1020109));
             Assert.Equal("C11=8,C12=8,C21=4", Lines("indepot"));
-            Assert.Single(db.Query("SELECT id FROM u_tmtake"));
+            var dif = db.Query("SELECT id,znums FROM u_indepot WHERE source='差异入库'").Single();
+            Assert.Equal(2, dif.GetInt32("znums"));
+            var style = db.Query("SELECT id,boxid,style_id,nums FROM u_indepotstyle WHERE code=@id", new { id = dif.GetString("id") }).Single();
+            Assert.Equal("L00001:S1:2", style.GetString("boxid") + ":" + style.GetString("style_id") + ":" + style.GetInt32("nums"));
+            Assert.Equal(new[] { "C11=2", "C12=0" }, db.Query("SELECT clothing_id,nums FROM u_indepotsub WHERE style_code=@id ORDER BY clothing_id", new { id = style.GetString("id") })
+                .Select(r => r.GetString("clothing_id") + "=" + r.GetInt32("nums")));
         }
 
         [Fact]
