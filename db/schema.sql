@@ -934,6 +934,7 @@ CREATE TABLE view_b_size (
 
 CREATE TABLE view_b_color (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
+    colorid VARCHAR(50) NULL,
     colorname VARCHAR(50) NULL
 );
 
@@ -951,6 +952,20 @@ CREATE TABLE u_merchantcert (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     merchant_id VARCHAR(50) NULL,
     sums DECIMAL(18,2) NULL
+);
+
+-- The size ratios an order's combined items expand into when P1002034 is set: b_quotadp the
+-- combined items (sure > 0 confirmed), b_quotadpsub dp_nums of dp_clothing_id per clothing_id.
+CREATE TABLE b_quotadp (
+    clothing_id VARCHAR(50) NULL,
+    sure INT NULL
+);
+
+CREATE TABLE b_quotadpsub (
+    clothing_id VARCHAR(50) NULL,
+    dp_clothing_id VARCHAR(50) NULL,
+    dp_nums INT NULL,
+    sure INT NULL
 );
 
 -- The bills the check reads: a head (cz_id = the bill it refers to when byref > 0; sure > 0
@@ -1309,6 +1324,12 @@ CREATE TABLE u_outindentsetsub (
 -- lines (u_<bill>sub: code = the head, style_code = the style row). The pick-up sale (u_selljh)
 -- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above, u_indepot* and u_quota,
 -- u_quotasub below, with the columns added.)
+-- The scans' netting against an inbound plan groups by the clothing and style views: the rows
+-- of b_clothing and b_style.
+CREATE VIEW view_b_clothing AS SELECT * FROM b_clothing;
+
+CREATE VIEW view_b_style AS SELECT * FROM b_style;
+
 CREATE TABLE u_outdepotstyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
