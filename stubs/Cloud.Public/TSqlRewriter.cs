@@ -261,7 +261,7 @@ namespace Cloud.Public
                 cond = rest.Substring(on.Index + 2, stop - on.Index - 2).Trim();
                 rest = rest.Substring(0, on.Index) + " " + rest.Substring(stop);
             }
-            Match left = Regex.Match(t.Groups[3].Value.StartsWith("LEFT", StringComparison.OrdinalIgnoreCase) ? rest : "", @"^(\S+)\s+(?:AS\s+)?(\w+)", I);
+            Match left = Regex.Match(t.Groups[3].Value.StartsWith("LEFT", StringComparison.OrdinalIgnoreCase) ? rest : "", @"^(\((?>[^()]+|\((?<d>)|\)(?<-d>))*\)(?=\s*\w)|\S+\s)\s*(?:AS\s+)?(\w+)", I);
             if (left.Success) // a LEFT JOIN keeps every target row: join inside, then match the target by rowid
                 (rest, cond) = ("(SELECT " + alias + ".rowid AS rowid_, " + left.Groups[2].Value + ".* FROM " + t.Groups[1].Value + " AS " + alias + " LEFT JOIN "
                     + left.Value + " ON " + cond + ") AS " + left.Groups[2].Value + rest.Substring(left.Length), alias + ".rowid = " + left.Groups[2].Value + ".rowid_");
