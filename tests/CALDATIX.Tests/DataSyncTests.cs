@@ -171,7 +171,7 @@ namespace CALDATIX.Tests
         [InlineData("business.rabbitMQ.emp.tonext.do", @"""ids"":""'E1'""", "F100同步RabbitMQ营业员档案至Next", @"\""empcode\"":\""E01\""")]
         [InlineData("business.rabbitMQ.stock.tonext.do", @"""ids"":""'K1'"",""depot_id"":""D01""", "F100同步RabbitMQ库存至Next", @"\""quantity\"":5.0")]
         [InlineData("business.rabbitMQ.viptype.tonext.do", "", "F100同步RabbitMQ会员类型至Next", @"\""code\"":\""01\""")]
-        [InlineData("business.rabbitMQ.vipticket.tonext.do", @"""ids"":""'TK1'""", "F100同步RabbitMQ会员券使用至Next", @"\""ticket_code\"":\""Q001\""")]
+        [InlineData("business.rabbitMQ.vipticket.tonext.do", @"""ids"":""'TK1'""", "F100同步RabbitMQ会员券使用至Next", @"\""begdate\"":\""2024-01-01 00:00:00\""")]
         [InlineData("business.rabbitMQ.customerorder.tonext.do", @"""ids"":""PF001"",""states"":2", "F100同步RabbitMQ批发订单状态至Next", @"\""bill\"":\""PF001\"",\""states\"":2")]
         [InlineData("business.outstock.orderedit.tonext.do", @"""ids"":""NX01"",""edit_flag"":1,""set_date"":""2024-05-02 10:00:00"",""exp_name"":""SF"",""exp_number"":""SF1""", "F100同步RabbitMQ缺货订单发货单至Next", @"\""exp_number\"":\""SF1\""")]
         public void QueuedMessages_AreUploadedToNext(string api, string ids, string typename, string posted)
