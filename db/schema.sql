@@ -1,5 +1,6 @@
--- The tables (and within them the columns) the jobs read or write. Views the SQL names are
--- plain tables of that name. Plain CREATE TABLE statements that SQL Server and SQLite both take.
+-- The tables (and within them the columns) the jobs read or write, for every bill type they
+-- handle. A view the SQL names is a view of its base table where its rows are that table's, else
+-- a plain table of that name. Plain statements that SQL Server and SQLite both take.
 
 -- System parameters (self.SystemParams): one row a code, such as P1137.
 CREATE TABLE sys_params (
@@ -126,7 +127,9 @@ CREATE TABLE b_depot (
     no_retail_next INT NULL,
     lockzm_date DATETIME NULL,
     STOCK_SHARE_FLAG INT NULL,
-    parentid VARCHAR(50) NULL
+    parentid VARCHAR(50) NULL,
+    paramjson VARCHAR(4000) NULL,
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE b_merchant (
@@ -150,7 +153,13 @@ CREATE TABLE b_merchant (
 CREATE TABLE b_supplier (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     supplierid VARCHAR(50) NULL,
-    s_name VARCHAR(100) NULL
+    s_name VARCHAR(100) NULL,
+    states INT NULL,
+    helpid VARCHAR(50) NULL,
+    st_area VARCHAR(50) NULL,
+    st_lx_name VARCHAR(50) NULL,
+    st_phone VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE b_style (
@@ -189,7 +198,11 @@ CREATE TABLE b_style (
     px_price DECIMAL(18,2) NULL,
     pj_price DECIMAL(18,2) NULL,
     h_cost DECIMAL(18,2) NULL,
-    STOCK_SHARE_FLAG INT NULL
+    STOCK_SHARE_FLAG INT NULL,
+    supplier_id VARCHAR(50) NULL,
+    st_sup_stycode VARCHAR(50) NULL,
+    st_sup_stycard VARCHAR(50) NULL,
+    st_weight DECIMAL(18,2) NULL
 );
 
 -- Data sync (V+ / Next)
@@ -318,7 +331,8 @@ CREATE TABLE vip_type (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
     name VARCHAR(50) NULL,
-    states INT NULL
+    states INT NULL,
+    param_way_scale VARCHAR(50) NULL
 );
 
 CREATE TABLE vip_user (
@@ -326,28 +340,22 @@ CREATE TABLE vip_user (
     depot_id VARCHAR(50) NULL,
     mobtel VARCHAR(50) NULL,
     vipcode VARCHAR(50) NULL,
+    code VARCHAR(50) NULL,
     name VARCHAR(50) NULL,
     viptype_id VARCHAR(50) NULL,
+    vipcard_id VARCHAR(50) NULL,
+    expvip_id VARCHAR(50) NULL,
+    employe_id VARCHAR(50) NULL,
+    cr_depot_id VARCHAR(50) NULL,
+    cr_emp_id VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    lastbuydate DATETIME NULL,
     st_birthday DATETIME NULL,
     st_province VARCHAR(50) NULL,
     st_city VARCHAR(50) NULL,
-    st_sex VARCHAR(10) NULL,
-    cr_depot_id VARCHAR(50) NULL,
-    cr_emp_id VARCHAR(50) NULL,
-    employe_id VARCHAR(50) NULL,
-    expvip_id VARCHAR(50) NULL,
-    cr_date DATETIME NULL,
-    lastbuydate DATETIME NULL,
+    st_sex VARCHAR(50) NULL,
+    sms_phone VARCHAR(50) NULL,
     states INT NULL
-);
-
-CREATE TABLE vip_account (
-    vipuser_id VARCHAR(50) NOT NULL PRIMARY KEY,
-    spsums DECIMAL(18,2) NULL,
-    sssums DECIMAL(18,2) NULL,
-    centum DECIMAL(18,2) NULL,
-    balance DECIMAL(18,2) NULL,
-    waysums DECIMAL(18,2) NULL
 );
 
 CREATE TABLE vip_ticktype (
@@ -386,7 +394,26 @@ CREATE TABLE u_retail (
     d_type INT NULL,
     sure INT NULL,
     sure_date DATETIME NULL,
-    vipuser_id VARCHAR(50) NULL
+    vipuser_id VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    fcalcsums DECIMAL(18,2) NULL,
+    yhsums DECIMAL(18,2) NULL,
+    dk_centum DECIMAL(18,2) NULL,
+    back INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_name VARCHAR(50) NULL,
+    update_name VARCHAR(50) NULL,
+    update_date DATETIME NULL
 );
 
 CREATE TABLE c_next_uploadretail_history (
@@ -419,7 +446,14 @@ CREATE TABLE u_sell (
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
     money DECIMAL(18,2) NULL,
-    selltype VARCHAR(50) NULL
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    setmerchant_id VARCHAR(50) NULL,
+    wms_states INT NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_sellsub (
@@ -510,7 +544,12 @@ CREATE TABLE u_inventory (
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
     d_type INT NULL,
-    cyref INT NULL
+    cyref INT NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_inventorystyle (
@@ -541,7 +580,8 @@ CREATE TABLE u_inventorysub (
     k_nums INT NULL,
     k_num INT NULL,
     dnums INT NULL,
-    comment VARCHAR(500) NULL
+    comment VARCHAR(500) NULL,
+    get_nums INT NULL
 );
 
 -- Bill lines: bill lines by barcode, serial barcodes, viewing lines, adding and deleting by
@@ -601,7 +641,17 @@ CREATE TABLE u_indent (
     byref INT NULL,
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
-    ov_sure INT NULL
+    ov_sure INT NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    merchant_id VARCHAR(50) NULL,
+    ds_type INT NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_indentstyle (
@@ -652,7 +702,12 @@ CREATE TABLE u_tmtake (
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
     d_nums INT NULL,
-    cz_nums INT NULL
+    cz_nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL
 );
 
 -- Copy bill: the copy's table types, the bills it copies between, their boxes.
@@ -702,7 +757,9 @@ CREATE TABLE u_plan (
     cr_name VARCHAR(50) NULL,
     cr_date DATETIME NULL,
     chk_date DATETIME NULL,
-    sure_date DATETIME NULL
+    sure_date DATETIME NULL,
+    money DECIMAL(18,2) NULL,
+    sure INT NULL
 );
 
 CREATE TABLE u_planstyle (
@@ -847,7 +904,18 @@ CREATE TABLE u_retailsub (
     code VARCHAR(50) NULL,
     clothing_id VARCHAR(50) NULL,
     nums INT NULL,
-    s_price DECIMAL(18,2) NULL
+    s_price DECIMAL(18,2) NULL,
+    id VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    fcalcprice DECIMAL(18,2) NULL,
+    fcalcsums DECIMAL(18,2) NULL,
+    vipcentum DECIMAL(18,2) NULL,
+    states INT NULL,
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE u_quota (
@@ -870,7 +938,13 @@ CREATE TABLE u_quota (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_quotasub (
@@ -925,18 +999,11 @@ CREATE TABLE view_merchant_account_records_ovsure (
     phfc_sums DECIMAL(18,2) NULL
 );
 
--- Queries: the size and colour views the demand gap reads.
-CREATE TABLE view_b_size (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    sizeid VARCHAR(50) NULL,
-    showorder INT NULL
-);
-
-CREATE TABLE view_b_color (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    colorid VARCHAR(50) NULL,
-    colorname VARCHAR(50) NULL
-);
+-- Views whose rows are one base table's, under its own names: sizes, colours, styles, SKUs.
+CREATE VIEW view_b_size AS SELECT * FROM b_size;
+CREATE VIEW view_b_color AS SELECT * FROM b_color;
+CREATE VIEW view_b_style AS SELECT * FROM b_style;
+CREATE VIEW view_b_clothing AS SELECT * FROM b_clothing;
 
 -- Bill check: the bill check before approval (system.form.check.get) and the lines holding a depot's
 -- allocatable stock (system.query.kpstock.occupy.item.get). b_depot.states 1 = in use,
@@ -991,7 +1058,15 @@ CREATE TABLE u_indepotplan (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_indepotplansub (
@@ -1027,7 +1102,14 @@ CREATE TABLE u_outdepot (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_selljh (
@@ -1086,7 +1168,16 @@ CREATE TABLE u_moveplan (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    getxpsums DECIMAL(18,2) NULL,
+    getspsums DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_moveplansub (
@@ -1125,7 +1216,14 @@ CREATE TABLE u_move (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_movesub (
@@ -1165,7 +1263,15 @@ CREATE TABLE u_msell (
     money DECIMAL(18,2) NULL,
     selltype VARCHAR(50) NULL,
     getselltype VARCHAR(50) NULL,
-    get_sure INT NULL
+    get_sure INT NULL,
+    states INT NULL,
+    getxpsums DECIMAL(18,2) NULL,
+    getspsums DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_msellsub (
@@ -1183,19 +1289,6 @@ CREATE TABLE u_msellsub (
     get_discount DECIMAL(18,6) NULL,
     get_s_price DECIMAL(18,2) NULL,
     comment VARCHAR(200) NULL
-);
-
-CREATE TABLE u_stock_getrecords (
-    formtype INT NULL,
-    sure_date DATETIME NULL,
-    selltype VARCHAR(50) NULL,
-    getselltype VARCHAR(50) NULL,
-    depot_id VARCHAR(50) NULL,
-    setdepot_id VARCHAR(50) NULL,
-    clothing_id VARCHAR(50) NULL,
-    nums INT NULL,
-    discount DECIMAL(18,6) NULL,
-    s_price DECIMAL(18,2) NULL
 );
 
 CREATE TABLE u_outindentsq (
@@ -1217,7 +1310,14 @@ CREATE TABLE u_outindentsq (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_outindentsqsub (
@@ -1247,11 +1347,19 @@ CREATE TABLE u_outindentchk (
     sure_name VARCHAR(50) NULL,
     sure_date DATETIME NULL,
     ov_sure INT NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
     znums INT NULL,
     spsums DECIMAL(18,2) NULL,
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
-    jpsums DECIMAL(18,2) NULL
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_outindentchksub (
@@ -1265,21 +1373,7 @@ CREATE TABLE u_outindentchksub (
     x_price DECIMAL(18,2) NULL,
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
-);
-
-CREATE TABLE u_outindentchkstyle (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    code VARCHAR(50) NULL,
-    boxid VARCHAR(50) NULL,
-    style_id VARCHAR(50) NULL,
-    nums INT NULL,
-    j_cost DECIMAL(18,2) NULL,
-    j_price DECIMAL(18,2) NULL,
-    x_price DECIMAL(18,2) NULL,
-    discount DECIMAL(18,6) NULL,
-    s_price DECIMAL(18,2) NULL,
-    comment VARCHAR(200) NULL
+    comment VARCHAR(500) NULL
 );
 
 CREATE TABLE u_outindentset (
@@ -1301,7 +1395,14 @@ CREATE TABLE u_outindentset (
     jcsums DECIMAL(18,2) NULL,
     xpsums DECIMAL(18,2) NULL,
     jpsums DECIMAL(18,2) NULL,
-    money DECIMAL(18,2) NULL
+    money DECIMAL(18,2) NULL,
+    selltype VARCHAR(50) NULL,
+    states INT NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_outindentsetsub (
@@ -1324,11 +1425,6 @@ CREATE TABLE u_outindentsetsub (
 -- lines (u_<bill>sub: code = the head, style_code = the style row). The pick-up sale (u_selljh)
 -- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above, u_indepot* and u_quota,
 -- u_quotasub below, with the columns added.)
--- The scans' netting against an inbound plan groups by the clothing and style views: the rows
--- of b_clothing and b_style.
-CREATE VIEW view_b_clothing AS SELECT * FROM b_clothing;
-
-CREATE VIEW view_b_style AS SELECT * FROM b_style;
 
 CREATE TABLE u_outdepotstyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
@@ -1477,7 +1573,13 @@ CREATE TABLE u_outindent (
     jpsums DECIMAL(18,2) NULL,
     money DECIMAL(18,2) NULL,
     selltype VARCHAR(50) NULL,
-    sure_date DATETIME NULL
+    states INT NULL,
+    sure_date DATETIME NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL
 );
 
 CREATE TABLE u_outindentstyle (
@@ -1506,6 +1608,191 @@ CREATE TABLE u_outindentsub (
     discount DECIMAL(18,6) NULL,
     s_price DECIMAL(18,2) NULL,
     comment VARCHAR(200) NULL
+);
+
+-- Bills of the other menus: internal account (u_make, 1020115), style-colour plan (u_plansked,
+-- 1020107) and outbound plan (u_outdepotplan, 1020110), each a head, style rows and size lines;
+-- and the style rows of shipment adjustments (u_outindentchk) and retail sales (u_retail).
+CREATE TABLE u_make (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE u_makestyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL,
+    get_date DATETIME NULL,
+    st_diamond VARCHAR(50) NULL,
+    st_plating VARCHAR(50) NULL
+);
+
+CREATE TABLE u_makesub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_plansked (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    sure INT NULL,
+    cz_id VARCHAR(50) NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE u_planskedstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_planskedsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_outdepotplan (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    supplier_id VARCHAR(50) NULL,
+    depot_id VARCHAR(50) NULL,
+    states INT NULL,
+    sure INT NULL,
+    znums INT NULL,
+    spsums DECIMAL(18,2) NULL,
+    jcsums DECIMAL(18,2) NULL,
+    xpsums DECIMAL(18,2) NULL,
+    jpsums DECIMAL(18,2) NULL,
+    money DECIMAL(18,2) NULL,
+    bill VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL,
+    cr_name VARCHAR(50) NULL,
+    cr_date DATETIME NULL,
+    chk_date DATETIME NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE u_outdepotplanstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_outdepotplansub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    style_code VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_outindentchkstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE u_retailstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    boxid VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    nums INT NULL,
+    j_cost DECIMAL(18,2) NULL,
+    j_price DECIMAL(18,2) NULL,
+    x_price DECIMAL(18,2) NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL,
+    comment VARCHAR(500) NULL
 );
 
 -- admin
@@ -1706,4 +1993,169 @@ CREATE TABLE view_sell_move_msell_outindent_noget (
     setdepot_id VARCHAR(50) NULL,
     depot_id VARCHAR(50) NULL,
     sure_date DATETIME NULL
+);
+
+-- Queries: the send and return records carried over from earlier years (formtype 4 sent,
+-- 11 returned, 8 and 9 cross-area sent and received).
+CREATE TABLE u_stock_getrecords (
+    formtype INT NULL,
+    depot_id VARCHAR(50) NULL,
+    setdepot_id VARCHAR(50) NULL,
+    clothing_id VARCHAR(50) NULL,
+    sure_date DATETIME NULL,
+    selltype VARCHAR(50) NULL,
+    getselltype VARCHAR(50) NULL,
+    nums INT NULL,
+    discount DECIMAL(18,6) NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+-- Copy bill: the warehouse states a sale is listed with (menu 3001031).
+CREATE TABLE view_wms_states (
+    wms_states INT NULL,
+    wms_name VARCHAR(50) NULL
+);
+
+-- Members: cards, accounts, wishes, top-ups (the query scripts read vip_balance*) and the
+-- members view the HQ chart counts.
+CREATE TABLE vip_cardvip (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    viptype_id VARCHAR(50) NULL,
+    states INT NULL,
+    up_date DATETIME NULL
+);
+
+CREATE TABLE vip_account (
+    vipuser_id VARCHAR(50) NULL,
+    spsums DECIMAL(18,2) NULL,
+    sssums DECIMAL(18,2) NULL,
+    centum DECIMAL(18,2) NULL,
+    balance DECIMAL(18,2) NULL,
+    waysums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE vip_user_ext (
+    vipuser_id VARCHAR(50) NULL,
+    st_hope_gift VARCHAR(1000) NULL,
+    st_hope_service VARCHAR(1000) NULL
+);
+
+CREATE TABLE vip_balance (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    selltype VARCHAR(50) NULL,
+    d_type INT NULL,
+    set_date DATETIME NULL,
+    depot_id VARCHAR(50) NULL,
+    sure INT NULL,
+    cz_id VARCHAR(50) NULL,
+    comment VARCHAR(500) NULL
+);
+
+CREATE TABLE vip_balancesub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    code VARCHAR(50) NULL,
+    vipuser_id VARCHAR(50) NULL,
+    balance DECIMAL(18,2) NULL,
+    waysums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_vip_user (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    cr_date DATETIME NULL
+);
+
+-- Retail: a sale's sales staff, payments and promotions, the tickets it took, and the
+-- retail views the charts total (view_u_retailsub.emp_id: the line's sales staff).
+CREATE TABLE u_retailemp (
+    code VARCHAR(50) NULL,
+    emp_id VARCHAR(50) NULL,
+    sums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE u_retailskfs (
+    code VARCHAR(50) NULL,
+    skfs_id VARCHAR(50) NULL,
+    sums DECIMAL(18,2) NULL,
+    byfcalc INT NULL
+);
+
+CREATE TABLE u_retailsalespro (
+    code VARCHAR(50) NULL,
+    salespro_id VARCHAR(50) NULL
+);
+
+CREATE TABLE u_salespro (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    sales_name VARCHAR(100) NULL
+);
+
+CREATE TABLE view_u_retail (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    vipuser_id VARCHAR(50) NULL,
+    sure INT NULL,
+    sure_date DATETIME NULL
+);
+
+CREATE TABLE view_u_retailsub (
+    code VARCHAR(50) NULL,
+    emp_id VARCHAR(50) NULL,
+    nums INT NULL,
+    s_price DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_u_retailemp (
+    code VARCHAR(50) NULL,
+    emp_id VARCHAR(50) NULL,
+    sums DECIMAL(18,2) NULL
+);
+
+CREATE TABLE view_u_retailticket (
+    code VARCHAR(50) NULL,
+    ticket_id VARCHAR(50) NULL
+);
+
+CREATE TABLE view_vip_ticketsub (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    ticktype_id VARCHAR(50) NULL,
+    ticket_code VARCHAR(50) NULL
+);
+
+CREATE TABLE view_vip_ticktype (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    name VARCHAR(50) NULL
+);
+
+-- Data sync: the stock places (seats) of a style, or of a style and colour, in a depot: a
+-- default (defseat_id) and the places listed under it.
+CREATE TABLE b_seat (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    seatid VARCHAR(50) NULL
+);
+
+CREATE TABLE b_seatstyle (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    defseat_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_seatstylesub (
+    code VARCHAR(50) NULL,
+    seat_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_seatstylec (
+    id VARCHAR(50) NOT NULL PRIMARY KEY,
+    depot_id VARCHAR(50) NULL,
+    style_id VARCHAR(50) NULL,
+    color_id VARCHAR(50) NULL,
+    defseat_id VARCHAR(50) NULL
+);
+
+CREATE TABLE b_seatstylecsub (
+    code VARCHAR(50) NULL,
+    seat_id VARCHAR(50) NULL
 );

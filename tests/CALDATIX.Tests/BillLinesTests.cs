@@ -268,9 +268,13 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void CzsubGet_ForAnInboundBill_StopsAtTheDeclareTheStandInCannotRun()
+        public void CzsubGet_ForAnInboundBill_SetsItsScansBesideWhatThePlanStillAwaits()
         {
-            db.Call("business.system.tminput.czsub.get", Request(@"{""id"":""IND1"",""menuid"":""1020109""}"));
+            db.Exec(@"INSERT INTO u_indepot(id,cz_id,sure) VALUES('IN1','P1',0),('IN0','P1',1);
+                INSERT INTO u_indepotplansub(id,code,clothing_id,nums) VALUES('p1','P1','K1',5),('p2','P1','K2',3);
+                INSERT INTO u_indepotsub(id,code,clothing_id,nums) VALUES('a1','IN1','K1',4),('a0','IN0','K2',1)");
+            var rows = Rows(db.Call("business.system.tminput.czsub.get", Request(@"{""id"":""IN1"",""menuid"":""1020109""}", 1020109)).Data);
+            Assert.Equal(new[] { "K1:5:4", "K2:2:0" }, rows.Select(r => r.GetString("clothing_id") + ":" + r.GetInt32("cznums") + ":" + r.GetInt32("nums")));
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Cloud.Public;
 using Cloud.Public.Entity;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace CALDATIX.Tests
@@ -87,13 +86,31 @@ namespace CALDATIX.Tests
             Assert.Equal("C1 商品发货 3/2=5", row.GetString("color_id") + " " + row.GetString("formtype_name") + " " + row.GetInt32("s1") + "/" + row.GetInt32("s2") + "=" + row.GetInt32("sall"));
         }
 
-        [Theory]
-        [InlineData("system.query.dptsty.xqphcy.data.get", @"{""depot_id"":""D01"",""style_id"":""S1"",""cz_id"":""Q1""}", "no such table: func_get_style_size_order")]
-        [InlineData("system.query.chart.zbuser.get", "{}", "near \"DECLARE\"")]
-        public void BatchesBeyondTheStandIn_SurfaceSQLitesError(string api, string param, string error)
+        [Fact]
+        public void DemandGap_IsTheOrderLessItsPostedQuotas_ByColourAndSize()
         {
-            var e = Assert.Throws<SqliteException>(() => db.Call(api, Request(param, @"{""depot_id"":""D01"",""setdepot_id"":""D01""}")));
-            Assert.Contains(error, e.Message);
+            db.Exec(@"INSERT INTO b_color(id,colorid,colorname) VALUES('C1','01','Red');
+                INSERT INTO b_stylesubs(style_id,size_id,states) VALUES('S1','Z1',1),('S1','Z2',1);
+                INSERT INTO u_indent(id,sure) VALUES('IND1',1);
+                INSERT INTO u_indentsub(id,code,clothing_id,nums) VALUES('i1','IND1','K1',5),('i2','IND1','K2',3);
+                INSERT INTO u_quota(id,cz_id,sure) VALUES('Q1','IND1',1),('Q2','IND1',0);
+                INSERT INTO u_quotasub(id,code,clothing_id,nums) VALUES('q1','Q1','K1',2),('q2','Q2','K2',3)");
+            var result = db.Call("system.query.dptsty.xqphcy.data.get", Request(@"{""depot_id"":""D01"",""style_id"":""S1"",""cz_id"":""IND1""}"));
+            var row = db.Query(result.Data).Single();
+            Assert.Equal("01 Red 3/3=6", row.GetString("colorid") + " " + row.GetString("color_name") + " " + row.GetInt32("s1") + "/" + row.GetInt32("s2") + "=" + row.GetInt32("sall"));
+        }
+
+        [Fact]
+        public void HQChart_CountsTodaysMembersAndTheirSales()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd") + " 10:00:00";
+            db.Exec(@"INSERT INTO b_depot(id,depotid,s_name,states) VALUES('D01','D01','Shop',1);
+                INSERT INTO view_vip_user(id,depot_id,cr_date) VALUES('V1','D01',@today);
+                INSERT INTO view_u_retail(id,depot_id,vipuser_id,sure,sure_date) VALUES('R1','D01','V1',1,@today),('R2','D01',NULL,1,@today);
+                INSERT INTO view_u_retailsub(code,nums,s_price) VALUES('R1',2,50),('R2',1,30)", new { today });
+            var chart = JsonHelper.JsonToDbObject(db.Call("system.query.chart.zbuser.get", Request("{}")).Data);
+            var count = JsonHelper.JsonToDbArray(chart.GetString("depot_retail_vip_count")).Single();
+            Assert.Equal((1, 130m, 100m, 3), (count.GetInt32("vipcount"), count.GetDecimal("z_spsums"), count.GetDecimal("vip_spsums"), count.GetInt32("znums")));
         }
 
         [Fact]
