@@ -1317,7 +1317,8 @@ CREATE TABLE u_outindentsq (
     comment VARCHAR(500) NULL,
     cr_name VARCHAR(50) NULL,
     cr_date DATETIME NULL,
-    chk_date DATETIME NULL
+    chk_date DATETIME NULL,
+    setmerchant_id VARCHAR(50) NULL
 );
 
 CREATE TABLE u_outindentsqsub (

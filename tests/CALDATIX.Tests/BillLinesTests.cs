@@ -55,14 +55,16 @@ namespace CALDATIX.Tests
             Assert.Equal(240m, rows[2].GetDecimal("spsums"));
         }
 
-        [Fact]
-        public void LineViews_OfASaleBill_ListItsLines()
+        [Theory]
+        [InlineData(1021002, "u_sell")]   // sale
+        [InlineData(1020115, "u_make")]   // production order
+        public void LineViews_OfASaleAndAProductionBill_ListTheirLines(int menu, string bill)
         {
-            db.Exec(@"INSERT INTO u_sell(id,code) VALUES('SL1','XS1');
-                INSERT INTO u_sellsub(id,code,clothing_id,nums,s_price) VALUES('SL1a','SL1','K2',3,90),('SL1b','SL1','K1',1,90)");
+            db.Exec("INSERT INTO " + bill + "(id,code) VALUES('SL1','XS1'); INSERT INTO " + bill + "style(id,code,style_id) VALUES('SS1','SL1','S1'); INSERT INTO "
+                + bill + "sub(id,code,style_code,clothing_id,nums,s_price) VALUES('SL1a','SL1','SS1','K2',3,90),('SL1b','SL1','SS1','K1',1,90)");
             foreach (var api in new[] { "system.formsub.tminput.query", "system.formsub.view.get" })
             {
-                var rows = db.Query("SELECT * FROM " + db.Call(api, Request(@"{""id"":""SL1"",""menuid"":""1021002""}", 1021002)).Data + " ORDER BY system_xuhao");
+                var rows = db.Query("SELECT * FROM " + db.Call(api, Request(@"{""id"":""SL1"",""menuid"":""" + menu + @"""}", menu)).Data + " ORDER BY sizeid DESC");
                 Assert.Equal(new[] { "ST00101M:1", "ST00101L:3" }, rows.Select(r => r.GetString("clothingid") + ":" + r.GetInt32("nums")));
             }
         }

@@ -80,13 +80,17 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void Occupy_LoadsTheBillsItems_ThenStopsAtTheIfBlockBeyondTheStandIn()
+        public void Occupy_ListsTheOpenApprovedBillsHoldingTheBillsShortItemsAtItsDepot()
         {
             Bill("u_quota", "Q1", "K1:3,K2:2");
             Bill("u_quota", "Q0", "K1:1,K2:4");
-            db.Exec("UPDATE u_quota SET sure = 1, sure_name = 'Ann', sure_date = '2026-03-01' WHERE id = 'Q0'");
+            Bill("u_quota", "Q9", "K1:7", depot: "D01");
+            db.Exec(@"UPDATE u_quota SET sure = 1, sure_name = 'Ann', sure_date = '2026-03-01 09:30:00' WHERE id IN ('Q0','Q9');
+                UPDATE u_quota SET setdepot_id = 'D02' WHERE id = 'Q9'");
             var rows = JsonHelper.JsonToDbArray(db.Call("system.query.kpstock.occupy.item.get", Request(1021001, "Q1", 0)).Data);
-            Console.WriteLine(JsonHelper.ModelToJson(rows));
+            // Only the bill's items short of allocatable stock at D01 are looked up: K2 (2 > 1), not K1 (3 <= 5).
+            Assert.Equal(new[] { "Q0:配货单:2026-03-01:A10001L:4" }, rows.Select(r =>
+                r.GetString("code") + ":" + r.GetString("d_type") + ":" + r.GetString("sure_date") + ":" + r.GetString("clothingid") + ":" + r.GetInt32("nums")));
         }
 
         [Theory]
@@ -187,6 +191,22 @@ namespace CALDATIX.Tests
             var over = db.Call("system.form.check.get", Request(1020109, "I1", 1));
             Assert.Equal(9996, over.Tag);
             Assert.Equal("I1", JsonHelper.JsonToDbObject(over.Data).GetString("id"));
+        }
+
+        [Fact]
+        public void Check_FranchiseReturnRequest_RefusesMoreThanWasShipped_AndHandsOnItemsNeverSentToItsDepot()
+        {
+            db.Exec(@"INSERT INTO sys_params(code,value) VALUES('P1022006','1');
+                UPDATE b_depot SET d_type = 80 WHERE id = 'D01';
+                INSERT INTO u_indent(id,sure) VALUES('IND5',1); INSERT INTO u_quota(id,cz_id,sure) VALUES('Q5','IND5',1);
+                INSERT INTO u_sell(id,cz_id,depot_id,sure) VALUES('SL5','Q5','D02',1); INSERT INTO u_sellsub(id,code,clothing_id,nums) VALUES('s5','SL5','K1',3)");
+            Bill("u_outindentsq", "SQ1", "K1:5");
+            db.Exec("UPDATE u_outindentsq SET setmerchant_id = 'M2'");
+            Assert.Equal("加盟商正常退货申请订发明细超出!", Assert.Throws<ResultException>(() => db.Call("system.form.check.get", Request(1023001, "SQ1", 1))).Message);
+            db.Exec("UPDATE u_sellsub SET nums = 5; INSERT INTO sys_params(code,value) VALUES('P1022009','1')");
+            var result = db.Call("system.form.check.get", Request(1023001, "SQ1", 1));
+            Assert.Equal(9996, result.Tag);   // K1 never went to D01 by a sale, transfer or cross-area bill
+            Assert.Contains("A10001M", JsonHelper.JsonToDbObject(result.Data).GetString("items"));
         }
 
         [Fact]

@@ -45,6 +45,10 @@ namespace CALDATIX.Tests
                 INSERT INTO vip_user_ext(vipuser_id,st_hope_gift) VALUES('V1','tea')");
             var vip = JsonHelper.JsonToDbObject(db.Call("system.query.vipuser.item.get", Request(@"{""vipcode"":""13900000001""}")).Data);
             Assert.Equal(("V001", "01-Gold", 20m, "tea"), (vip.GetString("vipcode"), vip.GetString("viptype_name"), vip.GetDecimal("balance"), vip.GetString("st_hope_gift")));
+            Assert.Equal("13900000001", vip.GetString("pwd_lb_mobtel"));
+            db.Exec("INSERT INTO sys_params(code,value) VALUES('P100042','1')");   // hide the middle of the member's numbers
+            vip = JsonHelper.JsonToDbObject(db.Call("system.query.vipuser.base.get", Request(@"{""vipcode"":""13900000001""}")).Data);
+            Assert.Equal(("139*****001", "V**1"), (vip.GetString("pwd_lb_mobtel"), vip.GetString("pwd_lb_vipcode")));
             Assert.Equal("会员【V009】不存在！", Assert.Throws<ResultException>(() => db.Call("system.query.vipuser.base.get", Request(@"{""vipcode"":""V009""}"))).Message);
         }
 

@@ -111,6 +111,10 @@ namespace CALDATIX.Tests
             var chart = JsonHelper.JsonToDbObject(db.Call("system.query.chart.zbuser.get", Request("{}")).Data);
             var count = JsonHelper.JsonToDbArray(chart.GetString("depot_retail_vip_count")).Single();
             Assert.Equal((1, 130m, 100m, 3), (count.GetInt32("vipcount"), count.GetDecimal("z_spsums"), count.GetDecimal("vip_spsums"), count.GetInt32("znums")));
+            // The last seven days, a row each (a DATE keeps only the day); the confirmed sale R1 of today counts.
+            var days = JsonHelper.JsonToDbArray(chart.GetString("depot_7day_retail"));
+            Assert.Equal(Enumerable.Range(0, 7).Select(d => DateTime.Today.AddDays(-d).ToString("yyyy-MM-dd")).OrderBy(d => d), days.Select(r => r.GetString("sure_date")).OrderBy(d => d));
+            Assert.Equal(1, days.Single(r => r.GetString("sure_date") == DateTime.Today.ToString("yyyy-MM-dd")).GetInt32("nums"));
         }
 
         [Fact]
