@@ -81,6 +81,18 @@ namespace CALDATIX.Tests
             Assert.Equal("CK01", bill.GetString("depotid"));
         }
 
+        [Theory]
+        [InlineData(1023004, "u_outindentset")]
+        [InlineData(1023005, "u_outindent")]
+        public void DataGet_OfShipmentBills_ReadsTheDateRangeItIsGiven(int menu, string bill)
+        {
+            db.Exec(@"INSERT INTO b_depot(id,depotid,s_name) VALUES('D01','CK01','总仓'),('D02','MD01','一店');
+                INSERT INTO " + bill + @"(id,code,setdepot_id,depot_id,znums,cr_date) VALUES('N1','CH01','D01','D02',3,'2026-03-02'),('N0','CH00','D01','D02',3,'2025-01-01')");
+            var rows = JsonHelper.JsonToDbArray(db.Call("system.query.copybill.data.get",
+                Request(menu, @"{""menuid"":""" + menu + @""",""filter_begdate"":""2026-03-01"",""filter_enddate"":""2026-03-31""}")).Data);
+            Assert.Equal("CH01", Assert.Single(rows).GetString("code"));
+        }
+
         [Fact]
         public void DataAdd_CopiesLinesAndLabels_AndReTotalsStylesAndHead()
         {

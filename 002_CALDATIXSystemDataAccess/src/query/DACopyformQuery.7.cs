@@ -280,9 +280,8 @@ AND EXISTS (
             // Results are always sorted by creation date, even when another date column was used
             // for the filter.
             sql.AppendLine(@"order by a.cr_date desc;");
-            // The SQL refers to @filter_begdate, @filter_enddate and @user_id. The builder and
-            // query layer have to supply these names from p.
-            return db.Query(sql.ToSql(), new { depot_id = p.Depot_Id,beg_date=p.Get("filter_begdate").Value,end_date=p.Get("filter_enddate").Value,user_id=p.User_Id});
+            // The SQL refers to @filter_begdate, @filter_enddate and @user_id.
+            return db.Query(sql.ToSql(), new { depot_id = p.Depot_Id,filter_begdate=p.Get("filter_begdate").Value,filter_enddate=p.Get("filter_enddate").Value,user_id=p.User_Id});
         }
 
         /// <summary>
@@ -580,9 +579,8 @@ AND EXISTS (
 )");
             }
             sql.AppendLine(@"order by a.cr_date desc;");
-            // Only the named values in this object and in SqlBuilderEntity reach the SQL. The date
-            // parameters there are written @filter_begdate and @filter_enddate.
-            return db.Query(sql.ToSql(), new { beg_date= p.Get("filter_begdate").Value,end_date= p.Get("filter_enddate").Value,user_id= p.User_Id});
+            // Only the named values in this object and in SqlBuilderEntity reach the SQL.
+            return db.Query(sql.ToSql(), new { filter_begdate= p.Get("filter_begdate").Value,filter_enddate= p.Get("filter_enddate").Value,user_id= p.User_Id});
         }
 
         /// <summary>
