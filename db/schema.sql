@@ -1318,7 +1318,8 @@ CREATE TABLE u_outindentsq (
     comment VARCHAR(500) NULL,
     cr_name VARCHAR(50) NULL,
     cr_date DATETIME NULL,
-    chk_date DATETIME NULL
+    chk_date DATETIME NULL,
+    setmerchant_id VARCHAR(50) NULL
 );
 
 CREATE TABLE u_outindentsqsub (
@@ -1426,6 +1427,7 @@ CREATE TABLE u_outindentsetsub (
 -- lines (u_<bill>sub: code = the head, style_code = the style row). The pick-up sale (u_selljh)
 -- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above, u_indepot* and u_quota,
 -- u_quotasub below, with the columns added.)
+
 CREATE TABLE u_outdepotstyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,

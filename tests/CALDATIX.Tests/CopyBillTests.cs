@@ -81,6 +81,18 @@ namespace CALDATIX.Tests
             Assert.Equal("CK01", bill.GetString("depotid"));
         }
 
+        [Theory]
+        [InlineData(1023004, "u_outindentset")]
+        [InlineData(1023005, "u_outindent")]
+        public void DataGet_OfShipmentBills_ReadsTheDateRangeItIsGiven(int menu, string bill)
+        {
+            db.Exec(@"INSERT INTO b_depot(id,depotid,s_name) VALUES('D01','CK01','总仓'),('D02','MD01','一店');
+                INSERT INTO " + bill + @"(id,code,setdepot_id,depot_id,znums,cr_date) VALUES('N1','CH01','D01','D02',3,'2026-03-02'),('N0','CH00','D01','D02',3,'2025-01-01')");
+            var rows = JsonHelper.JsonToDbArray(db.Call("system.query.copybill.data.get",
+                Request(menu, @"{""menuid"":""" + menu + @""",""filter_begdate"":""2026-03-01"",""filter_enddate"":""2026-03-31""}")).Data);
+            Assert.Equal("CH01", Assert.Single(rows).GetString("code"));
+        }
+
         [Fact]
         public void DataAdd_CopiesLinesAndLabels_AndReTotalsStylesAndHead()
         {
@@ -97,6 +109,25 @@ namespace CALDATIX.Tests
             Assert.Equal(new[] { 6m, 500m, 250m, 600m, 570m },
                 new[] { "znums", "spsums", "jcsums", "xpsums", "jpsums" }.Select(head.GetDecimal));
             Assert.Equal("TM001", db.Query("SELECT tmid FROM tm_formlist WHERE code='TGT'").Single().GetString("tmid"));
+        }
+
+        [Theory]
+        [InlineData("u_indent", 1020101)]
+        [InlineData("u_quota", 1021001)]
+        [InlineData("u_sell", 1021002)]
+        [InlineData("u_outindentchk", 1023003)]
+        [InlineData("u_outindentset", 1023004)]
+        [InlineData("u_outindent", 1023005)]
+        public void DataAdd_WritesTheHeadTotals_OfOrderAllocationSaleAndReturnTargets(string bill, int menu)
+        {
+            db.Exec(string.Format(@"INSERT INTO b_style(id,styleid,j_cost,j_price) VALUES('ST1','K001',40,90);
+                INSERT INTO b_clothing(id,style_id) VALUES('C11','ST1'),('C12','ST1');
+                INSERT INTO {0}(id,code) VALUES('SRC','N1'),('TGT','N2');
+                INSERT INTO {0}sub(id,code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price) VALUES
+                    ('L1','SRC','C11',3,40,90,100,0.8,80),('L2','SRC','C12',2,40,90,100,1,100)", bill));
+            Copy(menu: menu);
+            var head = db.Query("SELECT znums,spsums,jcsums,xpsums,jpsums FROM " + bill + " WHERE id='TGT'")[0];
+            Assert.Equal(new[] { 5m, 440m, 200m, 500m, 450m }, new[] { "znums", "spsums", "jcsums", "xpsums", "jpsums" }.Select(head.GetDecimal));
         }
 
         [Theory]
@@ -127,14 +158,18 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void DataAdd_RefreshesPricesFromTheStyles_WhenAsked()
+        public void DataAdd_IntoAnOrder_RefreshesPricesFromTheStyles_WhenAsked()
         {
             Bills();
-            Copy(@",""filter_refresh_price"":""1""");
-            var line = db.Query("SELECT x_price,s_price FROM u_plansub WHERE code='TGT' AND clothing_id='C11'")[0];
+            db.Exec(@"INSERT INTO u_indent(id,code,depot_id) VALUES('SRC','DH0001','D01'),('TGT','DH0002','D01');
+                INSERT INTO u_indentsub(id,code,style_code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price)
+                    SELECT id,code,style_code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price FROM u_plansub");
+            Copy(@",""filter_refresh_price"":""1""", 1020101);
+            var line = db.Query("SELECT x_price,s_price FROM u_indentsub WHERE code='TGT' AND clothing_id='C11'")[0];
             Assert.Equal(110m, line.GetDecimal("x_price"));
             Assert.Equal(88m, line.GetDecimal("s_price"));
-            Assert.Equal(88m * 5 + 130m, db.Query("SELECT spsums FROM u_plan WHERE id='TGT'")[0].GetDecimal("spsums"));
+            Assert.Equal(88m, db.Query("SELECT s_price FROM u_indentstyle WHERE code='TGT' AND style_id='ST1'")[0].GetDecimal("s_price"));
+            Assert.Equal(88m * 5 + 130m, db.Query("SELECT spsums FROM u_indent WHERE id='TGT'")[0].GetDecimal("spsums"));
         }
 
         [Fact]

@@ -44,6 +44,7 @@ namespace CALDATIX.Tests
         public void Dispose()
         {
             db.Dispose();
+            Environment.SetEnvironmentVariable("CALDATIX_NEXT_VIPS", null);
             if (Directory.Exists(mq)) Directory.Delete(mq, true);
         }
 
@@ -170,7 +171,7 @@ namespace CALDATIX.Tests
         [InlineData("business.rabbitMQ.emp.tonext.do", @"""ids"":""'E1'""", "F100同步RabbitMQ营业员档案至Next", @"\""empcode\"":\""E01\""")]
         [InlineData("business.rabbitMQ.stock.tonext.do", @"""ids"":""'K1'"",""depot_id"":""D01""", "F100同步RabbitMQ库存至Next", @"\""quantity\"":5.0")]
         [InlineData("business.rabbitMQ.viptype.tonext.do", "", "F100同步RabbitMQ会员类型至Next", @"\""code\"":\""01\""")]
-        [InlineData("business.rabbitMQ.vipticket.tonext.do", @"""ids"":""'TK1'""", "F100同步RabbitMQ会员券使用至Next", @"\""ticket_code\"":\""Q001\""")]
+        [InlineData("business.rabbitMQ.vipticket.tonext.do", @"""ids"":""'TK1'""", "F100同步RabbitMQ会员券使用至Next", @"\""begdate\"":\""2024-01-01 00:00:00\""")]
         [InlineData("business.rabbitMQ.customerorder.tonext.do", @"""ids"":""PF001"",""states"":2", "F100同步RabbitMQ批发订单状态至Next", @"\""bill\"":\""PF001\"",\""states\"":2")]
         [InlineData("business.rabbitMQ.vipuser.tonext.do", @"""ids"":""'V1'""", "F100同步RabbitMQ会员至Next", @"\""mobile\"":\""13900000001\""")]
         [InlineData("business.rabbitMQ.seat.tonext.do", @"""ids"":""'ST1'""", "F100同步RabbitMQ仓位至Next", @"\""barcode\"":\""S00101M\""")]
@@ -191,11 +192,28 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void RetailQueue_StopsAtTheUpdateFromAJoinedSubquery_TheStandInCannotRun()
+        public void VipUpload_SendsEachVipsLastPurchaseDepot()
         {
-            // UPDATE A SET ... FROM #TMP_MAIN A LEFT JOIN (SELECT ...) B: beyond the SQLite stand-in.
-            db.Exec("INSERT INTO u_retail(id,code,depot_id,d_type,sure) VALUES('R1','LS1','D01',1,1)");
-            Assert.Throws<SqliteException>(() => Call("business.rabbitMQ.retail.tonext.do", @"""params"":{""ids"":""'R1'""}"));
+            db.Exec(@"INSERT INTO b_depot(id,depotid,ec_next_set) VALUES('D02','D02',1);
+                INSERT INTO vip_user(id,vipcode,viptype_id,depot_id,mobtel,states) VALUES('V1','VC1','T1','D01','13800000001',1),('V2','VC2','T1','D01','13800000002',1);
+                INSERT INTO u_retail(id,depot_id,sure,sure_date,vipuser_id) VALUES('R1','D01',1,'2024-04-01','V1'),('R2','D02',1,'2024-05-03','V1'),('R3','D01',1,'2024-05-01','V2')");
+            Call("business.rabbitMQ.vipuser.tonext.do", @"""params"":{""ids"":""'V1','V2'""}");
+            string posted = Posted("F100同步RabbitMQ会员至Next").GetString("ApiParam");
+            Assert.Contains(@"\""lastbuy_depot\"":\""D02\"",\""retail_cnt\"":2", posted);
+            Assert.Contains(@"\""lastbuy_depot\"":\""D01\"",\""retail_cnt\"":1", posted);
+        }
+
+        [Fact]
+        public void RetailQueue_UploadsTheSaleWithItsPointsAndPayments()
+        {
+            db.Exec(@"INSERT INTO u_retail(id,code,depot_id,d_type,sure) VALUES('R1','LS1','D01',1,1);
+                INSERT INTO u_retailsub(code,clothing_id,nums,fcalcprice,vipcentum) VALUES('R1','K1',2,100,20);
+                INSERT INTO u_retailskfs(code,skfs_id,sums,byfcalc) VALUES('R1','2011',0.5,1),('R1','2001',199.5,1)");
+            Call("business.rabbitMQ.retail.tonext.do", @"""params"":{""ids"":""'R1'""}");
+            string posted = Posted("F100同步RabbitMQ零售单至Next").GetString("ApiParam");
+            Assert.Contains(@"\""totaldiscount\"":0.5", posted);   // the rounding paid by payment 2011
+            Assert.Contains(@"\""point\"":20", posted);
+            Assert.Contains(@"\""paymoney\"":200.0", posted);
         }
 
         [Fact]
@@ -215,13 +233,21 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
-        public void VipLogistics_AsksNextForTheOrdersVip()
+        public void VipLogistics_MapsTheAddressesNextHoldsForTheOrdersVip()
         {
-            db.Exec(@"INSERT INTO vip_user(id,depot_id,mobtel) VALUES('V1','D01','13900000001');
-                INSERT INTO u_order(id,depot_id,vipuser_id) VALUES('O1','D01','V1')");
-            // The stand-in service holds no VIP of Next, so the address list is empty.
-            var result = (CloudDataEntity)Call("business.online.order.viplogistics.get", @"""params"":{""order_id"":""O1""}");
-            Assert.Equal("[]", result.Data);
+            db.Exec(@"INSERT INTO vip_user(id,depot_id,mobtel) VALUES('V1','D01','13900000001'),('V2','D01','13800000000');
+                INSERT INTO u_order(id,depot_id,vipuser_id) VALUES('O1','D01','V1'),('O2','D01','V2')");
+            Directory.CreateDirectory(mq);
+            string vips = Path.Combine(mq, "vips.json");
+            File.WriteAllText(vips, @"[{""mobile"":""13900000001"",""adresslist"":[
+                {""id"":""A1"",""receiver"":""Lily"",""phone"":""139"",""province"":""浙江"",""city"":""杭州"",""county"":""西湖"",""adress"":""文三路1号"",""defaultflag"":1},
+                {""id"":""A2"",""receiver"":""Tom"",""phone"":""138"",""province"":""上海"",""city"":""上海"",""county"":""徐汇"",""adress"":""漕溪路2号"",""defaultflag"":0}]}]");
+            Environment.SetEnvironmentVariable("CALDATIX_NEXT_VIPS", vips);
+            var rows = JsonHelper.JsonToDbArray(((CloudDataEntity)Call("business.online.order.viplogistics.get", @"""params"":{""order_id"":""O1""}")).Data);
+            Assert.Equal(new[] { "1:A1:Lily:139:浙江杭州西湖:浙江杭州西湖文三路1号", "0:A2:Tom:138:上海上海徐汇:上海上海徐汇漕溪路2号" }, rows.Select(r =>
+                string.Join(":", r.GetInt32("states"), r.GetString("get_id"), r.GetString("get_name"), r.GetString("get_mobile"), r.GetString("get_region"), r.GetString("get_address"))));
+            // A mobile Next doesn't hold has no address.
+            Assert.Equal("[]", ((CloudDataEntity)Call("business.online.order.viplogistics.get", @"""params"":{""order_id"":""O2""}")).Data);
             var e = Assert.Throws<ResultException>(() => Call("business.online.order.viplogistics.get", @"""params"":{""order_id"":""""}"));
             Assert.Equal("订单编号不能为空！", e.Message);
         }

@@ -71,12 +71,33 @@ namespace CALDATIX.Tests
         }
 
         [Theory]
-        [InlineData("system.query.dptstycolor.sellout.records.get", @"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""1023003""}")]
-        [InlineData("system.query.dptsty.xqphcy.data.get", @"{""depot_id"":""D01"",""style_id"":""S1"",""cz_id"":""Q1""}")]
-        public void RecordAndGapQueries_FillAWorkTable_AndGiveTheSqlThatReadsIt(string api, string param)
+        [InlineData(1, "D02", "P2")]
+        [InlineData(4, "D03", "P1")]
+        public void SellOutRecords_ListTheSendsOfTheOneColour_SizeBySize(int type, string sender, string parent)
         {
-            var r = db.Call(api, Request(param, @"{""depot_id"":""D01"",""setdepot_id"":""D01""}"));
-            Assert.Contains("FROM " + r.MessageInfo, r.Data);
+            db.Exec(@"INSERT INTO b_depot(id,depotid,parentid) VALUES('D01','DP01','P1'),(@sender,'DP09',@parent);
+                INSERT INTO b_stylesubs(style_id,size_id,states) VALUES('S1','Z1',1),('S1','Z2',1);
+                INSERT INTO u_sell(id,depot_id,setdepot_id,sure,sure_date,selltype) VALUES('SL1','D01',@sender,1,'2026-03-02','A');
+                INSERT INTO u_sellsub(id,code,clothing_id,nums,discount,s_price) VALUES('a1','SL1','K1',3,1,100),('a2','SL1','K2',2,1,100),('a3','SL1','K3',5,1,100)",
+                new { sender, parent });
+            var result = db.Call("system.query.dptstycolor.sellout.records.get",
+                Request(@"{""style_id"":""S1"",""color_id"":""C1"",""menuid"":""1021002""}", @"{""depot_id"":""D01""}", type));
+            var row = db.Query(result.Data).Single();
+            Assert.Equal("C1 商品发货 3/2=5", row.GetString("color_id") + " " + row.GetString("formtype_name") + " " + row.GetInt32("s1") + "/" + row.GetInt32("s2") + "=" + row.GetInt32("sall"));
+        }
+
+        [Fact]
+        public void DemandGap_IsTheOrderLessItsPostedQuotas_ByColourAndSize()
+        {
+            db.Exec(@"INSERT INTO b_color(id,colorid,colorname) VALUES('C1','01','Red');
+                INSERT INTO b_stylesubs(style_id,size_id,states) VALUES('S1','Z1',1),('S1','Z2',1);
+                INSERT INTO u_indent(id,sure) VALUES('IND1',1);
+                INSERT INTO u_indentsub(id,code,clothing_id,nums) VALUES('i1','IND1','K1',5),('i2','IND1','K2',3);
+                INSERT INTO u_quota(id,cz_id,sure) VALUES('Q1','IND1',1),('Q2','IND1',0);
+                INSERT INTO u_quotasub(id,code,clothing_id,nums) VALUES('q1','Q1','K1',2),('q2','Q2','K2',3)");
+            var result = db.Call("system.query.dptsty.xqphcy.data.get", Request(@"{""depot_id"":""D01"",""style_id"":""S1"",""cz_id"":""IND1""}"));
+            var row = db.Query(result.Data).Single();
+            Assert.Equal("01 Red 3/3=6", row.GetString("colorid") + " " + row.GetString("color_name") + " " + row.GetInt32("s1") + "/" + row.GetInt32("s2") + "=" + row.GetInt32("sall"));
         }
 
         [Fact]
@@ -90,6 +111,10 @@ namespace CALDATIX.Tests
             var chart = JsonHelper.JsonToDbObject(db.Call("system.query.chart.zbuser.get", Request("{}")).Data);
             var count = JsonHelper.JsonToDbArray(chart.GetString("depot_retail_vip_count")).Single();
             Assert.Equal((1, 130m, 100m, 3), (count.GetInt32("vipcount"), count.GetDecimal("z_spsums"), count.GetDecimal("vip_spsums"), count.GetInt32("znums")));
+            // The last seven days, a row each (a DATE keeps only the day); the confirmed sale R1 of today counts.
+            var days = JsonHelper.JsonToDbArray(chart.GetString("depot_7day_retail"));
+            Assert.Equal(Enumerable.Range(0, 7).Select(d => DateTime.Today.AddDays(-d).ToString("yyyy-MM-dd")).OrderBy(d => d), days.Select(r => r.GetString("sure_date")).OrderBy(d => d));
+            Assert.Equal(1, days.Single(r => r.GetString("sure_date") == DateTime.Today.ToString("yyyy-MM-dd")).GetInt32("nums"));
         }
 
         [Fact]
