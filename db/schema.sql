@@ -1037,8 +1037,6 @@ CREATE TABLE b_quotadpsub (
 
 -- The bills the check reads: a head (cz_id = the bill it refers to when byref > 0; sure > 0
 -- approved; ov_sure closed) and its size lines (code = the head's id).
-
-
 CREATE TABLE u_indepotplan (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
@@ -1422,12 +1420,10 @@ CREATE TABLE u_outindentsetsub (
 );
 
 -- Scans: the scanned quantity of a SKU against a bill (u_tmtake, above: cz_nums added); the
--- cartons packed for a bill (u_tmbox.cz_id = the bill, u_tmboxsub) are with the copy's tables below.
+-- cartons packed for a bill (u_tmbox.cz_id = the bill, u_tmboxsub) are with the copy's tables above.
 -- Bills the corrections cut back: a head (u_<bill>), its style rows (u_<bill>style) and its size
 -- lines (u_<bill>sub: code = the head, style_code = the style row). The pick-up sale (u_selljh)
--- has no style rows. (u_sell, u_sellsub and u_outdepotsub are above, u_indepot* and u_quota,
--- u_quotasub below, with the columns added.)
-
+-- has no style rows. (u_sell, u_sellsub, u_outdepotsub, u_indepot* and u_quota* are above.)
 CREATE TABLE u_outdepotstyle (
     id VARCHAR(50) NOT NULL PRIMARY KEY,
     code VARCHAR(50) NULL,
