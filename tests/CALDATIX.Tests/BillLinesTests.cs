@@ -93,6 +93,10 @@ namespace CALDATIX.Tests
         [InlineData(1020101, "u_indent")]
         [InlineData(1021001, "u_quota")]
         [InlineData(1023001, "u_outindentsq")]
+        [InlineData(1020107, "u_plansked")]
+        [InlineData(1020110, "u_outdepotplan")]
+        [InlineData(1023003, "u_outindentchk")]
+        [InlineData(1021008, "u_retail")]
         public void TminputAdd_ScansAreListedAndTotalled_UnderOneStyleRow(int menu, string bill)
         {
             ScanTwice(menu, bill);

@@ -33,6 +33,12 @@ namespace CALDATIX.Tests
         private void Bill(string bill, int chk_sure = 0)
         {
             db.Exec("INSERT INTO u_" + bill + "(id,code,depot_id,setdepot_id,chk_sure) VALUES('B1','NO1','D01','D01',@chk_sure)", new { chk_sure });
+            Rows(bill);
+        }
+
+        /// <summary>B1's style rows and lines.</summary>
+        private void Rows(string bill)
+        {
             if (bill != "selljh") db.Exec("INSERT INTO u_" + bill + "style(id,code,style_id,nums,x_price) VALUES('B1S1','B1','S1',16,100),('B1S2','B1','S2',4,80)");
             db.Exec("INSERT INTO u_" + bill + @"sub(id,code,style_code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price) VALUES
                 ('L1','B1','B1S1','C11',8,40,100,100,1,100),('L2','B1','B1S1','C12',8,40,100,100,1,100),('L3','B1','B1S2','C21',4,30,80,80,1,80)");
@@ -163,6 +169,21 @@ namespace CALDATIX.Tests
             Assert.Equal(new[] { 0.8m, 0.8m, 0.8m }, lines.Select(r => r.GetDecimal("discount")));
             Assert.Equal(new[] { 80m, 80m, 64m }, lines.Select(r => r.GetDecimal("s_price")));
             Assert.Equal(new[] { 80m, 64m }, db.Query("SELECT s_price FROM u_indepotstyle ORDER BY style_id").Select(r => r.GetDecimal("s_price")));
+        }
+
+        [Theory]
+        [InlineData(1020115, "make")]
+        [InlineData(1020107, "plansked")]
+        [InlineData(1020110, "outdepotplan")]
+        [InlineData(1023003, "outindentchk")]
+        public void DiscountBatchEdit_TheOtherBillTypes_PriceLinesAndStyles_AndTotalTheHead(int menuid, string bill)
+        {
+            db.Exec("INSERT INTO u_" + bill + "(id,code,depot_id) VALUES('B1','NO1','D01')");
+            Rows(bill);
+            db.Call("business.system.discount.batch.edit", Request(menuid, @",""discount"":""0.5"""));
+            Assert.Equal(new[] { 50m, 50m, 40m }, db.Query("SELECT s_price FROM u_" + bill + "sub ORDER BY clothing_id").Select(r => r.GetDecimal("s_price")));
+            Assert.Equal(new[] { 50m, 40m }, db.Query("SELECT s_price FROM u_" + bill + "style ORDER BY style_id").Select(r => r.GetDecimal("s_price")));
+            Assert.Equal(960m, Head(bill).GetDecimal("money"));
         }
 
         // ---- the rules ----
