@@ -15,6 +15,7 @@ namespace Cloud.Public
         private static readonly JsonSerializerSettings settings = new JsonSerializerSettings
         {
             DateFormatString = "yyyy-MM-dd HH:mm:ss",
+            DateParseHandling = DateParseHandling.None, // JSON has no dates: a date stays the text it was sent as
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore
         };
 
@@ -37,7 +38,7 @@ namespace Cloud.Public
         public static DbObject JsonToDbObject(string json)
         {
             if (string.IsNullOrWhiteSpace(json)) return new DbObject();
-            var token = JToken.Parse(json);
+            var token = Parse(json);
             return token is JObject o ? ToDbObject(o) : new DbObject();
         }
 
@@ -45,9 +46,15 @@ namespace Cloud.Public
         public static DbArray JsonToDbArray(string json)
         {
             if (string.IsNullOrWhiteSpace(json)) return new DbArray();
-            var token = JToken.Parse(json);
+            var token = Parse(json);
             if (token is JObject one) return new DbArray { ToDbObject(one) };
             return new DbArray(token.Children<JObject>().Select(ToDbObject));
+        }
+
+        private static JToken Parse(string json)
+        {
+            using (var reader = new JsonTextReader(new global::System.IO.StringReader(json)) { DateParseHandling = DateParseHandling.None })
+                return JToken.ReadFrom(reader);
         }
 
         internal static DbObject ToDbObject(JObject o)

@@ -34,6 +34,7 @@ namespace Cloud.Public
             conn.CreateFunction("DAY", (object d) => DatePart("day", d));
             conn.CreateFunction("DATEPART", (object p, object d) => DatePart(Str(p), d));
             conn.CreateFunction("DATEDIFF", (object p, object a, object b) => DateDiff(Str(p), a, b));
+            conn.CreateFunction("DATEADD", (object p, object n, object d) => DateAdd(Str(p), Int(n), Date(d)));
             // ROUND(x, n, 1) cuts to n places instead of rounding.
             conn.CreateFunction("ROUND", (object x, object n, object cut) => x == null || x is DBNull ? null : (object)(double)(Int(cut) == 0
                 ? Math.Round(Convert.ToDecimal(x, CultureInfo.InvariantCulture), (int)Int(n), MidpointRounding.AwayFromZero)
@@ -105,6 +106,24 @@ namespace Cloud.Public
                 case "second": return (long)d.Value.Second;
                 default: throw new ArgumentException("DATEPART: unknown part " + part);
             }
+        }
+
+        /// <summary>The date n of the part's units after d, as SQL Server's DATEADD gives it.</summary>
+        private static object DateAdd(string part, long? n, DateTime? d)
+        {
+            if (part == null || n == null || d == null) return null;
+            int k = (int)n.Value;
+            switch (Unit(part))
+            {
+                case "year": d = d.Value.AddYears(k); break;
+                case "month": d = d.Value.AddMonths(k); break;
+                case "day": d = d.Value.AddDays(k); break;
+                case "hour": d = d.Value.AddHours(k); break;
+                case "minute": d = d.Value.AddMinutes(k); break;
+                case "second": d = d.Value.AddSeconds(k); break;
+                default: throw new ArgumentException("DATEADD: unknown part " + part);
+            }
+            return d.Value.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
         }
 
         /// <summary>Counts the part's boundaries crossed from a to b, as SQL Server does.</summary>

@@ -94,6 +94,22 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
+        public void DataGet_OfRetailSales_AStoreSeesItsOwnConfirmedOnes_WithinItsDepotsRollingWindowWhenSet()
+        {
+            string Day(int back) { return DateTime.Today.AddDays(-back).ToString("yyyy-MM-dd") + " 10:00:00"; }
+            db.Exec(@"INSERT INTO b_depot(id,depotid,s_name) VALUES('D01','MD01','一店'),('D02','MD02','二店');
+                INSERT INTO u_retail(id,code,depot_id,sure,sure_date,znums,cr_date) VALUES
+                    ('R1','LS1','D01',1,@d5,2,@d5),('R2','LS2','D02',1,@d5,1,@d5),('R3','LS3','D01',0,NULL,1,@d5),('R4','LS4','D01',1,@d60,1,@d60)",
+                new { d5 = Day(5), d60 = Day(60) });
+            string Codes() => string.Join(",", JsonHelper.JsonToDbArray(db.Call("system.query.copybill.data.get", Request(1021008,
+                @"{""menuid"":""1021008"",""filter_begdate"":""" + Day(100) + @""",""filter_enddate"":""" + Day(0) + @"""}").Replace(@"""type"":1", @"""type"":4")).Data)
+                .Select(r => r.GetString("code")).OrderBy(c => c));
+            Assert.Equal("LS1,LS4", Codes());
+            db.Exec(@"UPDATE b_depot SET paramjson = '{""P1021"":30}' WHERE id = 'D01'");   // the last 30 days only
+            Assert.Equal("LS1", Codes());
+        }
+
+        [Fact]
         public void DataAdd_CopiesLinesAndLabels_AndReTotalsStylesAndHead()
         {
             Bills();

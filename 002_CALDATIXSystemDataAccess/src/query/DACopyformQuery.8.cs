@@ -110,7 +110,7 @@ AND EXISTS (
 
             // Newest bills come first.
             sql.AppendLine("order by a.cr_date desc;");
-            return db.Query(sql.ToSql(), new { DepotId = p.Depot_Id, Merchant_Id = p.Merchant_Id, filter_begdate = p.Get("filter_begdate").Value, filter_enddate = p.Get("filter_enddate").Value, filter_user_id = p.User_Id ?? "" });
+            return db.Query(sql.ToSql(), new { filter_depot = p.Depot_Id, Merchant_Id = p.Merchant_Id, filter_begdate = p.Get("filter_begdate").Value, filter_enddate = p.Get("filter_enddate").Value, filter_user_id = p.User_Id ?? "" });
                 
                
 
