@@ -296,15 +296,7 @@ namespace Cloud.Public
         }
 
         /// <summary>Runs SQL of the stand-in's own straight on the connection, in its transaction.</summary>
-        private void Raw(string sql)
-        {
-            using (var cmd = conn.CreateCommand())
-            {
-                cmd.Transaction = tran;
-                cmd.CommandText = sql;
-                cmd.ExecuteNonQuery();
-            }
-        }
+        private void Raw(string sql) { Run(sql, new DbObject(), null); }
 
         private List<string> TempTables()
         {

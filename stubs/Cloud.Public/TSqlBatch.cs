@@ -3,6 +3,7 @@
 // (TSqlRoutines), and DATE columns that keep only the date, as SQL Server's DATE does.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -15,6 +16,7 @@ namespace Cloud.Public
         private static readonly Regex Declare = new Regex(@"^\s*DECLARE\s+@\w+\s+\w+(?:\s*\([^)]*\))?(?:\s*,\s*@\w+\s+\w+(?:\s*\([^)]*\))?)*", Ic);
         private static readonly Regex Assign = new Regex(@"^\s*(SET|SELECT)\s+@\w+\s*=", Ic);
         private static readonly Regex StatementStart = new Regex(@"\G\s*(?:SET\s+@\w+\s*=|SELECT\s+@\w+\s*=|DECLARE\s+@)", Ic);
+        private static readonly Regex FromWord = new Regex(@"\G(?<![\w@])FROM\b", Ic);
         private static readonly Regex DateTable = new Regex(@"\bCREATE\s+(?:TEMP\s+)?TABLE\s+(""[^""]+""|\w+)\s*\(", Ic);
 
         /// <summary>
@@ -46,22 +48,9 @@ namespace Cloud.Public
         /// <summary>The SELECT that gives the values of the assignments "@a = x, @b = y [FROM ...]", each named as its variable.</summary>
         private static string SelectOf(string assignments)
         {
-            Match from = Regex.Match(assignments, @"\bFROM\b", Ic);
-            var parts = new List<string>();
-            int depth = 0, start = 0, end = assignments.Length;
-            for (int i = 0; i < assignments.Length; i++)
-            {
-                char c = assignments[i];
-                if (c == '\'') i = assignments.IndexOf('\'', i + 1);
-                else if (c == '(') depth++;
-                else if (c == ')') depth--;
-                else if (depth == 0 && c == ',') { parts.Add(assignments.Substring(start, i - start)); start = i + 1; }
-                else if (depth == 0 && Regex.IsMatch(assignments.Substring(i), @"^\bFROM\b", Ic) && (i == 0 || !char.IsLetterOrDigit(assignments[i - 1]))) { end = i; break; }
-                if (i < 0) break;
-            }
-            parts.Add(assignments.Substring(start, end - start));
-            return "SELECT " + string.Join(", ", parts.ConvertAll(p => Regex.Replace(p, @"^\s*@(\w+)\s*=\s*(.*?)\s*$", "$2 AS \"$1\"", RegexOptions.Singleline)))
-                + " " + assignments.Substring(end);
+            int end = TSqlRoutines.TopLevel(assignments).Where(i => FromWord.IsMatch(assignments, i)).DefaultIfEmpty(assignments.Length).First();
+            return "SELECT " + string.Join(", ", Array.ConvertAll(TSqlRoutines.Args(assignments.Substring(0, end)),
+                p => Regex.Replace(p, @"^@(\w+)\s*=\s*(.*)$", "$2 AS \"$1\"", RegexOptions.Singleline))) + " " + assignments.Substring(end);
         }
 
         /// <summary>Runs SQL with the named values it reads; with into, the last row's values go to those names (no row leaves them).</summary>
@@ -135,11 +124,10 @@ namespace Cloud.Public
             int pos = 0;
             foreach (Match m in DateTable.Matches(sql))
             {
-                int depth = 0, end = m.Index + m.Length;
-                for (; end < sql.Length && (sql[end] != ')' || depth-- > 0); end++) if (sql[end] == '(') depth++;
+                int end = TSqlRoutines.Close(sql, m.Index + m.Length);
                 string table = m.Groups[1].Value, name = table.Trim('"');
-                sb.Append(sql, pos, Math.Min(end + 1, sql.Length) - pos);
-                pos = Math.Min(end + 1, sql.Length);
+                sb.Append(sql, pos, end + 1 - pos);
+                pos = end + 1;
                 foreach (Match c in Regex.Matches(sql.Substring(m.Index, pos - m.Index), @"[(,]\s*(\w+)\s+DATE\b(?!TIME)", Ic))
                 {
                     string col = c.Groups[1].Value, set = "UPDATE " + table + " SET " + col + " = date(" + col + ") WHERE rowid = NEW.rowid AND "

@@ -36,9 +36,8 @@ namespace Cloud.Public
             conn.CreateFunction("DATEDIFF", (object p, object a, object b) => DateDiff(Str(p), a, b));
             conn.CreateFunction("DATEADD", (object p, object n, object d) => DateAdd(Str(p), Int(n), Date(d)));
             // ROUND(x, n, 1) cuts to n places instead of rounding.
-            conn.CreateFunction("ROUND", (object x, object n, object cut) => x == null || x is DBNull ? null : (object)(double)(Int(cut) == 0
-                ? Math.Round(Convert.ToDecimal(x, CultureInfo.InvariantCulture), (int)Int(n), MidpointRounding.AwayFromZero)
-                : Math.Truncate(Convert.ToDecimal(x, CultureInfo.InvariantCulture) * Pow10(Int(n))) / Pow10(Int(n))));
+            conn.CreateFunction("ROUND", (object x, object n, object cut) => x == null || x is DBNull ? null : (object)(double)Math.Round(
+                Convert.ToDecimal(x, CultureInfo.InvariantCulture), (int)Int(n), Int(cut) == 0 ? MidpointRounding.AwayFromZero : MidpointRounding.ToZero));
             // The database's own func_getpwd_value: the value with its middle hidden when the flag is set.
             conn.CreateFunction("func_getpwd_value", (object x, object on) => Str(x) == null || !Flag(on) ? x : Hide(Str(x)));
             // Text compares without regard to case, as SQL Server's default collation does.
@@ -48,15 +47,13 @@ namespace Cloud.Public
         private static string Str(object o) { return o == null || o is DBNull ? null : Convert.ToString(o, CultureInfo.InvariantCulture); }
         private static long? Int(object o) { return o == null || o is DBNull ? (long?)null : Convert.ToInt64(o, CultureInfo.InvariantCulture); }
 
-        private static decimal Pow10(long? n) { decimal p = 1; for (long i = 0; i < (n ?? 0); i++) p *= 10; return p; }
-
         private static bool Flag(object o) { string s = Str(o); return s != null && (s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase)); }
 
         /// <summary>The text with its middle third (at least one character) shown as '*'.</summary>
         private static string Hide(string s)
         {
-            int keep = s.Length / 3, hidden = Math.Max(s.Length > 0 ? 1 : 0, s.Length - 2 * keep);
-            keep = (s.Length - hidden) / 2;
+            if (s.Length == 0) return s;
+            int hidden = Math.Max(1, s.Length - 2 * (s.Length / 3)), keep = (s.Length - hidden) / 2;
             return s.Substring(0, keep) + new string('*', hidden) + s.Substring(keep + hidden);
         }
 

@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace Cloud.Public
@@ -76,35 +75,37 @@ WHERE c.style_id = @1 AND c.states = 1",
             return Regex.Replace(Functions[name], @"@(\d+)", p => "(" + args[int.Parse(p.Groups[1].Value) - 1] + ")");
         }
 
-        /// <summary>Index of the ')' that closes the group opened just before from.</summary>
-        private static int Close(string s, int from)
+        /// <summary>
+        /// The positions from <paramref name="from"/> on that lie outside literals and outside any
+        /// parentheses opened after it, up to and with the ')' that closes the group around it.
+        /// </summary>
+        internal static IEnumerable<int> TopLevel(string s, int from = 0)
         {
             for (int i = from, depth = 0; i < s.Length; i++)
             {
-                if (s[i] == '\'') i = s.IndexOf('\'', i + 1);
-                else if (s[i] == '(') depth++;
-                else if (s[i] == ')' && depth-- == 0) return i;
-                if (i < 0) break;
+                char c = s[i];
+                if (c == '\'') { if ((i = s.IndexOf('\'', i + 1)) < 0) yield break; }
+                else if (c == '(') depth++;
+                else if (c == ')') { if (depth-- == 0) { yield return i; yield break; } }
+                else if (depth == 0) yield return i;
             }
-            throw new ArgumentException("unclosed routine call");
         }
 
-        /// <summary>The arguments of a call, split at the commas outside parentheses and literals.</summary>
-        private static string[] Args(string text)
+        /// <summary>Index of the ')' that closes the group opened just before from.</summary>
+        internal static int Close(string s, int from)
+        {
+            foreach (int i in TopLevel(s, from)) if (s[i] == ')') return i;
+            throw new ArgumentException("unclosed '(' in: " + s.Substring(Math.Max(0, from - 40)));
+        }
+
+        /// <summary>The arguments of a call (or the items of a list), split at the commas outside parentheses and literals.</summary>
+        internal static string[] Args(string text)
         {
             var args = new List<string>();
-            var sb = new StringBuilder();
-            bool quoted = false;
-            int depth = 0;
-            foreach (char c in text)
-            {
-                if (c == '\'') quoted = !quoted;
-                else if (!quoted && c == '(') depth++;
-                else if (!quoted && c == ')') depth--;
-                else if (!quoted && depth == 0 && c == ',') { args.Add(sb.ToString().Trim()); sb.Clear(); continue; }
-                sb.Append(c);
-            }
-            if (sb.ToString().Trim().Length > 0) args.Add(sb.ToString().Trim());
+            int start = 0;
+            foreach (int i in TopLevel(text))
+                if (text[i] == ',') { args.Add(text.Substring(start, i - start).Trim()); start = i + 1; }
+            if (text.Substring(start).Trim().Length > 0) args.Add(text.Substring(start).Trim());
             return args.ToArray();
         }
     }
