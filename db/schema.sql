@@ -915,6 +915,7 @@ CREATE TABLE u_retailsub (
     fcalcsums DECIMAL(18,2) NULL,
     vipcentum DECIMAL(18,2) NULL,
     states INT NULL,
+    emp_id VARCHAR(50) NULL,
     comment VARCHAR(500) NULL
 );
 
@@ -1979,11 +1980,7 @@ CREATE TABLE b_jxc_stockset (
 );
 
 -- Queries: the look-up lists (code 1004: the style subclasses the HQ chart ranks).
-CREATE TABLE view_looksub (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    code VARCHAR(50) NULL,
-    name VARCHAR(100) NULL
-);
+CREATE VIEW view_looksub AS SELECT * FROM b_looksub;
 
 -- Queries: the bills sent to a depot and not yet received (sale, transfer, cross-area, return).
 CREATE TABLE view_sell_move_msell_outindent_noget (
@@ -2058,14 +2055,11 @@ CREATE TABLE vip_balancesub (
     waysums DECIMAL(18,2) NULL
 );
 
-CREATE TABLE view_vip_user (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    depot_id VARCHAR(50) NULL,
-    cr_date DATETIME NULL
-);
+CREATE VIEW view_vip_user AS SELECT * FROM vip_user;
 
 -- Retail: a sale's sales staff, payments and promotions, the tickets it took, and the
--- retail views the charts total (view_u_retailsub.emp_id: the line's sales staff).
+-- views of the sales, their lines and staff that the charts total (u_retailsub.emp_id: the
+-- line's sales staff).
 CREATE TABLE u_retailemp (
     code VARCHAR(50) NULL,
     emp_id VARCHAR(50) NULL,
@@ -2089,42 +2083,20 @@ CREATE TABLE u_salespro (
     sales_name VARCHAR(100) NULL
 );
 
-CREATE TABLE view_u_retail (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    depot_id VARCHAR(50) NULL,
-    vipuser_id VARCHAR(50) NULL,
-    sure INT NULL,
-    sure_date DATETIME NULL
-);
+CREATE VIEW view_u_retail AS SELECT * FROM u_retail;
 
-CREATE TABLE view_u_retailsub (
-    code VARCHAR(50) NULL,
-    emp_id VARCHAR(50) NULL,
-    nums INT NULL,
-    s_price DECIMAL(18,2) NULL
-);
+CREATE VIEW view_u_retailsub AS SELECT * FROM u_retailsub;
 
-CREATE TABLE view_u_retailemp (
-    code VARCHAR(50) NULL,
-    emp_id VARCHAR(50) NULL,
-    sums DECIMAL(18,2) NULL
-);
+CREATE VIEW view_u_retailemp AS SELECT * FROM u_retailemp;
 
 CREATE TABLE view_u_retailticket (
     code VARCHAR(50) NULL,
     ticket_id VARCHAR(50) NULL
 );
 
-CREATE TABLE view_vip_ticketsub (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    ticktype_id VARCHAR(50) NULL,
-    ticket_code VARCHAR(50) NULL
-);
+CREATE VIEW view_vip_ticketsub AS SELECT * FROM vip_ticketsub;
 
-CREATE TABLE view_vip_ticktype (
-    id VARCHAR(50) NOT NULL PRIMARY KEY,
-    name VARCHAR(50) NULL
-);
+CREATE VIEW view_vip_ticktype AS SELECT * FROM vip_ticktype;
 
 -- Data sync: the stock places (seats) of a style, or of a style and colour, in a depot: a
 -- default (defseat_id) and the places listed under it.

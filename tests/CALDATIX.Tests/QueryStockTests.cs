@@ -100,21 +100,46 @@ namespace CALDATIX.Tests
             Assert.Equal("01 Red 3/3=6", row.GetString("colorid") + " " + row.GetString("color_name") + " " + row.GetInt32("s1") + "/" + row.GetInt32("s2") + "=" + row.GetInt32("sall"));
         }
 
-        [Fact]
-        public void HQChart_CountsTodaysMembersAndTheirSales()
+        /// <summary>Today's sales R5 (to the member V1, made today) and R6, both of style S1, on top of the constructor's R1.</summary>
+        private void SellToday()
         {
             string today = DateTime.Today.ToString("yyyy-MM-dd") + " 10:00:00";
             db.Exec(@"INSERT INTO b_depot(id,depotid,s_name,states) VALUES('D01','D01','Shop',1);
-                INSERT INTO view_vip_user(id,depot_id,cr_date) VALUES('V1','D01',@today);
-                INSERT INTO view_u_retail(id,depot_id,vipuser_id,sure,sure_date) VALUES('R1','D01','V1',1,@today),('R2','D01',NULL,1,@today);
-                INSERT INTO view_u_retailsub(code,nums,s_price) VALUES('R1',2,50),('R2',1,30)", new { today });
+                INSERT INTO b_style(id,st_xl) VALUES('S1','Tee');
+                INSERT INTO b_looksub(id,code,name) VALUES('L1','1004','Tee'),('L2','1004','Pants'),('L3','1000','Brand');
+                INSERT INTO b_employe(id,code,name,depot_id) VALUES('E1','E01','Bob','D01'),('E2','E02','Cat','D01'),('E3','E03','Dan','D01');
+                INSERT INTO vip_user(id,depot_id,cr_date) VALUES('V1','D01',@today);
+                INSERT INTO u_retail(id,depot_id,vipuser_id,sure,sure_date) VALUES('R5','D01','V1',1,@today),('R6','D01',NULL,1,@today);
+                INSERT INTO u_retailsub(code,clothing_id,nums,s_price,emp_id) VALUES('R5','K1',2,100,'E1'),('R6','K2',3,30,'E2');
+                INSERT INTO u_retailemp(code,emp_id,sums) VALUES('R5','E1',150),('R5','E2',50),('R6','E2',90)", new { today });
+        }
+
+        [Fact]
+        public void HQChart_CountsTodaysMembersAndTheirSales()
+        {
+            SellToday();
             var chart = JsonHelper.JsonToDbObject(db.Call("system.query.chart.zbuser.get", Request("{}")).Data);
             var count = JsonHelper.JsonToDbArray(chart.GetString("depot_retail_vip_count")).Single();
-            Assert.Equal((1, 130m, 100m, 3), (count.GetInt32("vipcount"), count.GetDecimal("z_spsums"), count.GetDecimal("vip_spsums"), count.GetInt32("znums")));
-            // The last seven days, a row each (a DATE keeps only the day); the confirmed sale R1 of today counts.
+            Assert.Equal((1, 290m, 200m, 6), (count.GetInt32("vipcount"), count.GetDecimal("z_spsums"), count.GetDecimal("vip_spsums"), count.GetInt32("znums")));
+            // The last seven days, a row each (a DATE keeps only the day); today's confirmed sales R1, R5 and R6 count.
             var days = JsonHelper.JsonToDbArray(chart.GetString("depot_7day_retail"));
             Assert.Equal(Enumerable.Range(0, 7).Select(d => DateTime.Today.AddDays(-d).ToString("yyyy-MM-dd")).OrderBy(d => d), days.Select(r => r.GetString("sure_date")).OrderBy(d => d));
-            Assert.Equal(1, days.Single(r => r.GetString("sure_date") == DateTime.Today.ToString("yyyy-MM-dd")).GetInt32("nums"));
+            Assert.Equal(6, days.Single(r => r.GetString("sure_date") == DateTime.Today.ToString("yyyy-MM-dd")).GetInt32("nums"));
+            // The style types are the look-up rows of code 1004, with their sales.
+            var types = JsonHelper.JsonToDbArray(chart.GetString("depot_style_st_xl_retail"));
+            Assert.Equal(new[] { "Tee 290", "Pants " }, types.Select(r => r.GetString("st_xl") + " " + (r.IsNullOrEmpty("sums") ? "" : r.GetDecimal("sums").ToString("0"))));
+        }
+
+        [Theory]
+        [InlineData(false, "E01 200,E02 90,E03 ")]
+        [InlineData(true, "E01 150,E02 140,E03 ")]
+        public void ShopChart_RanksTheStaffByTodaysSales(bool byStaffShares, string expected)
+        {
+            SellToday();
+            if (byStaffShares) db.Exec("INSERT INTO sys_params(code,value) VALUES('P1009006','1')");
+            var chart = JsonHelper.JsonToDbObject(db.Call("system.query.chart.zbuser.get", Request("{}", null, 4)).Data);
+            var staff = JsonHelper.JsonToDbArray(chart.GetString("depot_day_retail"));
+            Assert.Equal(expected, string.Join(",", staff.OrderBy(r => r.GetInt32("xuhao")).Select(r => r.GetString("depotid") + " " + (r.IsNullOrEmpty("spsums") ? "" : r.GetDecimal("spsums").ToString("0")))));
         }
 
         [Fact]
