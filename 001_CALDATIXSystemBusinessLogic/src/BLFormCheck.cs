@@ -120,6 +120,7 @@ namespace CALDATIX.System.BusinessLogic
                                 dbObject.Set("id", code);
                                 dbObject.Set("Code", "indepotplan");
                                 result.Data = dbObject.AsJson();
+                                return result;
                             }
                         }
                         FormCheckCommon item = blch.GetIndepotPlan(db, code);
@@ -1520,7 +1521,7 @@ values('{0}','{1}','{2}','{3}','{4}',1,'{5}','{6}','{7}','{8}');",
     --装箱差异=单据数量-装箱数量
 	ISNULL(a.nums,0)-ISNULL(a.box_nums,0) AS box_cynums,
     --参照差异=上级参照数量-单据数量
-	ISNULL(a.ref_nums,0)-ISNULL(a.box_nums,0) AS ref_cynums
+	ISNULL(a.ref_nums,0)-ISNULL(a.nums,0) AS ref_cynums
 FROM {0} a
 INNER JOIN dbo.b_clothing b ON a.clothing_id=b.id
 LEFT JOIN dbo.b_style d ON b.style_id=d.id
