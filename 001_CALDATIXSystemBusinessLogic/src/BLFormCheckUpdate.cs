@@ -622,9 +622,22 @@ namespace CALDATIX.System.BusinessLogic
                 #region 仓库管理
 
                 // This branch recomputes the lines from the current stock and refreshes the
-                // document, with no deleted or approved check before it.
+                // document, after refusing an approved document.
                 if (menuId == 1021012)//配货调整
                 {
+                    var items_jh = pDb.QueryItem("select id,chk_sure from u_selljh where id = @id",
+
+                            new object[]
+
+                            {
+
+                                new { id = bill_id }
+
+                            });
+                    if (items_jh.GetInt32("chk_sure") > 0)
+                    {
+                        this.self.ShowRaiseMessage("单据已审核，不允许此操作！");
+                    }
 
                     BLCheckUpdateKmStock bLCheckUpdateKmStock = new BLCheckUpdateKmStock(this.self.Params);//卡片库存
 

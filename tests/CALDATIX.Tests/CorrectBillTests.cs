@@ -191,6 +191,7 @@ namespace CALDATIX.Tests
         [Theory]
         [InlineData("system.form.check.stock.update", 1020111, "outdepot", @",""filter_index"":""1""")]
         [InlineData("system.form.check.kstock.update", 1022003, "move", "")]
+        [InlineData("system.form.check.kstock.update", 1021012, "selljh", "")]
         [InlineData("system.form.check.box.update", 1021002, "sell", "")]
         [InlineData("system.form.check.box.update", 1020109, "indepot", "")]
         public void ApprovedBill_IsRefused_AndKeepsItsLines(string api, int menuid, string bill, string more)
