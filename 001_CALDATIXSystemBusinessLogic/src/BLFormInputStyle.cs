@@ -52,7 +52,7 @@ namespace CALDATIX.System.BusinessLogic {
                 db.BeginTransaction();
                 // Each menu id maps to one document family. A menu id that matches no branch
                 // deletes nothing and commits an empty transaction.
-                if (menuid == 1020113 || menuid == 1020114 || menuid == 2001013 || menuid == 2001014 || menuid == 3001024  || menuid == 3001022 || menuid == 3001023) {
+                if (menuid == 1020113 || menuid == 1020114 || menuid == 1020117 || menuid == 2001013 || menuid == 2001014 || menuid == 3001024  || menuid == 3001022 || menuid == 3001023) {
                     da.delInventoryStyle(db ,id ,self.Params);
                     // The refresh must run after the delete in the same transaction, so the totals
                     // are computed from the remaining lines.
@@ -155,7 +155,7 @@ namespace CALDATIX.System.BusinessLogic {
                 // disallowed state is rejected before anything is deleted.
                 blformcheckpublic.CheckBillStates(db ,id);
                 db.BeginTransaction();
-                // Unlike DelStyle, this list also includes 1020117 for the inventory documents;
+                // Like DelStyle, this list also includes 1020117 for the inventory documents;
                 // keep the two methods' menu lists in step when editing either.
                 if (menuid == 1020113 || menuid == 1020114 || menuid == 1020117 || menuid == 2001013 || menuid == 2001014 || menuid == 3001024  || menuid == 3001022 || menuid == 3001023) {
                     da.DelInventoryStyleByBill(db ,id ,tempTable);

@@ -206,6 +206,15 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
+        public void DelstyleGet_OnAStockTakeAdjustment_DeletesTheUsersStyles()
+        {
+            db.Exec(@"INSERT INTO u_inventorystyle(id,code,style_id,nums) VALUES('VS1','INV1','S1',1),('VS3','INV1','S3',1);
+                INSERT INTO u_inventorysub(id,code,style_code,clothing_id,nums) VALUES('V1','INV1','VS1','K1',1),('V4','INV1','VS3','K4',1)");
+            db.Call("system.business.delstyle.item.get", Request(@"{""id"":""INV1"",""menuid"":""1020117""}", 1020117, user: "u2"));
+            Assert.Equal(new[] { "V4" }, db.Query("SELECT id FROM u_inventorysub").Select(r => r.GetString("id")));
+        }
+
+        [Fact]
         public void DelstyleBillsub_DeletesTheNamedStyle_AndTheTotalsKeepTheRest()
         {
             db.Call("system.business.delstyle.billsub.item.get", Request(@"{""id"":""IND1"",""menuid"":""1020101"",""style_id"":""[{\""styleid\"":\""ST002\""}]""}"));
