@@ -13,7 +13,7 @@ namespace CALDATIX.System.BusinessLogic
         {
             CloudDataEntity result = new CloudDataEntity();
 
-            String systemid = self.Get("query_sql_key").Value;
+            String systemid = Self.Get("query_sql_key").Value;
 
             // An empty key returns an entity with no Data rather than failing.
             if (String.IsNullOrWhiteSpace(systemid)) return result;
