@@ -194,6 +194,18 @@ namespace CALDATIX.Tests
         }
 
         [Fact]
+        public void Check_ReceiptPlanOverItsSchedulesPlusTheAllowance_AsksForTheOverRangeConfirmation()
+        {
+            db.Exec("INSERT INTO sys_params(code,value) VALUES('P1003021','5')");
+            Bill("u_indepotplan", "IP1", "K1:3", ",1,'PL1'");
+            db.Exec("INSERT INTO u_plansked(id,cz_id,znums) VALUES('PS1','PL1',60),('PS2','PL1',40); UPDATE u_indepotplan SET znums = 105");
+            Assert.NotEqual(9996, db.Call("system.form.check.get", Request(1020108, "IP1", 1)).Tag);   // the schedules' 100 and 5%
+            db.Exec("UPDATE u_indepotplan SET znums = 106");
+            var over = db.Call("system.form.check.get", Request(1020108, "IP1", 1));
+            Assert.Equal((9996, "IP1"), (over.Tag, JsonHelper.JsonToDbObject(over.Data).GetString("id")));
+        }
+
+        [Fact]
         public void Check_FranchiseReturnRequest_RefusesMoreThanWasShipped_AndHandsOnItemsNeverSentToItsDepot()
         {
             db.Exec(@"INSERT INTO sys_params(code,value) VALUES('P1022006','1');

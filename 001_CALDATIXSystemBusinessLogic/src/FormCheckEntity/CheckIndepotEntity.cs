@@ -73,7 +73,7 @@ declare @num  int
 select @cz_id=cz_id,@num=znums from u_indepotplan where id=@id;
 with sub as 
 (
-  select znums from u_plansked where cz_id=@cz_id 
+  select sum(znums) znums from u_plansked where cz_id=@cz_id having count(*)>0
 )
 select convert(int,sub.znums*@point+sub.znums)-@num number from sub 
 
