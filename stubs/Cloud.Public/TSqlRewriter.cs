@@ -200,7 +200,7 @@ namespace Cloud.Public
 
         private static readonly Regex MergeHead = new Regex(@"^\s*MERGE\s+(?:INTO\s+)?(" + Name + @")\s+(?:AS\s+)?(\w+)\s+USING\s*", I);
         private static readonly Regex Alias = new Regex(@"\G\s*(?:AS\s+)?(\w+)\s+ON\s+", I);
-        private static readonly Regex When = new Regex(@"\bWHEN\b", I);
+        private static readonly Regex When = new Regex(@"\bWHEN\s+(?:NOT\s+)?MATCHED\b", I);
         private static readonly Regex Clause = new Regex(@"^WHEN\s+(NOT\s+)?MATCHED(?:\s+BY\s+TARGET)?(?:\s+AND\s+(.*?))?\s+THEN\s+(UPDATE\s+SET\s+(.*)|INSERT\s*(\(.*?\))\s*VALUES\s*\((.*)\)|DELETE)\s*$", I | RegexOptions.Singleline);
         private static readonly Regex UpdateHead = new Regex(@"^\s*(?:WITH\s+\w+\s+AS\s*\(.*?\)\s*)?UPDATE\s+(\w+)\s+SET\s+", I | RegexOptions.Singleline);
         private static readonly Regex From = new Regex(@"\bFROM\b", I);

@@ -117,10 +117,10 @@ namespace CALDATIX.Tests
         public void MStockUpdate_CapsOrderPlusStockAtTheTarget_OnlyForClothingWithATarget()
         {
             Bill("quota");
-            Stock("k_num", 4, 50, 6);
+            Stock("k_num", 4, 50, 7);
             db.Exec("INSERT INTO stock_depot_data(depot_id,clothing_id,m_nums) VALUES('D01','C11',10),('D01','C12',0),('D01','C21',6)");
             db.Call("system.form.check.mbstock.update", Request(1021001));
-            // C11: 8 + 4 > 10, so 10 - 4; C12 has no target; C21: 6 - 6 = 0, the line and its style go.
+            // C11: 8 + 4 > 10, so 10 - 4; C12 has no target; C21's stock 7 is past 6, so 0: the line and its style go.
             Assert.Equal("C11=6,C12=8", Lines("quota"));
             Assert.Equal("S1=14", Styles("quota"));
         }

@@ -36,8 +36,8 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
             SqlBuilderEntity sb = new SqlBuilderEntity(db);
             // Quantity plus k_num may not exceed the store's m_nums from the stock database; if it
             // does, nums is set to m_nums minus k_num. Example: m_nums 10, k_num 4, ordered 8, so
-            // nums becomes 6. Clothing with no m_nums above 0 is not checked. The result can be 0
-            // or negative, and the delete below removes only lines that are exactly 0.
+            // nums becomes 6. Clothing with no m_nums above 0 is not checked. The result is floored
+            // at 0, and the delete below removes the lines that are exactly 0.
             sb.AppendLine(@"MERGE INTO u_quotasub AS a
 USING
 (
@@ -49,7 +49,7 @@ USING
 	WHERE a.id = @id
 		AND ISNULL(b.nums,0)+ISNULL(d.k_num,0) > c.m_nums
 	) AS b ON a.id = b.id
-WHEN MATCHED THEN UPDATE SET a.nums=b.m_nums - ISNULL(b.k_num,0);
+WHEN MATCHED THEN UPDATE SET a.nums=CASE WHEN b.m_nums - ISNULL(b.k_num,0) < 0 THEN 0 ELSE b.m_nums - ISNULL(b.k_num,0) END;
 
 --删除数量为0的明细
 DELETE a FROM u_quotasub a WHERE a.code = @id AND a.nums=0
