@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Cloud.Public;
 using Cloud.Public.Entity;
 
@@ -186,7 +187,7 @@ insert into plat_role_sule(role_type,role_id,data_id)values(@role_type,@role_id,
 
         public DbArray queryValue(DbBase db,string s1)
         {
-            return db.Query(s1.ToLower().Replace("select", "select top 10000 "), null);
+            return db.Query(Regex.Replace(s1, @"^\s*select(\s+distinct)?(?!\w)", "$0 top 10000 ", RegexOptions.IgnoreCase), null);
         }
     }
 }

@@ -107,7 +107,6 @@ namespace CALDATIX.Tests
         public void ReportInit_DrawsEachParamByItsType_InItsOrder()
         {
             db.Exec("INSERT INTO b_depot(id,merchant_id) VALUES('D01','M1'),('D02','M1'),('D03','M2')");
-            // The pick list's SQL is lower-cased before it runs: its 'M1' still finds M1, text compares without regard to case.
             Param("P5", "R1", 5, "dpt", 5, null, "select id as value from b_depot where merchant_id = 'M1' order by id");
             Param("P1", "R1", 1, "code", 1);
             Param("P2", "R1", 2, "day", 2);
