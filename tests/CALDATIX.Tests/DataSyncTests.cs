@@ -208,10 +208,11 @@ namespace CALDATIX.Tests
         {
             db.Exec(@"INSERT INTO u_retail(id,code,depot_id,d_type,sure) VALUES('R1','LS1','D01',1,1);
                 INSERT INTO u_retailsub(code,clothing_id,nums,fcalcprice,vipcentum) VALUES('R1','K1',2,100,20);
-                INSERT INTO u_retailskfs(code,skfs_id,sums,byfcalc) VALUES('R1','2011',0.5,1),('R1','2001',199.5,1)");
+                INSERT INTO u_retailskfs(code,skfs_id,sums,byfcalc) VALUES('R1','2011',0.5,1),('R1','2010',20,1),('R1','2001',179.5,1)");
             Call("business.rabbitMQ.retail.tonext.do", @"""params"":{""ids"":""'R1'""}");
             string posted = Posted("F100同步RabbitMQ零售单至Next").GetString("ApiParam");
             Assert.Contains(@"\""totaldiscount\"":0.5", posted);   // the rounding paid by payment 2011
+            Assert.Contains(@"\""pointmoney\"":20", posted);       // and, on the same bill, the points paid by 2010
             Assert.Contains(@"\""point\"":20", posted);
             Assert.Contains(@"\""paymoney\"":200.0", posted);
         }
