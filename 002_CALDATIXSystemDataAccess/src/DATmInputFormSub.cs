@@ -2399,7 +2399,7 @@ USING
 	FROM dbo.u_outindentsqstyle a,dbo.b_clothing b
 	WHERE a.code=@code AND a.style_id=b.style_id AND b.id= @clothing_id
 	) AS bb ON aa.code=@code AND aa.style_code=bb.style_code AND aa.clothing_id=bb.clothing_id
-WHEN MATCHED THEN UPDATE SET aa.nums=@nums,aa.j_cost=bb.j_cost,aa.x_price=bb.x_price,aa.s_price=bb.s_price,aa.discount=bb.discount,
+WHEN MATCHED THEN UPDATE SET aa.nums=@nums,aa.j_cost=bb.j_cost,aa.j_price=bb.j_price,aa.x_price=bb.x_price,aa.s_price=bb.s_price,aa.discount=bb.discount,
 	aa.comment=bb.comment
 WHEN NOT MATCHED THEN INSERT(id,code,style_code,clothing_id,nums,j_cost,j_price,x_price,discount,s_price,comment)
 VALUES(dbo.func_newid(),@code,bb.style_code,bb.clothing_id,@nums,bb.j_cost,bb.j_price,bb.x_price,bb.discount,bb.s_price,bb.comment);";
