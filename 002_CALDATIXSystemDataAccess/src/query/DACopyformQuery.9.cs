@@ -239,7 +239,7 @@ AND EXISTS (
     SELECT TOP 1 1
     FROM (
         SELECT k1.code
-        FROM dbo.u_inventorystyle AS k1 (NOLOCK)
+        FROM (SELECT s.code,c.style_id FROM dbo.u_selljhsub AS s (NOLOCK) INNER JOIN dbo.b_clothing AS c ON s.clothing_id = c.id) AS k1
         INNER JOIN (
 	        SELECT t1.id AS style_id 
             FROM b_style AS t1 (NOLOCK)
