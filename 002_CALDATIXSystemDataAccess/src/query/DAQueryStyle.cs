@@ -91,7 +91,7 @@ ORDER BY b.showorder,b.code,b.name;";
             string sql = @"SELECT c.id,ROW_NUMBER()OVER(ORDER BY c.showorder,c.sizeid) AS size_order,
 	c.sizeid,c.sizename AS size_name
 FROM dbo.b_style a,dbo.b_stylesubs b,dbo.b_size c
-WHERE (a.id = @style OR a.styleid =@style) AND a.id = b.style_id
+WHERE (CONVERT(VARCHAR(36),a.id) = @style OR a.styleid =@style) AND a.id = b.style_id
 	AND b.size_id = c.id 
 	AND b.states = 1";
             return db.Query(sql, new { style });
@@ -105,7 +105,7 @@ WHERE (a.id = @style OR a.styleid =@style) AND a.id = b.style_id
         /// <returns>款式一行，无则为空</returns>
         public DbObject getItem(DbBase db, string style_id)
         {
-            string sql = @"SELECT * FROM b_style WHERE id = @style_id OR styleid = @style_id";
+            string sql = @"SELECT * FROM b_style WHERE CONVERT(VARCHAR(36),id) = @style_id OR styleid = @style_id";
             return db.QueryItem(sql, new { style_id });
         }
     }

@@ -22,7 +22,7 @@ namespace CALDATIX.System.DataAccess.query
     ISNULL((SELECT SUM(c.nums) FROM u_retail b,u_retailsub c,b_clothing d
         WHERE b.id = c.code AND b.sure > 0 AND c.clothing_id = d.id AND d.style_id = a.id),0) AS sell_nums
 FROM b_style a
-WHERE a.id = @style_id OR a.styleid = @style_id";
+WHERE CONVERT(VARCHAR(36),a.id) = @style_id OR a.styleid = @style_id";
             DbObject row = db.QueryItem(sql, new { style_id });
             if (row.IsEmpty()) return row;
             decimal produce = row.GetDecimal("produce_nums");
