@@ -286,10 +286,11 @@ namespace CALDATIX.Tests
         public void CzsubGet_ForAnInboundBill_SetsItsScansBesideWhatThePlanStillAwaits()
         {
             db.Exec(@"INSERT INTO u_indepot(id,cz_id,sure) VALUES('IN1','P1',0),('IN0','P1',1);
-                INSERT INTO u_indepotplansub(id,code,clothing_id,nums) VALUES('p1','P1','K1',5),('p2','P1','K2',3);
-                INSERT INTO u_indepotsub(id,code,clothing_id,nums) VALUES('a1','IN1','K1',4),('a0','IN0','K2',1)");
+                INSERT INTO u_indepotplansub(id,code,clothing_id,nums,x_price) VALUES('p1','P1','K1',5,100),('p2','P1','K2',3,80);
+                INSERT INTO u_indepotsub(id,code,clothing_id,nums,x_price) VALUES('a1','IN1','K1',3,100),('a2','IN1','K1',1,100),('a0','IN0','K2',1,80)");
             var rows = Rows(db.Call("business.system.tminput.czsub.get", Request(@"{""id"":""IN1"",""menuid"":""1020109""}", 1020109)).Data);
-            Assert.Equal(new[] { "K1:5:4", "K2:2:0" }, rows.Select(r => r.GetString("clothing_id") + ":" + r.GetInt32("cznums") + ":" + r.GetInt32("nums")));
+            // K1's two lines give two scans, counted once each; K2's price is the plan's alone.
+            Assert.Equal(new[] { "K1:5:4:100", "K2:2:0:80" }, rows.Select(r => r.GetString("clothing_id") + ":" + r.GetInt32("cznums") + ":" + r.GetInt32("nums") + ":" + r.GetDecimal("x_price")));
         }
     }
 }

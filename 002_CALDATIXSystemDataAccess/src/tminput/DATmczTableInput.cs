@@ -52,9 +52,9 @@ namespace CALDATIX.System.DataAccess.tminput
             entity.AppendLine("    UNION ALL");
             // Quantities already received on confirmed inbound records (sure > 0) for the same
             // plan are negated so the SUM leaves the plan quantity still open. Example: plan 10,
-            // confirmed 4, cznums = 6.
+            // confirmed 4, cznums = 6. Their x_price is left out of the summed price.
             entity.AppendLine("    select null as id,t2.clothing_id,-1*t2.nums as cznums,null as nums,");
-            entity.AppendLine("        t2.x_price,t2.j_price,t2.discount,t2.s_price,t2.j_cost ");
+            entity.AppendLine("        null AS x_price,t2.j_price,t2.discount,t2.s_price,t2.j_cost ");
             entity.AppendLine("    from u_indepot t1,u_indepotsub t2 ");
             // The current record is included here too if it is already confirmed, so its own lines
             // also reduce the open quantity.
@@ -86,9 +86,9 @@ namespace CALDATIX.System.DataAccess.tminput
             entity.AppendLine("LEFT JOIN dbo.view_b_style c ON b.style_id=c.id ");
             entity.AppendLine("LEFT JOIN dbo.view_b_color d ON b.color_id=d.id");
             entity.AppendLine("LEFT JOIN dbo.view_b_size e ON b.size_id=e.id");
-            // Joining u_tmtake again would multiply the unioned rows if an item had several scan
-            // rows; after the sync above there is normally one per clothing_id and quantity.
-            entity.AppendLine("LEFT JOIN dbo.u_tmtake f ON f.code = @id AND b.id = f.clothing_id");
+            // Scan rows are reduced to one per clothing_id before joining, so an item with several
+            // scan rows does not multiply the unioned rows.
+            entity.AppendLine("LEFT JOIN (select clothing_id,max(id) as id from dbo.u_tmtake where code = @id group by clothing_id) f ON b.id = f.clothing_id");
             entity.AppendLine("GROUP BY a.clothing_id,c.styleid,c.s_name,d.colorid,d.colorname ,e.sizeid,b.clothingid;");
             entity.AppendLine();
             entity.Execute(new { id = id });
