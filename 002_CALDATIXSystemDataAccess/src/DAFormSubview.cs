@@ -1209,7 +1209,7 @@ ORDER BY c.styleid, d.colorid, MAX(e.showorder), " + (filter_size_name ? "e.size
         /// <returns></returns>
         public string GetInventorySub(DbBase db, string id)
         {
-            // Stock-count listing. @id is bound as one code through h<string>, not as a key list,
+            // Stock-count listing. @id is bound as one code, not as a key list,
             // so filter_view_selform and id_table have no effect here.
             SqlBuilderEntity sbuilder = new SqlBuilderEntity(db);
             // The CTE sums count lines per item before the lookups join. stock_nums comes from
