@@ -35,7 +35,7 @@ WHERE 1=1 and a.states = 1 and (a.depotid = @depot or a.s_name = @depot or a.hel
 
             // parent_id is always bound, even when the org filter is absent, because unused named
             // parameters are harmless.
-            return ((DbFactory)db).QueryItem(sql.ToString(), new { depot = depot, parent_id = p.Parent_Id });
+            return db.QueryItem(sql.ToString(), new { depot = depot, parent_id = p.Parent_Id });
 
         }
 
@@ -46,7 +46,7 @@ WHERE 1=1 and a.states = 1 and (a.depotid = @depot or a.s_name = @depot or a.hel
         {
             // The builder is created with p, and the ##power@dpt table queried below is not
             // created in this method.
-            var builder = new SqlBuilderEntity((DbFactory)db, p);
+            var builder = new SqlBuilderEntity(db, p);
             builder.AppendLine(@"SELECT top 1 a.id,a.merchant_id,a.depotid,a.s_name,a.helpid,a.st_area,
 	b.merchantid,b.s_name AS merchant_name,
 	c.merchantid AS parent_id,c.s_name AS parent_name
@@ -98,7 +98,7 @@ WHERE a.states = 1 and (a.depotid = @depot or a.s_name = @depot or a.helpid=@dep
             // by querySetdepot.
             builder.AppendFormat(" and exists({0})", p.GetGetdpt(0, "a.id"));
 
-            return ((DbFactory)db).QueryItem(builder.ToString(), new { depot = depot, parent_id = p.Parent_Id });
+            return db.QueryItem(builder.ToString(), new { depot = depot, parent_id = p.Parent_Id });
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ ORDER BY a.depotid;", p.GetGetdpt(0, "a.id"));
 
             // No states or organisation filter, so inactive warehouses of types 0 and 1 are found
             // too; ORDER BY decides which row QueryItem sees first.
-            return ((DbFactory)db).QueryItem(sql, new { depot = depot });
+            return db.QueryItem(sql, new { depot = depot });
         }
 
 
@@ -136,7 +136,7 @@ FROM dbo.b_supplier a
 WHERE a.states = 1 and (a.supplierid=@depot or a.s_name = @depot or a.helpid=@depot) and  exists({0})
 ORDER BY A.supplierid", p.GetSupplier(0, "a.id"));
 
-            return ((DbFactory)db).QueryItem(sql, new { depot = depot });
+            return db.QueryItem(sql, new { depot = depot });
         }
     }
 }

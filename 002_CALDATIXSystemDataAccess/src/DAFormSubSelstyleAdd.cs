@@ -39,7 +39,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"), tempsql);
-            ((DbFactory)db).Execute(sql,new  { id = id });
+            db.Execute(sql,new  { id = id });
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_makestyle.
@@ -76,7 +76,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_planskedstyle.
@@ -93,7 +93,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_indepotplanstyle.
@@ -110,7 +110,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_indepotstyle.
@@ -127,7 +127,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_outdepotplanstyle.
@@ -144,7 +144,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_outdepotstyle.
@@ -161,7 +161,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_quotastyle.
@@ -178,7 +178,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_sellstyle.
@@ -195,7 +195,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_moveplanstyle.
@@ -212,7 +212,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_movestyle.
@@ -229,7 +229,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_msellstyle.
@@ -246,7 +246,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_outindentsqstyle.
@@ -263,7 +263,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_outindentchkstyle.
@@ -280,7 +280,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Same MERGE pattern targeting u_outindentsetstyle.
@@ -297,7 +297,7 @@ USING
 WHEN NOT MATCHED THEN
 INSERT(id,code,boxid,style_id,j_cost,x_price,discount,s_price,j_price)
 VALUES(dbo.func_newid(),@id,'AV0001',bb.id,bb.j_cost,bb.x_price,1,bb.x_price,bb.j_price);", p.GetStyle(1, "a.id"));
-            ((DbFactory)db).Execute(sql, new { id = id });
+            db.Execute(sql, new { id = id });
         }
         /// <summary>
         /// Takes DbFactory directly instead of DbBase, so callers must pass that concrete type;

@@ -47,7 +47,7 @@ AND a.id IN {0}
 ORDER BY b.merchantid ,
          a.depotid;
 ", ids);
-            return ((DbFactory)db).Query(sql, new { });
+            return db.Query(sql, new { });
         }
 
         public DbArray GetNextStyleListByIds(DbBase db, DbObject obj_dl, DbObject obj_xl, DbObject obj_bz, DbObject obj_spmd, string ids)
@@ -98,7 +98,7 @@ WHERE    ISNULL(A.[states], 0) !=0
 AND ISNULL(A.[ec_next_set], 0) = 1 
 AND A.id IN {0}
 ", ids);
-            return ((DbFactory)db).Query(sql, new { dl_code = dlCode, xl_code = xlCode, bz_code = bzCode });
+            return db.Query(sql, new { dl_code = dlCode, xl_code = xlCode, bz_code = bzCode });
         }
 
         public DbArray GetStyleSKU(DbBase db, string style_id)
@@ -108,7 +108,7 @@ SELECT a.clothingid,a.sizeid,a.colorid
 FROM b_clothing a
 WHERE a.style_id=@style_id
 ";
-            return ((DbFactory)db).Query(sql, new { style_id });
+            return db.Query(sql, new { style_id });
         }
 
         public DbArray GetStyleTMIDS(DbBase db, string style_id)
@@ -118,7 +118,7 @@ SELECT a.tmid,b.clothingid
 FROM b_clothingsub a inner join b_clothing b on a.code = b.id
 WHERE b.style_id=@style_id
 ";
-            return ((DbFactory)db).Query(sql, new { style_id });
+            return db.Query(sql, new { style_id });
         }
 
         public DbArray GetEmpByIds(DbFactory db, string ids)
@@ -816,7 +816,7 @@ AND ISNULL(d.ec_next_set, 0)=1
 
         public DbObject Getsell(DbBase db, string id)
         {
-            return ((DbFactory)db).QueryItem(@"
+            return db.QueryItem(@"
                             SELECT   a.code,a.bill,a.d_type,b.exp_name,b.exp_number,c.depotid,a.sure_name,a.getstates
                             FROM dbo.u_sell a
                             LEFT JOIN dbo.u_logistics b ON a.id=b.code 
@@ -826,7 +826,7 @@ AND ISNULL(d.ec_next_set, 0)=1
 
         public DbArray Getsellsub(DbBase db, string code)
         {
-            return ((DbFactory)db).Query(@"
+            return db.Query(@"
                             SELECT b.styleid,b.clothingid,b.colorid,b.sizeid,a.nums FROM dbo.u_sellsub a
                             LEFT JOIN dbo.b_clothing b ON a.clothing_id = b.id
                             WHERE a.code=@code", new { code });
@@ -848,7 +848,7 @@ AND ISNULL(d.ec_next_set, 0)=1
                             WHERE
                                 ISNULL(A.[states], 0) = 1 AND ISNULL(A.[st_ec2], 0) = 1
                             order by styleid ";
-            return ((DbFactory)db).Query(sql, null);
+            return db.Query(sql, null);
         }
 
         public DbArray GetVsetDepotList(DbBase db)
@@ -881,7 +881,7 @@ AND ISNULL(A.ec_vs_set, 0)=1
 ORDER BY b.merchantid ,
          a.depotid;
 ";
-            return ((DbFactory)db).Query(sql, null);
+            return db.Query(sql, null);
         }
 
         public DbArray GetNextDepotList(DbBase db)
@@ -915,7 +915,7 @@ AND ISNULL(A.ec_next_set, 0)=1
 ORDER BY b.merchantid ,
          a.depotid;
 ";
-            return ((DbFactory)db).Query(sql, null);
+            return db.Query(sql, null);
         }
 
         public void AddLog(DbFactory db, object p)
@@ -978,7 +978,7 @@ AND ISNULL(A.[ec_next_set], 0) = 1
                 sql += " AND A.styleid = @styleid ";
             }
             sql += " ORDER BY A.styleid ";
-            return ((DbFactory)db).Query(sql, new { styleid, dl_code = dlCode, xl_code = xlCode, bz_code = bzCode });
+            return db.Query(sql, new { styleid, dl_code = dlCode, xl_code = xlCode, bz_code = bzCode });
         }
 
         public DbObject GetOrder(DbFactory db, string order_id)

@@ -59,7 +59,7 @@ WHEN MATCHED THEN UPDATE SET a.nums = b.nums;");
         public void DeleteOutdepotSubByNumsInZero(DbBase db, string id)
         {
             #region 删除数量为0的明细
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 --删除数量为0的明细
 DELETE a FROM dbo.u_outdepotsub AS a WHERE a.code = @id AND a.nums = 0
 
@@ -101,7 +101,7 @@ WHEN MATCHED THEN UPDATE SET a.nums = b.nums;
         public void DeleteQuotaSubByNumsInZero(DbBase db, string id)
         {
             #region 删除数量为0的明细
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 --删除数量为0的明细
 DELETE a FROM u_quotasub a WHERE a.code = @id AND a.nums=0
 
@@ -143,7 +143,7 @@ WHEN MATCHED THEN UPDATE SET a.nums = b.nums;
         public void DeleteSellSubByNumsInZero(DbBase db, string id)
         {
             #region 删除数量为0的明细
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 --删除数量为0的明细
 DELETE a FROM u_sellsub a WHERE a.code = @id AND a.nums=0
 
@@ -160,7 +160,7 @@ AND a.code = @id", new { id });
         public void UpdateMovePlanSub(DbBase db, string id)
         {
             #region 更新明细数量使库存不为负
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             // Same clamp against setdepot_id; a line whose clothing has no b_stock row drops to 0.
             sb.AppendLine(@"MERGE INTO u_moveplansub AS a
 USING
@@ -184,7 +184,7 @@ WHEN MATCHED THEN UPDATE SET a.nums = b.nums;
         public void DeleteMovePlanSubByNumsInZero(DbBase db, string id)
         {
             #region 删除数量为0的明细
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 --删除数量为0的明细
 DELETE a FROM u_moveplansub a WHERE a.code = @id AND a.nums=0
 
@@ -201,7 +201,7 @@ AND a.code = @id", new { id });
         public void UpdateMovesub(DbBase db, string id)
         {
             #region 更新明细数量使库存不为负
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             // Same clamp against setdepot_id; run the matching delete afterwards to clear the
             // lines set to 0.
             sb.AppendLine(@"MERGE INTO u_movesub AS a
@@ -226,7 +226,7 @@ WHEN MATCHED THEN UPDATE SET a.nums = b.nums;
         public void DeleteMoveSubByNumsInZero(DbBase db, string id)
         {
             #region 删除数量为0的明细
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 --删除数量为0的明细
 DELETE a FROM u_movesub a WHERE a.code = @id AND a.nums=0
 
@@ -243,7 +243,7 @@ AND a.code = @id", new { id });
         public void UpdateMSellsub(DbBase db, string id)
         {
             #region 更新明细数量使库存不为负
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             // Same clamp against setdepot_id for this bill's lines.
             sb.AppendLine(@"MERGE INTO u_msellsub AS a
 USING
@@ -267,7 +267,7 @@ WHEN MATCHED THEN UPDATE SET a.nums = b.nums;
         public void DeleteMSellSubByNumsInZero(DbBase db, string id)
         {
             #region 删除数量为0的明细
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 --删除数量为0的明细
 DELETE a FROM u_msellsub a WHERE a.code = @id AND a.nums=0
 
@@ -284,7 +284,7 @@ AND a.code = @id", new { id });
         public void UpdateOutIndentSetSub(DbBase db, string id)
         {
             #region 更新明细数量使库存不为负
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             // Same clamp against setdepot_id, even though this bill type adds stock rather than
             // removing it.
             sb.AppendLine(@"MERGE INTO u_outindentsetsub AS a
@@ -308,7 +308,7 @@ WHEN MATCHED THEN UPDATE SET a.nums = b.nums;");
         public void DeleteOutIndentSetSubByNumsInZero(DbBase db, string id)
         {
             #region 删除数量为0的明细
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 --删除数量为0的明细
 DELETE a FROM u_outindentsetsub a WHERE a.code = @id AND a.nums=0
 
@@ -472,7 +472,7 @@ SELECT * FROM #temp_main");
         public void DeleteIndepotSubByNumsInZero(DbBase db, string id)
         {
             #region 删除数量为0的明细
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 --删除数量为0的明细
 DELETE a FROM u_indepotsub AS a WHERE a.code = @id AND a.nums=0
 
@@ -490,7 +490,7 @@ AND a.code = @id", new { id });
         public void UpdateIndepot(DbBase db, object data, string id)
         {
             #region 更新单据
-            ((DbFactory)db).Update("u_indepot", data, new { id });
+            db.Update("u_indepot", data, new { id });
             #endregion
         }
         #endregion

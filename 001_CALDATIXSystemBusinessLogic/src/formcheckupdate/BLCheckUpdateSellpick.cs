@@ -51,7 +51,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
             da.updateSellJhSub(db, bill_id);
             //刷新发货通知单数据汇总
             BLRefreshSummary refresh = new BLRefreshSummary();
-            refresh.RefreshSellJh((DbFactory)db, bill_id);
+            refresh.RefreshSellJh(db, bill_id);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
             da.updateSellJhSub(db, bill_id);
             //刷新发货通知单数据汇总
             BLRefreshSummary refresh = new BLRefreshSummary();
-            refresh.RefreshSellJh((DbFactory)db, bill_id);
+            refresh.RefreshSellJh(db, bill_id);
         }
         #endregion
     }

@@ -40,7 +40,7 @@ WHERE a.code=@id;
 DELETE a FROM u_selljhsub a WHERE a.code = @id AND a.nums=0";
             // The same id fills both the box lookup (cz_id) and the line filter (code).
             object parms = new { id = bill_id };
-            ((DbFactory)db).Execute(sql, parms);
+            db.Execute(sql, parms);
         }
         /// <summary>
         /// Order matters: style and header totals are summed after the line update but before the
@@ -104,7 +104,7 @@ WHERE NOT EXISTS (SELECT TOP 1 1 FROM u_sellsub t1 WHERE t1.style_code=a.id)
 AND a.code = @id";
             // Style rows for this document that no longer have any line are removed last.
             object parms = new { id = bill_id };
-            ((DbFactory)db).Execute(sql, parms);
+            db.Execute(sql, parms);
         }
 
     }

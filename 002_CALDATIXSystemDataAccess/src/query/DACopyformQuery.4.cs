@@ -40,7 +40,7 @@ INNER JOIN b_style c on b.style_id = c.id");
             sp_nums.Value = dt_sub_nums;
             my.Add(sp_nums);
             my.Add(new SqlParameter("@id", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb_sql.ToString(), my);
+            db.Execute2(sb_sql.ToString(), my);
         }
         /// <summary>
         /// Reads back every row that get1020101sub_nums wrote into the same temp table, so both
@@ -49,12 +49,12 @@ INNER JOIN b_style c on b.style_id = c.id");
         public DbArray get1020101sub(DbBase db, string temp)
         {
             string sql = @"select * from " + temp;
-            return ((DbFactory)db).Query(sql);
+            return db.Query(sql);
         }
         public DbArray get1020101stylecode(DbBase db, string id)
         {
             string sql = "select style_id,id AS style_code,x_price,discount,s_price FROM dbo.u_indentstyle WHERE code=@id";
-            return ((DbFactory)db).Query(sql, new { id });
+            return db.Query(sql, new { id });
         }
         public void add1020101sub(DbBase db, DataTable data_sub, string id, CloudParamEntity p)
         {
@@ -124,7 +124,7 @@ VALUES(dbo.func_newid(),@id,bb.style_code,bb.clothing_id,-1 * bb.nums,bb.j_cost,
             sp_sub.Value = data_sub;
             my.Add(sp_sub);
             my.Add(new SqlParameter("@id", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb_sql.ToString(), my);
+            db.Execute2(sb_sql.ToString(), my);
 
         }
         /// <summary>
@@ -134,7 +134,7 @@ VALUES(dbo.func_newid(),@id,bb.style_code,bb.clothing_id,-1 * bb.nums,bb.j_cost,
         public void clear1020101style(DbBase db, string id)
         {
             string sql = "delete u_indentstyle where code=@id";
-            ((DbFactory)db).Execute(sql, new { id });
+            db.Execute(sql, new { id });
         }
         public DbArray get1020101style(DbBase db, string id)
         {
@@ -150,11 +150,11 @@ INNER JOIN dbo.b_clothing b ON b.id=a.clothing_id
 INNER JOIN dbo.b_style c ON b.style_id=c.id
 WHERE a.clothing_id=b.id AND a.code=@id
 GROUP BY b.style_id,c.styleid";
-            return ((DbFactory)db).Query(str_sql, new { id });
+            return db.Query(str_sql, new { id });
         }
         public void add1020101style(DbBase db, object d)
         {
-            ((DbFactory)db).Insert("u_indentstyle", d);
+            db.Insert("u_indentstyle", d);
         }
         /// <summary>
         /// Totals are weighted by quantity, so return lines with negative nums reduce every sum.
@@ -162,13 +162,13 @@ GROUP BY b.style_id,c.styleid";
         /// </summary>
         public DbObject getsummany1020101(DbBase db, string id)
         {
-            return ((DbFactory)db).Single(@"select sum(nums) as znums,sum(nums*s_price) as spsums,sum(nums*j_cost) as jcsums,
+            return db.Single(@"select sum(nums) as znums,sum(nums*s_price) as spsums,sum(nums*j_cost) as jcsums,
 sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_indentsub where code=@id
              ", new { id });
         }
         public void updatesummany1020101(DbBase db, object data, string code)
         {
-            ((DbFactory)db).Update("u_indent", data, new { id = code });
+            db.Update("u_indent", data, new { id = code });
         }
         /// <summary>
         /// Copies each style row's comment down onto every size line that carries that style_code.
@@ -176,7 +176,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_indentsub where c
         /// </summary>
         public void update1020101stylecomment(DbBase db, string id)
         {
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 UPDATE a 
 SET a.comment = b.comment
 FROM dbo.u_indentsub AS a
@@ -281,17 +281,17 @@ INNER JOIN b_style c on b.style_id = c.id");
             sp_nums.Value = dt_sub_nums;
             my.Add(sp_nums);
             my.Add(new SqlParameter("@id", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb_sql.ToString(), my);
+            db.Execute2(sb_sql.ToString(), my);
         }
         public DbArray get1021001sub(DbBase db, string temp)
         {
             string sql = @"select * from " + temp;
-            return ((DbFactory)db).Query(sql);
+            return db.Query(sql);
         }
         public DbArray get1021001stylecode(DbBase db, string id)
         {
             string sql = "select style_id,id AS style_code,x_price,discount,s_price FROM dbo.u_quotastyle WHERE code=@id";
-            return ((DbFactory)db).Query(sql, new { id });
+            return db.Query(sql, new { id });
         }
         /// <summary>
         /// Same merge rules as add1020101sub, applied to u_quotasub.
@@ -352,13 +352,13 @@ VALUES(dbo.func_newid(),@id,bb.style_code,bb.clothing_id,-1 * bb.nums,bb.j_cost,
             sp_sub.Value = data_sub;
             my.Add(sp_sub);
             my.Add(new SqlParameter("@id", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb_sql.ToString(), my);
+            db.Execute2(sb_sql.ToString(), my);
 
         }
         public void clear1021001style(DbBase db, string id)
         {
             string sql = "delete u_quotastyle where code=@id";
-            ((DbFactory)db).Execute(sql, new { id });
+            db.Execute(sql, new { id });
         }
         /// <summary>
         /// One row per style from u_quotasub, with summed nums and the MAX of each price.
@@ -374,28 +374,28 @@ INNER JOIN dbo.b_clothing b ON b.id=a.clothing_id
 INNER JOIN dbo.b_style c ON b.style_id=c.id
 WHERE a.clothing_id=b.id AND a.code=@id
 GROUP BY b.style_id,c.styleid";
-            return ((DbFactory)db).Query(str_sql, new { id });
+            return db.Query(str_sql, new { id });
         }
         public void add1021001style(DbBase db, object d)
         {
-            ((DbFactory)db).Insert("u_quotastyle", d);
+            db.Insert("u_quotastyle", d);
         }
         /// <summary>
         /// Quantity-weighted totals; returns lower them, and an empty bill gives nulls.
         /// </summary>
         public DbObject getsummany1021001(DbBase db, string id)
         {
-            return ((DbFactory)db).Single(@"select sum(nums) as znums,sum(nums*s_price) as spsums,sum(nums*j_cost) as jcsums,
+            return db.Single(@"select sum(nums) as znums,sum(nums*s_price) as spsums,sum(nums*j_cost) as jcsums,
 sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_quotasub where code=@id
              ", new { id });
         }
         public void updatesummany1021001(DbBase db, object data, string code)
         {
-            ((DbFactory)db).Update("u_quota", data, new { id = code });
+            db.Update("u_quota", data, new { id = code });
         }
         public void update1021001stylecomment(DbBase db, string id)
         {
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 UPDATE a 
 SET a.comment = b.comment
 FROM dbo.u_quotasub AS a
@@ -520,17 +520,17 @@ INNER JOIN b_style c on b.style_id = c.id");
             sp_nums.Value = dt_sub_nums;
             my.Add(sp_nums);
             my.Add(new SqlParameter("@id", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb_sql.ToString(), my);
+            db.Execute2(sb_sql.ToString(), my);
         }
         public DbArray get1021002sub(DbBase db, string temp)
         {
             string sql = @"select * from " + temp;
-            return ((DbFactory)db).Query(sql);
+            return db.Query(sql);
         }
         public DbArray get1021002stylecode(DbBase db, string id)
         {
             string sql = "select style_id,id AS style_code,x_price,discount,s_price FROM dbo.u_sellstyle WHERE code=@id";
-            return ((DbFactory)db).Query(sql, new { id });
+            return db.Query(sql, new { id });
         }
         /// <summary>
         /// Same merge rules as add1020101sub, applied to u_sellsub.
@@ -591,13 +591,13 @@ VALUES(dbo.func_newid(),@id,bb.style_code,bb.clothing_id,-1 * bb.nums,bb.j_cost,
             sp_sub.Value = data_sub;
             my.Add(sp_sub);
             my.Add(new SqlParameter("@id", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb_sql.ToString(), my);
+            db.Execute2(sb_sql.ToString(), my);
 
         }
         public void clear1021002style(DbBase db, string id)
         {
             string sql = "delete u_sellstyle where code=@id";
-            ((DbFactory)db).Execute(sql, new { id });
+            db.Execute(sql, new { id });
         }
         /// <summary>
         /// One row per style from u_sellsub; boxid follows the styleid order.
@@ -613,28 +613,28 @@ INNER JOIN dbo.b_clothing b ON b.id=a.clothing_id
 INNER JOIN dbo.b_style c ON b.style_id=c.id
 WHERE a.clothing_id=b.id AND a.code=@id
 GROUP BY b.style_id,c.styleid";
-            return ((DbFactory)db).Query(str_sql, new { id });
+            return db.Query(str_sql, new { id });
         }
         public void add1021002style(DbBase db, object d)
         {
-            ((DbFactory)db).Insert("u_sellstyle", d);
+            db.Insert("u_sellstyle", d);
         }
         /// <summary>
         /// Quantity-weighted sell totals; an empty bill gives nulls.
         /// </summary>
         public DbObject getsummany1021002(DbBase db, string id)
         {
-            return ((DbFactory)db).Single(@"select sum(nums) as znums,sum(nums*s_price) as spsums,sum(nums*j_cost) as jcsums,
+            return db.Single(@"select sum(nums) as znums,sum(nums*s_price) as spsums,sum(nums*j_cost) as jcsums,
 sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_sellsub where code=@id
              ", new { id });
         }
         public void updatesummany1021002(DbBase db, object data, string code)
         {
-            ((DbFactory)db).Update("u_sell", data, new { id = code });
+            db.Update("u_sell", data, new { id = code });
         }
         public void update1021002stylecomment(DbBase db, string id)
         {
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 UPDATE a 
 SET a.comment = b.comment
 FROM dbo.u_sellsub AS a

@@ -185,7 +185,7 @@ INNER JOIN b_style c on b.style_id = c.id");
             p_inuv_select_style_nums.Value = dt_sub_nums;
             param.Add(p_inuv_select_style_nums);
             param.Add(new SqlParameter("@id", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb.ToString(), param);
+            db.Execute2(sb.ToString(), param);
         }
 
         public DbArray get1022001sub(DbBase db, string temp)
@@ -193,14 +193,14 @@ INNER JOIN b_style c on b.style_id = c.id");
             // The temp table name is concatenated into the SQL, so it has to be the same name
             // passed to get1022001sub_nums on the same connection.
             var sql = "select * from " + temp;
-            return ((DbFactory)db).Query(sql);
+            return db.Query(sql);
         }
 
         public DbArray get1022001stylecode(DbBase db, string id)
         {
             var sql = @"select style_id,id AS style_code,x_price,discount,s_price,get_x_price,get_discount,get_s_price FROM dbo.u_moveplanstyle WHERE code=@id";
             var it = new { id = id };
-            return ((DbFactory)db).Query(sql, it);
+            return db.Query(sql, it);
         }
 
         public void add1022001sub(DbBase db, DataTable data_sub, string id, CloudParamEntity p)
@@ -281,7 +281,7 @@ VALUES(dbo.func_newid(),@code,bb.style_code,bb.clothing_id,-1 * bb.nums,bb.j_cos
             p_inuv_select_style_nums.Value = data_sub;
             param.Add(p_inuv_select_style_nums);
             param.Add(new SqlParameter("@code", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb.ToString(), param);
+            db.Execute2(sb.ToString(), param);
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ VALUES(dbo.func_newid(),@code,bb.style_code,bb.clothing_id,-1 * bb.nums,bb.j_cos
         {
             var sql = @"delete u_moveplanstyle where code=@id";
             var it = new { id = id };
-            ((DbFactory)db).Execute(sql, it);
+            db.Execute(sql, it);
         }
 
         public DbArray get1022001style(DbBase db, string id)
@@ -311,12 +311,12 @@ INNER JOIN dbo.b_style c ON b.style_id=c.id
 WHERE a.clothing_id=b.id AND a.code=@id
 GROUP BY b.style_id,c.styleid";
             var it = new { id = id };
-            return ((DbFactory)db).Query(sql, it);
+            return db.Query(sql, it);
         }
 
         public void add1022001style(DbBase db, object d)
         {
-            ((DbFactory)db).Insert("u_moveplanstyle", d);
+            db.Insert("u_moveplanstyle", d);
         }
 
         public DbObject getsummany1022001(DbBase db, string id)
@@ -328,12 +328,12 @@ GROUP BY b.style_id,c.styleid";
                 "sum(nums*j_cost) as jcsums,sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums,\r\n" +
                 "sum(nums*get_x_price) AS getxpsums,sum(nums*get_s_price) AS getspsums \r\n" +
                 "from u_moveplansub where code=@id";
-            return ((DbFactory)db).QueryItem(sql, new { id = id });
+            return db.QueryItem(sql, new { id = id });
         }
 
         public void updatesummany1022001(DbBase db, object data, string code)
         {
-            ((DbFactory)db).Update("u_moveplan", data, new { id = code });
+            db.Update("u_moveplan", data, new { id = code });
         }
 
         /// <summary>
@@ -342,7 +342,7 @@ GROUP BY b.style_id,c.styleid";
         /// </summary>
         public void update1022001stylecomment(DbBase db, string id)
         {
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 UPDATE a 
 SET a.comment = b.comment
 FROM dbo.u_moveplansub AS a
@@ -468,20 +468,20 @@ INNER JOIN b_style c on b.style_id = c.id");
             p_inuv_select_style_nums.Value = dt_sub_nums;
             param.Add(p_inuv_select_style_nums);
             param.Add(new SqlParameter("@id", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb.ToString(), param);
+            db.Execute2(sb.ToString(), param);
         }
 
         public DbArray get1022003sub(DbBase db, string temp)
         {
             var sql = "select * from " + temp;
-            return ((DbFactory)db).Query(sql);
+            return db.Query(sql);
         }
 
         public DbArray get1022003stylecode(DbBase db, string id)
         {
             var sql = @"select style_id,id AS style_code,x_price,discount,s_price FROM dbo.u_movestyle WHERE code=@id";
             var it = new { id = id };
-            return ((DbFactory)db).Query(sql, it);
+            return db.Query(sql, it);
         }
 
         public void add1022003sub(DbBase db, DataTable data_sub, string id, CloudParamEntity p)
@@ -545,14 +545,14 @@ VALUES(dbo.func_newid(),@code,bb.style_code,bb.clothing_id,-1 * bb.nums,bb.j_cos
             p_inuv_select_style_nums.Value = data_sub;
             param.Add(p_inuv_select_style_nums);
             param.Add(new SqlParameter("@code", (object)id ?? DBNull.Value));
-            ((DbFactory)db).Execute2(sb.ToString(), param);
+            db.Execute2(sb.ToString(), param);
         }
 
         public void clear1022003style(DbBase db, string id)
         {
             var sql = @"delete u_movestyle where code=@id";
             var it = new { id = id };
-            ((DbFactory)db).Execute(sql, it);
+            db.Execute(sql, it);
         }
 
         public DbArray get1022003style(DbBase db, string id)
@@ -569,12 +569,12 @@ INNER JOIN dbo.b_style c ON b.style_id=c.id
 WHERE a.clothing_id=b.id AND a.code=@id
 GROUP BY b.style_id,c.styleid";
             var it = new { id = id };
-            return ((DbFactory)db).Query(sql, it);
+            return db.Query(sql, it);
         }
 
         public void add1022003style(DbBase db, object d)
         {
-            ((DbFactory)db).Insert("u_movestyle", d);
+            db.Insert("u_movestyle", d);
         }
 
         public DbObject getsummany1022003(DbBase db, string id)
@@ -588,12 +588,12 @@ GROUP BY b.style_id,c.styleid";
             var sql = @"select sum(nums) as znums,sum(nums*s_price) as spsums,sum(nums*j_cost) as jcsums,
 sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_movesub where code=@id
              ";
-            return ((DbFactory)db).Single(sql, it);
+            return db.Single(sql, it);
         }
 
         public void updatesummany1022003(DbBase db, object data, string code)
         {
-            ((DbFactory)db).Update("u_move", data, new { id = code });
+            db.Update("u_move", data, new { id = code });
         }
 
         /// <summary>
@@ -601,7 +601,7 @@ sum(nums*x_price) as xpsums,sum(nums*j_price) as jpsums from u_movesub where cod
         /// </summary>
         public void update1022003stylecomment(DbBase db, string id)
         {
-            ((DbFactory)db).Execute(@"
+            db.Execute(@"
 UPDATE a 
 SET a.comment = b.comment
 FROM dbo.u_movesub AS a

@@ -15,7 +15,7 @@ namespace CALDATIX.System.DataAccess.query
         /// </summary>
         public DbArray getDepotdayRetail(DbBase db,CloudParamEntity p)
         {
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             // A store user sees only its own store; other users get the #dpt temp table from
             // AddPowerDepot2, which the batch below joins on. The batch fails if #dpt is not
             // created first.
@@ -55,7 +55,7 @@ ORDER BY spsums DESC,CASE WHEN sub.spsums IS NULL THEN sub.depotid END");
         /// </summary>
         public DbArray getDepotdayRetail3(DbBase db, CloudParamEntity p)
         {
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             sb.AppendLine(@"WITH sub AS
 (
 	SELECT b.emp_id,SUM(b.nums*b.s_price) AS sums FROM dbo.view_u_retail a,dbo.view_u_retailsub b
@@ -77,7 +77,7 @@ WHERE t1.depot_id = @depot_id;");
         /// </summary>
         public DbArray getDepotRetailvipCount(DbBase db, CloudParamEntity p)
         {
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             if (p.UserType == EnumUserType.Depot)
             {
                 sb.Append(@"select id into #dpt from b_depot where id = @depot_id;");
@@ -110,7 +110,7 @@ WHERE a.id = b.code AND a.sure > 0
         /// </summary>
         public DbArray get7dayVipuserRetail(DbBase db, CloudParamEntity p)
         {
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             if (p.UserType == EnumUserType.Depot)
             {
                 sb.Append(@"select id into #dpt from b_depot where id = @depot_id;");
@@ -162,7 +162,7 @@ SELECT * FROM #table;");
         /// </summary>
         public DbArray getDepotdayRetail2(DbBase db, CloudParamEntity p)
         {
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             sb.AppendLine(@"WITH sub AS
 (
 	SELECT b.emp_id,SUM(b.sums) AS sums FROM dbo.view_u_retail a,dbo.view_u_retailemp b
@@ -181,7 +181,7 @@ WHERE t1.depot_id = @depot_id;");
         }
         public DbArray getDepotSellNoGetData(DbBase db, CloudParamEntity p)
         {
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             if (p.UserType == EnumUserType.Depot)
             {
                 sb.Append(@"select id into #dpt from b_depot where id = @depot_id;");
@@ -205,7 +205,7 @@ ORDER BY sure_date DESC;");
         }
         public DbArray getStylexlRetail(DbBase db, CloudParamEntity p)
         {
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             if (p.UserType == EnumUserType.Depot)
             {
                 sb.Append(@"select id into #dpt from b_depot where id = @depot_id;");
@@ -243,7 +243,7 @@ SELECT TOP 10 * FROM sub ORDER BY sub.sums desc;
         /// </summary>
         public DbArray get7dayDepotRetail(DbBase db, CloudParamEntity p)
         {
-            SqlBuilderEntity sb = new SqlBuilderEntity((DbFactory)db);
+            SqlBuilderEntity sb = new SqlBuilderEntity(db);
             if (p.UserType == EnumUserType.Depot)
             {
                 sb.Append(@"select id into #dpt from b_depot where id = @depot_id;");

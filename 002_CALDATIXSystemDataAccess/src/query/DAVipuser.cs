@@ -48,7 +48,7 @@ INNER JOIN dbo.vip_user_ext AS b ON a.id = b.vipuser_id
 
 SELECT * FROM #temp_vip");
 
-            return ((DbFactory)db).QueryItem(sql.ToString(), new {vipcode=vipcode,p100042=p100042});
+            return db.QueryItem(sql.ToString(), new {vipcode=vipcode,p100042=p100042});
         }
     }
 }
