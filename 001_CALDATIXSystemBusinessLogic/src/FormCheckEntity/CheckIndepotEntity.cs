@@ -62,8 +62,7 @@ select convert(int,sub.znums*@point+sub.znums)-@num number from sub
         }
 
         /// <summary>
-        /// Same formula, comparing a receipt plan with its u_plansked rows. Only the first returned
-        /// row is used by the caller.
+        /// Same formula, comparing a receipt plan with the total of its u_plansked rows.
         /// </summary>
         public DataTable CheckIndepotPlanDtNums(DbBase db, double point, string bill_id)
         {
