@@ -63,7 +63,7 @@ namespace CALDATIX.System.DataAccess.tminput
             entity.AppendLine("SELECT ROW_NUMBER()OVER(ORDER by c.styleid,d.colorid,max(e.showorder),e.sizeid) as page_xuhao,");
             // Reuses the existing scan row id for this item; a fresh id from func_newid is
             // generated only when the item has no scan row.
-            entity.AppendLine("    ISNULL(max(f.id),dbo.func_newid())  AS id,");
+            entity.AppendLine("    ISNULL(max(a.id),dbo.func_newid())  AS id,");
             entity.AppendLine("	SUM(a.cznums) AS cznums,");
             entity.AppendLine("	SUM(a.nums) AS nums,");
             // Summing x_price adds the plan price and the scan price together when both branches
@@ -86,9 +86,6 @@ namespace CALDATIX.System.DataAccess.tminput
             entity.AppendLine("LEFT JOIN dbo.view_b_style c ON b.style_id=c.id ");
             entity.AppendLine("LEFT JOIN dbo.view_b_color d ON b.color_id=d.id");
             entity.AppendLine("LEFT JOIN dbo.view_b_size e ON b.size_id=e.id");
-            // Scan rows are reduced to one per clothing_id before joining, so an item with several
-            // scan rows does not multiply the unioned rows.
-            entity.AppendLine("LEFT JOIN (select clothing_id,max(id) as id from dbo.u_tmtake where code = @id group by clothing_id) f ON b.id = f.clothing_id");
             entity.AppendLine("GROUP BY a.clothing_id,c.styleid,c.s_name,d.colorid,d.colorname ,e.sizeid,b.clothingid;");
             entity.AppendLine();
             entity.Execute(new { id = id });
