@@ -1117,9 +1117,14 @@ namespace CALDATIX.System.BusinessLogic
 
                 }
 
-                // The delivery adjustment runs the box repair without reading chk_sure first.
                 if (menuId == 1020113)//配送调整
                 {
+                    //查单据是否审核
+                    DbObject items = pDb.QueryItem("select id,chksure_flag from u_inventory where id = @id", new { id = bill_id });
+                    if (items.GetInt32("chksure_flag") > 0)
+                    {
+                        this.self.ShowRaiseMessage("单据已审核，不允许此操作！");
+                    }
                     BLFormCheckUpdateTmBox botm = new BLFormCheckUpdateTmBox(this.self.Params);
                     botm.UpdateInventoryBox(pDb, bill_id);
                 }

@@ -1068,12 +1068,11 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdatePlanStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdatePlanStyle(DbBase db, int nums, string style_id, string id)
         {
-            // Adds @nums to the style total; a negative value lowers it. The filter is style_id
-            // alone, so every style row with that style_id is changed, whatever document code it
-            // belongs to.
-            db.Execute(@"UPDATE dbo.u_planstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            // Adds @nums to the style total of document @id; a negative value lowers it.
+            db.Execute(@"UPDATE dbo.u_planstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1144,9 +1143,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateMakeStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateMakeStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_makestyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_makestyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1211,11 +1211,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdatePlanSkedStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdatePlanSkedStyle(DbBase db, int nums, string style_id, string id)
         {
-            // The filter is style_id alone, as in the other style updates, so matching rows on
-            // every document change.
-            db.Execute(@"UPDATE dbo.u_planskedstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_planskedstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1282,9 +1281,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateIndepotPlanStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateIndepotPlanStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_indepotplanstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_indepotplanstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1351,9 +1351,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateIndepotStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateIndepotStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_indepotstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_indepotstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1419,9 +1420,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateOutdepotPlanStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateOutdepotPlanStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_outdepotplanstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_outdepotplanstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1487,9 +1489,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateOutdepotStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateOutdepotStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_outdepotstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_outdepotstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1555,9 +1558,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateIndentStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateIndentStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_indentstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_indentstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1623,9 +1627,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateQuotaStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateQuotaStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_quotastyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_quotastyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1693,9 +1698,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateSellStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateSellStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_sellstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_sellstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1763,9 +1769,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateMovePlanStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateMovePlanStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_moveplanstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_moveplanstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1835,9 +1842,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateMoveStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateMoveStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_movestyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_movestyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1905,9 +1913,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateMSellStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateMSellStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_msellstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_msellstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -1976,9 +1985,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateOutIndentsqStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateOutIndentsqStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_outIndentsqstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_outIndentsqstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -2044,9 +2054,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateOutIndentchkStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateOutIndentchkStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_outindentchkstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_outindentchkstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -2113,9 +2124,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateOutIndentsetStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateOutIndentsetStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_outindentsetstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_outindentsetstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -2182,9 +2194,10 @@ WHERE a.code=@id AND b.id=@clothing_id");
         /// <param name="db"></param>
         /// <param name="nums"></param>
         /// <param name="style_id"></param>
-        public void UpdateOutIndentStyle(DbBase db, int nums, string style_id)
+        /// <param name="id"></param>
+        public void UpdateOutIndentStyle(DbBase db, int nums, string style_id, string id)
         {
-            db.Execute(@"UPDATE dbo.u_outindentstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_outindentstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -2253,10 +2266,9 @@ WHERE a.code=@id AND b.id=@clothing_id");
             db.Insert("u_inventorysub",data_sub);
         }
 
-        public void UpdateStockCheckStyle(DbBase db, int nums, string style_id)
+        public void UpdateStockCheckStyle(DbBase db, int nums, string style_id, string id)
         {
-            // Adds @nums to every u_inventorystyle row with this style_id, whatever its code.
-            db.Execute(@"UPDATE dbo.u_inventorystyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_inventorystyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 
@@ -2336,10 +2348,9 @@ WHERE a.code=@id AND b.id=@clothing_id");
             db.Insert("u_retailsub",data_sub);
         }
 
-        public void UpdateRetailStyle(DbBase db, int nums, string style_id)
+        public void UpdateRetailStyle(DbBase db, int nums, string style_id, string id)
         {
-            // The filter is style_id only, so this changes u_retailstyle rows on every code.
-            db.Execute(@"UPDATE dbo.u_retailstyle SET nums = nums + @nums WHERE style_id=@style_id", new { nums = nums, style_id = style_id });
+            db.Execute(@"UPDATE dbo.u_retailstyle SET nums = nums + @nums WHERE code=@id AND style_id=@style_id", new { nums = nums, style_id = style_id, id = id });
         }
 
 

@@ -335,6 +335,17 @@ namespace CALDATIX.Tests
             Assert.Equal(240m, Head("indepot").GetDecimal("spsums"));
         }
 
+        [Fact]
+        public void BoxUpdate_AnApprovedStockTakeAdjustment_IsRefused_AndKeepsItsLines()
+        {
+            db.Exec("INSERT INTO u_inventory(id,code,depot_id,chksure_flag) VALUES('B1','NO1','D01',1); INSERT INTO u_tmbox(id,cz_id) VALUES('X1','B1');"
+                + " INSERT INTO u_tmboxsub(id,code,clothing_id,nums) VALUES('X11','X1','C11',6)");
+            Rows("inventory");
+            var e = Assert.Throws<ResultException>(() => db.Call("system.form.check.box.update", Request(1020113)));
+            Assert.Equal("单据已审核，不允许此操作！", e.Message);
+            Assert.Equal("C11=8,C12=8,C21=4", Lines("inventory"));
+        }
+
         [Theory]
         [InlineData(1021003, "sell")]
         [InlineData(1021012, "selljh")]
@@ -377,8 +388,10 @@ namespace CALDATIX.Tests
         [InlineData("menuid", 1020109, "indepot", "0", "0", "0.5", "s_price", 50, 40, 960)]
         [InlineData("menuid", 1020109, "indepot", "1", "0", "50", "discount", 0.5, 0.625, 1000)]
         [InlineData("system_menu_id", 1020109, "indepot", "0", "0", "0.5", "s_price", 50, 40, 960)]
-        [InlineData("menuid", 1023005, "outindent", "0", "0", "50", "discount", 0.5, 0.625, 1000)]
-        [InlineData("menuid", 1023005, "outindent", "1", "0", "0.5", "s_price", 50, 40, 960)]
+        [InlineData("menuid", 1023005, "outindent", "0", "0", "0.5", "s_price", 50, 40, 960)]
+        [InlineData("menuid", 1023005, "outindent", "1", "0", "50", "discount", 0.5, 0.625, 1000)]
+        [InlineData("menuid", 3001016, "outindent", "0", "0", "0.5", "s_price", 50, 40, 960)]
+        [InlineData("menuid", 3001016, "outindent", "1", "0", "50", "discount", 0.5, 0.625, 1000)]
         [InlineData("menuid", 1022001, "moveplan", "0", "1", "0.5", "get_s_price", 50, 40, 960)]
         [InlineData("menuid", 1022001, "moveplan", "0", "0", "0.5", "s_price", 50, 40, 960)]
         [InlineData("menuid", 1022005, "msell", "1", "1", "50", "get_discount", 0.5, 0.625, 1000)]

@@ -233,16 +233,14 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                 if (menuid == 1023005) {
 
 
-                    // In this group the branches are reversed compared with every other group: a
-                    // false filter_stype writes s_price, and a true one writes the discount.
                     if (!filter_stype)
                     {
-                        new DACheckUpdateDiscount().UpdateOutIndentPrice(db, id, s_price);
+                        new DACheckUpdateDiscount().UpdateOutIndentDiscount(db, id, discount);
                         new DACheckUpdateDiscount().BackOutIndent(db, id);
                     }
                     else
                     {
-                        new DACheckUpdateDiscount().UpdateOutIndentDiscount(db, id, discount);
+                        new DACheckUpdateDiscount().UpdateOutIndentPrice(db, id, s_price);
                         new DACheckUpdateDiscount().BackOutIndent(db, id);
                     }
                 }
@@ -545,16 +543,14 @@ namespace CALDATIX.System.BusinessLogic.formcheckupdate
                 if (menuid == 3001016) {
 
 
-                    // Reversed like menu 1023005: a false filter_stype writes s_price here, and a
-                    // true one writes the discount.
                     if (!filter_stype)
                     {
-                        new DACheckUpdateDiscount().UpdateOutIndentPrice(db, id, s_price);
+                        new DACheckUpdateDiscount().UpdateOutIndentDiscount(db, id, discount);
                         new DACheckUpdateDiscount().BackOutIndent(db, id);
                     }
                     else
                     {
-                        new DACheckUpdateDiscount().UpdateOutIndentDiscount(db, id, discount);
+                        new DACheckUpdateDiscount().UpdateOutIndentPrice(db, id, s_price);
                         new DACheckUpdateDiscount().BackOutIndent(db, id);
                     }
                 }

@@ -863,7 +863,8 @@ namespace CALDATIX.System.BusinessLogic.function
                 string sellid = self.Items[0].Value;
                 if (sellid != null)
                 {
-                    DbObject sellinfo = da.Getsell(self.GetDbBase(), sellid);
+                    DbObject sellinfo;
+                    using (var dbbase = self.GetDbBase()) sellinfo = da.Getsell(dbbase, sellid);
                     apilog.ApiID = sellinfo.GetString("bill");
                     apilog.ApiCode = sellinfo.GetString("code");
                     if (sellinfo.GetString("d_type") == "7")
@@ -942,7 +943,8 @@ namespace CALDATIX.System.BusinessLogic.function
                 string sellid = self.Items[0].Value;
                 if (sellid != null)
                 {
-                    DbObject sellinfo = da.Getsell(self.GetDbBase(), sellid);
+                    DbObject sellinfo;
+                    using (var dbbase = self.GetDbBase()) sellinfo = da.Getsell(dbbase, sellid);
                     apilog.ApiID = sellinfo.GetString("bill");
                     apilog.ApiCode = sellinfo.GetString("code");
                     if (sellinfo.GetString("d_type") == "7")
